@@ -1,0 +1,15 @@
+using System;
+
+using FensaRo.Garrison.Utils.MySqlSerialization;
+
+namespace FensaRo.Garrison.Common
+{
+        /// <summary>
+        /// Wraps a single rank-upgrade table row.
+        /// </summary>
+        [Serializable]
+        public class RankUpgradeInfo
+        {
+            public Info_Rankupgrade element;
+        }
+}

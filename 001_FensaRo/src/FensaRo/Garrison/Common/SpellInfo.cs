@@ -1,0 +1,15 @@
+using UnityEngine;
+using System;
+using FensaRo.Garrison.Utils.MySqlSerialization;
+
+namespace FensaRo.Garrison.Common
+{
+        /// <summary>
+        /// Holds no fields, so it serializes to an empty object.
+        /// </summary>
+        [Serializable]
+        public class SpellInfo
+        {
+
+        }
+}

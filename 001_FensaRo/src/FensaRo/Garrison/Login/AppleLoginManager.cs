@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace FensaRo.Garrison.Login
+{
+    /// <summary>
+    /// Declares no members, so it holds no state and does nothing.
+    /// </summary>
+    public class AppleLoginManager
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using FensaRo.Garrison.Data;
+using FensaRo.Garrison.Utils.MySqlSerialization;
+using FensaRo.LanvoFen;
+
+namespace FensaRo.Connectors
+{
+    /// <summary>
+    /// Holds a master id and key pair.
+    /// </summary>
+    internal class WebAuthResult
+    {
+        public int MasterID = 0;
+        public int Key = 0;
+    }
+}
