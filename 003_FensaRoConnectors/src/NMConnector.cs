@@ -5,7 +5,7 @@ using System.Linq;
 
 using FensaRo.Connectors.Client;
 using FensaRo.Connectors.World;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Utils;
 
 namespace FensaRo.Connectors
@@ -93,7 +93,7 @@ namespace FensaRo.Connectors
             // Set before any check, so a rejected reply still leaves the state at Connecting; a
             // call while the peer is not disconnected returns true without parsing the reply
             // again.
-            WorldState = NMConnectionStats.Connecting;
+            WorldState = NMConnectionStats.Authenticating;
 
             if (worldClient != null && worldClient.PeerState != PeerStateValue.Disconnected)
             {
@@ -133,9 +133,9 @@ namespace FensaRo.Connectors
             int mid = 0;
             if (int.TryParse(tmp[0], out mid))
             {
-                // Only phone and Facebook sign-ins are accepted; every other auth type fails with
+                // Only MasterID and Facebook sign-ins are accepted; every other auth type fails with
                 // code 100, even when the reply parses.
-                if (RegisterType.Phone == Config.AuthType || RegisterType.Facebook == Config.AuthType)
+                if (RegisterType.MasterID == Config.AuthType || RegisterType.Facebook == Config.AuthType)
                 {
                     if (0 == mid)
                     {
@@ -144,9 +144,9 @@ namespace FensaRo.Connectors
                         return false;
                     }
 
-                    // For phone sign-in the returned id must match the configured one; for
+                    // For MasterID sign-in the returned id must match the configured one; for
                     // Facebook the returned id replaces it.
-                    if ((RegisterType.Phone == Config.AuthType) && (mid != Config.MasterID))
+                    if ((RegisterType.MasterID == Config.AuthType) && (mid != Config.MasterID))
                     {
                         NMConnector.WriteLine(String.Format("failed to login, mid={0}, reason={1}", Config.MasterID, "invalid login response, different mid found"));
                         OnAuthFailed(Config.MasterID, 100);
@@ -189,7 +189,7 @@ namespace FensaRo.Connectors
         // disconnect from server
         public void Disconnect()
         {
-            WorldState = NMConnectionStats.Idle;
+            WorldState = NMConnectionStats.NotAuthorized;
             worldClient?.Disconnect();
         }
         #endregion
@@ -249,18 +249,18 @@ namespace FensaRo.Connectors
         /// <summary>
         /// Handles the world login reply; a null reply counts as failure code 105.
         /// </summary>
-        internal void OnWorldLogin(NMOperations.WorldLogin evt)
+        internal void OnWorldLogin(FensaRo.LanvoFen.WorldLogin evt)
         {
             if (null == evt)
             {
-                WorldState = NMConnectionStats.Idle;
+                WorldState = NMConnectionStats.NotAuthorized;
                 OnAuthFailed(MasterID, 105);
                 return;
             }
 
             if (0 == evt.ReturnCode)
             {
-                WorldState = NMConnectionStats.InGame;
+                WorldState = NMConnectionStats.Gaming;
                 // A different server guid after one was already known means the server restarted;
                 // OnServerRestart is called instead of OnAuthSucc.
                 if (ServerGuid != evt.Response.ServerGuid)
@@ -277,7 +277,7 @@ namespace FensaRo.Connectors
             }
             else
             {
-                WorldState = NMConnectionStats.Idle;
+                WorldState = NMConnectionStats.NotAuthorized;
                 OnAuthFailed(evt.Response.MasterID, evt.ReturnCode);
                 // On rejection the peer is closed so a later Connect can start over; Connect
                 // returns early while the peer is not disconnected.
@@ -353,7 +353,7 @@ namespace FensaRo.Connectors
         #region operations
         public void JoinPvP(int[] troops)
         {
-            var ops = NMServerCommand<Garrison.NMOperations.NMOperation.RoomAction.EventRequest, Garrison.NMOperations.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.NMOperations.NMOperation.RoomAction>();
+            var ops = NMServerCommand<Garrison.LanvoFen.NMOperation.RoomAction.EventRequest, Garrison.LanvoFen.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.LanvoFen.NMOperation.RoomAction>();
             // Room type 2 with match type 0 asks for PvP; quick match uses room type 4.
             ops.Request.NewRoomType = 2;
             ops.Request.NewMatchType = 0;
@@ -362,7 +362,7 @@ namespace FensaRo.Connectors
         }
         public void JoinQuickMatch(int[] troops)
         {
-            var ops = NMServerCommand<Garrison.NMOperations.NMOperation.RoomAction.EventRequest, Garrison.NMOperations.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.NMOperations.NMOperation.RoomAction>();
+            var ops = NMServerCommand<Garrison.LanvoFen.NMOperation.RoomAction.EventRequest, Garrison.LanvoFen.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.LanvoFen.NMOperation.RoomAction>();
             ops.Request.NewRoomType = 4;
             ops.Request.NewMatchType = 0;
             ops.Request.TroopList = troops;
@@ -370,7 +370,7 @@ namespace FensaRo.Connectors
         }
         public void JoinBossMode(int[] troops, int lvl)
         {
-            var ops = NMServerCommand<Garrison.NMOperations.NMOperation.RoomAction.EventRequest, Garrison.NMOperations.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.NMOperations.NMOperation.RoomAction>();
+            var ops = NMServerCommand<Garrison.LanvoFen.NMOperation.RoomAction.EventRequest, Garrison.LanvoFen.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.LanvoFen.NMOperation.RoomAction>();
             // Boss mode shares room type 4 with quick match and is told apart by match type 20 and
             // the level.
             ops.Request.NewRoomType = 4;
@@ -381,7 +381,7 @@ namespace FensaRo.Connectors
         }
         public void LeaveGame()
         {
-            var ops = NMServerCommand<Garrison.NMOperations.NMOperation.RoomAction.EventRequest, Garrison.NMOperations.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.NMOperations.NMOperation.RoomAction>();
+            var ops = NMServerCommand<Garrison.LanvoFen.NMOperation.RoomAction.EventRequest, Garrison.LanvoFen.NMOperation.RoomAction.EventResponse>.CreateCommand<Garrison.LanvoFen.NMOperation.RoomAction>();
             ops.Request.QuitRoom = true;
             QueryServerEvent(ops);
         }
@@ -390,7 +390,7 @@ namespace FensaRo.Connectors
         {
             // Room variable 24 carries the match result as a bool.
             Garrison.Data.RoomVariable var = new Garrison.Data.RoomVariable((byte)24, isWin);
-            var ops = NMServerCommand<Garrison.NMOperations.NMOperation.UpdateRoomVariables.EventRequest, Garrison.NMOperations.NMOperation.UpdateRoomVariables.EventResponse>.CreateCommand<Garrison.NMOperations.NMOperation.UpdateRoomVariables>();
+            var ops = NMServerCommand<Garrison.LanvoFen.NMOperation.UpdateRoomVariables.EventRequest, Garrison.LanvoFen.NMOperation.UpdateRoomVariables.EventResponse>.CreateCommand<Garrison.LanvoFen.NMOperation.UpdateRoomVariables>();
 
             ops.Request.AddVariable(var);
             QueryServerEvent(ops);

@@ -1,5 +1,4 @@
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.LanvoFen;
 
 namespace FensaRo.Connectors

@@ -28,7 +28,7 @@ namespace FensaRo.Connectors.World
         /// </summary>
         public void WorldLogin()
         {
-            NMServerCommand<NMOperations.WorldLogin.EventRequest, NMOperations.WorldLogin.EventResponse> cmd = NMServerCommand<NMOperations.WorldLogin.EventRequest, NMOperations.WorldLogin.EventResponse>.CreateCommand<NMOperations.WorldLogin>();
+            NMServerCommand<FensaRo.LanvoFen.WorldLogin.EventRequest, FensaRo.LanvoFen.WorldLogin.EventResponse> cmd = NMServerCommand<FensaRo.LanvoFen.WorldLogin.EventRequest, FensaRo.LanvoFen.WorldLogin.EventResponse>.CreateCommand<FensaRo.LanvoFen.WorldLogin>();
             MasterID = connector.MasterID;
             cmd.Request.MasterID = connector.MasterID;
             cmd.Request.Token = connector.VerifyToken;

@@ -38,7 +38,7 @@ namespace FensaRo.Connectors.World
                 // The login reply is parsed into the WorldLogin command and goes to OnWorldLogin,
                 // skipping the generic response path that drops code 2.
                 case 2:
-                    NMOperations.WorldLogin login = NMServerCommand<NMOperations.WorldLogin.EventRequest, NMOperations.WorldLogin.EventResponse>.CreateCommand<NMOperations.WorldLogin>((byte)operationResponse.ReturnCode, operationResponse.Parameters);
+                    FensaRo.LanvoFen.WorldLogin login = NMServerCommand<FensaRo.LanvoFen.WorldLogin.EventRequest, FensaRo.LanvoFen.WorldLogin.EventResponse>.CreateCommand<FensaRo.LanvoFen.WorldLogin>((byte)operationResponse.ReturnCode, operationResponse.Parameters);
                     Owner.connector.OnWorldLogin(login);
                     break;
             }
@@ -57,7 +57,7 @@ namespace FensaRo.Connectors.World
                     NMConnector.WriteLine("status: " + statusCode);
                     if (null != Owner && null != Owner.connector)
                     {
-                        Owner.connector.WorldState = NMConnectionStats.Idle;
+                        Owner.connector.WorldState = NMConnectionStats.NotAuthorized;
                         Owner.connector.OnStatusChanged(statusCode);
                     }
                     break;

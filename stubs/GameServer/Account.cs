@@ -1,0 +1,24 @@
+using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
+
+namespace GarrisonGameServer
+{
+    /// <summary>
+    /// A registered player: credentials, linked outside ids, and the player record (ProfileData
+    /// and TroopData rows as JSON). Token and room live only while the server runs.
+    /// </summary>
+    public class Account
+    {
+        public int MasterID { get; set; }
+        public string Password { get; set; }
+        public string Google { get; set; }
+        public string Apple { get; set; }
+        public string Facebook { get; set; }
+        public JsonObject Profile { get; set; }
+        public JsonArray Troops { get; set; }
+
+        [JsonIgnore] public long Token;
+        [JsonIgnore] public string RoomName;
+        [JsonIgnore] public short RoomType;
+    }
+}

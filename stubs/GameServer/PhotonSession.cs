@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
+using ExitGames.Client.Photon;
+
+namespace GarrisonGameServer
+{
+    /// <summary>
+    /// One Photon stand-in connection to the "GWorld" application: WorldLogin checks the token
+    /// from URL_Login, then each operation is answered on the same connection.
+    /// </summary>
+    internal class PhotonSession
+    {
+        /// <summary>VerifySettings keys and the table each one flags.</summary>
+        private static readonly (byte Key, string File)[] Tables =
+        {
+            (0, "info_itemtable.json"), (1, "info_troops.json"), (2, "info_store.json"), (3, "info_languages.json"),
+            (4, "info_rewards.json"), (5, "info_combine.json"), (6, "info_runeupgrade.json"), (7, "info_attrlist.json"),
+            (8, "info_gamesettings.json"), (9, "info_timed.json"), (10, "info_playerxp.json"), (11, "info_bufflist.json"),
+            (12, "info_skill.json"), (27, "info_runewords.json"), (28, "info_runeattr.json"), (30, "info_loottable.json"),
+            (31, "info_lootset.json"), (33, "info_bossstats.json"), (34, "info_bossrewards.json"), (35, "info_product.json"),
+            (36, "info_rankupgrade.json"),
+        };
+
+        /// <summary>ProfileUpdate keys kept in the player record, by ProfileData field.</summary>
+        private static readonly (byte Key, string Field)[] ProfileFields =
+        {
+            (1, "nickname"), (2, "email"), (3, "phone"), (4, "gender"), (5, "realname"), (6, "realid"), (8, "avatar"), (9, "tutorial_complete"),
+        };
+
+        private const int RobotIDBegin = 100000;
+        private const int RobotCount = 800000;
+        private const int EnergyItemID = 3;
+
+        private readonly GameServer server;
+        private readonly TcpClient client;
+        private NetworkStream stream;
+        private Account account;
+
+        public PhotonSession(GameServer server, TcpClient client)
+        {
+            this.server = server;
+            this.client = client;
+        }
+
+        public void Run()
+        {
+            try
+            {
+                stream = client.GetStream();
+                byte type;
+                object init = Protocol.Read(stream, out type);
+                if (type != Protocol.Init || (string)init != GameServer.ApplicationName)
+                    return;
+                Protocol.WriteInit(stream, Protocol.InitAck, GameServer.ApplicationName);
+                object message;
+                while ((message = Protocol.Read(stream, out type)) != null)
+                {
+                    OperationRequest request = message as OperationRequest;
+                    if (request != null)
+                        Handle(request.OperationCode, request.Parameters ?? new Dictionary<byte, object>());
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                Close();
+                server.Closed(this);
+            }
+        }
+
+        public void Close()
+        {
+            client.Close();
+        }
+
+        private void Handle(byte code, Dictionary<byte, object> p)
+        {
+            if (code == Keys.OpWorldLogin)
+            {
+                WorldLogin(p);
+                return;
+            }
+            if (account == null)
+            {
+                Send(code, Keys.ReturnInvalidCredential, p, "not logged in");
+                return;
+            }
+            switch (code)
+            {
+                case Keys.OpVerifySettings:
+                    Send(code, Keys.ReturnOk, VerifySettings(p));
+                    break;
+                case Keys.OpRoomAction:
+                    RoomAction(p);
+                    break;
+                case Keys.OpProfileUpdate:
+                    ProfileUpdate(p);
+                    Send(code, Keys.ReturnOk, p);
+                    break;
+                case Keys.OpUpdateRoomPlayerVariables:
+                    Send(code, Keys.ReturnOk, p);
+                    // the robot is always ready: once the player reports its sync, everyone is
+                    if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
+                        Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
+                    break;
+                default:
+                    // Ping (190) and every other operation: return code 0 and the request's fields
+                    Send(code, Keys.ReturnOk, p);
+                    break;
+            }
+        }
+
+        private void WorldLogin(Dictionary<byte, object> p)
+        {
+            int mid = Get(p, Keys.LoginMasterID) is int m ? m : 0;
+            long token = Get(p, Keys.LoginToken) is long t ? t : 0;
+            Dictionary<byte, object> r = new Dictionary<byte, object> { { Keys.LoginMasterID, mid } };
+            lock (server.Sync)
+            {
+                Account a = server.FindAccount(mid);
+                if (a == null || a.Token == 0 || a.Token != token)
+                {
+                    Send(Keys.OpWorldLogin, Keys.ReturnInvalidCredential, r, "invalid token");
+                    return;
+                }
+                account = a;
+                r[Keys.LoginInProgressRoom] = a.RoomName ?? string.Empty;
+                r[Keys.LoginServerGuid] = server.ServerGuid;
+            }
+            Send(Keys.OpWorldLogin, Keys.ReturnOk, r);
+        }
+
+        /// <summary>
+        /// Flags each table whose SHA1 differs from the one the client sent, and hands over the
+        /// player record, the timed-reward status and the server time.
+        /// </summary>
+        private Dictionary<byte, object> VerifySettings(Dictionary<byte, object> p)
+        {
+            Dictionary<byte, object> r = new Dictionary<byte, object>();
+            string json = Path.Combine(server.StreamingAssetsPath, "json");
+            foreach ((byte key, string file) in Tables)
+            {
+                string path = Path.Combine(json, file);
+                r[key] = File.Exists(path) && !string.Equals(Get(p, key) as string, Sha1(File.ReadAllBytes(path)), StringComparison.OrdinalIgnoreCase);
+            }
+            lock (server.Sync)
+            {
+                r[Keys.VerifyProfile] = account.Profile.ToJsonString();
+                r[Keys.VerifyTroops] = new JsonObject { ["Items"] = account.Troops.DeepClone() }.ToJsonString();
+            }
+            r[Keys.VerifyContinuousLogin] = 1;
+            r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"));
+            r[Keys.VerifyServerTime] = DateTime.Now.ToBinary();
+            return r;
+        }
+
+        /// <summary>
+        /// Triples (timedid, count, seconds) for every row of info_timed.json: the energy row
+        /// starts full (its uplimit), the others empty.
+        /// </summary>
+        private static int[] TimedStatus(string path)
+        {
+            List<int> status = new List<int>();
+            if (!File.Exists(path))
+                return status.ToArray();
+            try
+            {
+                foreach (JsonObject row in Rows(JsonNode.Parse(File.ReadAllText(path))))
+                {
+                    int count = (int?)row["acquireid"] == EnergyItemID ? (int?)row["uplimit"] ?? 0 : 0;
+                    status.AddRange(new[] { (int)row["timedid"], count, 0 });
+                }
+            }
+            catch (Exception)
+            {
+                status.Clear();
+            }
+            return status.ToArray();
+        }
+
+        private static IEnumerable<JsonObject> Rows(JsonNode node)
+        {
+            if (node is JsonObject o)
+            {
+                if (o.ContainsKey("timedid"))
+                    return new[] { o };
+                return o.SelectMany(kv => Rows(kv.Value));
+            }
+            if (node is JsonArray a)
+                return a.SelectMany(Rows);
+            return Enumerable.Empty<JsonObject>();
+        }
+
+        /// <summary>
+        /// Join (room type 2 PvP or 4 quick match/boss, with a troop list): a new room with a
+        /// robot opponent; the player infos (op 201) and room-ready (op 200) follow the answer.
+        /// Quit leaves the room; rejoin answers the room the player is in.
+        /// </summary>
+        private void RoomAction(Dictionary<byte, object> p)
+        {
+            int mid = account.MasterID;
+            if (Get(p, Keys.RoomQuit) is true)
+            {
+                lock (server.Sync)
+                    account.RoomName = null;
+                Send(Keys.OpRoomAction, Keys.ReturnOk, new Dictionary<byte, object> { { Keys.RoomQuit, true }, { Keys.RoomMasterID, mid } });
+                return;
+            }
+            if (Get(p, Keys.RoomRejoin) is true)
+            {
+                if (account.RoomName == null)
+                    Send(Keys.OpRoomAction, Keys.ReturnJoinFailed, p);
+                else
+                    Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, account.RoomType, mid));
+                return;
+            }
+            short type = Get(p, Keys.RoomNewRoomType) is short s ? s : (short)0;
+            int[] troops = Get(p, Keys.RoomTroopList) as int[];
+            if (type != 2 && type != 4)
+            {
+                Send(Keys.OpRoomAction, Keys.ReturnInvalidCombatType, p);
+                return;
+            }
+            if (troops == null || troops.Length == 0)
+            {
+                Send(Keys.OpRoomAction, Keys.ReturnNoTroops, p);
+                return;
+            }
+            int number = server.NewRoomNumber();
+            int robot = RobotIDBegin + number % RobotCount;
+            Dictionary<byte, object> me, opponent;
+            lock (server.Sync)
+            {
+                account.RoomName = "room-" + number;
+                account.RoomType = type;
+                me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops);
+                opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, null);
+            }
+            Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
+            Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
+                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } },
+                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
+            Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
+        }
+
+        private static Dictionary<byte, object> Joined(string room, short type, int mid)
+        {
+            return new Dictionary<byte, object> { { Keys.RoomJoined, room }, { Keys.RoomNewRoomType, type }, { Keys.RoomMasterID, mid } };
+        }
+
+        /// <summary>
+        /// A RoomPlayerInfo with the chosen troops, taken from the owner's TroopData rows when it
+        /// has them (level 1 and nothing equipped otherwise).
+        /// </summary>
+        private static Dictionary<byte, object> PlayerInfo(int mid, string name, byte team, int xp, int avatar, int[] troops, JsonArray owned)
+        {
+            JsonObject[] rows = troops.Select(id => owned?.OfType<JsonObject>().FirstOrDefault(o => (int?)o["itemid"] == id)).ToArray();
+            Func<JsonObject, string, string> text = (o, f) => (string)o?[f] ?? string.Empty;
+            return new Dictionary<byte, object>
+            {
+                { Keys.PlayerMasterID, mid }, { Keys.PlayerNickName, name ?? string.Empty }, { Keys.PlayerTeamID, team },
+                { Keys.PlayerXP, xp }, { Keys.PlayerAvatar, avatar },
+                { Keys.PlayerItemIDs, troops },
+                { Keys.PlayerLevels, rows.Select(o => (int?)o?["lvl"] ?? 1).ToArray() },
+                { Keys.PlayerRunes, rows.Select(o => text(o, "runes")).ToArray() },
+                { Keys.PlayerSkills, rows.Select(o => text(o, "skills")).ToArray() },
+                { Keys.PlayerFrags, rows.Select(o => text(o, "frags")).ToArray() },
+                { Keys.PlayerFormations, rows.Select(o => text(o, "formation")).ToArray() },
+                { Keys.PlayerRunewords, rows.Select(o => text(o, "runewords")).ToArray() },
+            };
+        }
+
+        private static Dictionary<byte, object> RoomVariable(byte key, object value)
+        {
+            return new Dictionary<byte, object> { { 0, false }, { 1, false }, { 2, false }, { 3, false }, { Keys.RoomVarKey, key }, { Keys.RoomVarValue, value } };
+        }
+
+        private static Dictionary<byte, object> VariableList(params Dictionary<byte, object>[] variables)
+        {
+            return new Dictionary<byte, object> { { Keys.VariableList, variables.Cast<object>().ToArray() } };
+        }
+
+        private static IEnumerable<Dictionary<byte, object>> Variables(Dictionary<byte, object> p)
+        {
+            return (Get(p, Keys.VariableList) as object[] ?? new object[0]).OfType<Dictionary<byte, object>>();
+        }
+
+        /// <summary>Keeps the record fields a ProfileUpdate carries, and links or unlinks outside ids.</summary>
+        private void ProfileUpdate(Dictionary<byte, object> p)
+        {
+            lock (server.Sync)
+            {
+                foreach ((byte key, string field) in ProfileFields)
+                {
+                    object v = Get(p, key);
+                    if (v is string str)
+                        account.Profile[field] = str;
+                    else if (v is int n)
+                        account.Profile[field] = n;
+                }
+                if (Get(p, Keys.ProfileGoogle) is string google)
+                    account.Google = google == Keys.ProfileUnlink ? null : google;
+                if (Get(p, Keys.ProfileApple) is string apple)
+                    account.Apple = apple == Keys.ProfileUnlink ? null : apple;
+                if (Get(p, Keys.ProfileFacebook) is string facebook)
+                    account.Facebook = facebook == Keys.ProfileUnlink ? null : facebook;
+                server.Save();
+            }
+        }
+
+        private static object Get(Dictionary<byte, object> p, byte key)
+        {
+            object v;
+            return p.TryGetValue(key, out v) ? v : null;
+        }
+
+        private static string Sha1(byte[] data)
+        {
+            return Convert.ToHexString(SHA1.HashData(data)).ToLowerInvariant();
+        }
+
+        private void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
+        {
+            Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+        }
+    }
+}
