@@ -1,0 +1,145 @@
+// The start: plays the Unity player's part. Sets the player's paths (args: [persistentDataPath]
+// [streamingAssetsPath], defaults ./persistent and the repository's StreamingAssets), registers the scene builders,
+// loads "Loading", runs frames, and takes typed lines from standard input:
+//   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
+//   wait <seconds>                run frames for that long
+//   screen                        print the active objects with their texts
+//   quit                          end (so does the end of input)
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Application.persistentDataPath = args.Length > 0 ? args[0] : "persistent";
+            Application.streamingAssetsPath = args.Length > 1 ? args[1] : Application.streamingAssetsPath;
+            EngineLoop.PaceToWallClock = true;
+            SceneBuilders.Register();
+            SceneManager.LoadScene("Loading");
+            EngineLoop.RunFrame();
+
+            string line;
+            while (!EngineLoop.IsQuitting && (line = Console.In.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line == "quit") break;
+                try { Run(line); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                catch (Exception e) { Console.Error.WriteLine("error: " + e.Message); }
+            }
+            EngineLoop.Quit();
+            return 0;
+        }
+
+        static void Run(string line)
+        {
+            List<string> words = Split(line);
+            string head = words[0];
+            if (head == "screen") { Console.Out.Write(Screen()); return; }
+            if (head == "wait")
+            {
+                EngineLoop.RunSeconds(words.Count > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
+                return;
+            }
+            int dot = head.LastIndexOf('.');
+            if (dot <= 0) throw new ArgumentException("unknown command '" + head + "'");
+            Call(head.Substring(0, dot), head.Substring(dot + 1), words.GetRange(1, words.Count - 1));
+            EngineLoop.RunFrame();
+        }
+
+        static void Call(string typeName, string methodName, List<string> args)
+        {
+            Type type = FindType(typeName);
+            object target = null;
+            foreach (Object o in Object.FindObjectsOfType(type))
+                if (target == null || o is Behaviour b && b.isActiveAndEnabled && !(target is Behaviour tb && tb.isActiveAndEnabled)) target = o;
+            foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (m.Name != methodName || args.Count > ps.Length || args.Count < Array.FindAll(ps, p => !p.IsOptional).Length) continue;
+                if (!m.IsStatic && target == null) throw new InvalidOperationException("no active " + type.Name);
+                object[] values = new object[ps.Length];
+                for (int i = 0; i < ps.Length; i++) values[i] = i < args.Count ? Parse(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+                object result = m.Invoke(m.IsStatic ? null : target, values);
+                if (m.ReturnType != typeof(void) && !(result is System.Collections.IEnumerator)) Console.Out.WriteLine("= " + (result ?? "null"));
+                else if (result is System.Collections.IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
+                return;
+            }
+            throw new MissingMethodException(type.Name + " has no public method " + methodName + " taking " + args.Count + " argument(s)");
+        }
+
+        static Type FindType(string name)
+        {
+            Type shortMatch = null;
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
+                foreach (Type t in types)
+                {
+                    if (!typeof(Component).IsAssignableFrom(t)) continue;
+                    if (t.FullName == name) return t;
+                    if (t.Name == name && shortMatch == null) shortMatch = t;
+                }
+            }
+            return shortMatch ?? throw new ArgumentException("no component type '" + name + "'");
+        }
+
+        static object Parse(string text, Type type)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type == typeof(bool)) return bool.Parse(text);
+            return Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+        }
+
+        static List<string> Split(string line)
+        {
+            List<string> words = new List<string>();
+            StringBuilder cur = new StringBuilder();
+            bool quoted = false, any = false;
+            foreach (char c in line)
+            {
+                if (c == '"') { quoted = !quoted; any = true; }
+                else if (c == ' ' && !quoted) { if (any) words.Add(cur.ToString()); cur.Clear(); any = false; }
+                else { cur.Append(c); any = true; }
+            }
+            if (any) words.Add(cur.ToString());
+            return words;
+        }
+
+        /// <summary>The active objects, indented by depth, each with the texts of its components.</summary>
+        public static string Screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendFormat(CultureInfo.InvariantCulture, "--- screen (frame {0}, {1:F2}s) ---\n", Time.frameCount, Time.unscaledTime);
+            foreach (GameObject root in EngineLoop.RootObjects()) Print(root, 0, sb);
+            sb.Append("---\n");
+            return sb.ToString();
+        }
+
+        static void Print(GameObject go, int depth, StringBuilder sb)
+        {
+            if (!go.activeInHierarchy) return;
+            sb.Append(' ', depth * 2).Append(go.name);
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                PropertyInfo p = c.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
+                if (p != null && p.PropertyType == typeof(string) && p.CanRead && !(c is Behaviour b && !b.enabled))
+                    sb.Append(": \"").Append(p.GetValue(c)).Append('"');
+            }
+            sb.Append('\n');
+            for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, depth + 1, sb);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.MeshRenderer (engine): a renderer of a MeshFilter's mesh.
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}
