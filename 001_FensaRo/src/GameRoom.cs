@@ -266,11 +266,11 @@ public class GameRoom
     {
         switch (GameFlow.Instance._CombatSettings.Type)
         {
-            case MySqlSerialization.CombatType.SkirmishPVP:
+            case MySqlSerialization.CombatType.QUICKMATCH:
                 bool result = CurrentRoomPlayers.Count == ROOM_PLAYER_COUNT;
                 // In a robot match one real player is enough; a placeholder with MasterID 0 on the
                 // ROBOT team fills the second slot.
-                if(GameFlow.Instance._CombatSettings.MatchType == MySqlSerialization.MatchType.Robot)
+                if(GameFlow.Instance._CombatSettings.MatchType == MySqlSerialization.MatchType.WEEKLY_BOSS_MATCH)
                 {
                     result = CurrentRoomPlayers.Count == 1;
                     if(result)
@@ -283,17 +283,17 @@ public class GameRoom
                 }
                 GameRoomReadyForLoading = result;
                 break;
-            case MySqlSerialization.CombatType.Normal:
+            case MySqlSerialization.CombatType.PVP:
                 result = this.CastleSpawnInfo.Count == ROOM_PLAYER_COUNT 
                     && this.ResourcePointSpawnInfo.Count == ROOM_RESOURCE_POINT_COUNT 
                     && this.DefenseTowerSpawnInfo.Count == ROOM_DEFENSE_TOWER_COUNT;
                 GameRoomReadyForLoading = result;
                 break;
-            case MySqlSerialization.CombatType.ChallengeCampaign:
+            case MySqlSerialization.CombatType.CAMPAIGN:
                 result = CurrentRoomPlayers.Count == ROOM_PLAYER_COUNT;
                 GameRoomReadyForLoading = result;
                 break;
-        case MySqlSerialization.CombatType.Practice:
+        case MySqlSerialization.CombatType.CASUAL:
 				// Practice needs no room data, so it is ready at once.
 				GameRoomReadyForLoading = true;
                 break;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Game;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Manager;
 using DG.Tweening;

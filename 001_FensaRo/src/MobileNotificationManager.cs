@@ -8,7 +8,7 @@ using UnityEngine;
 using Unity.Notifications.Android;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 public class MobileNotificationManager: UnitySingleton<MobileNotificationManager>
 {
@@ -68,7 +68,7 @@ public class MobileNotificationManager: UnitySingleton<MobileNotificationManager
         }
         
         // Timed Chest
-        List <TimedRewardInfo> timedBoxes = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByType(ItemType.TIMED_REWARD_BOX);
+        List <TimedRewardInfo> timedBoxes = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByType(ItemType.TimedItem);
         // Sorts by limit, largest first. Index 1 is the box with the second-largest limit, so at
         // least two box rows are required.
         timedBoxes.Sort((x, y) => y.timedData.limit.CompareTo(x.timedData.limit));

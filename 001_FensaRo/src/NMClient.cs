@@ -2,7 +2,6 @@ using FensaRo;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.GameEvts;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.LanvoFen;
 using FensaRo.Utils;

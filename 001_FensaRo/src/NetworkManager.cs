@@ -3,18 +3,17 @@ using FensaRo;
 using FensaRo.Connectors;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.GameEvts;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.Umnet;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.World;
 using FensaRo.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -60,12 +59,12 @@ public class NetworkManager : UnitySingleton<NetworkManager>
 
     public NMConnectionStats WorldState
     {
-        get { return Connector == null ? NMConnectionStats.DISCONNECTED : Connector.WorldState; }
+        get { return Connector == null ? NMConnectionStats.NotAuthorized : Connector.WorldState; }
     }
 
     public NMConnectionStats BattleState
     {
-        get { return Connector == null ? NMConnectionStats.DISCONNECTED : Connector.BattleState; }
+        get { return Connector == null ? NMConnectionStats.NotAuthorized : Connector.BattleState; }
     }
 
     /// <summary>
@@ -136,26 +135,26 @@ public class NetworkManager : UnitySingleton<NetworkManager>
         int[] selectedIDs = WorldManager.Instance._UI._PreCombatView.PlayerSelectedTroopItemIDs.ToArray();
         switch (GameFlow.Instance._CombatSettings.Type)
         {
-            case CombatType.CASUAL:
+            case CombatType.PVP:
                 switch (GameFlow.Instance._CombatSettings.MatchType)
                 {
-                    case MatchType.UNRANDED:
+                    case MatchType.STANDARD:
                         Connector.JoinPvP(selectedIDs);
                         break;
-                    case MatchType.RANDED:
+                    case MatchType.PVP_DAILY_RANKED_MATCH:
                         Debug.LogError("randed match is not supported");
                         break;
                     default:
                         break;
                 }
                 break;
-            case CombatType.QUICK_MATCH:
+            case CombatType.QUICKMATCH:
                 StartCoroutine(JoinQuickMatchDelayed(selectedIDs));
                 break;
             case CombatType.CAMPAIGN:
                 Debug.LogError("campaign is not supported");
                 break;
-            case CombatType.OFFLINE:
+            case CombatType.CASUAL:
                 Debug.LogError("casual is not supported");
                 break;
             default:
@@ -169,11 +168,11 @@ public class NetworkManager : UnitySingleton<NetworkManager>
         yield return new WaitForSeconds(MATCHMAKING_ANIMATION_DELAY);
         // Match type is read after the delay, so a change during the wait takes effect. Any type
         // other than UNRANDED or BOSS sends nothing.
-        if( GameFlow.Instance._CombatSettings.MatchType == MatchType.UNRANDED )
+        if( GameFlow.Instance._CombatSettings.MatchType == MatchType.STANDARD )
         {
             Connector.JoinQuickMatch(selectedIDs);
         }
-        else if (GameFlow.Instance._CombatSettings.MatchType == MatchType.BOSS)
+        else if (GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
         {
             Connector.JoinBossMode(selectedIDs, GameFlow.Instance._CombatSettings.BossLevel);
         }
@@ -183,7 +182,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
     public void ReJoinRoom()
     {
         // Rejoining reuses the casual combat flow.
-        GameFlow.Instance._CombatSettings.Type = CombatType.CASUAL;
+        GameFlow.Instance._CombatSettings.Type = CombatType.PVP;
         GameFlow.Instance.PushNext(OverallStage.COMBAT, false);
     }
 
@@ -194,7 +193,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
 
     public bool IsConnected
     {
-        get { return Connector != null && Connector.WorldState == NMConnectionStats.CONNECTED; }
+        get { return Connector != null && Connector.WorldState == NMConnectionStats.Gaming; }
     }
 
     public void Disconnect(bool cleanup)
@@ -245,7 +244,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
             {
                 string title = LOC.TXT("__WARNING");
                 string body = LOC.TXT("__NOTCONNECTEDYET");
-                FensaRo.Garrison.Common.UIMessageView.IconType icon = FensaRo.Garrison.Common.UIMessageView.IconType.PROBLEM_SIGN;
+                FensaRo.Garrison.Common.UIMessageView.IconType icon = FensaRo.Garrison.Common.UIMessageView.IconType.Warning;
                 bool blur = false;
                 List<UnityEngine.Events.UnityAction> callbacks = new List<UnityEngine.Events.UnityAction>
                 {
@@ -273,7 +272,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
                             MasterID = mid,
                             Password = data.GetValue("PlayerPassword"),
                             APIServer = GameSettings.Instance.APIServerAddress,
-                            AuthType = RegisterType.MASTERID,
+                            AuthType = RegisterType.MasterID,
                             GameID = 1
                         };
                         Debug.LogFormat("<color=blue>Connecting to {0} ({1})</color>", GameSettings.Instance.GameServerIP, cfg.MasterID);
@@ -316,7 +315,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
                             Address = GameSettings.Instance.GameServerIP,
                             GameID = 1,
                             APIServer = GameSettings.Instance.APIServerAddress,
-                            AuthType = RegisterType.FACEBOOK,
+                            AuthType = RegisterType.Facebook,
                             Facebook = facebookID
                         };
                         Debug.LogFormat("<color=blue>Connecting to {0} ({1})</color>", GameSettings.Instance.GameServerIP, cfg.MasterID);

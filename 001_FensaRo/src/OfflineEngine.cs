@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using FensaRo.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
+using TroopAttack = FensaRo.Garrison.LanvoFen.NMOperation.TroopAttack;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Combat.Troop;
-using FensaRo.Garrison.Combat.Manager;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Campaign;
 
@@ -179,12 +179,12 @@ public class OfflineEngine
 			{
 				DefenseTowerUnit attackerTroop = (DefenseTowerUnit)attacker;
 
-				power = attackerTroop.DmgCal.AttackObject(victim.DmgCal, attackerTroop.NMSkillDic[evt.Request.SkillID], ref critical);
+				power = attackerTroop.DmgCal.AttackObject(victim.DmgCal, attackerTroop.NMSkillDic[evt.Request.SkillID], out critical);
 			}
 			else if (attacker is TroopUnit)
 			{
 				TroopUnit attackerTroop = (TroopUnit)attacker;
-				power = attackerTroop.DmgCal.AttackObject(victim.DmgCal, attackerTroop.NMSkillDic[evt.Request.SkillID], ref critical);
+				power = attackerTroop.DmgCal.AttackObject(victim.DmgCal, attackerTroop.NMSkillDic[evt.Request.SkillID], out critical);
 			}
 			else
 			{
@@ -192,13 +192,13 @@ public class OfflineEngine
 			}
 			power *= ratio;
 
-			if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && GameFlow.Instance._CombatSettings.MatchType == MatchType.SINGLE)
+			if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && GameFlow.Instance._CombatSettings.MatchType == MatchType.STANDARD)
 			{
 				power *= GarrisonSingleton<GameSettingsManager>.Instance.Settings.qmdmgratio;
 			}
 
 			// Handle special case
-			if (GameFlow.Instance._CombatSettings.Type == CombatType.TUTORIAL)
+			if (GameFlow.Instance._CombatSettings.Type == CombatType.CASUAL)
 			{
 				if (attacker.IsLocal)
 				{
@@ -221,13 +221,13 @@ public class OfflineEngine
 
 			// Self-destruct hitting the attacker itself deals exactly its tracked HP, which takes
 			// it to 0. Tutorial scaling below still applies afterwards.
-			if (evt.Request.SkillID == SkillIDRef.SKILLIDS[ItemIDRef.SkillSelfDestructController].Primary && victimID == evt.Request.AttackerID)
+			if (evt.Request.SkillID == SkillIDRef.SKILLIDS[ItemIDRef.SCRAMBLE].Primary && victimID == evt.Request.AttackerID)
 			{
 				power = currentHPs[victim.NetworkID];
 			}
 
 			// handle power limit
-			if (GameFlow.Instance._CombatSettings.Type == CombatType.TUTORIAL)
+			if (GameFlow.Instance._CombatSettings.Type == CombatType.CASUAL)
 			{
 				if (!attacker.IsLocal)
 				{
@@ -312,18 +312,18 @@ public class OfflineEngine
 		foreach (TransformInfo unitEvt in unitList)
 		{
 			// The command center is rebuilt with a new ID, at the origin, with unit scale.
-			if (unitEvt.ItemID == (int)ItemIDRef.InitCommandCenter)
+			if (unitEvt.ItemID == (int)ItemIDRef.CASTLE)
 			{
 				TransformInfo unitInfo = new TransformInfo();
 				unitInfo.IsMine = unitEvt.IsMine;
 				unitInfo.NetworkID = GetOfflineID;
 				unitInfo.TeamID = unitEvt.TeamID;
-				unitInfo.ItemID = (int)ItemIDRef.InitCommandCenter;
+				unitInfo.ItemID = (int)ItemIDRef.CASTLE;
 				unitInfo.Position = new float[3];
 				unitInfo.Scale = new float[3] { 1, 1, 1 };
 				evt.Response.AddUnit(unitInfo);
 			}
-			else if (unitEvt.ItemID == (int)ItemIDRef.ResourcePoint)
+			else if (unitEvt.ItemID == (int)ItemIDRef.RESOURCEPOINT)
 			{
 				ResourcePointInfo rpInfo = new ResourcePointInfo();
 				// This is the same MasterID that LoadCampaignEnemyInfo gives the computer
@@ -352,15 +352,15 @@ public class OfflineEngine
 					TransformInfo unitInfo = new TransformInfo();
 					unitInfo.IsMine = false;
 					unitInfo.NetworkID = rpInfo.NetworkID;
-					unitInfo.ItemID = (int)ItemIDRef.ResourcePoint;
+					unitInfo.ItemID = (int)ItemIDRef.RESOURCEPOINT;
 					unitInfo.Position = new float[3];
 					unitInfo.Scale = new float[3] { 1, 1, 1 };
 					evt.Response.AddUnit(unitInfo);
 				}
 			}
-			else if (unitEvt.ItemID == (int)ItemIDRef.StaticTestObj)
+			else if (unitEvt.ItemID == (int)ItemIDRef.DEFENSETOWER)
 			{
-				if (GameFlow.Instance._CombatSettings.Type == CombatType.TUTORIAL)
+				if (GameFlow.Instance._CombatSettings.Type == CombatType.CASUAL)
 				{
 					// In tutorials, ownership comes from comparing the team with the local team
 					// rather than from the request.
@@ -429,7 +429,7 @@ public class OfflineEngine
 		CampaignAddResource(config.startResource);
 
 		List<FensaRo.Garrison.Campaign.UnitData> npcList = config.npcDataList.FindAll(
-			u => u.type == ItemIDRef.ResourcePoint
+			u => u.type == ItemIDRef.RESOURCEPOINT
 			);
 
 		foreach (FensaRo.Garrison.Campaign.UnitData npc in npcList)

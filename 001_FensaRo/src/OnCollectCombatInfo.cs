@@ -6,7 +6,7 @@ using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.Troop;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 /// <summary>
 /// This is responding to when servers house collector requests combat units info.
@@ -23,11 +23,11 @@ public class OnCollectCombatInfo
 	/// </summary>
 	public static void HandleEvent (CollectCombatInfo evt)
 	{
-		var operation = NMServerCommand<NMOperation.DumpCombatInfo.EventRequest, NMOperation.DumpCombatInfo.EventResponse>.CreateCommand<NMOperation.DumpCombatInfo>();
+		var operation = FensaRo.Utils.NMServerCommand<NMOperation.DumpCombatInfo.EventRequest, NMOperation.DumpCombatInfo.EventResponse>.CreateCommand<NMOperation.DumpCombatInfo>();
 
 		foreach (KeyValuePair<int, UnitBase> kvPair in CombatUnitManager.Instance.clientUnitDic)
 		{
-			if (kvPair.Value.ItemID.IsTroopUnit(true))
+			if (IsTroopUnit(kvPair.Value.ItemID, true))
 			{
 				CombatUnitData unitData = new CombatUnitData();
 				unitData.Position = kvPair.Value.transform.position.toFloatArray();
@@ -51,7 +51,7 @@ public class OnCollectCombatInfo
 				}
 				operation.Request.AddCombatUnit(kvPair.Value.NetworkID, unitData);
 			}
-			else if (kvPair.Value.ItemID == TroopType.TYPE_TOWER.GetHashCode())
+			else if (kvPair.Value.ItemID == ItemIDRef.DEFENSETOWER.GetHashCode())
 			{
 				CombatUnitData unitData = new CombatUnitData();
 				unitData.Position = kvPair.Value.transform.position.toFloatArray();

@@ -5,6 +5,8 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data.Runes;
+using FensaRo.Garrison.Combat;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 public class OnCombatFinishedReward
 {
@@ -44,7 +46,7 @@ public class OnCombatFinishedReward
 				// the menu.
 				switch (itemType)
 				{
-					case ItemType.TYPE_RUNE:
+					case ItemType.Runes:
 						RawRunesContainer rune = new RawRunesContainer((Dictionary<byte, object>)obj.Value);
 						GarrisonSingleton<InventoryManager>.Instance.AddRawRune(rune);
 						break;

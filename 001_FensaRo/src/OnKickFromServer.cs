@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using FensaRo.Garrison.NMEvents;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.NMCommon;
 using FensaRo.Garrison.Common;
 
 public class OnKickFromServer
@@ -19,8 +18,8 @@ public class OnKickFromServer
 		// is the restart in the dialog's action.
 		GameFlow.Instance.AllowToReconnect = false;
 		switch (evt.Reason) {
-		case KickFromServerReason.USER_KICK:
-		case KickFromServerReason.PING_OUT_5S:
+		case KickFromServerReason.AnotherDeviceLogin:
+		case KickFromServerReason.ReconnectOrAnotherDeviceLogin:
 			UIMessageView.Show (
 				LOC.TXT ("__WARNING"),
 				LOC.TXT ("__NO_INTERNET"),

@@ -1,7 +1,7 @@
 using UnityEngine;
 using FensaRo.Garrison.NMEvents;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.World;
 
@@ -22,39 +22,39 @@ public class OnWealthUpdate
 		{
 			// The old amount must be read before SetCurrencyByType, or the difference would always
 			// be zero.
-			int goldBeforeUpdate = GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.CURRENCY_COIN);
+			int goldBeforeUpdate = GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.Gold);
 			// Only a decrease counts as spending. For example, 500 → 320 reports 180 gold spent;
 			// an increase is never reported.
 			if(goldBeforeUpdate > evt.Gold.Value)
 			{
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.MonetizationAnalytics(UnityAnalyticsHelper.Analytics_Monetization.item_spent_soft, "Gold", goldBeforeUpdate - evt.Gold.Value);
 			}
-			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.CURRENCY_COIN, evt.Gold.Value);
+			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.Gold, evt.Gold.Value);
 		}
 		if (evt.Diamond.HasValue)
 		{
-			int diamondBeforeUpdate = GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.CURRENCY_DIAMOND);
+			int diamondBeforeUpdate = GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.Diamond);
 			if(diamondBeforeUpdate > evt.Diamond.Value)
 			{
 				// Diamonds are reported as premium spending, while gold and soulstone are reported
 				// as soft.
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.MonetizationAnalytics(UnityAnalyticsHelper.Analytics_Monetization.item_spent_premium, "Diamond", diamondBeforeUpdate - evt.Diamond.Value);
 			}
-			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.CURRENCY_DIAMOND, evt.Diamond.Value);
+			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.Diamond, evt.Diamond.Value);
 		}
 		if (evt.SoulStone.HasValue)
 		{
-			int soulStoneBeforeUpdate = GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.CURRENCY_SOULSTONE);
+			int soulStoneBeforeUpdate = GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.SoulStone);
 			if(soulStoneBeforeUpdate > evt.SoulStone.Value)
 			{
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.MonetizationAnalytics(UnityAnalyticsHelper.Analytics_Monetization.item_spent_soft, "Soulstone", soulStoneBeforeUpdate - evt.SoulStone.Value);
 			}
-			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.CURRENCY_SOULSTONE, evt.SoulStone.Value);
+			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.SoulStone, evt.SoulStone.Value);
 		}
 		if (evt.RMToken.HasValue)
 		{
 			// RM tokens are stored without any analytics event.
-			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.CURRENCY_RMTOKEN, evt.RMToken.Value);
+			GarrisonSingleton<ProfileManager>.Instance.SetCurrencyByType(CurrencyType.RMToken, evt.RMToken.Value);
 		}
 
 		// The banner is refreshed only in WORLD, only while the garrison is not LOADING, and only

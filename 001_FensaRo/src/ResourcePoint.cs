@@ -1,7 +1,9 @@
-using FensaRo.Garrison.Combat.ResUnit;
+using FensaRo.Garrison.Combat;
+using static FensaRo.Garrison.Combat.ResUnit;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Common;
+using FensaRo.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -60,7 +62,7 @@ internal class ResourcePoint
 	/// </summary>
 	public void Update()
 	{
-		if (this.state == ResUnitState.INIT)
+		if (this.state == ResUnitState.NEUTRAL)
 		{
 			return;
 		}

@@ -84,7 +84,7 @@ public class UnityAnalyticsHelper : MonoBehaviour
     /// the pvp complete cases. A boxed int passed where a float is expected throws. Every other
     /// case ignores value.
     /// </summary>
-    public void GameProgressAnalytics(Analytics_GameProgress type, object value)
+    public void GameProgressAnalytics(Analytics_GameProgress type, object value = null)
     {
         // Declared once for the whole switch and assigned in each case, so no case can use a
         // second declaration of this name.
@@ -356,7 +356,7 @@ public class UnityAnalyticsHelper : MonoBehaviour
     /// value and value1 are never read. Only the friend request and guild cases send an event; all
     /// other members send nothing.
     /// </summary>
-    public void EngagementAnalytics(Analytics_Engagement type, object value, object value1)
+    public void EngagementAnalytics(Analytics_Engagement type, object value = null, object value1 = null)
     {
         switch (type)
         {

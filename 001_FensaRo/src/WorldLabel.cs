@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using UnityEngine.Events;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.World;
 
@@ -117,22 +117,22 @@ public class WorldLabel : MonoBehaviour
 
 			// Combat settings are written before PushNext so the next stage reads the chosen mode.
 			case BuildingType.COMBAT_PVP:
-				GameFlow.Instance._CombatSettings.Type = FensaRo.Garrison.Utils.MySqlSerialization.CombatType.PVP_NORMAL;
-				GameFlow.Instance._CombatSettings.MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType.NORMAL;
+				GameFlow.Instance._CombatSettings.Type = FensaRo.Garrison.Utils.MySqlSerialization.CombatType.PVP;
+				GameFlow.Instance._CombatSettings.MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType.STANDARD;
 				WorldManager.Instance.PushNext(WorldStage.PRECOMBAT, false);
 				break;
 
 			case BuildingType.COMBAT_QUICKMATCH:
-				GameFlow.Instance._CombatSettings.Type = FensaRo.Garrison.Utils.MySqlSerialization.CombatType.SKIRMISH;
-				GameFlow.Instance._CombatSettings.MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType.NORMAL;
+				GameFlow.Instance._CombatSettings.Type = FensaRo.Garrison.Utils.MySqlSerialization.CombatType.QUICKMATCH;
+				GameFlow.Instance._CombatSettings.MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType.STANDARD;
 				WorldManager.Instance.PushNext(WorldStage.PRECOMBAT, false);
 				break;
 
 			// Weekly ranked uses the SKIRMISH type with the WEEKLY_RANKED match type and opens the
 			// BOSS stage instead of PRECOMBAT.
 			case BuildingType.COMBAT_PVP_WEEKLY_RANKEDMATCH:
-				GameFlow.Instance._CombatSettings.Type = FensaRo.Garrison.Utils.MySqlSerialization.CombatType.SKIRMISH;
-				GameFlow.Instance._CombatSettings.MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType.WEEKLY_RANKED;
+				GameFlow.Instance._CombatSettings.Type = FensaRo.Garrison.Utils.MySqlSerialization.CombatType.QUICKMATCH;
+				GameFlow.Instance._CombatSettings.MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType.WEEKLY_BOSS_MATCH;
 				WorldManager.Instance.PushNext(WorldStage.BOSS, false);
 				break;
 

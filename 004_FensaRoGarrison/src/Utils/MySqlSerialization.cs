@@ -1052,7 +1052,12 @@ namespace FensaRo.Garrison.Utils
             PVPToken = 11,
             QMToken = 12,
 
-            XP = 100
+            XP = 100,
+
+            DIAMOND = Diamond,
+            GOLD = Gold,
+            ENERGY = Energy,
+            SOULSTONE = SoulStone
         }
 
 
@@ -1153,7 +1158,12 @@ namespace FensaRo.Garrison.Utils
             Enemy = 12,
             LockBox = 13,
 
-            PlayerBuff = 14
+            PlayerBuff = 14,
+            Trophy = 15,
+
+            TROOP = Troops,
+            RUNE = Runes,
+            CURRENCY = VirtualCurrency
         }
 
 
@@ -1306,7 +1316,9 @@ namespace FensaRo.Garrison.Utils
 			Uncommon = 2,
 			Rare = 3,
 			Epic = 4,
-			Legendary = 5
+			Legendary = 5,
+
+			COMMON = Common
 		}
 
 
@@ -1327,6 +1339,15 @@ namespace FensaRo.Garrison.Utils
 			Air = 3,
 			Air_Static = 4,
             Castle = 5
+		}
+
+
+		/// <summary>
+		/// Team id given to a robot opponent; the same 0 the offline "Computer" player gets.
+		/// </summary>
+		public enum PlayerTeam
+		{
+			ROBOT = 0
 		}
 
 

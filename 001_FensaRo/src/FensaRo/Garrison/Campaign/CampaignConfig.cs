@@ -1,9 +1,8 @@
 using UnityEngine;
 using FensaRo.Garrison.Combat;
 using System.Collections.Generic;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Equip;
 
 namespace FensaRo.Garrison.Campaign
 {

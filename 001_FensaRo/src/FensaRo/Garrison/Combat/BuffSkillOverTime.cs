@@ -3,8 +3,8 @@ using FensaRo.Garrison.Combat;
 using UnityEngine;
 using FensaRo.Garrison.Combat.Troop;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.LanvoFen.NMOperation;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using FensaRo.Garrison.LanvoFen;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Utils;
 
 namespace FensaRo.Garrison.Combat
@@ -92,8 +92,8 @@ namespace FensaRo.Garrison.Combat
             // left or a robot is playing.
             switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
             {
-                case CombatType.VS_AI:
-                case CombatType.BATTLE_AI:
+                case CombatType.QUICKMATCH:
+                case CombatType.CAMPAIGN:
                     break;
                 default:
                     // Allow self to send damage when the opponent left.
@@ -103,7 +103,7 @@ namespace FensaRo.Garrison.Combat
                     break;
             }
 
-			var request = NMServerCommand<TroopAttack.EventRequest, TroopAttack.EventResponse>.CreateCommand<TroopAttack>();
+			var request = NMServerCommand<NMOperation.TroopAttack.EventRequest, NMOperation.TroopAttack.EventResponse>.CreateCommand<NMOperation.TroopAttack>();
 
 			request.Request.SkillID = _skillId;
             request.Request.AttackerID = _attackerId;

@@ -10,7 +10,7 @@ using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Network.ResponseHandlers;
 using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Tutorial;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.VisualEffect;
 using FensaRo.Utils;
 using UnityEngine;
@@ -375,20 +375,20 @@ namespace FensaRo.Garrison.Combat
 		{
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_QUICKMATCH:
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.QUICKMATCH:
+			case CombatType.CAMPAIGN:
 				PushNext(CombatStage.FORMATION);
 				break;
 			// PVP only reports readiness here, as room variable 0 set to true. The move to gaming
 			// happens in OnReadyToPlay.
-			case CombatType.COMBAT_PVP:
+			case CombatType.PVP:
 			{
 				NMOperation.UpdateRoomPlayerVariables updateRoomPlayerVariables = NMServerCommand<NMOperation.UpdateRoomPlayerVariables.EventRequest, NMOperation.UpdateRoomPlayerVariables.EventResponse>.CreateCommand<NMOperation.UpdateRoomPlayerVariables>();
 				updateRoomPlayerVariables.Request.AddVariable(new RPVariable((byte)0, true));
 				UnitySingleton<NetworkManager>.Instance.QueryServerEvent(updateRoomPlayerVariables);
 				break;
 			}
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.CASUAL:
 				OnReadyToPlay();
 				break;
 			default:
@@ -405,25 +405,25 @@ namespace FensaRo.Garrison.Combat
 		{
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.QUICKMATCH:
 				switch (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType)
 				{
-				case MatchType.MATCH_QM:
+				case MatchType.STANDARD:
 					UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.quickmatch_start);
 					break;
-				case MatchType.MATCH_SIEGE:
+				case MatchType.WEEKLY_BOSS_MATCH:
 					UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.siegemode_start);
 					break;
 				}
 				break;
-			case CombatType.COMBAT_CAMPAIGN:
-				if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_SIEGE)
+			case CombatType.CAMPAIGN:
+				if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
 				{
 					combatTimer = GarrisonSingleton<GameSettingsManager>.Instance.Settings.bossgametime;
 				}
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pve_start);
 				break;
-			case CombatType.COMBAT_PVP:
+			case CombatType.PVP:
 				PushNext(CombatStage.GAMING);
 				Notification.PostEvent("COMBAT_START");
 				timerStartCountingDown = true;
@@ -437,7 +437,7 @@ namespace FensaRo.Garrison.Combat
 				IsOpponentLeft = false;
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pvp_start);
 				break;
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.CASUAL:
 			{
 				PushNext(CombatStage.GAMING);
 				Notification.PostEvent("COMBAT_START");
@@ -445,7 +445,7 @@ namespace FensaRo.Garrison.Combat
 				IsOpponentLeft = false;
 				GameObject gameObject = Object.Instantiate(Instance.TutorialMgrPrefab);
 				TutorialManager = gameObject.GetComponent<TutorialManager>();
-				_UI._CombatView.InitializeCombatUI(CombatType.COMBAT_CASUAL);
+				_UI._CombatView.InitializeCombatUI(CombatType.CASUAL);
 				TutorialManager.InitCombatTutorial();
 				TutorialManager.SetAnimatorTutorialStage(UnitySingleton<GameFlow>.Instance.CurrentTutorialStage);
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.OnboardingAnalytics(UnityAnalyticsHelper.Analytics_Onboarding.tutorial_combat_start, UnitySingleton<GameFlow>.Instance.CurrentTutorialStage);
@@ -480,7 +480,7 @@ namespace FensaRo.Garrison.Combat
 			}
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 				break;
 			}
 		}
@@ -501,8 +501,8 @@ namespace FensaRo.Garrison.Combat
 			UnitySingleton<CrossPlatformInput>.Instance.ResetInput();
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_PVP:
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.PVP:
+			case CombatType.CASUAL:
 				// StartCoroutine runs the coroutine up to its first yield immediately. It
 				// therefore reads inOvertime before this method clears it at the end.
 				StartCoroutine(ShowPVPGameOverAnimations());
@@ -533,18 +533,18 @@ namespace FensaRo.Garrison.Combat
 					if (teamManagerById.Castle.UnitStats.IsDead)
 					{
 						Vector3 position = combatMap.GetCastlePoint(losingTeamId).position;
-						CameraController.Instance.Focus(hud: true, position);
+						CameraController.Instance.Focus(isSmooth: true, position);
 					}
 					else if (teamManagerById.OvertimeDestroyedTowers.Count > 0)
 					{
-						CameraController.Instance.Focus(hud: true, teamManagerById.OvertimeDestroyedTowers[0].transform.position);
+						CameraController.Instance.Focus(isSmooth: true, teamManagerById.OvertimeDestroyedTowers[0].transform.position);
 					}
 				}
 			}
 			else
 			{
 				Vector3 position2 = combatMap.GetCastlePoint(losingTeamId).position;
-				CameraController.Instance.Focus(hud: true, position2);
+				CameraController.Instance.Focus(isSmooth: true, position2);
 			}
 			TeamManager[] array = teams;
 			foreach (TeamManager teamManager in array)
@@ -571,21 +571,21 @@ namespace FensaRo.Garrison.Combat
 			{
 				switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 				{
-				case CombatType.COMBAT_PVP:
+				case CombatType.PVP:
 					UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pvp_complete_win, combatTimer);
 					break;
-				case CombatType.COMBAT_QUICKMATCH:
+				case CombatType.QUICKMATCH:
 					switch (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType)
 					{
-					case MatchType.MATCH_QM:
+					case MatchType.STANDARD:
 						UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.quickmatch_complete_win);
 						break;
-					case MatchType.MATCH_SIEGE:
+					case MatchType.WEEKLY_BOSS_MATCH:
 						UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.siegemode_complete_win);
 						break;
 					}
 					break;
-				case CombatType.COMBAT_CAMPAIGN:
+				case CombatType.CAMPAIGN:
 					UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pve_complete_win);
 					break;
 				}
@@ -594,21 +594,21 @@ namespace FensaRo.Garrison.Combat
 			{
 				switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 				{
-				case CombatType.COMBAT_PVP:
+				case CombatType.PVP:
 					UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pvp_complete_lose, combatTimer);
 					break;
-				case CombatType.COMBAT_QUICKMATCH:
+				case CombatType.QUICKMATCH:
 					switch (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType)
 					{
-					case MatchType.MATCH_QM:
+					case MatchType.STANDARD:
 						UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.quickmatch_complete_lose);
 						break;
-					case MatchType.MATCH_SIEGE:
+					case MatchType.WEEKLY_BOSS_MATCH:
 						UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.siegemode_complete_lose);
 						break;
 					}
 					break;
-				case CombatType.COMBAT_CAMPAIGN:
+				case CombatType.CAMPAIGN:
 					UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pve_complete_lose);
 					break;
 				}
@@ -616,7 +616,7 @@ namespace FensaRo.Garrison.Combat
 			GarrisonSingleton<ProfileManager>.Instance.PlayOneMatch(UnitySingleton<GameFlow>.Instance._CombatSettings.Type, UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType, matchEndResult.isWinner);
 			_UI._MatchEndMenu.ApplyData(matchEndResult);
 			GameOverCleanup();
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_CASUAL)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL)
 			{
 				// Casual matches get no server reward, so the reward is flagged as received here.
 				// LoadMatchEndData then pushes MATCHEND on its next frame.
@@ -666,18 +666,18 @@ namespace FensaRo.Garrison.Combat
 			_IsGameOver = true;
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_CASUAL:
-			case CombatType.COMBAT_PVP:
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.CASUAL:
+			case CombatType.PVP:
+			case CombatType.QUICKMATCH:
 				troopsRoot.SetActive(false);
 				break;
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.CAMPAIGN:
 				troopsRoot.SetActive(false);
 				Debug.LogError("TODO:complete game over setting here");
 				break;
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 				break;
 			}
 			unitPool.ClearData();
@@ -901,24 +901,24 @@ namespace FensaRo.Garrison.Combat
 			_UI.OnLoadingBegin();
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_PVP:
+			case CombatType.PVP:
 				OnPVPBegin();
 				break;
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.CASUAL:
 				OnCasualBegin();
 				break;
-			case CombatType.COMBAT_MOBA:
+			case CombatType.MOBA:
 				OnMOBABegin();
 				break;
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.QUICKMATCH:
 				OnQuickMatchBegin();
 				break;
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.CAMPAIGN:
 				OnCampaignBegin();
 				break;
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 				break;
 			}
 		}
@@ -936,19 +936,19 @@ namespace FensaRo.Garrison.Combat
 			// A new tutorial manager is created on every entry into formation.
 			GameObject obj = Object.Instantiate(TutorialMgrPrefab);
 			TutorialManager = obj.GetComponent<TutorialManager>();
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_QUICKMATCH && UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_QM)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH && UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.STANDARD)
 			{
 				if (TutorialManager.ShouldTriggerSkirmishTutorial())
 				{
 					TutorialManager.StartSkirmishTutorial(true);
 				}
 			}
-			else if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_QUICKMATCH && UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_SIEGE && TutorialManager.ShouldTriggerColossusCombatTutorial())
+			else if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH && UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH && TutorialManager.ShouldTriggerColossusCombatTutorial())
 			{
 				TutorialManager.StartColossusTutorial(true);
 			}
 			// Any match type other than MATCH_QM gets the boss music.
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_QM)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.STANDARD)
 			{
 				UnitySingleton<SoundManager>.Instance.PlayInGameMusic(InGameMusic.QUICKMATCH);
 			}
@@ -978,13 +978,13 @@ namespace FensaRo.Garrison.Combat
 			{
 				switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 				{
-				case CombatType.COMBAT_PVP:
+				case CombatType.PVP:
 					UnitySingleton<SoundManager>.Instance.PlayBattleBeginSound();
 					UnitySingleton<SoundManager>.Instance.PlayInGameMusic(InGameMusic.PVP);
 					break;
-				case CombatType.COMBAT_QUICKMATCH:
+				case CombatType.QUICKMATCH:
 					break;
-				case CombatType.COMBAT_CASUAL:
+				case CombatType.CASUAL:
 					UnitySingleton<SoundManager>.Instance.PlayInGameMusic(InGameMusic.PVP);
 					break;
 				default:
@@ -998,19 +998,19 @@ namespace FensaRo.Garrison.Combat
 		private void OnGamingPrepare()
 		{
 			UnitySingleton<CrossPlatformInput>.Instance.ResetInput();
-			CameraController.Instance.UseBounds(enable: true, bounds);
+			CameraController.Instance.UseBounds(enabled: true, bounds);
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_PVP:
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.PVP:
+			case CombatType.CAMPAIGN:
 				UnitySingleton<CrossPlatformInput>.Instance.EnableGesture(CrossPlatformInput.GestureType.RectangleSelection, enable: true, RectangleSelectionGestureCondition);
 				UnitySingleton<CrossPlatformInput>.Instance.EnableGesture(CrossPlatformInput.GestureType.Drag, enable: true, DragGestureCondition);
 				break;
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.CASUAL:
 				UnitySingleton<CrossPlatformInput>.Instance.EnableGesture(CrossPlatformInput.GestureType.RectangleSelection, enable: true, RectangleSelectionGestureCondition);
 				UnitySingleton<CrossPlatformInput>.Instance.EnableGesture(CrossPlatformInput.GestureType.Drag, enable: true, DragGestureCondition);
 				break;
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.QUICKMATCH:
 				UnitySingleton<CrossPlatformInput>.Instance.EnableGesture(CrossPlatformInput.GestureType.Drag, enable: true, DragGestureCondition);
 				break;
 			default:
@@ -1025,13 +1025,13 @@ namespace FensaRo.Garrison.Combat
 				SyncResource();
 				switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 				{
-				case CombatType.COMBAT_QUICKMATCH:
+				case CombatType.QUICKMATCH:
 					StartCoroutine(OnQMGamingBegin());
 					break;
-				case CombatType.COMBAT_PVP:
+				case CombatType.PVP:
 				{
 					Vector3 position = combatMap.GetCastlePoint(LocalTeam.TeamId).position;
-					CameraController.Instance.Focus(hud: false, position);
+					CameraController.Instance.Focus(isSmooth: false, position);
 					TeamManager[] array = teams;
 					// Starts combat on every slot, including the NPC team at 0, so no slot may be
 					// null in PVP.
@@ -1041,14 +1041,14 @@ namespace FensaRo.Garrison.Combat
 					}
 					break;
 				}
-				case CombatType.COMBAT_CASUAL:
+				case CombatType.CASUAL:
 					break;
-				case CombatType.COMBAT_CAMPAIGN:
+				case CombatType.CAMPAIGN:
 					StartCoroutine(OnCampaignBegin());
 					break;
 				default:
 					Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-					UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+					UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 					break;
 				}
 			}
@@ -1060,7 +1060,7 @@ namespace FensaRo.Garrison.Combat
 			timerStartCountingDown = true;
 			combatTimer = MapConfig.CombatTime;
 			Vector3 castlePos = combatMap.GetCastlePoint(LocalTeam.TeamId).position;
-			CameraController.Instance.Focus(hud: false, castlePos);
+			CameraController.Instance.Focus(isSmooth: false, castlePos);
 			// Without respawn, all troops spawn up front. The clock needs IsCombatStarted, so it
 			// waits until this spawning finishes.
 			if (!MapConfig.EnableTroopRespawn)
@@ -1074,7 +1074,7 @@ namespace FensaRo.Garrison.Combat
 		{
 			timerStartCountingDown = true;
 			combatTimer = GarrisonSingleton<GameSettingsManager>.Instance.Settings.qmgametime;
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_SIEGE)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
 			{
 				combatTimer = GarrisonSingleton<GameSettingsManager>.Instance.Settings.bossgametime;
 			}
@@ -1102,7 +1102,7 @@ namespace FensaRo.Garrison.Combat
 
 		private void OnPauseMenuBegin()
 		{
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_CASUAL)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL)
 			{
 				TutorialManager.PauseAnimator();
 			}
@@ -1116,7 +1116,7 @@ namespace FensaRo.Garrison.Combat
 			SaveData saveData = SaveLoad.Load();
 			if (saveData == null)
 			{
-				UIMessageView.Show(LOC.TXT("__ERROR"), LOC.TXT("__CLIENTERROR"), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => GameFlow.RestartGame() });
+				UIMessageView.Show(LOC.TXT("__ERROR"), LOC.TXT("__CLIENTERROR"), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => GameFlow.RestartGame() });
 				return;
 			}
 			saveData.SetValue("AutoCastOn", GameSettings.Instance.AutoCastON.ToString());
@@ -1126,7 +1126,7 @@ namespace FensaRo.Garrison.Combat
 			saveData.SetValue("MusicVolume", GameSettings.Instance.MusicVolume.ToString());
 			saveData.SetValue("SoundVolume", GameSettings.Instance.SoundVolume.ToString());
 			SaveLoad.Save(saveData);
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_CASUAL)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL)
 			{
 				TutorialManager.PlayAnimator();
 			}
@@ -1177,7 +1177,7 @@ namespace FensaRo.Garrison.Combat
 		private void OnMOBABegin()
 		{
 			Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-			UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+			UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 		}
 
 		private void OnQuickMatchBegin()
@@ -1193,7 +1193,7 @@ namespace FensaRo.Garrison.Combat
 			// Nothing counts before IsCombatStarted. Quick match and campaign only set it after
 			// their opening spawns finish. The casual tutorial also holds the clock while counting
 			// is off.
-			if (_IsGameOver || !IsCombatStarted || (!timerStartCountingDown && UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_CASUAL))
+			if (_IsGameOver || !IsCombatStarted || (!timerStartCountingDown && UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL))
 			{
 				return;
 			}
@@ -1221,7 +1221,7 @@ namespace FensaRo.Garrison.Combat
 				}
 				// A casual match that reaches zero with counting still on goes into overtime at
 				// once and lets the tutorial react.
-				if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.COMBAT_CASUAL)
+				if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL)
 				{
 					inOvertime = true;
 					_UI._CombatView.ActivateOvertimeView();
@@ -1377,7 +1377,7 @@ namespace FensaRo.Garrison.Combat
 			TroopUnit heroByType = localTeam.GetHeroByType(troopType);
 			if (heroByType != null)
 			{
-				CameraController.Instance.Focus(hud: true, ((Component)heroByType).transform.position);
+				CameraController.Instance.Focus(isSmooth: true, ((Component)heroByType).transform.position);
 			}
 		}
 
@@ -1428,21 +1428,21 @@ namespace FensaRo.Garrison.Combat
 			mapConfigMgr = new MapConfigManager();
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_PVP:
+			case CombatType.PVP:
 				mapConfigMgr.LoadConfig(DebugFlow.currentMap);
 				break;
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.QUICKMATCH:
 				mapConfigMgr.LoadConfig("qm_config");
 				break;
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.CAMPAIGN:
 				mapConfigMgr.LoadConfig("campaign_config_" + UnitySingleton<GameFlow>.Instance.PlayerEnteredCampaignLevel);
 				break;
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.CASUAL:
 				mapConfigMgr.LoadConfig(DebugFlow.currentMap);
 				break;
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 				break;
 			}
 			// LoadConfig completes asynchronously, so Config is polled once per frame until it is
@@ -1457,14 +1457,14 @@ namespace FensaRo.Garrison.Combat
 			map.transform.SetParent(WorldRoot.transform, worldPositionStays: false);
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_PVP:
-			case CombatType.COMBAT_QUICKMATCH:
-			case CombatType.COMBAT_CAMPAIGN:
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.PVP:
+			case CombatType.QUICKMATCH:
+			case CombatType.CAMPAIGN:
+			case CombatType.CASUAL:
 				break;
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
-				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showCancel: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
+				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__UNSUPPORTEDGAMETYPE") + " ({0})", UnitySingleton<GameFlow>.Instance._CombatSettings.Type), UIMessageView.IconType.Error, showDefaultOKButton: false, new List<UnityAction> { () => ClientUtils.QuitApplication() });
 				break;
 			}
 			combatMap = map.GetComponent<CombatMap>();
@@ -1490,9 +1490,9 @@ namespace FensaRo.Garrison.Combat
 			LocalTeamId = GameRoom.Instance.LocalTeamId;
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_CASUAL:
-			case CombatType.COMBAT_QUICKMATCH:
-			case CombatType.COMBAT_PVP:
+			case CombatType.CASUAL:
+			case CombatType.QUICKMATCH:
+			case CombatType.PVP:
 			{
 				teams[0] = new TeamManager(combatMap, 0, 0, null);
 				for (int j = 1; j < teams.Length; j++)
@@ -1505,13 +1505,13 @@ namespace FensaRo.Garrison.Combat
 						teams[j].OnLoadGameTeam(combatType);
 					}
 				}
-				if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_SIEGE)
+				if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
 				{
 					LoadBoss();
 				}
 				break;
 			}
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.CAMPAIGN:
 				// Campaign replaces the array with two slots. A room player must exist for both
 				// team ID 0 and team ID 1; otherwise Find returns null and reading MasterID
 				// throws.
@@ -1544,13 +1544,13 @@ namespace FensaRo.Garrison.Combat
 		{
 			switch (type)
 			{
-			case CombatType.COMBAT_PVP:
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.PVP:
+			case CombatType.QUICKMATCH:
 				LoadCastle();
 				LoadResPoint();
 				LoadDefenseTower();
 				break;
-			case CombatType.COMBAT_CAMPAIGN:
+			case CombatType.CAMPAIGN:
 				break;
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type + ", game content will never be loaded!");
@@ -1703,7 +1703,7 @@ namespace FensaRo.Garrison.Combat
 					runes = string.Empty,
 					skills = text
 				};
-				TroopItem troopItem = GarrisonSingleton<InventoryManager>.Instance.CreateTroopItem(troopData, uniqueInstance: false);
+				TroopItem troopItem = GarrisonSingleton<InventoryManager>.Instance.CreateTroopItem(troopData, isRuneUniqueId: false);
 				// A resource point takes the config entry at the index it is about to get in
 				// respoints. The config therefore needs an entry for every resource point added so
 				// far plus this one.
@@ -1852,7 +1852,7 @@ namespace FensaRo.Garrison.Combat
 			unitPool.OnClientTroopSpawned(statue);
 			// Outside quick match, a drop effect appears 30 units above the unit, blue for the
 			// local team and red otherwise, with a matching trail attached to the unit.
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.COMBAT_QUICKMATCH)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.QUICKMATCH)
 			{
 				GameObject original = ((statue.TeamID != LocalTeamId) ? spawEffectPrefabRed : spawEffectPrefab);
 				GameObject obj2 = Object.Instantiate(original);
@@ -2001,7 +2001,7 @@ namespace FensaRo.Garrison.Combat
 					loadList.Add(text2);
 				}
 			}
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.MATCH_SIEGE)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
 			{
 				string text3 = ((ItemIDRef)UnitySingleton<GameFlow>.Instance._CombatSettings.BossItemID).ToString().ToUpper();
 				if (!loadList.Contains(text3))
@@ -2062,11 +2062,11 @@ namespace FensaRo.Garrison.Combat
 		{
 			switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
 			{
-			case CombatType.COMBAT_QUICKMATCH:
+			case CombatType.QUICKMATCH:
 				return 3;
-			case CombatType.COMBAT_PVP:
-			case CombatType.COMBAT_MOBA:
-			case CombatType.COMBAT_CASUAL:
+			case CombatType.PVP:
+			case CombatType.MOBA:
+			case CombatType.CASUAL:
 			default:
 				return 4;
 			}
@@ -2098,7 +2098,7 @@ namespace FensaRo.Garrison.Combat
 				return;
 			}
 			// PVP and casual keep the bounds set in the inspector.
-			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.COMBAT_PVP && UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.COMBAT_CASUAL)
+			if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.PVP && UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.CASUAL)
 			{
 				Bounds cameraBoundsFromMapSize = instance.GetCameraBoundsFromMapSize(GetMapSize(), combatMap.mapMargin, base.transform.position, combatMap.terrainAverageHeight);
 				bounds = cameraBoundsFromMapSize;

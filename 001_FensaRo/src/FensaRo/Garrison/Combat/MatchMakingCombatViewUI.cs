@@ -1,5 +1,3 @@
-using com.exitgames.photon3unity3d.LobbyNMNetwork;
-using Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,13 +7,11 @@ using UnityEngine.UI;
 using FensaRo.Utils;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Manager;
 using LOC = FensaRo.Garrison.Manager.LOC;
 using FensaRo.Garrison.Campaign;
 using FensaRo.Garrison.LanvoFen;
-using Garrison.Security;
-using Stores;
 using FensaRo.Garrison.QuickMatch;
 using FensaRo.Garrison.World;
 namespace FensaRo.Garrison.Combat
@@ -118,14 +114,13 @@ namespace FensaRo.Garrison.Combat
                 IsTimeout = true;
                 string title = LOC.TXT("__WARNING");
                 string content = LOC.TXT("__TIMEOUT");
-                UIMessageView.IconType iconType = UIMessageView.IconType.red_exclamation;
+                UIMessageView.IconType iconType = UIMessageView.IconType.Error;
                 List<UnityEngine.Events.UnityAction> BtnOkCallbacks = new List<UnityEngine.Events.UnityAction>();
                 BtnOkCallbacks.Add(() =>
                 {
                     GameFlow.RestartGame();
                 });
-                UIMessageView.Show(title: title, content: content, type: iconType,
-                    useCancelButton: false,  okButtonCallBacks: BtnOkCallbacks);
+                UIMessageView.Show(title, content, iconType, false, BtnOkCallbacks);
             }
         }
         private void ShowPlayerInfo(RoomPlayerInfo theOtherPlayerInfo)
@@ -141,7 +136,7 @@ namespace FensaRo.Garrison.Combat
                 this.LightningImage.SetActive(true);
                 this.VS_Image.SetActive(true);
                 this.VS_Animation.SetActive(false);
-                if (GameFlow.Instance._CombatSettings.MatchType == MatchType.Universal_Boss)
+                if (GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
                 {
                     // In boss matches the opponent panel shows the boss troop instead of the room
                     // player. BossItemID must have an entry in TroopArt.imgList, or the thumbnail
@@ -209,7 +204,7 @@ namespace FensaRo.Garrison.Combat
         /// </summary>
         public void StartLoading()
         {
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.PVE_CAMPAIGN)
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.CASUAL)
             {
                 SoundManager.Instance.PlayMatchmakingMusic();
             }
@@ -221,7 +216,7 @@ namespace FensaRo.Garrison.Combat
             this.txtFinding.gameObject.SetActive(false);
             StartCoroutine(BeginLoadGame());
             var updateRoomReq = NMServerCommand<NMOperation.UpdateRoomPlayerVariables.EventRequest, NMOperation.UpdateRoomPlayerVariables.EventResponse>.CreateCommand<NMOperation.UpdateRoomPlayerVariables>();
-            updateRoomReq.Request.AddVariable(new RPVariable(PlayerProperty.AUTOMOVE, GameSettings.Instance.AutoMoveON));
+            updateRoomReq.Request.AddVariable(new RPVariable(VariableKeys.RoomPlayer.AUTO_MOVE, GameSettings.Instance.AutoMoveON));
             NetworkManager.Instance.QueryServerEvent(updateRoomReq);
         }
 
@@ -291,7 +286,7 @@ namespace FensaRo.Garrison.Combat
             yield return StartCoroutine(CombatManager.Instance.LoadGameMap());
             switch (GameFlow.Instance._CombatSettings.Type)
             {
-                case CombatType.ONLINE_Weekly_Boss:
+                case CombatType.CAMPAIGN:
                     // The weekly boss enemy info is loaded only once the map config is available,
                     // so the loop polls every frame until it is set.
                     while (CombatManager.Instance.MapConfig == null)
@@ -313,8 +308,8 @@ namespace FensaRo.Garrison.Combat
             switch (GameFlow.Instance._CombatSettings.Type)
             {
            
-                case CombatType.ONLINE_PVE:
                 case CombatType.PVP:
+                case CombatType.QUICKMATCH:
                     while (GameRoom.Instance == null)
                     {
                         yield return new WaitForSeconds(m_matchMakingWaitSeconds);
@@ -337,7 +332,7 @@ namespace FensaRo.Garrison.Combat
                     }
                     ShowPlayerInfo(theOtherPlayerInfo);
                     break;
-                case CombatType.ONLINE_Weekly_Boss:
+                case CombatType.CAMPAIGN:
                     while (GameRoom.Instance == null)
                     {
                         yield return new WaitForSeconds(m_matchMakingWaitSeconds);
@@ -356,7 +351,7 @@ namespace FensaRo.Garrison.Combat
                     }
                     ShowPlayerInfo(theOtherPlayerInfo);
                     break;
-                case CombatType.PVE_CAMPAIGN:
+                case CombatType.CASUAL:
                     this._IsLeft = GameRoom.Instance.LocalTeamId == LEFT_PLAYER_TEAMID;
                     var myPlayerInfo = GameRoom.Instance.CurrentRoomPlayers.Find(x => x.MasterID == NetworkManager.Instance.Client.MasterID);
                     var invaderTroopData = new List<RoomTroopData>();
@@ -645,9 +640,9 @@ namespace FensaRo.Garrison.Combat
         {
             switch (GameFlow.Instance._CombatSettings.Type)
             {
-                case CombatType.ONLINE_PVE:
-                    CombatManager.Instance.LoadGameTeam(CombatType.ONLINE_PVE);
-                    CombatManager.Instance.LoadCombatBuildings(CombatType.ONLINE_PVE);
+                case CombatType.PVP:
+                    CombatManager.Instance.LoadGameTeam(CombatType.PVP);
+                    CombatManager.Instance.LoadCombatBuildings(CombatType.PVP);
                     // When reconnecting, loading stays in this step until the saved combat dump
                     // action has arrived, or until the reconnect flag clears.
                     while (NetworkManager.Instance.IsReconnect)
@@ -659,8 +654,8 @@ namespace FensaRo.Garrison.Combat
                         yield return new WaitForSeconds(m_matchMakingWaitSeconds);
                     }
                     break;
-                case CombatType.PVE_CAMPAIGN:
-                    CombatManager.Instance.LoadGameTeam(CombatType.ONLINE_PVE);
+                case CombatType.CASUAL:
+                    CombatManager.Instance.LoadGameTeam(CombatType.PVP);
                     // The campaign battle sets up its own castle, three resource points and two
                     // defense towers each for PLAYERB and PLAYERC. These spawn requests are made
                     // before LoadCombatBuildings.
@@ -671,32 +666,32 @@ namespace FensaRo.Garrison.Combat
                     }
                     for (int i = 0; i < 2; i++)
                     {
-                        CombatManager.Instance.ReqSpawnOfflineDefenseTower((byte)CombatTeamType.PLAYERB);
+                        CombatManager.Instance.ReqSpawnOfflineDefenseTower((byte)TeamRef.BLUE_TEAM);
                     }
                     for (int i = 0; i < 2; i++)
                     {
-                        CombatManager.Instance.ReqSpawnOfflineDefenseTower((byte)CombatTeamType.PLAYERC);
+                        CombatManager.Instance.ReqSpawnOfflineDefenseTower((byte)TeamRef.RED_TEAM);
                     }
-                    CombatManager.Instance.LoadCombatBuildings(CombatType.ONLINE_PVE);
+                    CombatManager.Instance.LoadCombatBuildings(CombatType.PVP);
                     break;
-                case CombatType.PVP:
-                    CombatManager.Instance.LoadGameTeam(CombatType.PVP);
-                    if (GameFlow.Instance._CombatSettings.MatchType == MatchType.Tournament_1v3_1)
+                case CombatType.QUICKMATCH:
+                    CombatManager.Instance.LoadGameTeam(CombatType.QUICKMATCH);
+                    if (GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
                     {
                         for (int i = 0; i < 2; i++)
                         {
-                            CombatManager.Instance.ReqSpawnOfflineDefenseTower((byte)CombatTeamType.PLAYERC);
+                            CombatManager.Instance.ReqSpawnOfflineDefenseTower((byte)TeamRef.RED_TEAM);
                         }
-                        CombatManager.Instance.LoadCombatBuildings(CombatType.PVP);
+                        CombatManager.Instance.LoadCombatBuildings(CombatType.QUICKMATCH);
                     }
                     NetworkManager.Instance.offlineEngine.QMAddResource();
                     // InitFormation is started but not waited on, so this step can finish before
                     // the formation is ready.
                     StartCoroutine(QuickMatchManager.Instance.InitFormation());
                     break;
-                case CombatType.ONLINE_Weekly_Boss:
-                    CombatManager.Instance.LoadGameTeam(CombatType.ONLINE_Weekly_Boss);
-                    CombatManager.Instance.LoadCombatBuildings(CombatType.ONLINE_Weekly_Boss);
+                case CombatType.CAMPAIGN:
+                    CombatManager.Instance.LoadGameTeam(CombatType.CAMPAIGN);
+                    CombatManager.Instance.LoadCombatBuildings(CombatType.CAMPAIGN);
                     break;
                 default:
                     Debug.LogError("unsupported game type: " + GameFlow.Instance._CombatSettings.Type
@@ -710,7 +705,7 @@ namespace FensaRo.Garrison.Combat
         }
         IEnumerator LoadQMRefreshedOnlineContent()
         {
-            CombatManager.Instance.LoadGameTeam(CombatType.PVP);
+            CombatManager.Instance.LoadGameTeam(CombatType.QUICKMATCH);
             NetworkManager.Instance.offlineEngine.QMAddResource();
             yield return waitForEndOfFrame;
         }

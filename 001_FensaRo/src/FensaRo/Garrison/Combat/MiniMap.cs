@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -126,16 +126,16 @@ namespace FensaRo.Garrison.Combat
             float zValue = 0;
             switch (troop.TroopType)
             {
-                case ItemIDRef.CASTLE_TEMPLATE:
+                case ItemIDRef.CASTLE:
                     _relativeHeroIndicatorInUI = Instantiate(CastleIndicator);
                     break;
-                case ItemIDRef.RESOURCE_POINT_TEMPLATE:
+                case ItemIDRef.RESOURCEPOINT:
                     _relativeHeroIndicatorInUI = Instantiate(ResourcePointIndicator);
                     break;
-                case ItemIDRef.TOWER_TEMPLATE:
+                case ItemIDRef.DEFENSETOWER:
                     _relativeHeroIndicatorInUI = Instantiate(TowerIndicator);
                     break;
-                case ItemIDRef.FOOT_SOLDIER_TEMPLATE:
+                case ItemIDRef.FOOTSOLDIER:
                     _relativeHeroIndicatorInUI = Instantiate(FootSoldierIndicator);
                     zValue = -1;
                     break;
@@ -175,20 +175,20 @@ namespace FensaRo.Garrison.Combat
 
             switch (type)
             {
-                case ItemIDRef.CASTLE_TEMPLATE:
+                case ItemIDRef.CASTLE:
                     Destroy(_AllMapIndicators[id].gameObject);
                     _AllMapIndicators.Remove(id);
                     break;
                 // Resource points stay on the map and are only recoloured to the team id in the
                 // event.
-                case ItemIDRef.RESOURCE_POINT_TEMPLATE:
+                case ItemIDRef.RESOURCEPOINT:
                     _AllMapIndicators[id].SetupColor(teamId);
                     break;
-                case ItemIDRef.TOWER_TEMPLATE:
+                case ItemIDRef.DEFENSETOWER:
                     Destroy(_AllMapIndicators[id].gameObject);
                     _AllMapIndicators.Remove(id);
                     break;
-                case ItemIDRef.FOOT_SOLDIER_TEMPLATE:
+                case ItemIDRef.FOOTSOLDIER:
                     Destroy(_AllMapIndicators[id].gameObject);
                     _AllMapIndicators.Remove(id);
                     break;

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -15,8 +15,8 @@ namespace FensaRo.Garrison.Combat
         public void SetupHeroIcon(ItemIDRef troopType)
         {
             // Structures and soldiers keep the prefab's icon; only heroes load one.
-            if (troopType == ItemIDRef.CASTLE_TEMPLATE || troopType == ItemIDRef.TOWER_TEMPLATE ||
-                troopType == ItemIDRef.RESOURCE_POINT_TEMPLATE || troopType == ItemIDRef.FOOT_SOLDIER_TEMPLATE) return;
+            if (troopType == ItemIDRef.CASTLE || troopType == ItemIDRef.DEFENSETOWER ||
+                troopType == ItemIDRef.RESOURCEPOINT || troopType == ItemIDRef.FOOTSOLDIER) return;
             // The texture name is the enum name with only its first letter upper-case, e.g. "ABC"
             // becomes "t_Minimap_Abc".
             string mapIcon = "t_Minimap_" + troopType.ToString().Substring(0, 1).ToUpper() +

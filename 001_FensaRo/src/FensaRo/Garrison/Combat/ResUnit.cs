@@ -1,7 +1,7 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.VisualEffect;
 using UnityEngine;
 using UnityEngine.UI;
@@ -73,7 +73,7 @@ namespace FensaRo.Garrison.Combat
 
 		private void InitializeHP() {
 			// The starting HP comes from the level 1 resource point.
-			TroopInfo troopInfo = GarrisonSingleton<TroopsManager>.Instance.GetTroopByTypeAndLevel(ItemIDRef.RESOURCE_POINT, 1);
+			TroopInfo troopInfo = GarrisonSingleton<TroopsManager>.Instance.GetTroopByTypeAndLevel(ItemIDRef.RESOURCEPOINT, 1);
 			if (troopInfo != null) {
 				unitStats.ApplyGameRoomData(troopInfo.element.hp);
 			}
@@ -90,7 +90,7 @@ namespace FensaRo.Garrison.Combat
 				SetBuildingStates(BuildingState.Normal);
 
 				if (teamId == CombatManager.Instance.LocalTeam.TeamId) {
-					SoundManager.Instance.PlayCombatFX(this, CombatFX.DESTROY);
+					SoundManager.Instance.PlayCombatFX(this, CombatFX.DESTROY, 0, this.gameObject);
 				}
             }
 
@@ -122,7 +122,7 @@ namespace FensaRo.Garrison.Combat
 			captureProgress = 0;
 
 			UnitBaseInfo info = CombatUnitManager.Instance.GetTroopBaseInfoById(NetworkID);
-			TroopItem newTroop = CombatManager.Instance.GetTeamManagerById(newTeam.TeamID).TeamTroopCollection.Find(o => o.TroopType == ItemIDRef.RESOURCE_POINT);
+			TroopItem newTroop = CombatManager.Instance.GetTeamManagerById(newTeam.TeamID).TeamTroopCollection.Find(o => o.TroopType == ItemIDRef.RESOURCEPOINT);
 			_resPointUI.SetLevelText(newTroop.level);
 			_resPointUI.InitTeamColors(newTeam.TeamID);
 			info.MAXHP = unitStats.MaxHp;
@@ -136,7 +136,7 @@ namespace FensaRo.Garrison.Combat
 		}
 
 		private int GetMaxHp(RoomPlayerInfo newTeam) {
-			RoomTroopData roomTroop = newTeam.Troops.Find(o => o.ItemID == (int)ItemIDRef.RESOURCE_POINT);
+			RoomTroopData roomTroop = newTeam.Troops.Find(o => o.ItemID == (int)ItemIDRef.RESOURCEPOINT);
 
 			if (roomTroop == null) {
 				Debug.LogError("Unable to find resource point in team id: " + newTeam.TeamID);
@@ -144,7 +144,7 @@ namespace FensaRo.Garrison.Combat
 				return 0;
 			}
 
-			TroopInfo troopInfo = GarrisonSingleton<TroopsManager>.Instance.GetTroopByTypeAndLevel(ItemIDRef.RESOURCE_POINT, roomTroop.Level);
+			TroopInfo troopInfo = GarrisonSingleton<TroopsManager>.Instance.GetTroopByTypeAndLevel(ItemIDRef.RESOURCEPOINT, roomTroop.Level);
 			if (troopInfo == null) {
 				Debug.LogError("Unable to find resource point at level: " + roomTroop.Level);
 				return 0;
@@ -170,7 +170,7 @@ namespace FensaRo.Garrison.Combat
 
 			// The sound plays only when a producing point first moves from Normal to Damage.
 			if (state == ResUnitState.PRODUCING && previousState == BuildingState.Normal && currentState == BuildingState.Damage) {
-				SoundManager.Instance.PlayCombatFX(this, CombatFX.ATTACK, owner: this.gameObject);
+				SoundManager.Instance.PlayCombatFX(this, CombatFX.ATTACK, 0, this.gameObject);
 			}
 		}
 

@@ -1,7 +1,7 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat.Troop;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -186,7 +186,7 @@ namespace FensaRo.Garrison.Combat
                 var type = GameFlow.Instance._CombatSettings.Type;
                 switch (type)
                 {
-                    case CombatType.GameRoom:
+                    case CombatType.PVP:
                         RoomPlayerInfo player = GameRoom.Instance.GetPlayerInfo(MasterId);
                         int troopID = troopItem.ItemId;
                         // The room player's troop list must contain this item ID; its HP replaces
@@ -194,7 +194,7 @@ namespace FensaRo.Garrison.Combat
                         float troopHp = player.Troops.Find(o => o.ItemID == troopID).HitPoints;
                         troop.UnitStats.ApplyGameRoomData(troopHp);
                         break;
-                    case CombatType.QuickMatch:
+                    case CombatType.QUICKMATCH:
                         break;
                     default:
                         break;
@@ -204,7 +204,7 @@ namespace FensaRo.Garrison.Combat
 
                 // QuickMatch heroes stand visible and idle; in other modes they stay hidden until
                 // spawned.
-                if (GameFlow.Instance._CombatSettings.Type == CombatType.QuickMatch)
+                if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH)
                 {
                     troop.TroopAnimationManager.Play(AnimState.Idle);
                 }
@@ -230,7 +230,7 @@ namespace FensaRo.Garrison.Combat
             {
                 // Only in Quest, and only for the local player's own team, are troops taken from
                 // the inventory. Every other case builds items from the room's troop data.
-                if (GameFlow.Instance._CombatSettings.Type == CombatType.Quest && MasterId == NetworkManager.Instance.Client.MasterID)
+                if (GameFlow.Instance._CombatSettings.Type == CombatType.CAMPAIGN && MasterId == NetworkManager.Instance.Client.MasterID)
                 {
                     TroopItem item = (TroopItem)InventoryManager.Instance.GetItemById(rt.ItemID);
                     if (item == null)
@@ -245,7 +245,7 @@ namespace FensaRo.Garrison.Combat
                     ItemType itemtype = ItemManager.Instance.GetItemTypeById(rt.ItemID);
 
                     // Level gimmick items are left out of QuickMatch teams.
-                    if (GameFlow.Instance._CombatSettings.Type == CombatType.QuickMatch && itemtype == ItemType.LEVELGIMMICK)
+                    if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && itemtype == ItemType.Enemy)
                         continue;
 
                     FensaRo.Garrison.Utils.MySqlSerialization.TroopData td = new FensaRo.Garrison.Utils.MySqlSerialization.TroopData();
@@ -311,7 +311,7 @@ namespace FensaRo.Garrison.Combat
             }
             res -= amount;
             // Quest keeps the room's copy of the resource in step with the local value.
-            if (GameFlow.Instance._CombatSettings.Type == FensaRo.Garrison.Utils.MySqlSerialization.CombatType.Quest)
+            if (GameFlow.Instance._CombatSettings.Type == FensaRo.Garrison.Utils.MySqlSerialization.CombatType.CAMPAIGN)
             {
                 GameRoom.Instance.SetPlayerResource(MasterId, (int)res);
             }
@@ -392,8 +392,8 @@ namespace FensaRo.Garrison.Combat
             // the search.
             switch (GameFlow.Instance._CombatSettings.Type)
             {
-                case CombatType.Quest:
-                case CombatType.GameRoom:
+                case CombatType.CAMPAIGN:
+                case CombatType.PVP:
                     {
                         if (KillSoldier(networkId))
                         {
@@ -409,7 +409,7 @@ namespace FensaRo.Garrison.Combat
                         }
                         break;
                     }
-                case CombatType.QuickMatch:
+                case CombatType.QUICKMATCH:
                     {
                         if (DestroyDenfenseTowers(networkId))
                         {
@@ -420,7 +420,7 @@ namespace FensaRo.Garrison.Combat
                         QMDestroyTroop(networkId);
                         break;
                     }
-                case CombatType.Tutorial:
+                case CombatType.CASUAL:
                     {
                         if (TeamId == GameRoom.Instance.LocalTeamId)
                         {
@@ -552,7 +552,7 @@ namespace FensaRo.Garrison.Combat
             var othercastlePos = combatMap.GetCastlePoint(otherTeamId).position;
             for (int i = 0; i < teamTroops.Count; ++i)
             {
-                if (teamTroops[i] != null && teamTroops[i].TroopType != ItemIDRef.GOBLIN_SUMMONER)
+                if (teamTroops[i] != null && teamTroops[i].TroopType != ItemIDRef.BANDIT)
                 {
                     var destList = new List<Vector3>();
                     // Mirrors the hero's offset from its own castle onto the enemy castle. A hero
@@ -824,7 +824,7 @@ namespace FensaRo.Garrison.Combat
             {
                 foreach (TroopUnit troop in teamTroops)
                 {
-                    if (troop.TroopType != ItemIDRef.ARCHMAGE || troop.TroopType != ItemIDRef.ARMORED_SUM)
+                    if (troop.TroopType != ItemIDRef.CASTLE || troop.TroopType != ItemIDRef.RESOURCEPOINT)
                     {
                         FormationHelper fh = troop.gameObject.AddComponent<FormationHelper>();
                         // Enabling twice without disabling in between throws, since Dictionary.Add
@@ -837,7 +837,7 @@ namespace FensaRo.Garrison.Combat
             {
                 foreach (TroopUnit troop in teamTroops)
                 {
-                    if (troop.TroopType != ItemIDRef.ARCHMAGE || troop.TroopType != ItemIDRef.ARMORED_SUM)
+                    if (troop.TroopType != ItemIDRef.CASTLE || troop.TroopType != ItemIDRef.RESOURCEPOINT)
                     {
                         FormationHelper fh = troop.gameObject.GetComponent<FormationHelper>();
                         if (fh != null)
@@ -899,7 +899,7 @@ namespace FensaRo.Garrison.Combat
         {
             foreach (TroopItem troop in teamTroopCollection)
             {
-                if (troop.TroopType == ItemIDRef.FOOTSOLDIER || troop.TroopType == ItemIDRef.ARCHMAGE || troop.TroopType == ItemIDRef.ARMORED_SUM || troop.TroopType == ItemIDRef.DEFENSE_TOWER)
+                if (troop.TroopType == ItemIDRef.FOOTSOLDIER || troop.TroopType == ItemIDRef.CASTLE || troop.TroopType == ItemIDRef.RESOURCEPOINT || troop.TroopType == ItemIDRef.DEFENSETOWER)
                     continue;
 
                 var info = new TroopStat();
@@ -962,7 +962,7 @@ namespace FensaRo.Garrison.Combat
                 }
             }
 
-            if (deathTroop.TroopType == ItemIDRef.ARCHMAGE || deathTroop.TroopType == ItemIDRef.DEFENSE_TOWER)
+            if (deathTroop.TroopType == ItemIDRef.CASTLE || deathTroop.TroopType == ItemIDRef.DEFENSETOWER)
             {
                 bool isLocalPlayerTower = deathTroop.TeamID == CombatManager.Instance.LocalTeamId;
                 // Treats HP as the value before this event. With HP 300, amount 60 and MAXHP 600

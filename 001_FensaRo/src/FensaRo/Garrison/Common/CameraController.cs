@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Resources;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Combat;
 using DG.Tweening;

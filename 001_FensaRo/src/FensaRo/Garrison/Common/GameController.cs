@@ -2,7 +2,6 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.World;
 using UnityEngine;
 using System.Collections.Generic;
-using Resources;
 using UnityEngine.UI;
 
 namespace FensaRo.Garrison.Common { 

@@ -1,5 +1,4 @@
 using System;
-using Resources;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +7,6 @@ using UnityEngine.SceneManagement;
 using System.Linq;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Common.UI;
 using UnityEngine.EventSystems;
 
 namespace FensaRo.Garrison.Common {

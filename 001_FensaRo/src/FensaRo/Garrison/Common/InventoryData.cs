@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Data.Runes;
 using FensaRo.Garrison.Manager;
 namespace FensaRo.Garrison.Common
@@ -121,13 +121,13 @@ namespace FensaRo.Garrison.Common
                     // must be loaded before this runs.
                     switch (GarrisonSingleton<RunesManager>.Instance.GetAttrTypeByID(runeAttribute.AttrID))
                     {
-                        case RuneAttrType.Attack:
+                        case RuneAttrType.AttackPower:
                             // Flat values are floored before the sign is applied. A value of 2.7
                             // adds 2, and removing it later takes off 2.
                             troopInfo.element.atk += isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.AttackPercent:
+                        case RuneAttrType.AttackPowerPct:
                             // Percent values scale the stat as it stands now. With atk 100 and a
                             // value of 0.1, adding gives 110. The result depends on which bonuses
                             // were applied before.
@@ -140,20 +140,20 @@ namespace FensaRo.Garrison.Common
                             troopInfo.element.healing += Mathf.Approximately(troopInfo.element.healing, 0) ? 0 : isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.HealingPercent:
+                        case RuneAttrType.HealingPct:
                             troopInfo.element.healing += Mathf.Approximately(troopInfo.element.healing, 0) ? 0 : isAdd ? Mathf.FloorToInt(troopInfo.element.healing * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.healing * runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.CriticalHitChance:
+                        case RuneAttrType.CritChance:
                             // Critical values are added without flooring, so fractional chances
                             // are kept.
                             troopInfo.element.critchance += isAdd ? runeAttribute.Value : -runeAttribute.Value;
                             break;
 
-                        case RuneAttrType.CriticalHitChancePercent:
+                        case RuneAttrType.CritDamageExtra:
                             break;
 
-                        case RuneAttrType.CriticalHitDamage:
+                        case RuneAttrType.CritDamagePct:
                             troopInfo.element.critdmgpct += isAdd ? runeAttribute.Value : -runeAttribute.Value;
                             break;
 
@@ -161,15 +161,15 @@ namespace FensaRo.Garrison.Common
                             troopInfo.element.def += isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.DefenseRefinement:
+                        case RuneAttrType.DefensePct:
                             troopInfo.element.def += isAdd ? Mathf.FloorToInt(troopInfo.element.def * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.def * runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.HitPoint:
+                        case RuneAttrType.HitPoints:
                             troopInfo.element.hp += isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.HitPointRefinement:
+                        case RuneAttrType.HitPointsPct:
                             troopInfo.element.hp += isAdd ? Mathf.FloorToInt(troopInfo.element.hp * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.hp * runeAttribute.Value);
                             break;
                     }
@@ -186,11 +186,11 @@ namespace FensaRo.Garrison.Common
                 {
                     switch (GarrisonSingleton<RunesManager>.Instance.GetAttrTypeByID(runeAttribute.AttrID))
                     {
-                        case RuneAttrType.Attack:
+                        case RuneAttrType.AttackPower:
                             troopInfo.element.atk += isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.AttackPercent:
+                        case RuneAttrType.AttackPowerPct:
                             troopInfo.element.atk += isAdd ? Mathf.FloorToInt(troopInfo.element.atk * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.atk * runeAttribute.Value);
                             break;
 
@@ -198,18 +198,18 @@ namespace FensaRo.Garrison.Common
                             troopInfo.element.healing += Mathf.Approximately(troopInfo.element.healing, 0) ? 0 : isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.HealingPercent:
+                        case RuneAttrType.HealingPct:
                             troopInfo.element.healing += Mathf.Approximately(troopInfo.element.healing, 0) ? 0 : isAdd ? Mathf.FloorToInt(troopInfo.element.healing * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.healing * runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.CriticalHitChance:
+                        case RuneAttrType.CritChance:
                             troopInfo.element.critchance += isAdd ? runeAttribute.Value : -runeAttribute.Value;
                             break;
 
-                        case RuneAttrType.CriticalHitChancePercent:
+                        case RuneAttrType.CritDamageExtra:
                             break;
 
-                        case RuneAttrType.CriticalHitDamage:
+                        case RuneAttrType.CritDamagePct:
                             troopInfo.element.critdmgpct += isAdd ? runeAttribute.Value : -runeAttribute.Value;
                             break;
 
@@ -217,15 +217,15 @@ namespace FensaRo.Garrison.Common
                             troopInfo.element.def += isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.DefenseRefinement:
+                        case RuneAttrType.DefensePct:
                             troopInfo.element.def += isAdd ? Mathf.FloorToInt(troopInfo.element.def * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.def * runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.HitPoint:
+                        case RuneAttrType.HitPoints:
                             troopInfo.element.hp += isAdd ? Mathf.FloorToInt(runeAttribute.Value) : -Mathf.FloorToInt(runeAttribute.Value);
                             break;
 
-                        case RuneAttrType.HitPointRefinement:
+                        case RuneAttrType.HitPointsPct:
                             troopInfo.element.hp += isAdd ? Mathf.FloorToInt(troopInfo.element.hp * runeAttribute.Value) : -Mathf.FloorToInt(troopInfo.element.hp * runeAttribute.Value);
                             break;
                     }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Common
 {

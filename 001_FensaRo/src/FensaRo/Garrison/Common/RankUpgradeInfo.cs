@@ -1,6 +1,6 @@
 using System;
 
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Common
 {

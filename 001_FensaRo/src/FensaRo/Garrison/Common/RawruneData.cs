@@ -1,5 +1,5 @@
 using UnityEngine;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Common
 {

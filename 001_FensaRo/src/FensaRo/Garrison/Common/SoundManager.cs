@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.Troop;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.World;
 using FensaRo.Utils;
 using UnityEngine;
@@ -372,7 +372,7 @@ namespace FensaRo.Garrison.Common
         {
             if (!GameSettings.Instance.SoundON) return;
 
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.SINGLE_BOSS
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.QUICKMATCH
               && announcerType != AnnouncerVO.BATTLE_BEGIN
               && announcerType != AnnouncerVO.VICTORY
               && announcerType != AnnouncerVO.DEFEAT)
@@ -405,8 +405,8 @@ namespace FensaRo.Garrison.Common
         {
             if (!GameSettings.Instance.SoundON) return;
 
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.SINGLE_BOSS
-              && UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.DUALGARRISON_VS
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.QUICKMATCH
+              && UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.PVP
               )
             {
                 return;
@@ -483,7 +483,7 @@ namespace FensaRo.Garrison.Common
             if (!GameSettings.Instance.SoundON) return;
 
             // SKELETON units get no death sound here.
-            if (troopType != ItemIDRef.SKELETON)
+            if (troopType != ItemIDRef.FOOTSOLDIER)
             {
                 AkSoundEngine.SetSwitch("CHARACTER", troopType.ToString(), targetGO);
                 AkSoundEngine.PostEvent("Play_DEATH", targetGO);
@@ -505,7 +505,7 @@ namespace FensaRo.Garrison.Common
 
             switch (buildingType)
             {
-                case ItemIDRef.RESOURCE_1:
+                case ItemIDRef.RESOURCEPOINT:
                     switch (SFXType)
                     {
                         case CombatFX.ATTACK:
@@ -522,7 +522,7 @@ namespace FensaRo.Garrison.Common
                             break;
                     }
                     break;
-                case ItemIDRef.TOWER_BASE:
+                case ItemIDRef.DEFENSETOWER:
                     switch (SFXType)
                     {
                         case CombatFX.ATTACK:
@@ -540,7 +540,7 @@ namespace FensaRo.Garrison.Common
                             break;
                     }
                     break;
-                case ItemIDRef.CASTLE_1:
+                case ItemIDRef.CASTLE:
                     if (SFXType == CombatFX.DESTROY)
                     {
                         switch_type = "DESTROY_TYPE";
@@ -605,15 +605,15 @@ namespace FensaRo.Garrison.Common
 
             switch (item.ItemType)
             {
-                case ItemType.Unknown:
+                case ItemType.NA:
                     break;
-                case ItemType.Skill:
+                case ItemType.Skills:
                     break;
                 case ItemType.TROOP:
                     PlayTroopSound(unit.TroopType, source, skillGO);
                     break;
-                case ItemType.BUILDING:
-                case ItemType.RESOURCE:
+                case ItemType.Buildings:
+                case ItemType.SystemTroops:
                     PlayBuildingSound(unit.TroopType, source, unit.gameObject);
                     break;
                 default:
@@ -647,7 +647,7 @@ namespace FensaRo.Garrison.Common
                     break;
                 case ItemIDRef.DIVINER:
                 // ELCID shares the DIVINER impact.
-                case ItemIDRef.ELCID:
+                case ItemIDRef.DARKWITCH:
                     switch (skillFXType)
                     {
                         case CombatFX.ATTACK:
@@ -678,7 +678,7 @@ namespace FensaRo.Garrison.Common
                             break;
                     }
                     break;
-                case ItemIDRef.BOMBADIER:
+                case ItemIDRef.SCRAMBLE:
                     switch (skillFXType)
                     {
                         case CombatFX.ATTACK:
@@ -694,7 +694,7 @@ namespace FensaRo.Garrison.Common
                             break;
                     }
                     break;
-                case ItemIDRef.TOWER_BASE:
+                case ItemIDRef.DEFENSETOWER:
                     switch (skillFXType)
                     {
                         case CombatFX.ATTACK:
@@ -731,49 +731,49 @@ namespace FensaRo.Garrison.Common
             string runtype = string.Empty;
             switch (troopType)
             {
-                case ItemIDRef.REGIMENTS:
+                case ItemIDRef.AEGIS:
                     runtype = "RUN_HEAVY_METAL";
                     break;
-                case ItemIDRef.CROSSBOW:
+                case ItemIDRef.MARKSMAN:
                     runtype = "RUN_LIGHT";
                     break;
-                case ItemIDRef.MAGICIAN:
+                case ItemIDRef.GLADIATOR:
                     runtype = "RUN_HEAVY";
                     break;
                 case ItemIDRef.BEACON:
                     runtype = "RUN_FLOAT";
                     break;
-                case ItemIDRef.SLINGSHOT:
+                case ItemIDRef.ASSASSIN:
                     runtype = "RUN_LIGHT";
                     break;
                 case ItemIDRef.DIVINER:
                     runtype = "RUN_FLOAT";
                     break;
                 // SKELETON has no run type, so it makes no footsteps.
-                case ItemIDRef.SKELETON:
+                case ItemIDRef.FOOTSOLDIER:
                     break;
-                case ItemIDRef.CANNON:
+                case ItemIDRef.MARAUDER:
                     runtype = "RUN_LIGHT";
                     break;
-                case ItemIDRef.TUSKER:
+                case ItemIDRef.AUTOTITAN:
                     runtype = "RUN_HEAVY_METAL";
                     break;
-                case ItemIDRef.CANE:
+                case ItemIDRef.CLERIC:
                     runtype = "RUN_LIGHT";
                     break;
                 case ItemIDRef.MIREFIEND:
                     runtype = "RUN_LIGHT";
                     break;
-                case ItemIDRef.BOMBADIER:
+                case ItemIDRef.SCRAMBLE:
                     runtype = "RUN_LIGHT";
                     break;
                 case ItemIDRef.STORM:
                     runtype = "RUN_LIGHT";
                     break;
-                case ItemIDRef.GOLEM:
+                case ItemIDRef.THRUM:
                     runtype = "RUN_THRUM";
                     break;
-                case ItemIDRef.ELCID:
+                case ItemIDRef.DARKWITCH:
                     runtype = "RUN_LIGHT";
                     break;
                 default:

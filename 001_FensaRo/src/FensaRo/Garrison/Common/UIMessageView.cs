@@ -346,6 +346,8 @@ namespace FensaRo.Garrison.Common
             Info,
             Warning,
             Error,
+            NONE = None,
+            WARNING = Warning,
         }
     }
 }

@@ -1,16 +1,17 @@
 using System.Collections.Generic;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Login
 {
     public class FensaRoAuth
     {
-        public FensaRoAuth(FensaRoAuthType type)
+        public FensaRoAuth(RegisterType type)
         {
             AuthType = type;
             
         }
 
-        public FensaRoAuthType AuthType { get; private set; }
+        public RegisterType AuthType { get; private set; }
         public Dictionary<byte, object> AuthData { get; private set; }
         
         /// <summary>

@@ -1,10 +1,9 @@
 using System.IO;
 using UnityEngine;
 using System.Collections.Generic;
-using FensaRo.Garrison.Hero;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Login;
 using FensaRo.Utils;
 

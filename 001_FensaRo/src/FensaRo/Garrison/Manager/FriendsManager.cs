@@ -1,7 +1,7 @@
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using System.Collections.Generic;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using FensaRo.Garrison.Login;
 using UnityEngine;
@@ -174,7 +174,7 @@ namespace FensaRo.Garrison.Manager
             {
                 return false;
             }
-            return friend.FriendType == (int)FriendTypes.REAL_FRIEND;
+            return friend.FriendType == (int)FriendTypes.Friend;
         }
     }
 }

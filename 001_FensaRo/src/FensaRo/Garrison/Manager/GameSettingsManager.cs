@@ -1,6 +1,6 @@
 using System.IO;
 using UnityEngine;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Utils;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Login;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using FensaRo.Garrison.Data.Runes;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 
 namespace FensaRo.Garrison.Manager
@@ -356,20 +356,20 @@ namespace FensaRo.Garrison.Manager
             // with false.
             foreach (ItemIDRef troopType in Enum.GetValues(typeof(ItemIDRef)))
             {
-                if (troopType != ItemIDRef.TROOP_ARCHER &&
-                    troopType != ItemIDRef.TROOP_WARRIOR &&
-                    troopType != ItemIDRef.TROOP_GARGOYLE &&
-                    troopType != ItemIDRef.TROOP_AIR_LIZARD &&
-                    troopType != ItemIDRef.TROOP_CLERIC &&
-                    troopType != ItemIDRef.TROOP_ELF &&
-                    troopType != ItemIDRef.TROOP_MARKSMAN &&
-                    troopType != ItemIDRef.TROOP_RAGE_SHAMAN &&
-                    troopType != ItemIDRef.TROOP_GRAVITY_CLERIC &&
-                    troopType != ItemIDRef.TROOP_MAGICIAN &&
-                    troopType != ItemIDRef.TROOP_WIZARD &&
-                    troopType != ItemIDRef.TROOP_OGRE &&
-                    troopType != ItemIDRef.TROOP_LIZARD_GUARDIAN &&
-                    troopType != ItemIDRef.TROOP_SOUL_EXCORTSLAYER)
+                if (troopType != ItemIDRef.MARKSMAN &&
+                    troopType != ItemIDRef.GLADIATOR &&
+                    troopType != ItemIDRef.AEGIS &&
+                    troopType != ItemIDRef.STORM &&
+                    troopType != ItemIDRef.CLERIC &&
+                    troopType != ItemIDRef.AUTOTITAN &&
+                    troopType != ItemIDRef.MARAUDER &&
+                    troopType != ItemIDRef.DIVINER &&
+                    troopType != ItemIDRef.MIREFIEND &&
+                    troopType != ItemIDRef.ASSASSIN &&
+                    troopType != ItemIDRef.SCRAMBLE &&
+                    troopType != ItemIDRef.THRUM &&
+                    troopType != ItemIDRef.BEACON &&
+                    troopType != ItemIDRef.DARKWITCH)
                     continue;
                 
                 if (availableTroopItems.Exists(o => o.TroopType == troopType))
@@ -543,7 +543,7 @@ namespace FensaRo.Garrison.Manager
         {
             // TYPE_VIRTUAL_CURRENCY is rejected, while VIRTUAL_CURRENCY below is credited to the
             // profile and is not stored here.
-            if (newItem.itemType == ItemType.TYPE_NONE || newItem.itemType == ItemType.TYPE_VIRTUAL_CURRENCY)
+            if (newItem.itemType == ItemType.NA || newItem.itemType == ItemType.RealCurrency)
             {
                 Debug.LogWarning("Cannot add ItemType: " + newItem.itemType.ToString());
                 return (false);
@@ -556,7 +556,7 @@ namespace FensaRo.Garrison.Manager
             }
 
             int itemId = newItem.element.itemid;
-            if (newItem.itemType == ItemType.VIRTUAL_CURRENCY)
+            if (newItem.itemType == ItemType.VirtualCurrency)
             {
                 CurrencyType currencyType = Common.GarrisonSingleton<StoreItemManager>.Instance.GetCurrencyTypeByItemId(itemId);
                 Common.GarrisonSingleton<ProfileManager>.Instance.AddCurrencyByType(currencyType, quantity);

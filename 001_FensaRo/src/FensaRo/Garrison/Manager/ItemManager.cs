@@ -106,8 +106,8 @@ namespace FensaRo.Garrison.Manager
 		public Utils.MySqlSerialization.ItemType GetItemTypeById( int id )
 		{
 			var theInfo = GetItemById( id );
-			// An unknown id yields ItemType.None rather than null.
-			return ( theInfo == null ) ? Utils.MySqlSerialization.ItemType.None : theInfo.itemType;
+			// An unknown id yields ItemType.NA rather than null.
+			return ( theInfo == null ) ? Utils.MySqlSerialization.ItemType.NA : theInfo.itemType;
 		}
 	}
 }

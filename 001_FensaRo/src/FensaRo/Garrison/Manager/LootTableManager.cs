@@ -6,7 +6,7 @@ using FensaRo;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Manager
 {

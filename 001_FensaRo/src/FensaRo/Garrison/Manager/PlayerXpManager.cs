@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FensaRo;
 using FensaRo.Garrison;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
 
 

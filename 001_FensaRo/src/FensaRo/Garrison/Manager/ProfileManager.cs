@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 using Ionic.Zlib;
 using FensaRo.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
 
 namespace FensaRo.Garrison.Manager
@@ -73,7 +71,7 @@ namespace FensaRo.Garrison.Manager
 			else
 			{
 				Debug.LogWarning("Undefined gender type: " + profileData.gender + ", defaulting to Male");
-				m_info.gender = Gender.MALE;
+				m_info.gender = Gender.Male;
 			}
 
 			EnergyPurchaseCount = profileData.energyPurchaseCount;
@@ -98,7 +96,7 @@ namespace FensaRo.Garrison.Manager
 			case CurrencyType.SOULSTONE:
 				ret = m_info.data.soulstone;
 				break;
-			case CurrencyType.MONEY:
+			case CurrencyType.Cash:
 				ret = m_info.cash;
 				break;
 			default:
@@ -144,12 +142,12 @@ namespace FensaRo.Garrison.Manager
 			case CurrencyType.SOULSTONE:
 				m_info.data.soulstone = amount;
 				break;
-			case CurrencyType.MONEY:
+			case CurrencyType.Cash:
 				m_info.cash = amount;
 				break;
 			// RMTOKEN is handled only here; Get, Add and Deduct log it as unsupported, and Get
 			// returns 0 for it.
-			case CurrencyType.RMTOKEN:
+			case CurrencyType.RMToken:
 				m_info.data.rmtoken = amount;
 				// rmweeklyhistory holds the highest rmtoken seen, so a lower value never reduces
 				// it.
@@ -193,7 +191,7 @@ namespace FensaRo.Garrison.Manager
 			case CurrencyType.SOULSTONE:
 				m_info.data.soulstone -= amount;
 				break;
-			case CurrencyType.MONEY:
+			case CurrencyType.Cash:
 				m_info.cash -= amount;
 				break;
 			default:
@@ -230,7 +228,7 @@ namespace FensaRo.Garrison.Manager
 			case CurrencyType.SOULSTONE:
 				m_info.data.soulstone += amount;
 				break;
-			case CurrencyType.MONEY:
+			case CurrencyType.Cash:
 				m_info.cash += amount;
 				break;
 			default:
@@ -245,7 +243,7 @@ namespace FensaRo.Garrison.Manager
 		/// </summary>
 		public void UpdateProfile(string nickname, string phone, string email, int gender, int avatar)
 		{
-			var request = NMServerCommand<NMOperations.NMOperation.ProfileUpdate.EventRequest, NMOperations.NMOperation.ProfileUpdate.EventResponse>.CreateCommand<NMOperations.NMOperation.ProfileUpdate>();
+			var request = NMServerCommand<LanvoFen.NMOperation.ProfileUpdate.EventRequest, LanvoFen.NMOperation.ProfileUpdate.EventResponse>.CreateCommand<LanvoFen.NMOperation.ProfileUpdate>();
 			request.Request.PlayerID = UnitySingleton<NetworkManager>.Instance.Client.MasterID;
 			if (nickname != null) 
 			{
@@ -274,7 +272,7 @@ namespace FensaRo.Garrison.Manager
 
 			// Send only if at least one field was supplied; a call with all nulls and -1s sends
 			// nothing.
-			if (request.Request.Exist((byte)NMOperations.NMOperation.ProfileUpdate.Parameter.Nickname) == true || request.Request.Exist((byte)NMOperations.NMOperation.ProfileUpdate.Parameter.Phone) == true || request.Request.Exist((byte)NMOperations.NMOperation.ProfileUpdate.Parameter.Email) == true || request.Request.Exist((byte)NMOperations.NMOperation.ProfileUpdate.Parameter.Gender) == true || request.Request.Exist((byte)NMOperations.NMOperation.ProfileUpdate.Parameter.Avatar) == true)
+			if (request.Request.Exist(LanvoFen.NMOperation.ProfileUpdate.IDs.Nickname) == true || request.Request.Exist(LanvoFen.NMOperation.ProfileUpdate.IDs.Phone) == true || request.Request.Exist(LanvoFen.NMOperation.ProfileUpdate.IDs.Email) == true || request.Request.Exist(LanvoFen.NMOperation.ProfileUpdate.IDs.Gender) == true || request.Request.Exist(LanvoFen.NMOperation.ProfileUpdate.IDs.Avatar) == true)
 			{
 				// The local profile changes only when QueryServerEvent returns true; otherwise
 				// m_info and the snapshot stay as they were.
@@ -294,7 +292,7 @@ namespace FensaRo.Garrison.Manager
 					m_info.data.phone = (phone != null) ? phone : m_info.data.phone;
 					// Gender 1 maps to MALE and any other value except -1 maps to FEMALE, so the
 					// int is not cast to the enum the way Load does it.
-					m_info.gender = (gender != -1) ? (gender == 1 ? Gender.MALE : Gender.FEMALE) : m_info.gender;
+					m_info.gender = (gender != -1) ? (gender == 1 ? Gender.Male : Gender.Female) : m_info.gender;
 					m_info.data.avatar = (avatar != -1) ? avatar : m_info.data.avatar;
 				}
 			}
@@ -348,7 +346,7 @@ namespace FensaRo.Garrison.Manager
 		public void SyncPlayerRankRequest()
 		{
 			Debug.Log("SyncPlayerRankRequest!!");
-			var request = NMServerCommand<NMOperations.NMOperation.UserRankAction.EventRequest, NMOperations.NMOperation.UserRankAction.EventResponse>.CreateCommand<NMOperations.NMOperation.UserRankAction>();
+			var request = NMServerCommand<LanvoFen.NMOperation.UserRankAction.EventRequest, LanvoFen.NMOperation.UserRankAction.EventResponse>.CreateCommand<LanvoFen.NMOperation.UserRankAction>();
 			request.Request.RewardID = 0;
 			NetworkManager.Instance.QueryServerEvent(request);
 		}
@@ -367,7 +365,7 @@ namespace FensaRo.Garrison.Manager
 			RewardData levelRewardData = RewardManager.Instance.GetLevelRewardByLevel(playerLevel);
 			int rewardId = levelRewardData.info.element.rewardid;
 
-			var request = NMServerCommand<NMOperations.NMOperation.RewardAction.EventRequest, NMOperations.NMOperation.RewardAction.EventResponse>.CreateCommand<NMOperations.NMOperation.RewardAction>();
+			var request = NMServerCommand<LanvoFen.NMOperation.RewardAction.EventRequest, LanvoFen.NMOperation.RewardAction.EventResponse>.CreateCommand<LanvoFen.NMOperation.RewardAction>();
 			request.Request.RewardID = rewardId;
 			NetworkManager.Instance.QueryServerEvent(request);
 		}
@@ -385,29 +383,29 @@ namespace FensaRo.Garrison.Manager
 			case CombatType.PVP:
 				switch (rewardType) 
 				{
-				case RewardType.TOTAL:
+				case RewardType.OneTimeReward:
 					result = Info.data.pvptotalwin;
 					break;
-				case RewardType.DAILY:
+				case RewardType.DailyReward:
 					result = Info.data.pvpdailywin;
 					break;
-				case RewardType.WEEKLY:
+				case RewardType.WeeklyReward:
 					result = Info.data.pvpweeklywin;
 					break;
 				default:
 					break;
 				}
 				break;
-			case CombatType.QM:
+			case CombatType.QUICKMATCH:
 				switch (rewardType) 
 				{
-				case RewardType.TOTAL:
+				case RewardType.OneTimeReward:
 					result = Info.data.qmtotalwin;
 					break;
-				case RewardType.DAILY:
+				case RewardType.DailyReward:
 					result = Info.data.qmdailywin;
 					break;
-				case RewardType.WEEKLY:
+				case RewardType.WeeklyReward:
 					result = Info.data.qmweeklywin;
 					break;
 				default:
@@ -429,29 +427,29 @@ namespace FensaRo.Garrison.Manager
 			case CombatType.PVP:
 				switch (rewardType) 
 				{
-				case RewardType.TOTAL:
+				case RewardType.OneTimeReward:
 					result = Info.data.pvptotal;
 					break;
-				case RewardType.DAILY:
+				case RewardType.DailyReward:
 					result = Info.data.pvpdailytotal;
 					break;
-				case RewardType.WEEKLY:
+				case RewardType.WeeklyReward:
 					result = Info.data.pvpweeklytotal;
 					break;
 				default:
 					break;
 				}
 				break;
-			case CombatType.QM:
+			case CombatType.QUICKMATCH:
 				switch (rewardType) 
 				{
-				case RewardType.TOTAL:
+				case RewardType.OneTimeReward:
 					result = Info.data.qmtotal;
 					break;
-				case RewardType.DAILY:
+				case RewardType.DailyReward:
 					result = Info.data.qmdailytotal;
 					break;
-				case RewardType.WEEKLY:
+				case RewardType.WeeklyReward:
 					result = Info.data.qmweeklytotal;
 					break;
 				default:
@@ -473,7 +471,7 @@ namespace FensaRo.Garrison.Manager
 			case CombatType.PVP:
 				// A PVP match is counted only when the match type is QM; other PVP match types
 				// change no counters.
-				if(matchtype != MatchType.QM)
+				if(matchtype != MatchType.STANDARD)
 				{
 					break;
 				}
@@ -488,10 +486,10 @@ namespace FensaRo.Garrison.Manager
 					Info.data.pvptotalwin += 1;
 				}
 				break;
-			case CombatType.QM:
+			case CombatType.QUICKMATCH:
 				switch(matchtype)
 				{
-				case MatchType.QM:
+				case MatchType.STANDARD:
 					Info.data.qmdailytotal += 1;
 					Info.data.qmweeklytotal += 1;
 					Info.data.qmtotal += 1;
@@ -504,7 +502,7 @@ namespace FensaRo.Garrison.Manager
 					break;
 				// RM matches under the QM combat type update the rm counters, which the win and
 				// combat count getters do not return.
-				case MatchType.RM:
+				case MatchType.WEEKLY_BOSS_MATCH:
 					Info.data.rmdailytotal += 1;
 					Info.data.rmweeklytotal += 1;
 					Info.data.rmtotal += 1;

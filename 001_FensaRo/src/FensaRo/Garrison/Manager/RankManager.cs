@@ -1,6 +1,6 @@
 using UnityEngine;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System.Collections.Generic;
 using System;
 using System.IO;

@@ -6,7 +6,7 @@ using System.IO;
 using FensaRo.Utils;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Manager
 {
@@ -197,8 +197,8 @@ namespace FensaRo.Garrison.Manager
                 currentPlayerCombatCount = GarrisonSingleton<ProfileManager>.Instance.GetPlayerCombatCountByCombatType(GetRewardTargetCombatType(reward.info), reward.info.rewardType);
                 // Achievements and quests whose type resolves to NA stay LOCKED. Daily rewards and
                 // other reward types are not filtered here.
-                if ((((reward.info.rewardType == RewardType.ACHIEVEMENT && GetAchievementType(reward.info) == AchievementType.NA))
-                    || ((reward.info.rewardType == RewardType.DAILY_QUEST || reward.info.rewardType == RewardType.WEEKLY_QUEST) && GetQuestType(reward.info) == QuestType.NA)))
+                if ((((reward.info.rewardType == RewardType.OneTimeReward && GetAchievementType(reward.info) == AchievementType.NA))
+                    || ((reward.info.rewardType == RewardType.DailyReward || reward.info.rewardType == RewardType.WeeklyReward) && GetQuestType(reward.info) == QuestType.NA)))
                 {
                     continue;
                 }
@@ -250,7 +250,7 @@ namespace FensaRo.Garrison.Manager
             if (reward.element.pvp_win != 0 || reward.element.pvp_total != 0)
                 return CombatType.PVP;
             else if (reward.element.qm_win != 0 || reward.element.qm_total != 0)
-                return CombatType.QM;
+                return CombatType.QUICKMATCH;
             else if (reward.element.ranked_win != 0 || reward.element.ranked_total != 0)
                 return CombatType.PVP;
             return CombatType.NA;
@@ -352,7 +352,7 @@ namespace FensaRo.Garrison.Manager
         {
             // weekDay is compared with the group value stored at load, so numbers of 9 or more
             // were already mapped to BADGEGROUP and cannot match by their file value.
-            return m_rewards.Find((o) => o.info.rewardType == RewardType.DAILY_REWARD && (int)o.info.rewardGroupType == weekDay);
+            return m_rewards.Find((o) => o.info.rewardType == RewardType.DailyLogin && (int)o.info.rewardGroupType == weekDay);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace FensaRo.Garrison.Manager
         public RewardData GetLevelRewardByLevel(int playerLevel)
         {
             // Needs an exact level match and the name prefix, and returns the first such entry.
-            return m_rewards.Find(x => x.info.rewardType == RewardType.ACHIEVEMENT && x.info.element.reach_lvl == playerLevel && x.info.element.name.StartsWith("__UPGRADEREWARDS"));
+            return m_rewards.Find(x => x.info.rewardType == RewardType.OneTimeReward && x.info.element.reach_lvl == playerLevel && x.info.element.name.StartsWith("__UPGRADEREWARDS"));
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Daily Quest Reward</returns>
         public List<RewardData> GetDailyQuests()
         {
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.DAILY_QUEST);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.DailyReward);
         }
 
         /// <summary>
@@ -387,7 +387,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Weekly Quest Reward</returns>
         public List<RewardData> GetWeeklyQuests()
         {
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.WEEKLY_QUEST);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.WeeklyReward);
         }
 
         /// <summary>
@@ -398,7 +398,7 @@ namespace FensaRo.Garrison.Manager
         {
             // Each achievement's b1 item is looked up, and entries whose item is a trophy are left
             // out.
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.ACHIEVEMENT && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1).itemType != MySqlSerialization.ItemType.TROPHY);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.OneTimeReward && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1).itemType != MySqlSerialization.ItemType.Trophy);
         }
 
         /// <summary>
@@ -407,7 +407,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Pending Quests</returns>
         public List<RewardData> GetPendingQuests()
         {
-            return m_rewards.FindAll(x => (x.info.rewardType == RewardType.DAILY_QUEST || x.info.rewardType == RewardType.WEEKLY_QUEST) && x.status == RewardStatus.PENDING);
+            return m_rewards.FindAll(x => (x.info.rewardType == RewardType.DailyReward || x.info.rewardType == RewardType.WeeklyReward) && x.status == RewardStatus.PENDING);
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Pending Daily Quests</returns>
         public List<RewardData> GetPendingDailyQuests()
         {
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.DAILY_QUEST && x.status == RewardStatus.PENDING);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.DailyReward && x.status == RewardStatus.PENDING);
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Pending Weekly Quests</returns>
         public List<RewardData> GetPendingWeeklyQuests()
         {
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.WEEKLY_QUEST && x.status == RewardStatus.PENDING);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.WeeklyReward && x.status == RewardStatus.PENDING);
         }
 
         /// <summary>
@@ -434,7 +434,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Pending Achievements</returns>
         public List<RewardData> GetPendingAchievements()
         {
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.ACHIEVEMENT && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1).itemType != MySqlSerialization.ItemType.TROPHY && x.status == RewardStatus.PENDING);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.OneTimeReward && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1).itemType != MySqlSerialization.ItemType.Trophy && x.status == RewardStatus.PENDING);
         }
 
         /// <summary>
@@ -651,27 +651,27 @@ namespace FensaRo.Garrison.Manager
             // other than daily or weekly quest yields NA.
             if (info.element.pvp_win > 0)
             {
-                type = info.rewardType == RewardType.DAILY_QUEST ? QuestType.DAILY_PVPWIN : info.rewardType == RewardType.WEEKLY_QUEST ? QuestType.WEEKLY_PVPTOTAL : QuestType.NA;
+                type = info.rewardType == RewardType.DailyReward ? QuestType.DAILY_PVPWIN : info.rewardType == RewardType.WeeklyReward ? QuestType.WEEKLY_PVPTOTAL : QuestType.NA;
             }
             else if (info.element.pvp_total > 0)
             {
-                type = info.rewardType == RewardType.DAILY_QUEST ? QuestType.DAILY_PVPCOMBAT : info.rewardType == RewardType.WEEKLY_QUEST ? QuestType.WEEKLY_PVPCOMBAT : QuestType.NA;
+                type = info.rewardType == RewardType.DailyReward ? QuestType.DAILY_PVPCOMBAT : info.rewardType == RewardType.WeeklyReward ? QuestType.WEEKLY_PVPCOMBAT : QuestType.NA;
             }
             else if (info.element.qm_win > 0)
             {
-                type = info.rewardType == RewardType.DAILY_QUEST ? QuestType.DAILY_QMWIN : info.rewardType == RewardType.WEEKLY_QUEST ? QuestType.WEEKLY_QMWIN : QuestType.NA;
+                type = info.rewardType == RewardType.DailyReward ? QuestType.DAILY_QMWIN : info.rewardType == RewardType.WeeklyReward ? QuestType.WEEKLY_QMWIN : QuestType.NA;
             }
             else if (info.element.qm_total > 0)
             {
-                type = info.rewardType == RewardType.DAILY_QUEST ? QuestType.DAILY_QMCOMBAT : info.rewardType == RewardType.WEEKLY_QUEST ? QuestType.WEEKLY_QMCOMBAT : QuestType.NA;
+                type = info.rewardType == RewardType.DailyReward ? QuestType.DAILY_QMCOMBAT : info.rewardType == RewardType.WeeklyReward ? QuestType.WEEKLY_QMCOMBAT : QuestType.NA;
             }
             else if (info.element.ranked_win > 0)
             {
-                type = info.rewardType == RewardType.DAILY_QUEST ? QuestType.DAILY_ASSAULTWIN : info.rewardType == RewardType.WEEKLY_QUEST ? QuestType.WEEKLY_ASSAULTTOTAL : QuestType.NA;
+                type = info.rewardType == RewardType.DailyReward ? QuestType.DAILY_ASSAULTWIN : info.rewardType == RewardType.WeeklyReward ? QuestType.WEEKLY_ASSAULTTOTAL : QuestType.NA;
             }
             else if (info.element.ranked_total > 0)
             {
-                type = info.rewardType == RewardType.DAILY_QUEST ? QuestType.DAILY_ASSAULTCOMBAT : info.rewardType == RewardType.WEEKLY_QUEST ? QuestType.WEEKLY_ASSAULTCOMBAT : QuestType.NA;
+                type = info.rewardType == RewardType.DailyReward ? QuestType.DAILY_ASSAULTCOMBAT : info.rewardType == RewardType.WeeklyReward ? QuestType.WEEKLY_ASSAULTCOMBAT : QuestType.NA;
             }
             return type;
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 
 namespace FensaRo.Garrison.Manager
@@ -20,23 +20,23 @@ namespace FensaRo.Garrison.Manager
 		/// </summary>
 		public static List<int> StandardSkillsKeys = new List<int>
 		{
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1001].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit6000].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1007].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit5000].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1009].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit3600].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1006].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1002].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1008].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1003].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1010].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1005].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1011].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1012].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1013].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1014].Standard,
-			SkillIDRef.SkillPrimaryKey[ItemIDRef.Unit1015].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.AEGIS].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.BANDIT].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.CLERIC].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.DEFENSETOWER].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.DIVINER].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.FOOTSOLDIER].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.AUTOTITAN].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.GLADIATOR].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.MARAUDER].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.MARKSMAN].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.MIREFIEND].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.STORM].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.ASSASSIN].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.SCRAMBLE].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.THRUM].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.BEACON].Standard,
+			SkillIDRef.SkillPrimaryKey[ItemIDRef.DARKWITCH].Standard,
 		};
 
 		/// <summary>
@@ -258,7 +258,7 @@ namespace FensaRo.Garrison.Manager
 			if (inventoryItem == null)
 				return;
 
-			if (inventoryItem.ItemType != ItemType.Troop)
+			if (inventoryItem.ItemType != ItemType.Troops)
 				return;
 
 			TroopItem troop = inventoryItem as TroopItem;
@@ -266,11 +266,11 @@ namespace FensaRo.Garrison.Manager
 				return;
 
 			// A reward counts as a skill reward when its b1 item has the Skill item type.
-			var rewards = RewardManager.Instance.GetRewardsByType(RewardType.TroopLevel);
+			var rewards = RewardManager.Instance.GetRewardsByType(RewardType.OneTimeReward);
 			var skillRewards = rewards.FindAll(x =>
 			{
 				ItemInfo info = ItemManager.Instance.GetItemById(x.info.element.b1);
-				return info != null && info.itemType == ItemType.Skill;
+				return info != null && info.itemType == ItemType.Skills;
 			});
 
 			foreach (var reward in skillRewards)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 
 namespace FensaRo.Garrison.Manager
@@ -179,12 +179,12 @@ namespace FensaRo.Garrison.Manager
 		{
 			switch (itemId)
 			{
-				case 1: return CurrencyType.GOLD;
-				case 2: return CurrencyType.TEMPLE_TOKEN;
-				case 3: return CurrencyType.DIAMOND;
-				case 4: return CurrencyType.ENERGY;
-				case 8: return CurrencyType.MYSTICAL_MERCHANT_TOKEN;
-				case 100: return CurrencyType.FORGE_POINT;
+				case 1: return CurrencyType.Diamond;
+				case 2: return CurrencyType.Gold;
+				case 3: return CurrencyType.Energy;
+				case 4: return CurrencyType.Cash;
+				case 8: return CurrencyType.SoulStone;
+				case 100: return CurrencyType.XP;
 				default: return CurrencyType.NA;
 			}
 		}

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using FensaRo.Utils;
 

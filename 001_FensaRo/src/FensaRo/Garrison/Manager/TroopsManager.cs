@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using FensaRo.Utils;
 
@@ -125,19 +125,19 @@ namespace FensaRo.Garrison.Manager
         /// </summary>
         public static bool CanTroopTypeHeal(ItemIDRef troopType)
         {
-            return (troopType==ItemIDRef.RED_BOX || troopType == ItemIDRef.PURPE_BOX || troopType == ItemIDRef.YELLOW_BOX || troopType == ItemIDRef.GREEN_BOX);
+            return (troopType==ItemIDRef.CLERIC || troopType == ItemIDRef.DIVINER || troopType == ItemIDRef.BEACON || troopType == ItemIDRef.DARKWITCH);
         }
 
         public static bool CanTroopTypeAttack(ItemIDRef troopType)
         {
             // BOULDER and BARRICADE count as buildings and cannot attack. TOWER is a building that
             // can attack.
-            return !(troopType==ItemIDRef.RED_BOX || troopType == ItemIDRef.BOULDER || troopType == ItemIDRef.BARRICADE);
+            return !(troopType==ItemIDRef.CLERIC || troopType == ItemIDRef.RESOURCEPOINT || troopType == ItemIDRef.CASTLE);
         }
 
         public static bool IsTroopTypeABuilding(ItemIDRef troopType)
         {
-            return (troopType == ItemIDRef.BARRICADE || troopType == ItemIDRef.TOWER || troopType == ItemIDRef.BOULDER);
+            return (troopType == ItemIDRef.CASTLE || troopType == ItemIDRef.DEFENSETOWER || troopType == ItemIDRef.RESOURCEPOINT);
         }
 
         /// <summary>
@@ -146,20 +146,20 @@ namespace FensaRo.Garrison.Manager
         /// </summary>
         public static bool isTroopRoleTank(TroopItem troopItem)
         {
-            return (troopItem.troopInfo.element.role == (int) Info_TroopsElement.Role.Tank);
+            return (troopItem.troopInfo.element.role == (int) TroopRoleType.Tank);
         }
         public static bool isTroopRoleDPS(TroopItem troopItem)
         {
             // DPS covers both the Ranged and Assist roles.
-            return (troopItem.troopInfo.element.role == (int) Info_TroopsElement.Role.Ranged || troopItem.troopInfo.element.role == (int) Info_TroopsElement.Role.Assist);
+            return (troopItem.troopInfo.element.role == (int) TroopRoleType.RangedDPS || troopItem.troopInfo.element.role == (int) TroopRoleType.MeleeDPS);
         }
         public static bool isTroopRoleSupport(TroopItem troopItem)
         {
-            return (troopItem.troopInfo.element.role == (int) Info_TroopsElement.Role.Healer);
+            return (troopItem.troopInfo.element.role == (int) TroopRoleType.Support);
         }
         public static bool isTroopRoleBuilding(TroopItem troopItem)
         {
-            return (troopItem.troopInfo.element.role == (int) Info_TroopsElement.Role.Building);
+            return (troopItem.troopInfo.element.role == (int) TroopRoleType.Building);
         }
     }
 }

@@ -4,9 +4,9 @@ using FensaRo.Garrison.Combat.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
 using FensaRo.Garrison.QuickMatch.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Utils;
 using System.Collections;
 using UnityEngine;
@@ -75,15 +75,15 @@ namespace FensaRo.Garrison.QuickMatch
             int usage = 0;
             switch (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType)
             {
-                case MatchType.QUICKMATCH:
+                case MatchType.STANDARD:
                     usage = GarrisonSingleton<GameSettingsManager>.Instance.Settings.qmcost;
                     break;
 
-                case MatchType.PRACTICE:
+                case MatchType.WEEKLY_SIEGE_MATCH:
                     usage = 0;
                     break;
 
-                case MatchType.ONE_VS_ONE:
+                case MatchType.DAILY_SIEGE_MATCH:
                     usage = GarrisonSingleton<GameSettingsManager>.Instance.Settings.rankedcost;
                     break;
 
@@ -141,7 +141,7 @@ namespace FensaRo.Garrison.QuickMatch
             {
                 yield break;
             }
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.ONE_VS_ONE)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.DAILY_SIEGE_MATCH)
             {
                 // In one-versus-one, team 2 falls only when it has no defense towers left and all
                 // its heroes are dead, which counts as a win. Team 1 losing all heroes is a loss.
@@ -205,7 +205,7 @@ namespace FensaRo.Garrison.QuickMatch
             base.Update();
 
             //only for practice
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.PRACTICE)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_SIEGE_MATCH)
             {
                 // In practice, running out of combat time before a side falls counts as a loss.
                 if (IsCombatStarted == true && (combatTimer <= 0 && combatFin == false))
@@ -323,7 +323,7 @@ namespace FensaRo.Garrison.QuickMatch
                     // enemy grid anchor instead.
                     tu.transform.position = new Vector3(-pos.x, pos.y, pos.z);
 
-                    if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.PRACTICE)
+                    if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_SIEGE_MATCH)
                     {
                         tu.transform.position = formationGridEnemy.gridAnchor.position;
                     }
@@ -428,7 +428,7 @@ namespace FensaRo.Garrison.QuickMatch
                         // The material is copied, so the red tint changes only the enemy grid's
                         // projector.
                         var mat = Instantiate(projector.material);
-                        mat.color = Color.red;
+                        mat.color = UnityEngine.Color.red;
                         projector.material = mat;
                     }, this);
                 }

@@ -1,5 +1,5 @@
 using FensaRo.Garrison.Combat;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 
 namespace FensaRo.Garrison.Tutorial
@@ -22,7 +22,7 @@ namespace FensaRo.Garrison.Tutorial
             {
                 switch (TroopType)
                 {
-                    case ItemIDRef.SKELETON:
+                    case ItemIDRef.FOOTSOLDIER:
                         var teamSoldiers = CombatManager.Instance.LocalTeam.TeamSoldiers;
                         foreach (var troopUnit in teamSoldiers)
                         {
@@ -40,7 +40,7 @@ namespace FensaRo.Garrison.Tutorial
             {
                 switch (TroopType)
                 {
-                    case ItemIDRef.SKELETON:
+                    case ItemIDRef.FOOTSOLDIER:
                         var teamSoldiers = CombatManager.Instance.LocalTeam.TeamSoldiers;
                         foreach (var troopUnit in teamSoldiers)
                         {

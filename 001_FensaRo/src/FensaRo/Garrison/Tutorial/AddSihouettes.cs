@@ -7,8 +7,7 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
-using TBPS;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System.Linq;
 
 namespace FensaRo.Garrison.Tutorial
@@ -42,7 +41,7 @@ namespace FensaRo.Garrison.Tutorial
             // already exist. RemoteTeams[0] is the enemy team throughout.
             switch (MovingTroopType)
             {
-                case ItemIDRef.SU_HERO://3600
+                case ItemIDRef.FOOTSOLDIER://3600
                     {
                         // Soldiers are outlined only on the enemy side; with IsEnemy false this
                         // case changes nothing.
@@ -52,9 +51,9 @@ namespace FensaRo.Garrison.Tutorial
                             {
                                 // The local hero's z position picks the lane: above zero outlines
                                 // Lane0 soldiers, zero or below outlines Lane2 soldiers.
-                                if (CombatManager.Instance.LocalTeam.GetHeroByType(ItemIDRef.AS_HERO).transform.position.z > 0)
+                                if (CombatManager.Instance.LocalTeam.GetHeroByType(ItemIDRef.AEGIS).transform.position.z > 0)
                                 {
-                                    foreach (Troop.TroopUnit fs in CombatManager.Instance.TutorialManager.Lane0Fs)
+                                    foreach (Combat.Troop.TroopUnit fs in CombatManager.Instance.TutorialManager.Lane0Fs)
                                     {
                                         // AddComponent adds a new outline on every entry, so
                                         // entering an adding state twice on the same unit gives it
@@ -69,7 +68,7 @@ namespace FensaRo.Garrison.Tutorial
                                 }
                                 else
                                 {
-                                    foreach (Troop.TroopUnit fs in CombatManager.Instance.TutorialManager.Lane2Fs)
+                                    foreach (Combat.Troop.TroopUnit fs in CombatManager.Instance.TutorialManager.Lane2Fs)
                                     {
                                         ModelOutline outline = fs.gameObject.AddComponent<ModelOutline>();
                                         if (outline)
@@ -82,8 +81,8 @@ namespace FensaRo.Garrison.Tutorial
                             }
                             else
                             {
-                                List<Troop.TroopUnit> fSs = CombatManager.Instance.RemoteTeams[0].TeamSoldiers;
-                                foreach (Troop.TroopUnit fs in fSs)
+                                List<Combat.Troop.TroopUnit> fSs = CombatManager.Instance.RemoteTeams[0].TeamSoldiers;
+                                foreach (Combat.Troop.TroopUnit fs in fSs)
                                 {
                                     // Removal covers the whole enemy soldier list, not just the
                                     // lane list used for adding. GetComponent finds one outline on
@@ -126,7 +125,7 @@ namespace FensaRo.Garrison.Tutorial
                         break;
                     }
 
-                case ItemIDRef.ResPoint://3500
+                case ItemIDRef.RESOURCEPOINT://3500
                     {
                         // A resource point may belong to the NPC, local or enemy team, so all
                         // three lists are read.
@@ -276,7 +275,7 @@ namespace FensaRo.Garrison.Tutorial
                         break;
                     }
 
-                case ItemIDRef.DEF_TOWER://5000
+                case ItemIDRef.DEFENSETOWER://5000
                     {
                         if (IsEnemy)
                         {

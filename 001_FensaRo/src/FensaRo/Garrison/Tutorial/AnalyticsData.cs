@@ -3,11 +3,10 @@ using UnityEngine.UI;
 using FensaRo.Garrison.Combat;
 using BehaviorDesigner.Runtime;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Combat.Spells;
 using FensaRo.Garrison.Combat.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {

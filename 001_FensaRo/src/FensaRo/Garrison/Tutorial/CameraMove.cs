@@ -6,7 +6,7 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {
@@ -46,7 +46,7 @@ namespace FensaRo.Garrison.Tutorial
             // otherwise. EndLocs therefore needs two entries for these modes.
             if (IsMovingToNearestFS)
             {
-                if (CombatManager.Instance.LocalTeam.GetHeroByType(ItemIDRef.AS_HERO).transform.position.z > 0)
+                if (CombatManager.Instance.LocalTeam.GetHeroByType(ItemIDRef.AEGIS).transform.position.z > 0)
                 {
                     EndLoc = EndLocs[0];
                 }
@@ -74,7 +74,7 @@ namespace FensaRo.Garrison.Tutorial
             {
                 // With no target troop type, EndLoc keeps the value from earlier checks or the
                 // inspector.
-                if (CombatManager.Instance.TutorialManager.TargetTroopType == ItemIDRef.NONE)
+                if (CombatManager.Instance.TutorialManager.TargetTroopType == ItemIDRef.NA)
                 {
                     return;
                 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using FensaRo.Garrison.Combat;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {
@@ -11,9 +11,9 @@ namespace FensaRo.Garrison.Tutorial
     /// </summary>
     public class CheckLaneFootSoldierDead : TutorialAction
     {
-        List<Troop.TroopUnit> Lane0 = new List<Troop.TroopUnit>();
-        List<Troop.TroopUnit> Lane1 = new List<Troop.TroopUnit>();
-        List<Troop.TroopUnit> Lane2 = new List<Troop.TroopUnit>();
+        List<Combat.Troop.TroopUnit> Lane0 = new List<Combat.Troop.TroopUnit>();
+        List<Combat.Troop.TroopUnit> Lane1 = new List<Combat.Troop.TroopUnit>();
+        List<Combat.Troop.TroopUnit> Lane2 = new List<Combat.Troop.TroopUnit>();
 
         /// <summary>
         /// Network IDs are recorded on entry. A slot whose unit later reports a different ID counts
@@ -28,19 +28,19 @@ namespace FensaRo.Garrison.Tutorial
             // These fields point at the manager's own lists, not copies, so clearing the manager's
             // lists below also empties them.
             Lane0 = CombatManager.Instance.TutorialManager.Lane0Fs;
-            foreach (Troop.TroopUnit troopUnit in Lane0)
+            foreach (Combat.Troop.TroopUnit troopUnit in Lane0)
             {
                 Lane0NetworkIDs.Add(troopUnit.NetworkID);
             }
 
             Lane1 = CombatManager.Instance.TutorialManager.Lane1Fs;
-            foreach (Troop.TroopUnit troopUnit in Lane1)
+            foreach (Combat.Troop.TroopUnit troopUnit in Lane1)
             {
                 Lane1NetworkIDs.Add(troopUnit.NetworkID);
             }
 
             Lane2 = CombatManager.Instance.TutorialManager.Lane2Fs;
-            foreach (Troop.TroopUnit troopUnit in Lane2)
+            foreach (Combat.Troop.TroopUnit troopUnit in Lane2)
             {
                 Lane2NetworkIDs.Add(troopUnit.NetworkID);
             }

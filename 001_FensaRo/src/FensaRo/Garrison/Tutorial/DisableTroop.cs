@@ -6,8 +6,7 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
-using TBPS;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {
@@ -26,7 +25,7 @@ namespace FensaRo.Garrison.Tutorial
             {
                 switch (troopType)
                 {
-                    case ItemIDRef.DEF_TOWER://5000
+                    case ItemIDRef.DEFENSETOWER://5000
                         {
                             // IsEnemy picks RemoteTeams[0]'s towers; otherwise the local team's
                             // towers are hidden.
@@ -51,7 +50,7 @@ namespace FensaRo.Garrison.Tutorial
                             break;
                         }
 
-                    case ItemIDRef.ResPoint://3500
+                    case ItemIDRef.RESOURCEPOINT://3500
                         {
                             // Only NPC-owned resource points are hidden. IsEnemy has no effect
                             // here, and local and enemy points stay active.

@@ -5,8 +5,7 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
-using TBPS;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {

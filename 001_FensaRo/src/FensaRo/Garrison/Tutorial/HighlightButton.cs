@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using BehaviorDesigner.Runtime;
 using FensaRo.Garrison.UI;
@@ -9,7 +8,7 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {

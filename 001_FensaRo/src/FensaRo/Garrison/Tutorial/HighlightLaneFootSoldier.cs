@@ -21,7 +21,7 @@ namespace FensaRo.Garrison.Tutorial
 
         public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
         {
-            var heroZTransform = CombatManager.Instance.LocalTeam.GetHeroByType(Utils.MySqlSerialization.ItemIDRef.TROOP_WARRIOR_AIRFORCE_MALE).transform;
+            var heroZTransform = CombatManager.Instance.LocalTeam.GetHeroByType(Utils.MySqlSerialization.ItemIDRef.AEGIS).transform;
             // A z above 0 selects FootSoldierPos[0] (up lane); z of 0 or below selects
             // FootSoldierPos[1], so the array needs at least two entries.
             if (heroZTransform.transform.position.z > 0)// up lane

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Common;
 using UnityEngine;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 
 namespace FensaRo.Garrison.Tutorial

@@ -29,7 +29,7 @@ namespace FensaRo.Garrison.Tutorial
             _TargetWorldUnits.Clear();
             switch (TargetWorldGOType)
             {
-                case Utils.MySqlSerialization.ItemIDRef.SUBLOCATION_CASTLE:
+                case Utils.MySqlSerialization.ItemIDRef.CASTLE:
                     if (IsEnemyGO)
                     {
                         // RemoteTeams[0] is taken as the enemy throughout. Example: a castle at
@@ -42,7 +42,7 @@ namespace FensaRo.Garrison.Tutorial
                     }
                     break;
 
-                case Utils.MySqlSerialization.ItemIDRef.SUBLOCATION_TOWER:
+                case Utils.MySqlSerialization.ItemIDRef.DEFENSETOWER:
                     if (IsEnemyGO)
                     {
                         if (ApplyToAllGO)
@@ -107,7 +107,7 @@ namespace FensaRo.Garrison.Tutorial
 
                 // The ApplyToAllGO branch lists only NPC-team points. The nearest-point search
                 // covers local, NPC and enemy points, in that order.
-                case Utils.MySqlSerialization.ItemIDRef.SUBLOCATION_RESOURCE_POINT:
+                case Utils.MySqlSerialization.ItemIDRef.RESOURCEPOINT:
                     if (ApplyToAllGO)
                     {
                         foreach (var resUnit in CombatManager.Instance.NPCTeam.TeamResPoints)
@@ -156,7 +156,7 @@ namespace FensaRo.Garrison.Tutorial
                     break;
 
                 // Highlights a fixed spot: TargetPos plus WorldPosOffset, with no unit lookup.
-                case Utils.MySqlSerialization.ItemIDRef.USE_TARGET_POS:
+                case Utils.MySqlSerialization.ItemIDRef.NA:
                     _TargetWorldUnits.Add(TargetPos + WorldPosOffset);
                     break;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.World;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat;
 

@@ -28,7 +28,7 @@ namespace FensaRo.Garrison.Tutorial
             {
                 // A SPECIAL_TOWER entry spawns nothing. It runs the tutorial-one preparations and
                 // stops the loop, so any later entries are not spawned.
-                if (TroopTypes[i] == Utils.MySqlSerialization.ItemIDRef.SPECIAL_TOWER)
+                if (TroopTypes[i] == Utils.MySqlSerialization.ItemIDRef.DEFENSETOWER)
                 {
                     CombatManager.Instance.TutorialManager.ShowTutorialOnePreparations();
                     break;
@@ -50,7 +50,7 @@ namespace FensaRo.Garrison.Tutorial
             // enemy soldier, not only for those spawned here.
             if (!WillTroopMove && !IsMyTeam)
                 foreach (var type in TroopTypes)
-                    if (type == Utils.MySqlSerialization.ItemIDRef.SPECIAL_TOWER)
+                    if (type == Utils.MySqlSerialization.ItemIDRef.DEFENSETOWER)
                     {
                         var troopArray = CombatManager.Instance.RemoteTeams[0].TeamSoldiers;
                         foreach (var troop in troopArray)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.World;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using FensaRo.Garrison.World;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {

@@ -3,8 +3,8 @@ using FensaRo.Garrison.Combat.Troop;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.LanvoFen.NMOperation;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.World;
 using FensaRo.Utils;
 using System;
@@ -369,8 +369,8 @@ namespace FensaRo.Garrison.Tutorial {
 		public void StartCombatTutorial(int tutorialIndex) {
 			UnitySingleton<SoundManager>.Instance.PlayWorldUISound(MenuSFX.MENU_START);
 			GameFlow.Instance.CurrentTutorialStage = tutorialIndex;
-			GameFlow.Instance._CombatSettings.Type = CombatType.TUTORIAL;
-			GameFlow.Instance._CombatSettings.MatchType = MatchType.CASUAL;
+			GameFlow.Instance._CombatSettings.Type = CombatType.CASUAL;
+			GameFlow.Instance._CombatSettings.MatchType = MatchType.STANDARD;
 			List<RoomTroopData> leftTeamTroops;
 			List<RoomTroopData> rightTeamTroops = new List<RoomTroopData>() {
 			new RoomTroopData {

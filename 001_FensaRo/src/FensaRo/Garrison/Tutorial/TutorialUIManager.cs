@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Components;
-using FensaRo.Garrison.OtherData;
 using FensaRo.Garrison.Utils;
 using FensaRo.Garrison.World;
 using UnityEngine;
@@ -96,7 +94,7 @@ namespace FensaRo.Garrison.Tutorial
         }
 
         // for text box showing tutorial message
-        public void ToggleTutorialDisplay(bool isDisplaying, string textContent, string nextStageTrigger, int textSize = -1, bool isMirrored = false)
+        public void ToggleTutorialDisplay(bool isDisplaying, string textContent = null, string nextStageTrigger = null, int textSize = -1, bool isMirrored = false)
         {
             TutorialTextGroup.SetActive(isDisplaying);
             TutorialText.text = textContent;

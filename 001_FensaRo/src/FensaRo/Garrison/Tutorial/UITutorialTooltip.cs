@@ -1,6 +1,5 @@
 using Facebook.Unity;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.OtherData;
 using FensaRo.Garrison.World;
 using UnityEngine;
 

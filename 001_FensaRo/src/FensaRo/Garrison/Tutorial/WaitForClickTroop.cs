@@ -1,6 +1,6 @@
 using UnityEngine;
 using FensaRo.Garrison.Combat;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {
@@ -60,7 +60,7 @@ namespace FensaRo.Garrison.Tutorial
             }
 
             // The crystal check runs every frame, independent of the click latch.
-            if (IsEnemy && TroopType == ItemIDRef.GROUND_CRYSTAL)
+            if (IsEnemy && TroopType == ItemIDRef.RESOURCEPOINT)
             {
                 // Nearest resource point to TargetResPointLoc across both teams. With no points at
                 // all it stays null and the step waits.

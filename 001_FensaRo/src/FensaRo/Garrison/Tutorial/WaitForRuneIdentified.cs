@@ -1,5 +1,5 @@
 using UnityEngine;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System.Collections.Generic;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;

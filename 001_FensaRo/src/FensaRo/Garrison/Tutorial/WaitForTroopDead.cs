@@ -1,7 +1,7 @@
 using UnityEngine;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.Troop;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {
@@ -29,7 +29,7 @@ namespace FensaRo.Garrison.Tutorial
             this._LocalTeam = CombatManager.Instance.LocalTeam;
             // Team id 2 is used only by the attack troop check.
             this._EnemyTeam = CombatManager.Instance.GetTeamManagerById(2);
-            if (this.TroopType == ItemIDRef.GROUND_ARCHMAGE)
+            if (this.TroopType == ItemIDRef.AEGIS)
             {
                 // Only the archmage case caches a unit, taken from the first remote team.
                 this._TargetTroop = CombatManager.Instance.RemoteTeams[0].GetHeroByType(this.TroopType);
@@ -41,7 +41,7 @@ namespace FensaRo.Garrison.Tutorial
 
         override public void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
-            if (this.TroopType == ItemIDRef.GROUND_ATTACKTROOP)
+            if (this.TroopType == ItemIDRef.FOOTSOLDIER)
             {
                 // Zero at any time advances, including when no foot soldiers were ever spawned.
                 if (this._EnemyTeam.FootSoldierNum == 0)
@@ -49,7 +49,7 @@ namespace FensaRo.Garrison.Tutorial
                     animator.SetTrigger(this.ContinueTriggerName);
                 }
             }
-            else if(this.TroopType == ItemIDRef.GROUND_CRYSTAL)
+            else if(this.TroopType == ItemIDRef.RESOURCEPOINT)
             {
                 // Advances whenever the local team owns at least one resource point. The distance
                 // search picks the nearest one but does not limit the result.
@@ -69,7 +69,7 @@ namespace FensaRo.Garrison.Tutorial
                     animator.SetTrigger(this.ContinueTriggerName);
                 }
             }
-            else if (this.TroopType == ItemIDRef.GROUND_ARCHMAGE)
+            else if (this.TroopType == ItemIDRef.AEGIS)
             {
                 if (this._TargetTroop != null)
                 {
@@ -80,7 +80,7 @@ namespace FensaRo.Garrison.Tutorial
                     }
                 }
             }
-            else if (this.TroopType == ItemIDRef.GROUND_TOWER)
+            else if (this.TroopType == ItemIDRef.DEFENSETOWER)
             {
                 // A single dead tower in the first remote team is enough.
                 if (CombatManager.Instance.RemoteTeams[0].towers.Exists(x => x.UnitStats.IsDead == true))

@@ -1,7 +1,7 @@
 using UnityEngine;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.Troop;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Tutorial
 {

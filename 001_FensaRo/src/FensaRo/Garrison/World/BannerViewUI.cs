@@ -9,9 +9,9 @@ namespace FensaRo.Garrison.World
     using System.Collections.Generic;
     using Common;
     using Manager;
-    using NMOperations;
-    using UnityAnalyticsHelper;
-    using Utils.MySqlSerialization;
+    using LanvoFen;
+    using static UnityAnalyticsHelper;
+    using static Utils.MySqlSerialization;
 
     /// <summary>
     /// Top banner for the world screens. It shows currencies, level, XP and avatar, counts down to
@@ -66,7 +66,7 @@ namespace FensaRo.Garrison.World
 
         void InitEnergyTime()
         {
-            var energyInfo = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ItemID_EnergyIndex);
+            var energyInfo = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ENERGY);
 
             // Index 1 is used as the seconds left until the next energy point, counted from
             // InfoReceivedTime.
@@ -88,7 +88,7 @@ namespace FensaRo.Garrison.World
         private void InitEnergyPurchases()
         {
             // Takes the first energy store item; an empty result throws here.
-            _energyStoreItem = GarrisonSingleton<StoreItemManager>.Instance.GetStoreItemsByType(ItemIDRef.ItemID_EnergyIndex)[0];
+            _energyStoreItem = GarrisonSingleton<StoreItemManager>.Instance.GetStoreItemsByType(ItemIDRef.ENERGY)[0];
 
             // Purchase counts past the end of the table reuse the last price. Example: EnergyCost
             // length 3 and count 5 give index 2. EnergyCost needs at least one entry.
@@ -103,7 +103,7 @@ namespace FensaRo.Garrison.World
 
         public void UpdatePlayerCurrency()
         {
-            string maxEnergyCount = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ItemID_EnergyIndex).timedData.limit.ToString();
+            string maxEnergyCount = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ENERGY).timedData.limit.ToString();
 
             // "##,0" adds group separators and still prints "0" for zero.
             this.CurrentGoldText.text = GarrisonSingleton<ProfileManager>.Instance.Info.data.gold.ToString("##,0");
@@ -114,7 +114,7 @@ namespace FensaRo.Garrison.World
 
         private void UpdateEnergyFullTimer()
         {
-            int energyMax = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ItemID_EnergyIndex).timedData.limit;
+            int energyMax = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ENERGY).timedData.limit;
             int curEnergy = GarrisonSingleton<ProfileManager>.Instance.Info.energy;
             int hasRemaining = energyMax - curEnergy;
             // At or above the cap, the text shows the notification and no countdown is computed.
@@ -124,7 +124,7 @@ namespace FensaRo.Garrison.World
                 return;
             }
 
-            TimedRewardInfo info = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ItemID_EnergyIndex);
+            TimedRewardInfo info = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByItemId((int)ItemIDRef.ENERGY);
             int energyRegenerationPeriodMin = info.element.dur;
             int energyRegenerationPeriodSec = energyRegenerationPeriodMin * 60;
             // Seconds into the current period. Example: period 300 s and 1000 s elapsed give 100.

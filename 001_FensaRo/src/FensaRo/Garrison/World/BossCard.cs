@@ -6,7 +6,7 @@ namespace FensaRo.Garrison.World
     using System.Collections.Generic;
     using Common;
     using Manager;
-    using Utils.MySqlSerialization;
+    using static Utils.MySqlSerialization;
 
     /// <summary>
     /// Card for one boss, with stats scaled by the boss state at the player's boss level.
@@ -30,7 +30,7 @@ namespace FensaRo.Garrison.World
         private BossViewUI _ParentView;
         private const string _LevelTextPrefix = "__LV";
 
-        [HideInInspector] public TroopInfo MyBossInfo { get; private set; }
+        [field: HideInInspector] public TroopInfo MyBossInfo { get; private set; }
 
         /// <summary>
         /// element.role must index frameSprites, or the frame assignment throws.

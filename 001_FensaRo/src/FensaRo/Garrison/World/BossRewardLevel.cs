@@ -32,7 +32,7 @@ namespace FensaRo.Garrison.World
         public Sprite[] RewardFrameSprites;
         public ChestImageObject ChestAssets;
 
-        [HideInInspector] public bool isCompleted { get; private set; }
+        [field: HideInInspector] public bool isCompleted { get; private set; }
 
         private int _level;
         private bool _hasChest;

@@ -5,7 +5,7 @@ namespace FensaRo.Garrison.World
 {
     using Common;
     using Manager;
-    using Utils.MySqlSerialization;
+    using static Utils.MySqlSerialization;
 
     /// <summary>
     /// Tier card: completed, current or locked relative to the tier of the current boss level.

@@ -409,7 +409,7 @@ namespace FensaRo.Garrison.World
 					rewardInstance.InitCard(rewardSetItemId, rewardItemSetAmount);
 					rewardInstance.gameObject.transform.SetParent(QuestRewardParent, false);
 				}
-				else if(reward == MySqlSerialization.ItemType.MATERIAL_RUNE) // handle accumulating runes to show a single reward card with the total quantity
+				else if(reward == MySqlSerialization.ItemType.Runes) // handle accumulating runes to show a single reward card with the total quantity
 				{
 					runeCount += (int) rewardSetInfo.element.winmax;
 					lastRuneLootInfo = rewardSetInfo;
@@ -663,7 +663,7 @@ namespace FensaRo.Garrison.World
 				//Get reward information form key(itemID)
 				var itemInfo = GarrisonSingleton<ItemManager>.Instance.GetItemById(pair.Key);
 
-				if(itemInfo.itemType == MySqlSerialization.ItemType.MATERIAL_RUNE)
+				if(itemInfo.itemType == MySqlSerialization.ItemType.Runes)
 				{
 					Data.Runes.RawRunesContainer runeDataFromServer = new Data.Runes.RawRunesContainer((Dictionary<byte, object>)pair.Value);
 					GarrisonSingleton<InventoryManager>.Instance.AddRawRune(runeDataFromServer);

@@ -112,15 +112,15 @@ namespace FensaRo.Garrison.World
                                     {
                                         // Combat settings are written before the stage change, so
                                         // they are already in place when PRECOMBAT starts.
-                                        UnitySingleton<GameFlow>.Instance._CombatSettings.Type = MySqlSerialization.CombatType.MULTIPLAYER;
-                                        UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType = MySqlSerialization.MatchType.CASUAL;
+                                        UnitySingleton<GameFlow>.Instance._CombatSettings.Type = MySqlSerialization.CombatType.PVP;
+                                        UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType = MySqlSerialization.MatchType.STANDARD;
                                         WorldManager.Instance.PushNext(WorldStage.PRECOMBAT);
                                     }
                                     break;
                                 case BuildingType.COMBAT_QUICKMATCH:
                                     {
                                         UnitySingleton<GameFlow>.Instance._CombatSettings.Type = MySqlSerialization.CombatType.QUICKMATCH;
-                                        UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType = MySqlSerialization.MatchType.CASUAL;
+                                        UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType = MySqlSerialization.MatchType.STANDARD;
                                         WorldManager.Instance.PushNext(WorldStage.PRECOMBAT);
                                     }
                                     break;
@@ -130,7 +130,7 @@ namespace FensaRo.Garrison.World
                                         // told apart only by its match type. It leads to BOSS, not
                                         // PRECOMBAT.
                                         UnitySingleton<GameFlow>.Instance._CombatSettings.Type = MySqlSerialization.CombatType.QUICKMATCH;
-                                        UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType = MySqlSerialization.MatchType.PVP_WEEKLY_RANKEDMATCH;
+                                        UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType = MySqlSerialization.MatchType.WEEKLY_BOSS_MATCH;
 
                                         // The claim request is sent without waiting for a
                                         // response, and the stage push follows at once.

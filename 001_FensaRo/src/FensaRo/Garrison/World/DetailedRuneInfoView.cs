@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine.EventSystems;
 using System;
 using System.Collections;

@@ -10,10 +10,8 @@ using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
-using FensaRo.Garrison.ZLocalSave;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
-using NM.Unity.MessageTypes;
 
 namespace FensaRo.Garrison.World
 {
@@ -281,7 +279,7 @@ namespace FensaRo.Garrison.World
             _AllFriends.Clear();
             _MyFriends.Clear();
 
-            List<PlayerInfo> friends = FriendsManager.Instance.GetFriendsByType(FriendTypes.BESTFRIEND);
+            List<PlayerInfo> friends = FriendsManager.Instance.GetFriendsByType(FriendTypes.Friend);
             foreach (PlayerInfo fr in friends)
             {
                 _MyFriends.Add(fr);
@@ -309,8 +307,8 @@ namespace FensaRo.Garrison.World
             _MyReceivedFriendRequests.Clear();
             _MyPendingFriendsRequests.Clear();
 
-            _MyReceivedFriendRequests = FriendsManager.Instance.GetFriendsByType(FriendTypes.BESTFRIENDRECEIVED);
-            _MyPendingFriendsRequests = FriendsManager.Instance.GetFriendsByType(FriendTypes.BESTFRIENDSENT);
+            _MyReceivedFriendRequests = FriendsManager.Instance.GetFriendsByType(FriendTypes.WaitForAccept);
+            _MyPendingFriendsRequests = FriendsManager.Instance.GetFriendsByType(FriendTypes.WaitForApprove);
 
             foreach (PlayerInfo fr in _MyReceivedFriendRequests)
             {
@@ -976,7 +974,7 @@ namespace FensaRo.Garrison.World
 
             if (targetFriend != null)
             {
-                if (targetFriend.FriendType == (int)FriendTypes.BESTFRIEND)
+                if (targetFriend.FriendType == (int)FriendTypes.Friend)
                 {
                     FriendChat.WriteFriendChatReadPointerIntoLocalSave(targetFriend);
                 }

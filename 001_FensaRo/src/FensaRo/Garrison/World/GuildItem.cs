@@ -1,13 +1,11 @@
 using UnityEngine;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.ServerAction;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Utils;
 using FensaRo.Garrison.Data;
 using FensaRo.Utils;
 using UnityEngine.UI;
-using Assets.UtilsAPI;
 
 namespace FensaRo.Garrison.World {
 	/// <summary>

@@ -3,10 +3,9 @@ using UnityEngine.UI;
 using System;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.ServerAction;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Data;
 
 namespace FensaRo.Garrison.World {

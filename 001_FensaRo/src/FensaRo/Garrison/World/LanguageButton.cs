@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
 
 namespace FensaRo.Garrison.World

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Manager;
 using DG.Tweening;
 
@@ -71,94 +71,94 @@ namespace FensaRo.Garrison.World
         {
             // Picking the language already in use returns early, so no confirmation or restart
             // happens.
-            if(GameSettings.Instance.Language == LanguageSetting.English)
+            if(GameSettings.Instance.Language == LanguageSetting.ENGLISH)
                 return;
 
             UIMessageView.Show(LOC.TXT("__CHANGELANGUAGE_T"),
                                string.Format(LOC.TXT("__CHANGELANGUAGE_C")),
                                UIMessageView.IconType.Info,
                                false,
-                               new List<UnityAction>{() => { SaveLanguage(LanguageSetting.English); gameObject.SetActive(false); GameFlow.RestartGame(); }, () => { }});
+                               new List<UnityAction>{() => { SaveLanguage(LanguageSetting.ENGLISH); gameObject.SetActive(false); GameFlow.RestartGame(); }, () => { }});
         }
 
         public void OnChineseSimplifiedClicked()
         {
-            if(GameSettings.Instance.Language == LanguageSetting.ChineseSimplified)
+            if(GameSettings.Instance.Language == LanguageSetting.CHINESE)
                 return;
 
             UIMessageView.Show(LOC.TXT("__CHANGELANGUAGE_T"),
                                string.Format(LOC.TXT("__CHANGELANGUAGE_C")),
                                UIMessageView.IconType.Info,
                                false,
-                               new List<UnityAction>{() => { SaveLanguage(LanguageSetting.ChineseSimplified); gameObject.SetActive(false); GameFlow.RestartGame(); }, () => { }});
+                               new List<UnityAction>{() => { SaveLanguage(LanguageSetting.CHINESE); gameObject.SetActive(false); GameFlow.RestartGame(); }, () => { }});
         }
 
         public void OnChineseTraditionalClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.ChineseSimplified;
+            GameSettings.Instance.Language = LanguageSetting.CHINESE;
             m_LanguageText.text = "繁體中文";
             gameObject.SetActive(false);
         }
 
         public void OnKoreanClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Korean;
+            GameSettings.Instance.Language = LanguageSetting.KOREAN;
             m_LanguageText.text = "한국말";
             gameObject.SetActive(false);
         }
 
         public void OnJapaneseClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Japanese;
+            GameSettings.Instance.Language = LanguageSetting.JAPANESE;
             m_LanguageText.text = "日本語";
             gameObject.SetActive(false);
         }
 
         public void OnFrenchClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.French;
+            GameSettings.Instance.Language = LanguageSetting.FRENCH;
             m_LanguageText.text = "Français";
             gameObject.SetActive(false);
         }
 
         public void OnGermanClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.German;
+            GameSettings.Instance.Language = LanguageSetting.GERMAN;
             m_LanguageText.text = "Deutsch";
             gameObject.SetActive(false);
         }
 
         public void OnSpanishClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Spanish;
+            GameSettings.Instance.Language = LanguageSetting.SPANISH;
             m_LanguageText.text = "Español";
             gameObject.SetActive(false);
         }
 
         public void OnItalianClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Italian;
+            GameSettings.Instance.Language = LanguageSetting.ITALIAN;
             m_LanguageText.text = "Italiano";
             gameObject.SetActive(false);
         }
 
         public void OnDutchClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Dutch;
+            GameSettings.Instance.Language = LanguageSetting.DUTCH;
             m_LanguageText.text = "Nederlands";
             gameObject.SetActive(false);
         }
 
         public void OnNorwegianClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Norwegian;
+            GameSettings.Instance.Language = LanguageSetting.NORWEGIAN;
             m_LanguageText.text = "Norsk";
             gameObject.SetActive(false);
         }
 
         public void OnPortugueseClicked()
         {
-            GameSettings.Instance.Language = LanguageSetting.Portuguese;
+            GameSettings.Instance.Language = LanguageSetting.PORTUGUESE;
             m_LanguageText.text = "Português";
             gameObject.SetActive(false);
         }

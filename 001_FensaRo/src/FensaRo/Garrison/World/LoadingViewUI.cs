@@ -5,7 +5,8 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Login;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
+using MatchType = FensaRo.Garrison.Utils.MySqlSerialization.MatchType;
 using FensaRo.Utils;
 using System;
 using System.Collections;
@@ -237,7 +238,7 @@ namespace FensaRo.Garrison.World
                                 // The boss screen is chosen only when the current combat settings
                                 // are a region-wide boss fight. Every other case goes to the main
                                 // screen.
-                                if (GameFlow.Instance._CombatSettings.Type == CombatType.BOSS && GameFlow.Instance._CombatSettings.MatchType == MatchType.REGION)
+                                if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
                                 {
                                     WorldManager.Instance.PushNext(WorldStage.BOSS);
                                 }
@@ -260,7 +261,7 @@ namespace FensaRo.Garrison.World
                 if (m_loadingElapsedSeconds >= m_loadingTimeoutSeconds)
                 {
                     UIMessageView.Show(
-                        LOC.TXT("__ERROR"), LOC.TXT("__TIMEOUT"), UIMessageView.IconType.Exclamation, false,
+                        LOC.TXT("__ERROR"), LOC.TXT("__TIMEOUT"), UIMessageView.IconType.Warning, false,
                         new List<UnityAction>
                         {
                             new UnityAction(() =>
@@ -1082,13 +1083,13 @@ namespace FensaRo.Garrison.World
                 {
                     url += string.Format("?name={0}&authtype={1}",
                                          System.Uri.EscapeDataString(NetworkManager.Instance.GoogleID),
-                                         RegisterType.REGISTER_GOOGLE);
+                                         RegisterType.Google);
                 }
                 else if (GameSettings.Instance.AppleLoginEnabled && NetworkManager.Instance.IsAppleLogin)
                 {
                     url += string.Format("?name={0}&authtype={1}",
                                          System.Uri.EscapeDataString(NetworkManager.Instance.AppleID),
-                                         RegisterType.REGISTER_APPLE);
+                                         RegisterType.Apple);
                 }
                 webRequest = UnityWebRequest.Get(url);
                 yield return webRequest.SendWebRequest();
@@ -1381,7 +1382,7 @@ namespace FensaRo.Garrison.World
             while (m_loadingElapsedSeconds < m_loadingTimeoutSeconds)
             {
                 if (NetworkManager.Instance.Client.MasterID != 0 &&
-                    NetworkManager.Instance.WorldState == NMConnectionStats.CONNECTION_STAT_CONNECTED_SERVER_READY)
+                    NetworkManager.Instance.WorldState == NMConnectionStats.Gaming)
                 {
                     isConnected = true;
                     break;

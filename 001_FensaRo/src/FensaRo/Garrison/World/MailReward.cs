@@ -3,7 +3,7 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Data.Runes;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -87,13 +87,9 @@ namespace FensaRo.Garrison.World
                 ItemInfo itemData = ItemManager.Instance.GetItemById(entry.Key);
                 switch (itemData.itemType)
                 {
-                    case ItemType.RAW_RUNES:
+                    case ItemType.Runes:
                         {
                             Debug.LogError("Mail rune reward is not implemented!");
-                            break;
-                        }
-                    case ItemType.EVENT_ITEM:
-                        {
                             break;
                         }
                     default:

@@ -621,7 +621,7 @@ namespace FensaRo.Garrison.World
 					RewardInfo ri = StoreItemManager.ConvertMailToRewardInfo(_CurrentMailData.Goods);
 					// Only the first reward decides whether the booster message or the reward view
 					// is shown.
-					if (ri.rewards[0].info.itemType == MySqlSerialization.ItemType.BOOSTER)
+					if (ri.rewards[0].info.itemType == MySqlSerialization.ItemType.PlayerBuff)
 					{
 						string message = null;
 						int boosterID = int.Parse(ri.rewards[0].info.element.iteminfo);
@@ -637,7 +637,7 @@ namespace FensaRo.Garrison.World
 							message = LOC.TXT("__BUFF_CLAIMED_WEEKEND");
 						}
 
-						UIMessageView.Show(LOC.TXT("__CONGRATULATIONS"), message, UIMessageView.IconType.Congratulations, true, new List<UnityAction>
+						UIMessageView.Show(LOC.TXT("__CONGRATULATIONS"), message, UIMessageView.IconType.Info, true, new List<UnityAction>
 						{ 
 							delegate {                            
 							}
@@ -712,14 +712,14 @@ namespace FensaRo.Garrison.World
 			data.SetValue("FBShare", "1");
 			SaveLoad.Save(data);
 
-			var cmd = NMServerCommand<NMOperations.NMOperation.InGameEventAction.EventRequest, NMOperations.NMOperation.InGameEventAction.EventResponse>.CreateCommand<NMOperation.InGameEventAction>();
+			var cmd = NMServerCommand<NMOperation.InGameEventAction.EventRequest, NMOperation.InGameEventAction.EventResponse>.CreateCommand<NMOperation.InGameEventAction>();
 			cmd.Request.FinishTask = shareID;
 			NetworkManager.Instance.QueryServerEvent(cmd);
 		}
 
 		public void ClaimShareReward()
 		{
-			var cmd = NMServerCommand<NMOperations.NMOperation.InGameEventAction.EventRequest, NMOperations.NMOperation.InGameEventAction.EventResponse>.CreateCommand<NMOperation.InGameEventAction>();
+			var cmd = NMServerCommand<NMOperation.InGameEventAction.EventRequest, NMOperation.InGameEventAction.EventResponse>.CreateCommand<NMOperation.InGameEventAction>();
 			// This uses the last stored shareID. It is 0 until a share has been started.
 			cmd.Request.FinishTask = shareID;
 			NetworkManager.Instance.QueryServerEvent(cmd);

@@ -7,7 +7,7 @@ using FensaRo.Utils;
 using FensaRo.Garrison.Manager;
 using UnityEngine.UI;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {
@@ -67,7 +67,7 @@ namespace FensaRo.Garrison.World
         public void InitMatchMakingView()
         {
             // Cancelling is offered for every combat type except SKIRMISH.
-            CancelButton.gameObject.SetActive(!(UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.SKIRMISH));
+            CancelButton.gameObject.SetActive(!(UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH));
             LightningImage.SetActive(false);
             VS_Image.SetActive(false);
             VS_Animation.SetActive(true);
@@ -118,7 +118,7 @@ namespace FensaRo.Garrison.World
             // none.
             int troopLimit = CombatManager.GetCurrentModeTroopLimit();
             int spawnCount = 0;
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.BOSS_BATTLE)
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
             {
                 // Boss battles take troops from the room entry whose MasterID matches the local
                 // client. Items that are not troops are skipped and not counted.
@@ -145,7 +145,7 @@ namespace FensaRo.Garrison.World
                     string lastSelectedString = string.Empty;
                     switch (GameFlow.Instance._CombatSettings.Type)
                     {
-                        case CombatType.SKIRMISH:
+                        case CombatType.QUICKMATCH:
                             {
                                 lastSelectedString = data.GetValue("LastSelectedItemsQuickMatch");
                                 break;

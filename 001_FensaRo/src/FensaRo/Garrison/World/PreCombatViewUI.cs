@@ -8,7 +8,7 @@ namespace FensaRo.Garrison.World
 	using FensaRo.Utils;
 	using FensaRo.Garrison.Common;
 	using FensaRo.Garrison.Manager;
-	using FensaRo.Garrison.Utils.MySqlSerialization;
+	using static FensaRo.Garrison.Utils.MySqlSerialization;
 	using FensaRo.Garrison.Common.Logic;
 	using System;
 
@@ -79,13 +79,13 @@ namespace FensaRo.Garrison.World
 			// Other combat types leave the mode label unchanged.
 			switch (GameFlow.Instance._CombatSettings.Type)
 			{
-				case CombatType.RANDOM_PVP:
-				case CombatType.LIVE_PVP:
+				case CombatType.PVP:
+				case CombatType.MOBA:
 					mode.text = LOC.TXT("__PVP");
 					break;
 
-				case CombatType.LOCAL_SIEGE:
-					if (GameFlow.Instance._CombatSettings.MatchType == MatchType.CASTLE_ATTACK)
+				case CombatType.QUICKMATCH:
+					if (GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
 						mode.text = LOC.TXT("__SIEGE");
 					else
 						mode.text = LOC.TXT("__QUICKMATCH");
@@ -149,17 +149,17 @@ namespace FensaRo.Garrison.World
 			PreCombatPanel.SetActive(true);
 			switch (GameFlow.Instance._CombatSettings.Type)
 			{
-				case CombatType.RANDOM_PVP:
+				case CombatType.PVP:
 					switch (GameFlow.Instance._CombatSettings.MatchType)
 					{
-						case MatchType.LIVE_MATCH_MMR:					
+						case MatchType.STANDARD:					
 							_GameModeString = LOC.TXT("__PVP");
 							SetBannerText(LOC.TXT("__PVP"));
 							EnergyCost.text = GameSettingsManager.Instance.Settings.pvpcost.ToString();
 							_CurrentModeEnergyCost = GameSettingsManager.Instance.Settings.pvpcost;
 							break;
 
-						case MatchType.RANKED_MATCH_MMR:
+						case MatchType.PVP_DAILY_RANKED_MATCH:
 							_GameModeString = LOC.TXT("__RANKEDMATCH");
 							rankMatchView.gameObject.SetActive(true);
 							PreCombatPanel.SetActive(false);
@@ -177,12 +177,12 @@ namespace FensaRo.Garrison.World
 					_CurrentModeLimitedTroops = 4;
 					break;
 
-				case CombatType.LOCAL_SIEGE:
+				case CombatType.QUICKMATCH:
 					// Match types not listed here leave cost, slot limit and mode string as set by
 					// the previous call.
 					switch (GameFlow.Instance._CombatSettings.MatchType)
 					{
-						case MatchType.NORMAL_MATCH_ELO:
+						case MatchType.STANDARD:
 							_GameModeString = LOC.TXT("__QUICKMATCH");
 							SetBannerText(LOC.TXT("__QUICKMATCH"));
 							EnergyCost.text = GameSettingsManager.Instance.Settings.qmcost.ToString();
@@ -192,7 +192,7 @@ namespace FensaRo.Garrison.World
 
 						// Uses the ranked energy cost and, like the ranked match, hides the
 						// pre-combat panel in favour of rankMatchView.
-						case MatchType.QUICK_SIEGE_ELO:
+						case MatchType.DAILY_SIEGE_MATCH:
 							_GameModeString = LOC.TXT("__QUICKSIEGE");
 							rankMatchView.gameObject.SetActive(true);
 							PreCombatPanel.SetActive(false);
@@ -202,7 +202,7 @@ namespace FensaRo.Garrison.World
 							_CurrentModeLimitedTroops = 3;
 							break;
 
-						case MatchType.CASTLE_ATTACK:
+						case MatchType.WEEKLY_BOSS_MATCH:
 							_GameModeString = LOC.TXT("__BOSS");
 							SetBannerText(LOC.TXT("__BOSS"));
 							// A zero cost lets the energy check in StartGame pass for any
@@ -222,7 +222,7 @@ namespace FensaRo.Garrison.World
 					_CurrentModeLimitedTroops = 4;
 					break;
 
-				case CombatType.LIVE_PVP:
+				case CombatType.MOBA:
 				default:
 					Debug.LogError("unsupported game type: " + GameFlow.Instance._CombatSettings.Type.ToString() + ", game content will never be loaded!");
 					break;
@@ -306,7 +306,7 @@ namespace FensaRo.Garrison.World
 				Debug.LogWarning("You do not have any troops in your inventory!");
 			}
 			
-			var spells = InventoryManager.Instance.GetItemsByType(ItemType.SPELL);
+			var spells = InventoryManager.Instance.GetItemsByType(ItemType.Spells);
 				
 			foreach(InventoryItem x in troops)
 			{
@@ -379,7 +379,7 @@ namespace FensaRo.Garrison.World
 				// PvP key.
 				switch (GameFlow.Instance._CombatSettings.Type)
 				{
-					case CombatType.LOCAL_SIEGE:
+					case CombatType.QUICKMATCH:
 						lastChosenCardIDs = savedData.GetValue("LastSelectedItemsQuickMatch");
 						break;
 
@@ -639,7 +639,7 @@ namespace FensaRo.Garrison.World
 			var savedData = SaveLoad.Load();
 			switch (GameFlow.Instance._CombatSettings.Type)
 			{
-				case CombatType.LOCAL_SIEGE:
+				case CombatType.QUICKMATCH:
 					if (savedData != null)
 					{
 						savedData.SetValue("LastSelectedItemsQuickMatch", lastSelectedItemIDs);
@@ -682,7 +682,7 @@ namespace FensaRo.Garrison.World
 
 			// The first RANDOM_PVP match before the first AI match is finished enters the combat
 			// tutorial instead of joining a room.
-			if (GameFlow.Instance._CombatSettings.Type == CombatType.RANDOM_PVP
+			if (GameFlow.Instance._CombatSettings.Type == CombatType.PVP
 				&& !WorldManager.Instance.TutorialMgr.IsFirstAIMatchFinished())
 			{
 				WorldManager.Instance.TutorialMgr.StartCombatTutorial(3);
@@ -695,7 +695,7 @@ namespace FensaRo.Garrison.World
 
 			// The analytics wait event fires for RANDOM_PVP in both the tutorial and room
 			// branches.
-			if (GameFlow.Instance._CombatSettings.Type == CombatType.RANDOM_PVP)
+			if (GameFlow.Instance._CombatSettings.Type == CombatType.PVP)
 			{
 				UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.StartPvPWaiting();
 			}

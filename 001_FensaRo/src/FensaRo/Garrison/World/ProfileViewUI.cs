@@ -10,7 +10,7 @@ using System;
 using System.Reflection;
 using System.Linq;
 using System.Text.RegularExpressions;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {
@@ -361,7 +361,7 @@ namespace FensaRo.Garrison.World
             m_email.text = info.data.email;
             m_phone.text = info.data.phone;
 
-            UpdateGenderIcon(info.gender == Gender.MALE);
+            UpdateGenderIcon(info.gender == Gender.Male);
 
             int curXp = GarrisonSingleton<PlayerXpManager>.Instance.GetCurrentLevelXp();
             int toXp = GarrisonSingleton<PlayerXpManager>.Instance.GetNextLevelXp();
@@ -468,7 +468,7 @@ namespace FensaRo.Garrison.World
                                 GameObject stats = Instantiate(m_statsElementPrefab);
                                 SingleProfileStat elem = stats.GetComponent<SingleProfileStat>();
 
-                                int numsOfHeroes = GarrisonSingleton<InventoryManager>.Instance.GetItemsByType(ItemType.HERO).Count;
+                                int numsOfHeroes = GarrisonSingleton<InventoryManager>.Instance.GetItemsByType(ItemType.Troops).Count;
 
                                 // The hero total is fixed at 14 here. For example, 9 owned heroes
                                 // shows "9/14".
@@ -521,12 +521,12 @@ namespace FensaRo.Garrison.World
 
         public void OnGenderChange(bool male)
         {
-            Gender g = male ? Gender.MALE : Gender.FEMALE;
+            Gender g = male ? Gender.Male : Gender.Female;
             // Sends an update only when the choice differs from the stored gender, so re-selecting
             // the current one does nothing.
             if (GarrisonSingleton<ProfileManager>.Instance.Info.gender != g)
             {
-                UpdateGenderIcon(g == Gender.MALE);
+                UpdateGenderIcon(g == Gender.Male);
                 GarrisonSingleton<ProfileManager>.Instance.UpdateProfile(null, null, null, (int)g, -1);
             }
         }

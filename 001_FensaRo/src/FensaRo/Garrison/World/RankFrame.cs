@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using System.Collections.Generic;
-using FensaRo.Garrison.Core;
 using FensaRo.Garrison.Manager;
 
 namespace FensaRo.Garrison.World

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data.Runes;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -148,7 +148,7 @@ namespace FensaRo.Garrison.World
 
             // Title priority is: a tutorial reward whose reward name holds the tutorial marker,
             // then the boss stage, then the store stage, then the generic title.
-            if (_MyRewardInfo.rewardType == RewardType.TUTORIAL && myRewardData != null
+            if (_MyRewardInfo.rewardType == RewardType.OneTimeReward && myRewardData != null
                 && myRewardData.info.element.name.Contains("TUTORIALREWARDS"))
             {
                 RewardTitle.text = LOC.TXT("__TUTORIALCOMPLETIONREWARDS");
@@ -208,7 +208,7 @@ namespace FensaRo.Garrison.World
 
                         // Experience is granted here and gets no card. The continue moves on to
                         // the next reward rather than just leaving the switch.
-                        if (curr == CurrencyType.EXP)
+                        if (curr == CurrencyType.XP)
                         {
                             GarrisonSingleton<ProfileManager>.Instance.GainXP(collectData.quantity);
                             continue;

@@ -3,7 +3,7 @@ using FensaRo.Garrison;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {

@@ -1,6 +1,6 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Utils;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,7 +53,7 @@ namespace FensaRo.Garrison.World
             // Only the tracking list is cleared here. Boxes already under RewardParent stay until
             // DestroyAllRewardBoxes removes them.
             _AllRewards.Clear();
-            List<TimedRewardInfo> allTimedRewards = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByType(ItemType.BOX);
+            List<TimedRewardInfo> allTimedRewards = GarrisonSingleton<TimedRewardManager>.Instance.GetTimedRewardByType(ItemType.TimedItem);
             // List.Sort is not stable, so rewards with equal limits may swap places, and therefore
             // sizes, between calls.
             allTimedRewards.Sort((x, y) => y.timedData.limit.CompareTo(x.timedData.limit)); // SORT BY TIMER LIMIT, LARGE -> SMALL

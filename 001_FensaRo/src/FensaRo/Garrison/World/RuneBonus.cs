@@ -1,6 +1,6 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data.Items;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -64,7 +64,7 @@ namespace FensaRo.Garrison.World
             foreach(var source in _SourceItems)
             {
                 // Non-rune sources get no raw rune check here.
-                if(source.info.itemType != Types.rune)
+                if(source.info.itemType != Types.Runes)
                 {
                     continue;
                 }

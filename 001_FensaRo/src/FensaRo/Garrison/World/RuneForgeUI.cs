@@ -1,7 +1,7 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data.Runes;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -87,7 +87,7 @@ namespace FensaRo.Garrison.World
         /// Combine price after the free gold rule. RuneCombineUI.CombineRunes reads it through the
         /// world UI to check gold.
         /// </summary>
-        [HideInInspector] public int _combineRunesGoldCost { get; private set; }
+        [field: HideInInspector] public int _combineRunesGoldCost { get; private set; }
 
         public bool IsComparePressed = false;
         #endregion

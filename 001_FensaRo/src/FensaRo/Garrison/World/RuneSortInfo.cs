@@ -1,12 +1,8 @@
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Data.Data;
-using FensaRo.Garrison.Data.Heroes;
 using FensaRo.Garrison.Data.Items;
 using FensaRo.Garrison.Data.Runes;
-using FensaRo.Garrison.Data.Troops;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Refugee;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using HighlightingSystem;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using System.Collections;

@@ -1,7 +1,7 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data.Runes;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -139,7 +139,7 @@ namespace FensaRo.Garrison.World
                         int testCombinedAttrID = RunesManager.Instance.GetCombinedAttrID(attr.AttrID);
                         // IDs above CUSTOM_ACC get no row. A key already in the dictionary has
                         // passed this test, so the other branch needs no check.
-                        if (testCombinedAttrID > (int)RuneAttrType.CUSTOM_ACC)
+                        if (testCombinedAttrID > (int)RuneAttrType.MoveSpeed)
                             continue;
 
                         GameObject newStatObj = Instantiate(SingleRuneInfo);
@@ -181,7 +181,7 @@ namespace FensaRo.Garrison.World
                     else
                     {
                         //don't show the deprecated attributes
-                        if (combinedAttrID > (int)RuneAttrType.CUSTOM_ACC)
+                        if (combinedAttrID > (int)RuneAttrType.MoveSpeed)
                             continue;
 
                         GameObject newStatObj = Instantiate(SingleRuneInfo);
@@ -252,7 +252,7 @@ namespace FensaRo.Garrison.World
                 int combinedAttrID = RunesManager.Instance.GetCombinedAttrID(wordAttr.runeWordAttr.attrid);
                 // Same CUSTOM_ACC cutoff as the current side. Nothing is summed here: each
                 // attribute gets its own row.
-                if (combinedAttrID > (int)RuneAttrType.CUSTOM_ACC)
+                if (combinedAttrID > (int)RuneAttrType.MoveSpeed)
                     continue;
 
                 GameObject newStatObj = Instantiate(SingleRuneInfo);
@@ -295,44 +295,44 @@ namespace FensaRo.Garrison.World
         private void SortDetailedRuneAttrs(Dictionary<int, SingleRuneStat> runeStats)
         {
             int index = 0;
-            if (runeStats.ContainsKey((int)RuneAttrType.CUSTOM_CRIT))
+            if (runeStats.ContainsKey((int)RuneAttrType.CritChance))
             {
-                runeStats[(int)RuneAttrType.CUSTOM_CRIT].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.CritChance].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.CUSTOM_CRIT_DMG))
+            if (runeStats.ContainsKey((int)RuneAttrType.CritDamagePct))
             {
-                runeStats[(int)RuneAttrType.CUSTOM_CRIT_DMG].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.CritDamagePct].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.ATK))
+            if (runeStats.ContainsKey((int)RuneAttrType.AttackPower))
             {
-                runeStats[(int)RuneAttrType.ATK].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.AttackPower].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.DEF))
+            if (runeStats.ContainsKey((int)RuneAttrType.Defense))
             {
-                runeStats[(int)RuneAttrType.DEF].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.Defense].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.HP))
+            if (runeStats.ContainsKey((int)RuneAttrType.HitPoints))
             {
-                runeStats[(int)RuneAttrType.HP].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.HitPoints].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.ACC))
+            if (runeStats.ContainsKey((int)RuneAttrType.DamageToClassesPct))
             {
-                runeStats[(int)RuneAttrType.ACC].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.DamageToClassesPct].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.EFFECT))
+            if (runeStats.ContainsKey((int)RuneAttrType.DamageToClassesExtra))
             {
-                runeStats[(int)RuneAttrType.EFFECT].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.DamageToClassesExtra].transform.SetSiblingIndex(index);
                 index++;
             }
-            if (runeStats.ContainsKey((int)RuneAttrType.EFFECT_RES))
+            if (runeStats.ContainsKey((int)RuneAttrType.Immune_Frozen))
             {
-                runeStats[(int)RuneAttrType.EFFECT_RES].transform.SetSiblingIndex(index);
+                runeStats[(int)RuneAttrType.Immune_Frozen].transform.SetSiblingIndex(index);
                 index++;
             }
         }

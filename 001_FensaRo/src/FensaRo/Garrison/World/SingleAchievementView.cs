@@ -1,8 +1,8 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Utils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -71,7 +71,7 @@ namespace FensaRo.Garrison.World
 			RewardAction operation = NMServerCommand<RewardAction.EventRequest, RewardAction.EventResponse>.CreateCommand<RewardAction>();
 			operation.Request.RewardID = _MyReward.info.element.rewardid;
 
-			UnitySingleton<NetworkManager>.Instance.QueryServerEvent(operation, downstreamErrorHandling: false);
+			UnitySingleton<NetworkManager>.Instance.QueryServerEvent(operation);
 		}
 
 		private void UpdateUI(AchievementType type, RewardInfo info)

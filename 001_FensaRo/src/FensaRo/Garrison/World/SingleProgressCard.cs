@@ -34,8 +34,8 @@ namespace FensaRo.Garrison.World
         public Material UIGrayscale;
 
         private ProgressionViewUI _ParentView;
-        [HideInInspector] public int myLevel { get; private set; }
-        [HideInInspector] public RewardData myRewardData { get; private set; }
+        [field: HideInInspector] public int myLevel { get; private set; }
+        [field: HideInInspector] public RewardData myRewardData { get; private set; }
 
         public void InitProgressCard(int level, RewardData rewardData, ProgressionViewUI parentView)
         {

@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using FensaRo.Utils;
-using FensaRo.Garrison.Actor;
-using FensaRo.Garrison.Actor.State;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Helper;
-using FensaRo.Garrison.Interface;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.LanvoFen;
-using TCGEnums;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.UI;
 
 namespace FensaRo.Garrison.World
@@ -165,7 +159,7 @@ namespace FensaRo.Garrison.World
             // filtered by the target combat type and reward type.
             switch (questType)
             {
-                case QuestType.DAILYPVPWIN:
+                case QuestType.DAILY_PVPWIN:
                     QuestContent.text = string.Format(LOC.TXT("__DAILY_WIN_DESC"),
                                                       RewardManager.Instance.GetRewardTargetWinCount(info));
                     // QuestTarget is written only on the quest path. Achievements and unhandled
@@ -175,7 +169,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetWinCount(info);
                     break;
-                case QuestType.DAILYPVPGAMES:
+                case QuestType.DAILY_PVPCOMBAT:
                     QuestContent.text = string.Format(
                         LOC.TXT("__DAILY_GAMES_DESC"),
                         RewardManager.Instance.GetRewardTargetCombatCount(info));
@@ -184,7 +178,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetCombatCount(info);
                     break;
-                case QuestType.DAILYQMWIN:
+                case QuestType.DAILY_QMWIN:
                     QuestContent.text = string.Format(LOC.TXT("__DAILY_QM_WIN_DESC"),
                                              RewardManager.Instance.GetRewardTargetWinCount(info));
                     QuestTarget = RewardManager.Instance.GetRewardTargetWinCount(info);
@@ -192,7 +186,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetWinCount(info);
                     break;
-                case QuestType.DAILYQMGAMES:
+                case QuestType.DAILY_QMCOMBAT:
                     QuestContent.text = string.Format(
                         LOC.TXT("__DAILY_QM_GAMES_DESC"),
                         RewardManager.Instance.GetRewardTargetCombatCount(info));
@@ -201,7 +195,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetCombatCount(info);
                     break;
-                case QuestType.DAILYRMWIN:
+                case QuestType.DAILY_ASSAULTWIN:
                     QuestContent.text = string.Format(LOC.TXT("__DAILY_RANKED_WIN_DESC"),
                                              RewardManager.Instance.GetRewardTargetWinCount(info));
                     QuestTarget = RewardManager.Instance.GetRewardTargetWinCount(info);
@@ -209,7 +203,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetWinCount(info);
                     break;
-                case QuestType.DAILYRMGAMES:
+                case QuestType.DAILY_ASSAULTCOMBAT:
                     QuestContent.text = string.Format(
                         LOC.TXT("__DAILY_RANKED_GAMES_DESC"),
                         RewardManager.Instance.GetRewardTargetCombatCount(info));
@@ -218,7 +212,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetCombatCount(info);
                     break;
-                case QuestType.WEEKLYPVPWIN:
+                case QuestType.WEEKLY_PVPTOTAL:
                     QuestContent.text = string.Format(LOC.TXT("__WEEKLY_WIN_DESC"),
                                              RewardManager.Instance.GetRewardTargetWinCount(info));
                     QuestTarget = RewardManager.Instance.GetRewardTargetWinCount(info);
@@ -226,7 +220,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetWinCount(info);
                     break;
-                case QuestType.WEEKLYPVPGAMES:
+                case QuestType.WEEKLY_PVPCOMBAT:
                     QuestContent.text = string.Format(
                         LOC.TXT("__WEEKLY_GAMES_DESC"),
                         RewardManager.Instance.GetRewardTargetCombatCount(info));
@@ -235,7 +229,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetCombatCount(info);
                     break;
-                case QuestType.WEEKLYQMWIN:
+                case QuestType.WEEKLY_QMWIN:
                     QuestContent.text = string.Format(LOC.TXT("__WEEKLY_QM_WIN_DESC"),
                                              RewardManager.Instance.GetRewardTargetWinCount(info));
                     QuestTarget = RewardManager.Instance.GetRewardTargetWinCount(info);
@@ -243,7 +237,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetWinCount(info);
                     break;
-                case QuestType.WEEKLYQMGAMES:
+                case QuestType.WEEKLY_QMCOMBAT:
                     QuestContent.text = string.Format(
                         LOC.TXT("__WEEKLY_QM_GAMES_DESC"),
                         RewardManager.Instance.GetRewardTargetCombatCount(info));
@@ -252,7 +246,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetCombatCount(info);
                     break;
-                case QuestType.WEEKLYRMWIN:
+                case QuestType.WEEKLY_ASSAULTTOTAL:
                     QuestContent.text = string.Format(LOC.TXT("__WEEKLY_RANKED_WIN_DESC"),
                                              RewardManager.Instance.GetRewardTargetWinCount(info));
                     QuestTarget = RewardManager.Instance.GetRewardTargetWinCount(info);
@@ -260,7 +254,7 @@ namespace FensaRo.Garrison.World
                         RewardManager.Instance.GetRewardTargetCombatType(info), info.rewardType);
                     goal = RewardManager.Instance.GetRewardTargetWinCount(info);
                     break;
-                case QuestType.WEEKLYRMGAMES:
+                case QuestType.WEEKLY_ASSAULTCOMBAT:
                     QuestContent.text = string.Format(
                         LOC.TXT("__WEEKLY_RANKED_GAMES_DESC"),
                         RewardManager.Instance.GetRewardTargetCombatCount(info));

@@ -6,8 +6,7 @@ using FensaRo.Garrison.World;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
-using FensaRo.Garrison.LanvoFen.NMPayloadData;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {

@@ -5,9 +5,8 @@ using FensaRo.Garrison;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.LanvoFen.NMPayloadData;
 
 namespace FensaRo.Garrison.World
 {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data.Runes;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {

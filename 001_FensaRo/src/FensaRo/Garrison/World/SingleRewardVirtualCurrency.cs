@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {

@@ -1,6 +1,6 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -79,7 +79,7 @@ namespace FensaRo.Garrison.World
             //Instantiate reward
             switch (item.itemType)
             {
-                case ItemType.VIRTUAL_CURRENCY:
+                case ItemType.VirtualCurrency:
                     GameObject currencyCardReward = GameObject.Instantiate(SingleSiegeReward_VirtualCurrency) as GameObject;
                     SingleRewardVirtualCurrency rewardVirtualCurrency = currencyCardReward.GetComponent<SingleRewardVirtualCurrency>();
                     if (rewardVirtualCurrency)

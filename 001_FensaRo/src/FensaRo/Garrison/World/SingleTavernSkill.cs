@@ -1,6 +1,6 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -168,7 +168,7 @@ namespace FensaRo.Garrison.World
 						// English culture.
 						UnlockUpgradeGoldCostAmount.text = costData.quantity.ToString("##,0");
 						break;
-					case CurrencyType.Soulstone:
+					case CurrencyType.SoulStone:
 						UnlockUpgradeSoulStoneCostAmount.text = costData.quantity.ToString("##,0");
 						break;
 					default:
@@ -213,7 +213,7 @@ namespace FensaRo.Garrison.World
 			if (DoesPlayerHaveEnoughCurrency())
 			{
 				//show pop up with confirmation.
-				var confirmationMessage = string.Format(LOC.TXT("__PURCHASECONFIRMATION2"), UnlockUpgradeGoldCostAmount.text, LOC.TXT(LocalizedStrings.GetCurrencyLOC(CurrencyType.Gold)), UnlockUpgradeSoulStoneCostAmount.text, LOC.TXT(LocalizedStrings.GetCurrencyLOC(CurrencyType.Soulstone)), SkillName.text);
+				var confirmationMessage = string.Format(LOC.TXT("__PURCHASECONFIRMATION2"), UnlockUpgradeGoldCostAmount.text, LOC.TXT(LocalizedStrings.GetCurrencyLOC(CurrencyType.Gold)), UnlockUpgradeSoulStoneCostAmount.text, LOC.TXT(LocalizedStrings.GetCurrencyLOC(CurrencyType.SoulStone)), SkillName.text);
 				UIMessageView.Show(LOC.TXT("__CONFIRMATION"), confirmationMessage, UIMessageView.IconType.Info, false, new System.Collections.Generic.List<UnityEngine.Events.UnityAction>()
 				{
 					OnUnlockConfirm,

@@ -4,8 +4,8 @@ using System.Linq;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.LanvoFen.NMOperation;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -134,11 +134,11 @@ namespace FensaRo.Garrison.World
 			BannerSaleParent.SetActive(false);
 
 			// Logic for what type of item you are buying
-			if (storeItem.items[0].info.itemType != ItemType.GOLD)
+			if (storeItem.items[0].info.itemType != ItemType.VirtualCurrency)
 			{
 				GroupBanners.SetActive(false);
 
-				if (storeItem.items[0].info.itemType == ItemType.RUNE_PACK)        // Buying Runes
+				if (storeItem.items[0].info.itemType == ItemType.LockBox)        // Buying Runes
 				{
 					// storetype 5 is drawn with DEALS art, as a list of its loot contents instead
 					// of a single amount.
@@ -295,7 +295,7 @@ namespace FensaRo.Garrison.World
 
 					break;
 
-				case CurrencyType.RMB:        // SDK IAP
+				case CurrencyType.Cash:        // SDK IAP
 					costIcon.gameObject.SetActive(false);
 					isSDKPurchaseItem = true;
 
@@ -313,7 +313,7 @@ namespace FensaRo.Garrison.World
 				// Checked before the RMB case, so a zero-cost real-money item shows as free.
 				costQuantity.text = LOC.TXT("__FREE");
 			}
-			else if (currencyType == CurrencyType.RMB)        // SDK Purchase
+			else if (currencyType == CurrencyType.Cash)        // SDK Purchase
 			{
 				string purchaseDisplayPrice = SDKManager.Instance.UnityIAPSDK.GetProductPriceFromStoreId(storeItem.element.storeid.ToString(), storeItem.cost[0].quantity);
 				costQuantity.text = purchaseDisplayPrice;
@@ -333,9 +333,9 @@ namespace FensaRo.Garrison.World
 		/// </summary>
 		private void SetSizeFromStoreItemInfo()
 		{
-			if (storeItem.items[0].info.itemType != ItemType.GOLD)
+			if (storeItem.items[0].info.itemType != ItemType.VirtualCurrency)
 			{
-				if (storeItem.items[0].info.itemType == ItemType.RUNE_PACK)
+				if (storeItem.items[0].info.itemType == ItemType.LockBox)
 				{
 					switch (storeItem.element.name)
 					{
@@ -436,7 +436,7 @@ namespace FensaRo.Garrison.World
 					break;
 			}
 			
-			if (GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(storeItem.items[0].info.element.itemid) == ItemType.RUNE_PACK)
+			if (GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(storeItem.items[0].info.element.itemid) == ItemType.LockBox)
 			{
 				if (storeItem.element.storetype == 5)
 				{
@@ -466,7 +466,7 @@ namespace FensaRo.Garrison.World
 				float discountModifier = (float)(100 - storeItem.cost[0].discount) / 100;
 				int currencyQuantity = (int)(storeItem.cost[0].quantity * discountModifier);
 				string currencyString;
-				if (currencyType == CurrencyType.RMB)
+				if (currencyType == CurrencyType.Cash)
 				{
 					currencyString = ((float)currencyQuantity / 100).ToString("0.##");
 				}
@@ -504,7 +504,7 @@ namespace FensaRo.Garrison.World
 				}
 
 				// Localize the item name, if it's not Gold or Currency
-				if (storeItem.items[0].info.itemType != ItemType.GOLD)
+				if (storeItem.items[0].info.itemType != ItemType.VirtualCurrency)
 				{
 					// Items that aren't plain currency use their localized store name instead of
 					// an amount.
@@ -520,7 +520,7 @@ namespace FensaRo.Garrison.World
 				// just dismisses.
 				argList.Add(BuyItem);
 				argList.Add(() => { return; });
-				UIMessageView.Show(title, message, messageType, argList: argList);
+				UIMessageView.Show(title, message, messageType, buttonActions: argList);
 			}
 		}
 
@@ -553,7 +553,7 @@ namespace FensaRo.Garrison.World
 					break;
 			}
 
-			if (GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(storeItem.items[0].info.element.itemid) == ItemType.RUNE_PACK)
+			if (GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(storeItem.items[0].info.element.itemid) == ItemType.LockBox)
 			{
 				if (storeItem.element.storetype == 5)
 				{
@@ -624,7 +624,7 @@ namespace FensaRo.Garrison.World
 			int itemQuantity = (int)(storeItem.items[0].quantity * extraModifier);
 
 			Debug.Log("Buying" + " ItemId " + storeItem.items[0].info.element.itemid + ": " + itemQuantity + storeItem.items[0].info.element.name + " for " + currencyQuantity + " " + currencyType);
-			if (currencyType == CurrencyType.RMB)
+			if (currencyType == CurrencyType.Cash)
 			{
 				// Real-money items start the IAP payment right here and return false, so Buy never
 				// shows its confirmation box for them. The payload carries the discounted amount
@@ -642,7 +642,7 @@ namespace FensaRo.Garrison.World
 				UIMessageView.IconType messageType = UIMessageView.IconType.Error;
 				List<UnityEngine.Events.UnityAction> argList = new List<UnityEngine.Events.UnityAction>();
 				argList.Add(() => { return; });
-				UIMessageView.Show(title, message, messageType, argList: argList);
+				UIMessageView.Show(title, message, messageType, buttonActions: argList);
 				return false;
 			}
 

@@ -88,7 +88,7 @@ namespace FensaRo.Garrison.World
             // enable.
             StoreOpenTag = StoreOpenTag >= TagButtons.Length ? 0 : StoreOpenTag;
             // Asks the server for the current deal events each time the screen is shown.
-            var storeRequest = NMServerCommand<Garrison.NMOperations.NMOperation.DealAction.EventRequest, Garrison.NMOperations.NMOperation.DealAction.EventResponse>.CreateCommand<Garrison.NMOperations.NMOperation.DealAction>();
+            var storeRequest = NMServerCommand<LanvoFen.NMOperation.DealAction.EventRequest, LanvoFen.NMOperation.DealAction.EventResponse>.CreateCommand<LanvoFen.NMOperation.DealAction>();
             UnitySingleton<NetworkManager>.Instance.QueryServerEvent(storeRequest, false);
         }
 
@@ -112,11 +112,11 @@ namespace FensaRo.Garrison.World
                 {
                     continue;
                 }
-                else if (storeItem.items[0].info.itemType == Garrison.Utils.MySqlSerialization.ItemType.Currency)
+                else if (storeItem.items[0].info.itemType == Garrison.Utils.MySqlSerialization.ItemType.VirtualCurrency)
                 {
                     Garrison.Utils.MySqlSerialization.CurrencyType currencyType = GarrisonSingleton<StoreItemManager>.Instance.GetCurrencyTypeByItemId(storeItem.items[0].info.element.itemid);
                     // Quartz packs are never listed.
-                    if (currencyType ==  Garrison.Utils.MySqlSerialization.CurrencyType.Quartz)
+                    if (currencyType ==  Garrison.Utils.MySqlSerialization.CurrencyType.Energy)
                     {
                         continue;
                     }

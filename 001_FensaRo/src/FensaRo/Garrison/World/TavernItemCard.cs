@@ -1,7 +1,6 @@
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace FensaRo.Garrison.World

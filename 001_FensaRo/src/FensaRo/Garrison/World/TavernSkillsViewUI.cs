@@ -5,13 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using FensaRo.Utils;
-using FensaRo.Garrison.Web;
-using FensaRo.Garrison.NMCommand;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.NMTable;
-using FensaRo.Garrison.NMEnum;
-using FensaRo.Garrison.NMStruct;
 using FensaRo.Garrison.LanvoFen;
 
 namespace FensaRo.Garrison.World

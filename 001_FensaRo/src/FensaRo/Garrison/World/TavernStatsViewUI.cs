@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.LanvoFen.NMOperation;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {
@@ -221,7 +221,7 @@ namespace FensaRo.Garrison.World
             bool canAttack = TroopsManager.CanTroopTypeAttack(troopItem.TroopType);
             bool isBuilding = TroopsManager.IsTroopTypeABuilding(troopItem.TroopType);
 
-            bool isDragon = troopItem.TroopType == ItemIDRef.HERO_DRAGON_009 || troopItem.TroopType == ItemIDRef.HERO_LIGHTNINGDRAGON;
+            bool isDragon = troopItem.TroopType == ItemIDRef.DIVINER || troopItem.TroopType == ItemIDRef.STORM;
             
             HeroStatsMap[TavernHeroStatType.HP].gameObject.SetActive(true);
             HeroStatsMap[TavernHeroStatType.DEFENSE].gameObject.SetActive(true);

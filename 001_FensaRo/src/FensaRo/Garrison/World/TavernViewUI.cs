@@ -6,7 +6,7 @@ namespace FensaRo.Garrison.World
     using FensaRo.Garrison.Common;
     using FensaRo.Garrison.Data.Runes;
     using FensaRo.Garrison.Manager;
-    using FensaRo.Garrison.Utils.MySqlSerialization;
+    using static FensaRo.Garrison.Utils.MySqlSerialization;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -205,9 +205,9 @@ namespace FensaRo.Garrison.World
             // inventory's lists untouched.
             this.m_enabledTroops = InventoryManager.Instance.GetItemsByType(ItemType.TROOP).ConvertAll(
                                        (InventoryItem x) => { return (TroopItem)x; });
-            this.m_enabledCastles = InventoryManager.Instance.GetItemsByType(ItemType.CASTLE).ConvertAll(
+            this.m_enabledCastles = InventoryManager.Instance.GetItemsByType(ItemType.Castle).ConvertAll(
                                         (InventoryItem x) => { return (TroopItem)x; });
-            this.m_enabledBuildings = InventoryManager.Instance.GetItemsByType(ItemType.BUILDING).ConvertAll(
+            this.m_enabledBuildings = InventoryManager.Instance.GetItemsByType(ItemType.Buildings).ConvertAll(
                                           (InventoryItem x) => { return (TroopItem)x; });
 
             this.m_disabledTroops = new List<TroopItem>(InventoryManager.Instance.GetDisabledTroopItems());
@@ -306,7 +306,7 @@ namespace FensaRo.Garrison.World
                     UpdateTroopRuneSetEquipped(troopItem);
                 }
             }
-            else if ((troopItem.ItemType == ItemType.BUILDING) || (troopItem.ItemType == ItemType.CASTLE))
+            else if ((troopItem.ItemType == ItemType.Buildings) || (troopItem.ItemType == ItemType.Castle))
             {
                 this.m_infoView.UpdateTroopInfo(troopItem, isEnabled);
             }

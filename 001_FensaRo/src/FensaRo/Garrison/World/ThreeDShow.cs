@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Components;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine;
 
 namespace FensaRo.Garrison.World
@@ -51,7 +50,7 @@ namespace FensaRo.Garrison.World
                 UnitySingleton<AssetsMgr>.Instance.UnloadAsset("3DShow_" + _CurrentTroopType.ToString(), false);
             }
 
-            _CurrentTroopType = ItemIDRef.Nil;
+            _CurrentTroopType = ItemIDRef.NA;
             _TroopInstance = null;
             _TroopAnim = null;
 
@@ -60,7 +59,7 @@ namespace FensaRo.Garrison.World
 
             // SetupHero skips animator setup for these same three types, so keep the two lists in
             // step.
-            if (troopType == ItemIDRef.MaleSword || troopType == ItemIDRef.TownCenter || troopType == ItemIDRef.ResearchLab)
+            if (troopType == ItemIDRef.RESOURCEPOINT || troopType == ItemIDRef.CASTLE || troopType == ItemIDRef.DEFENSETOWER)
             {
                 showCamera.transform.localPosition = cameraPos_building.localPosition;
                 showCamera.transform.localRotation = cameraPos_building.localRotation;
@@ -103,12 +102,12 @@ namespace FensaRo.Garrison.World
                 child.gameObject.layer = LayerMask.NameToLayer("3DShow");
             }
 
-            if (troopType == ItemIDRef.TownCenter)
+            if (troopType == ItemIDRef.CASTLE)
             {
                 _TroopInstance.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
             }
 
-            if (!(_CurrentTroopType == ItemIDRef.TownCenter || _CurrentTroopType == ItemIDRef.ResearchLab || _CurrentTroopType == ItemIDRef.MaleSword))
+            if (!(_CurrentTroopType == ItemIDRef.CASTLE || _CurrentTroopType == ItemIDRef.DEFENSETOWER || _CurrentTroopType == ItemIDRef.RESOURCEPOINT))
             {
                 _TroopAnim = _TroopInstance.GetComponentInChildren<Animator>();
 
@@ -151,7 +150,7 @@ namespace FensaRo.Garrison.World
                 return;
             }
 
-            if (_CurrentTroopType != ItemIDRef.Nil && !(_CurrentTroopType == ItemIDRef.TownCenter || _CurrentTroopType == ItemIDRef.ResearchLab))
+            if (_CurrentTroopType != ItemIDRef.NA && !(_CurrentTroopType == ItemIDRef.CASTLE || _CurrentTroopType == ItemIDRef.DEFENSETOWER))
             {
                 // Random states run from 2 to clips - 3. For example, 8 clips give maxState 4, and
                 // the int Range(2, 6) picks 2 to 5.
@@ -167,7 +166,7 @@ namespace FensaRo.Garrison.World
                 return;
             }
 
-            if (_CurrentTroopType != ItemIDRef.Nil && !(_CurrentTroopType == ItemIDRef.TownCenter || _CurrentTroopType == ItemIDRef.ResearchLab))
+            if (_CurrentTroopType != ItemIDRef.NA && !(_CurrentTroopType == ItemIDRef.CASTLE || _CurrentTroopType == ItemIDRef.DEFENSETOWER))
             {
                 // Only 1–6 reach the animator. 0 is the value ResetShowAnim writes back.
                 int clampState = Mathf.Clamp(state, 1, 6); 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.ServerAction;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Utils;
 using FensaRo.Garrison.Data;

@@ -12,7 +12,7 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Tutorial;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {
@@ -350,7 +350,7 @@ namespace FensaRo.Garrison.World
             FensaRo.Utils.SaveData sd = FensaRo.Utils.SaveLoad.Load();
             if (sd == null)
             {
-                UIMessageView.Show(LOC.TXT("__ERROR"), LOC.TXT("__CLIENTERROR"), UIMessageView.IconType.Error, okayActions: new List<UnityEngine.Events.UnityAction>
+                UIMessageView.Show(LOC.TXT("__ERROR"), LOC.TXT("__CLIENTERROR"), UIMessageView.IconType.Error, buttonActions: new List<UnityEngine.Events.UnityAction>
                 {
                     delegate 
                     {
@@ -478,7 +478,7 @@ namespace FensaRo.Garrison.World
             CameraController.Instance.ControlEnabled = true;
             // The combat type is reset every time the map opens. OnPreCombatBegin and OnBossBegin
             // start tutorials only if it was set to SKIRMISH after this.
-            GameFlow.Instance._CombatSettings.Type = CombatType.NULL;
+            GameFlow.Instance._CombatSettings.Type = CombatType.NA;
 
             if (null != CameraController.Instance)
                 CameraController.Instance.Reset();
@@ -534,7 +534,7 @@ namespace FensaRo.Garrison.World
                     }
 
                     ItemInfo item = ItemManager.Instance.GetItemById(data.info.element.b1);
-                    if( null != item && item.itemType == ItemType.SKILLBOOK )
+                    if( null != item && item.itemType == ItemType.Skills )
                     {
                         InventoryManager.Instance.AcquireNewSkill( data.info.element.b1 );
                         Instance._UI._TavernView.m_skillsView.UpdateTroopInfo(null, true);
@@ -623,9 +623,9 @@ namespace FensaRo.Garrison.World
             _UI.OnPreCombatBegin();
 
             // The skirmish tutorial is considered only for solo skirmish matches.
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.SKIRMISH)// Skirmish
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH)// Skirmish
             {
-                if (GameFlow.Instance._CombatSettings.MatchType == MatchType.SOLO)// 1V1
+                if (GameFlow.Instance._CombatSettings.MatchType == MatchType.STANDARD)// 1V1
                 {
                     if (TutorialMgr.ShouldTriggerSkirmishTutorial())
                     {
@@ -666,9 +666,9 @@ namespace FensaRo.Garrison.World
             _UI.OnBossBegin();
 
             // The Colossus tutorial is considered only for skirmish matches of type COLOSSUS.
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.SKIRMISH)// Skirmish
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH)// Skirmish
             {
-                if (GameFlow.Instance._CombatSettings.MatchType == MatchType.COLOSSUS)// Colossus
+                if (GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)// Colossus
                 {
                     if (TutorialMgr.ShouldTriggerColossusTutorial())
                     {
@@ -706,7 +706,7 @@ namespace FensaRo.Garrison.World
                     }
 
                     ItemInfo item = ItemManager.Instance.GetItemById(data.info.element.b1);
-                    if( null != item && item.itemType == ItemType.SKILLBOOK )
+                    if( null != item && item.itemType == ItemType.Skills )
                     {
                         InventoryManager.Instance.AcquireNewSkill( data.info.element.b1 );
                         Instance._UI._TavernView.m_skillsView.UpdateTroopInfo(null, true);
@@ -778,22 +778,22 @@ namespace FensaRo.Garrison.World
             RewardData _data = RewardManager.Instance.GetRewardById( rewardID );
             switch( _data.info.rewardType )
             {
-                case RewardType.STORY:
+                case RewardType.DailyLogin:
                     _UI._RewardCollectedView.CreateReward( _data.info, new List<UnityEngine.Events.UnityAction>{ delegate{
                         PushNext(WorldStage.MAIN);
                     }} );
                     break;
-                case RewardType.COMBAT:
+                case RewardType.WeeklyReward:
                     _UI._RewardCollectedView.CreateReward( _data.info, new List<UnityEngine.Events.UnityAction>{ delegate{
                         _UI._QuestView.LoadQuestCardsForCurrentTab();
                     }} );
                     break;
-                case RewardType.DAILY:
+                case RewardType.DailyReward:
                     _UI._RewardCollectedView.CreateReward( _data.info, new List<UnityEngine.Events.UnityAction>{ delegate{
                         _UI._QuestView.LoadQuestCardsForCurrentTab();
                     }} );
                     break;
-                case RewardType.ACHIEVEMENT:
+                case RewardType.OneTimeReward:
                     _UI._RewardCollectedView.CreateReward( _data.info, new List<UnityEngine.Events.UnityAction>{ delegate{
                         _UI._QuestView.LoadQuestCardsForCurrentTab();
                     }} );
@@ -832,7 +832,7 @@ namespace FensaRo.Garrison.World
 
             switch( data.info.rewardType )
             {
-                case RewardType.STORY:
+                case RewardType.DailyLogin:
                     _UI._RewardCollectedView.CreateReward(data.info, new List<UnityEngine.Events.UnityAction> { delegate
                     {
                         PushNext(WorldStage.MAIN);
@@ -840,7 +840,7 @@ namespace FensaRo.Garrison.World
                         TutorialMgr.ToggleTutorialUI(true);
                     } });
                     break;
-                case RewardType.COMBAT:
+                case RewardType.WeeklyReward:
                     _UI._RewardCollectedView.CreateReward(data.info, new List<UnityEngine.Events.UnityAction> { delegate
                     {
                         _UI._QuestView.LoadQuestCardsForCurrentTab();
@@ -848,7 +848,7 @@ namespace FensaRo.Garrison.World
                         TutorialMgr.ToggleTutorialUI(true);
                     } });
                     break;
-                case RewardType.DAILY:
+                case RewardType.DailyReward:
                     _UI._RewardCollectedView.CreateReward(data.info, new List<UnityEngine.Events.UnityAction> { delegate
                     {
                         _UI._QuestView.LoadQuestCardsForCurrentTab();
@@ -856,7 +856,7 @@ namespace FensaRo.Garrison.World
                         TutorialMgr.ToggleTutorialUI(true);
                     } });
                     break;
-                case RewardType.ACHIEVEMENT:
+                case RewardType.OneTimeReward:
                     _UI._RewardCollectedView.CreateReward(data.info, new List<UnityEngine.Events.UnityAction> { delegate
                     {
                         _UI._QuestView.LoadQuestCardsForCurrentTab();

@@ -6,11 +6,7 @@ using UnityEngine.EventSystems;
 using FensaRo.Garrison.Common;
 using FensaRo.Utils;
 using FensaRo.Garrison.Manager;
-using Networkings.Messages;
 using FensaRo.Garrison.Network.ResponseHandlers;
-using FensaRo.Garrison.Network.GameCommunication.ChatApp;
-using FensaRo.Garrison.Network.Connector;
-using VoxelBusters.Utility;
 using FensaRo.Garrison.LanvoFen;
 
 namespace FensaRo.Garrison.World {

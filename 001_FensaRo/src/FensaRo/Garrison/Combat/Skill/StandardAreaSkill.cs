@@ -6,7 +6,7 @@ namespace FensaRo.Garrison.Combat.Skill
     /// <summary>
     /// No overrides; all behaviour comes from the Common Skill base class.
     /// </summary>
-    public class StandardAreaSkill : FensaRo.Garrison.Common.Skill
+    public class StandardAreaSkill : Skill
     {
     }
 }

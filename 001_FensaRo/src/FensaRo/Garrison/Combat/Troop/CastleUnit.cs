@@ -38,14 +38,14 @@ namespace FensaRo.Garrison.Combat.Troop
             /// Client Side: Castle destroyed
             if (unitStats.IsDead)
             {
-                UnitySingleton<SoundManager>.Instance.PlayCombatFX(this, CombatFX.DESTROY);
+                UnitySingleton<SoundManager>.Instance.PlayCombatFX(this, CombatFX.DESTROY, 0, this.gameObject);
 
                 // The troop-dead notice goes to CombatManager before the local castle-destroyed
                 // event is posted.
                 CombatManager.Instance.OnTroopDead(this.networkId);
 
                 /// Local Side: Castle destroy
-                Notification.PostEvent(GameRoom.CombatEvent.CLIENT_CASTLE_DESTROYED.ToString(), this.teamId);
+                Notification.PostEvent(CombatEvent.CLIENT_CASTLE_DESTROYED.ToString(), this.teamId);
             }
         }
 

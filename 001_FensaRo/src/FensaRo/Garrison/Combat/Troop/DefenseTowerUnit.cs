@@ -2,7 +2,7 @@ using FensaRo.Garrison.Combat.Skill;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data.Skills;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -132,12 +132,12 @@ namespace FensaRo.Garrison.Combat.Troop
             // every tower spawns from this client.
             if (CombatManager.Instance.LocalTeamId != this.TeamID
                 && !GameRoom.Instance.IsRobotPlaying
-                && UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.Tutorial)
+                && UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.CASUAL)
             {
                 return;
             }
 
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.Tutorial)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL)
             {
                 // Tutorial spawns go only through the offline engine. FootsoldierSpawnAction must
                 // first have been set by StartSpawnTutorialFS, or Invoke throws.
@@ -286,7 +286,7 @@ namespace FensaRo.Garrison.Combat.Troop
                 CombatManager.Instance.OnTroopDead(this.networkId);
 
                 /// Local Side: Troop destroy
-                Notification.PostEvent(GameRoom.CombatEvent.CLIENT_TROOP_DESTROY.ToString(), this.networkId, this.teamId);
+                Notification.PostEvent(CombatEvent.CLIENT_TROOP_DESTROY.ToString(), this.networkId, this.teamId);
             }
         }
 
@@ -310,7 +310,7 @@ namespace FensaRo.Garrison.Combat.Troop
                 }
                 UnitySingleton<SoundManager>.Instance.PlayAnnouncerSound(AnnouncerVO.ENEMYTOWER_DESTROY);
             }
-            UnitySingleton<SoundManager>.Instance.PlayCombatFX(this, CombatFX.DESTROY);
+            UnitySingleton<SoundManager>.Instance.PlayCombatFX(this, CombatFX.DESTROY, 0, this.gameObject);
             SetBuildingStates(BuildingState.Destroy);
         }
 
@@ -346,9 +346,9 @@ namespace FensaRo.Garrison.Combat.Troop
                 skills[i - 1].Apply(infos[i], this);
             }
             //玩家數值    
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.RealTime
-                || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.External
-                || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.Tutorial)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH
+                || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CAMPAIGN
+                || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL)
             {
                 // Rune attributes are summed per AttrID across all runes. For example, two runes
                 // each giving ID 5 a value of 3 yield AttPct 6.

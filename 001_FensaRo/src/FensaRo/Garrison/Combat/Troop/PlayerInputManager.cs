@@ -1,5 +1,5 @@
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using UnityEngine;
 using UnityEngine.AI;
@@ -211,11 +211,11 @@ namespace FensaRo.Garrison.Combat.Troop {
 
 		private void Start() {
 			switch (GameFlow.Instance._CombatSettings.Type) {
-				case CombatType.PvE_Wave:
-				case CombatType.PvP_Arena:
-				case CombatType.PvP_Tournament:
+				case CombatType.CASUAL:
+				case CombatType.PVP:
+				case CombatType.CAMPAIGN:
 					break;
-				case CombatType.PvE_Scenario:
+				case CombatType.QUICKMATCH:
 					DisablePlayerControl = true;
 					break;
 			}

@@ -152,8 +152,8 @@ namespace FensaRo.Garrison.Combat.Troop {
 
 			list.RemoveAll(x => x == null);
 			// Prisons and resource points are never tower targets.
-			list.RemoveAll(x => x.TroopType == Utils.MySqlSerialization.ItemIDRef.PRISON);
-			list.RemoveAll(x => x.TroopType == Utils.MySqlSerialization.ItemIDRef.RESOURCE_POINT);
+			list.RemoveAll(x => x.TroopType == Utils.MySqlSerialization.ItemIDRef.CASTLE);
+			list.RemoveAll(x => x.TroopType == Utils.MySqlSerialization.ItemIDRef.RESOURCEPOINT);
 			list.RemoveAll(x => x.UnitStats.IsDead);
 
 			if (list == null || list.Count == 0) {

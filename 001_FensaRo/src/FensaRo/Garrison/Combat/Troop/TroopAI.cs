@@ -6,7 +6,7 @@ using System;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Combat.Sensor;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 
 namespace FensaRo.Garrison.Combat.Troop
@@ -297,7 +297,7 @@ namespace FensaRo.Garrison.Combat.Troop
                 // isStopped is only touched on an active, enabled agent.
                 if (TroopUnit.NavMeshAgent.isActiveAndEnabled && !TroopUnit.NavMeshAgent.isStopped)
                     TroopUnit.NavMeshAgent.isStopped = true;
-                if(TroopUnit.TroopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint)
+                if(TroopUnit.TroopType == ItemIDRef.FOOTSOLDIER)
                 {
                     // Units of this troop type stop for good beside an enemy castle: the path is
                     // cleared, the agent is turned off and no new path is sought.
@@ -338,15 +338,15 @@ namespace FensaRo.Garrison.Combat.Troop
 
             switch (GameFlow.Instance._CombatSettings.Type)
             {
-                case CombatType.LEAGUE:
-                case CombatType.ROGUELIKE:
+                case CombatType.PVP:
+                case CombatType.QUICKMATCH:
                     {
                         // Fewer than two waypoints is treated as the lane being finished. Only
                         // auto-moving or robot units head back to spawnPosition; others keep
                         // targetDest as it is.
                         if (destList.Count < 2)
                         {
-                            if (TroopUnit.TroopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint) { return; }
+                            if (TroopUnit.TroopType == ItemIDRef.FOOTSOLDIER) { return; }
 
                             if (GameSettings.Instance.EnableEditorLog)
                             {
@@ -367,7 +367,7 @@ namespace FensaRo.Garrison.Combat.Troop
                     }
                     break;
 
-                case CombatType.PARTY:
+                case CombatType.CAMPAIGN:
                     {
                         if (destList.Count == 0)
                         {
@@ -404,7 +404,7 @@ namespace FensaRo.Garrison.Combat.Troop
                 }
                 // Covers non-roguelike games without robot play, and the local team in any mode.
                 if (
-                        !(GameFlow.Instance._CombatSettings.Type == CombatType.ROGUELIKE
+                        !(GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH
                         || GameRoom.Instance.IsRobotPlaying)
                         || TroopUnit.TeamID == CombatManager.Instance.LocalTeam.TeamId)
                 { return false; }
@@ -460,7 +460,7 @@ namespace FensaRo.Garrison.Combat.Troop
                         if (enemies == null) { return null; }
 
                         enemies.RemoveAll(u =>
-                            ((u.TroopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint || u.m_troopItem.ItemType == ItemType.DEFEND) && ignoreFootSoldier)
+                            ((u.TroopType == ItemIDRef.FOOTSOLDIER || u.m_troopItem.ItemType == ItemType.Buildings) && ignoreFootSoldier)
                             || !skill.CanCast(TroopUnit, u, u.transform.position));
                         if (enemies.Count == 0) { return null; }
 
@@ -477,7 +477,7 @@ namespace FensaRo.Garrison.Combat.Troop
                         allies.Add(TroopUnit);
 
                         allies.RemoveAll(u =>
-                            (u.TroopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint && ignoreFootSoldier)
+                            (u.TroopType == ItemIDRef.FOOTSOLDIER && ignoreFootSoldier)
                             || !skill.IsValidTarget(TroopUnit, u)
                             || (!(u as TroopUnit).TroopAI.NeedHealing() && ignoreFootSoldier)
                             || !skill.IsInAttackRange(TroopUnit, u)
@@ -495,7 +495,7 @@ namespace FensaRo.Garrison.Combat.Troop
                         allies.Add(TroopUnit);
 
                         allies.RemoveAll(u =>
-                            (u.TroopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint && ignoreFootSoldier)
+                            (u.TroopType == ItemIDRef.FOOTSOLDIER && ignoreFootSoldier)
                             || !skill.IsValidTarget(TroopUnit, u)
                             || !skill.IsInAttackRange(TroopUnit, u)
                             || (!(u as TroopUnit).TroopAI.NeedHealing() && ignoreFootSoldier));
@@ -516,7 +516,7 @@ namespace FensaRo.Garrison.Combat.Troop
                         allies.Add(TroopUnit);
 
                         allies.RemoveAll(u =>
-                            (u.TroopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint && ignoreFootSoldier)
+                            (u.TroopType == ItemIDRef.FOOTSOLDIER && ignoreFootSoldier)
                             || !skill.IsValidTarget(TroopUnit, u)
                             || !skill.IsInAttackRange(TroopUnit, u));
                         if (allies.Count == 0) { return null; }
@@ -565,7 +565,7 @@ namespace FensaRo.Garrison.Combat.Troop
         /// </summary>
         int GetEnemyPiority(ItemIDRef troopType)
         {
-            if (troopType == ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint)
+            if (troopType == ItemIDRef.FOOTSOLDIER)
             {
                 return 3;
             }
@@ -654,7 +654,7 @@ namespace FensaRo.Garrison.Combat.Troop
             {
                 if (this.TroopUnit.IsSelected
                     && this.TroopUnit.IsLocal
-                    && this.TroopUnit.TroopType != ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint)
+                    && this.TroopUnit.TroopType != ItemIDRef.FOOTSOLDIER)
                 {
                     troopUi.ActivateSelectedIndicator(true);
                 }
@@ -722,7 +722,7 @@ namespace FensaRo.Garrison.Combat.Troop
             if (!AutoMove || IsRobot)
             {
                 if (this.ForcedIgnoreAutoMove
-                    || this.TroopUnit.TroopType != ItemIDRef.Item_fff1_Nt_GM_btFlag_StartPoint)
+                    || this.TroopUnit.TroopType != ItemIDRef.FOOTSOLDIER)
                 {
                     return;
                 }
@@ -751,7 +751,7 @@ namespace FensaRo.Garrison.Combat.Troop
         {
             get
             {
-                if (GameFlow.Instance._CombatSettings.Type == CombatType.ROGUELIKE)
+                if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH)
                 {
                     return true;
                 }
@@ -818,19 +818,19 @@ namespace FensaRo.Garrison.Combat.Troop
                     return unit.TeamID.Equals(TroopUnit.TeamID);
 
                 case SkillTargetType.ALLY_BUILDING:
-                    return unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.DEFEND || unit.m_troopItem.ItemType == ItemType.CAMP);
+                    return unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.Buildings || unit.m_troopItem.ItemType == ItemType.Castle);
 
                 case SkillTargetType.ALLIANCE_TROOP:
-                    return unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.OCCUPY || unit.m_troopItem.ItemType == ItemType.HELP);
+                    return unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.Troops || unit.m_troopItem.ItemType == ItemType.SystemTroops);
 
                 case SkillTargetType.OPPONENT:
                     return !unit.TeamID.Equals(TroopUnit.TeamID);
 
                 case SkillTargetType.OPPONENT_BUILDING:
-                    return !unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.DEFEND || unit.m_troopItem.ItemType == ItemType.CAMP);
+                    return !unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.Buildings || unit.m_troopItem.ItemType == ItemType.Castle);
 
                 case SkillTargetType.OPPONENT_TROOP:
-                     return !unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.OCCUPY || unit.m_troopItem.ItemType == ItemType.HELP);
+                     return !unit.TeamID.Equals(TroopUnit.TeamID) && (unit.m_troopItem.ItemType == ItemType.Troops || unit.m_troopItem.ItemType == ItemType.SystemTroops);
                 default:
                     return !unit.TeamID.Equals(TroopUnit.TeamID);
             }
@@ -938,7 +938,7 @@ namespace FensaRo.Garrison.Combat.Troop
         //確保找到的單位有效
         public UnitBase SeekWoundedAllyAfterHealing()
         {
-            if (TroopUnit.TroopType != ItemIDRef.StartPoint_Troop_Ja_hasSkillOne) { return null; }
+            if (TroopUnit.TroopType != ItemIDRef.CLERIC) { return null; }
 
 
             UnitBase seekedTarget = null;
@@ -959,9 +959,9 @@ namespace FensaRo.Garrison.Combat.Troop
             List<UnitBase> allies = viewSensorManager.GetAllies();
             if (allies == null || allies.Count == 0) { return seekedTarget; }
            
-            allies.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_Troop_IdStartsFrom__shanghaiWall1);
-            allies.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_DT_2_1_StoreItem);                        //不會治療城堡
-            allies.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_DT_5_ChiefControl);                       //不會治療城門
+            allies.RemoveAll(x => x.TroopType == ItemIDRef.RESOURCEPOINT);
+            allies.RemoveAll(x => x.TroopType == ItemIDRef.CASTLE);                        //不會治療城堡
+            allies.RemoveAll(x => x.TroopType == ItemIDRef.DEFENSETOWER);                       //不會治療城門
             allies.RemoveAll(x => x.UnitStats.IsDead);
 
             allies.Sort(delegate (UnitBase x, UnitBase y)
@@ -1014,9 +1014,9 @@ namespace FensaRo.Garrison.Combat.Troop
             list.RemoveAll(x => x == null);
             list.RemoveAll(x => x.UnitStats.IsDead);
             list.RemoveAll(x => x.UnitStats.CurHp >= x.UnitStats.MaxHp);
-            list.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_Troop_IdStartsFrom__shanghaiWall1);
-            list.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_DT_2_1_StoreItem);
-            list.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_DT_5_ChiefControl);
+            list.RemoveAll(x => x.TroopType == ItemIDRef.RESOURCEPOINT);
+            list.RemoveAll(x => x.TroopType == ItemIDRef.CASTLE);
+            list.RemoveAll(x => x.TroopType == ItemIDRef.DEFENSETOWER);
 
             if (list == null || list.Count == 0)
             {
@@ -1080,17 +1080,17 @@ namespace FensaRo.Garrison.Combat.Troop
 
             if (list == null || list.Count == 0) { return seekedTarget; }
 
-            var finalTarget = list.Find(x => x.TroopType == ItemIDRef.StartPoint_DT_2_1_StoreItem);
+            var finalTarget = list.Find(x => x.TroopType == ItemIDRef.CASTLE);
             if (finalTarget != null)
             {
                 list.Remove(finalTarget);
                 list.Add(finalTarget);
             }
 
-            var remainBuildings = list.FindAll(x => x.TroopType == ItemIDRef.StartPoint_Troop_IdStartsFrom__shanghaiWall1);
+            var remainBuildings = list.FindAll(x => x.TroopType == ItemIDRef.RESOURCEPOINT);
             if (remainBuildings != null)
             {
-                list.RemoveAll(x => x.TroopType == ItemIDRef.StartPoint_Troop_IdStartsFrom__shanghaiWall1);
+                list.RemoveAll(x => x.TroopType == ItemIDRef.RESOURCEPOINT);
                 list.AddRange(remainBuildings);
             }
 
@@ -1299,9 +1299,9 @@ namespace FensaRo.Garrison.Combat.Troop
                     var unit = r.collider.transform.GetComponent<UnitBase>();
 
                     //障礙型單位類型, 只檢查城門 城堡(AI跳過)(城堡自己不會動)
-                    if (unit.TroopType == ItemIDRef.StartPoint_DT_2_1_StoreItem
-                        || unit.TroopType == ItemIDRef.StartPoint_DT_5_ChiefControl
-                        || unit.TroopType == ItemIDRef.StartPoint_DT_2_1_StoreItem)
+                    if (unit.TroopType == ItemIDRef.CASTLE
+                        || unit.TroopType == ItemIDRef.DEFENSETOWER
+                        || unit.TroopType == ItemIDRef.CASTLE)
                     {
                         isValid = false;
                     }

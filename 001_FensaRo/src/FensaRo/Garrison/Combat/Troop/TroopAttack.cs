@@ -1,11 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FensaRo.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Combat.Skill;
-using FensaRo.Garrison.LanvoFen.NMOperation;
+using static FensaRo.Garrison.LanvoFen.NMOperation;
 
 namespace FensaRo.Garrison.Combat.Troop {
 
@@ -133,9 +133,9 @@ namespace FensaRo.Garrison.Combat.Troop {
 			// In two-device and Burning modes every unit sends requests. Otherwise a remote unit
 			// sends only if the opponent left or a robot plays. The id is returned either way.
 			switch (GameFlow.Instance._CombatSettings.Type) {
-				case CombatType.CoOpTwoDevice:
-				case CombatType.ArenaTwoDevice:
-				case CombatType.Burning:
+				case CombatType.CASUAL:
+				case CombatType.QUICKMATCH:
+				case CombatType.CAMPAIGN:
 					break;
 				default:
 					if (!Owner.IsLocal && !CombatManager.Instance.IsOpponentLeft && !GameRoom.Instance.IsRobotPlaying) {
@@ -152,7 +152,7 @@ namespace FensaRo.Garrison.Combat.Troop {
 		}
 
 		void SendAttackReq (List<UnitBase> targets, Vector3 selectCenter, int skillId, int damageId, List<Vector3> targetsPosition, bool castSkill) {
-			NMOperations.NMOperation.TroopAttack EventReq = NMServerCommand<NMOperations.NMOperation.TroopAttack.EventRequest, NMOperations.NMOperation.TroopAttack.EventResponse>.CreateCommand<NMOperations.NMOperation.TroopAttack>();
+			FensaRo.Garrison.LanvoFen.NMOperation.TroopAttack EventReq = NMServerCommand<FensaRo.Garrison.LanvoFen.NMOperation.TroopAttack.EventRequest, FensaRo.Garrison.LanvoFen.NMOperation.TroopAttack.EventResponse>.CreateCommand<FensaRo.Garrison.LanvoFen.NMOperation.TroopAttack>();
 			EventReq.Request.SkillID = skillId;
 			EventReq.Request.AttackerID = Owner.NetworkID;
 			EventReq.Request.DamageID = damageId;
@@ -200,7 +200,7 @@ namespace FensaRo.Garrison.Combat.Troop {
 			curTarget = target;
 			IsAttacking = true;
 			counter = 0f;
-			if (owner.TroopType != ItemIDRef.SubMarine) {
+			if (owner.TroopType != ItemIDRef.DEFENSETOWER) {
 				isCooling = false;
 			}
 		}

@@ -3,7 +3,7 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Data.Skills;
 using FensaRo.Garrison.Manager;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,8 +180,8 @@ namespace FensaRo.Garrison.Combat.Troop
         /// </summary>
         public virtual void OnDisable()
         {
-            if (TroopType == ItemIDRef.Troop_1014 ||
-                TroopType == ItemIDRef.Troop_1009)
+            if (TroopType == ItemIDRef.BEACON ||
+                TroopType == ItemIDRef.DIVINER)
             {
                 UnitySingleton<SoundManager>.Instance.StopWalkSound(gameObject);
             }
@@ -235,7 +235,7 @@ namespace FensaRo.Garrison.Combat.Troop
         protected override void NullCheck()
         {
             base.NullCheck();
-            if (Type == 0)
+            if (TroopType == 0)
             {
                 Debug.LogWarning(name + " is missing TroopType");
             }
@@ -470,10 +470,10 @@ namespace FensaRo.Garrison.Combat.Troop
         public void Respawn(int networkId)
         {
             bodyRangeCollider.enabled = true;
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.PVE)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type != CombatType.QUICKMATCH)
             {
                 gameObject.SetActive(true);
-                if (TroopType != ItemIDRef.Troop_3600)
+                if (TroopType != ItemIDRef.FOOTSOLDIER)
                 {
                     UnitySingleton<SoundManager>.Instance.PlaySpawnSound(CombatManager.Instance.Teams[TeamID].Castle.gameObject);
                 }
@@ -540,7 +540,7 @@ namespace FensaRo.Garrison.Combat.Troop
             }
 
             // Damage-calc setup and NMSkillDic filling happen only in PVE, REPLAY and MATCHING.
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.PVE || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.REPLAY || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.MATCHING)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CASUAL || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.CAMPAIGN)
             {
                 float hplus = 0;
                 float attdefplus = 0;
@@ -568,9 +568,9 @@ namespace FensaRo.Garrison.Combat.Troop
                 RuneAttrDic.TryGetValue(3, out resist);
                 RuneAttrDic.TryGetValue(4, out defPc);
 
-                // Only PVE with MatchType.NA scales base def by qmdefratio; every other case
+                // Only PVE with MatchType.STANDARD scales base def by qmdefratio; every other case
                 // passes the raw def.
-                if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.PVE && UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.NA)
+                if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH && UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.STANDARD)
                 {
                     var archRatio = GarrisonSingleton<GameSettingsManager>.Instance.Settings.qmdefratio;
                     DmgCal.init(GarrisonSingleton<GameSettingsManager>.Instance.Settings.defformula, GarrisonSingleton<GameSettingsManager>.Instance.Settings.deffactor, (float)info_TroopsElement.def * archRatio, defPc, resist, info_TroopsElement.healing, accuracy_pc, block_pc);

@@ -1,13 +1,9 @@
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.Combat.UI.SkillUI;
-using FensaRo.Garrison.Combat.Unit;
 using FensaRo.Garrison.Common;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using FensaRo.Garrison.Combat.Unit.Buff;
-using FensaRo.Garrison.Combat.Unit.Troop;
 using FensaRo.Garrison.Manager;
 
 namespace FensaRo.Garrison.Combat.UI

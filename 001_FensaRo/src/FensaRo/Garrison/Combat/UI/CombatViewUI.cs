@@ -15,7 +15,7 @@ using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Combat.Troop;
 using FensaRo.Garrison.Combat.Skill;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Combat.UI
 {
@@ -158,17 +158,17 @@ namespace FensaRo.Garrison.Combat.UI
         {
             switch (combatType)
             {
-                case CombatType.TUTORIAL:
+                case CombatType.CASUAL:
                     OnTutorialUIInit();
                     break;
-                case CombatType.HIVE_PVP_ROOM:
+                case CombatType.PVP:
                     break;
-                case CombatType.HIVE_PVP_TEAM:
+                case CombatType.MOBA:
                     break;
-                case CombatType.QUICK_MATCH:
+                case CombatType.QUICKMATCH:
                     OnQuickMatchUIInit();
                     break;
-                case CombatType.HIVE_PVE_BOSS:
+                case CombatType.CAMPAIGN:
                     break;
             }
         }
@@ -323,7 +323,7 @@ namespace FensaRo.Garrison.Combat.UI
                             // The current target is used only when it is a TroopUnit, the caster
                             // is not a foot soldier, and the skill can be cast on it. Damage
                             // skills always take it. Heal skills take it only when it is injured.
-                            if (selectedUnit.ItemID != (int)ItemIDRef.TROOP_FOOTSOILDER 
+                            if (selectedUnit.ItemID != (int)ItemIDRef.FOOTSOLDIER 
                                 && skill.CanCast(selectedUnit, selectedUnit.TroopAI.TargetUnitBase, selectedUnit.TroopAI.TargetUnitBase.transform.position))
                             {
                                 if (skill.Type == SkillType.DAMAGE)
@@ -361,7 +361,7 @@ namespace FensaRo.Garrison.Combat.UI
                         {
                             // if targeting ground, cast at the default cast position
                             if (skill.Info.selectTarget == SkillTargetType.GROUND 
-                                && skill.Info.element.skill_id != SkillIDRef.SKILLIDS[ItemIDRef.TROOP_FOOTSOILDER_ALT].Primary)
+                                && skill.Info.element.skill_id != SkillIDRef.SKILLIDS[ItemIDRef.FOOTSOLDIER].Primary)
                             {
                                 // Ground skills with no unit target are cast at the skill's
                                 // default position, still passing the AI's current target. The
@@ -422,7 +422,7 @@ namespace FensaRo.Garrison.Combat.UI
 
             // The camera refocuses after any accepted press outside quick match. Frozen and
             // cooldown presses returned earlier and do not move it.
-            if (GameFlow.Instance._CombatSettings.Type != CombatType.QUICK_MATCH)
+            if (GameFlow.Instance._CombatSettings.Type != CombatType.QUICKMATCH)
             {
                 CameraController.Instance.Focus(true, selectedUnit.transform.position, true, false);
             }
@@ -666,7 +666,7 @@ namespace FensaRo.Garrison.Combat.UI
         /// </summary>
         public void PauseGame()
         {
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.TUTORIAL)
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.CASUAL)
             {
                 CombatManager.Instance.TutorialManager.ToggleTutorialUI(false);
             }
@@ -730,15 +730,15 @@ namespace FensaRo.Garrison.Combat.UI
         public void OnTroopDead(int teamId, ItemIDRef deadTroopType)
         {
             bool isLocalTeamDead = teamId == CombatManager.Instance.LocalTeamId;
-            if (isLocalTeamDead && deadTroopType == ItemIDRef.TROOP_FOOTSOILDER)
+            if (isLocalTeamDead && deadTroopType == ItemIDRef.FOOTSOLDIER)
             {
                 curFootSoldierNumber--;
             }
 
-            if (isLocalTeamDead && deadTroopType == ItemIDRef.TOWER)
+            if (isLocalTeamDead && deadTroopType == ItemIDRef.DEFENSETOWER)
             {
                 ShowCombatHint(LOC.TXT("__ALLIEDTOWERDESTROYED"), HINT_STAY_TIME);
-            } else if (!isLocalTeamDead && deadTroopType == ItemIDRef.TOWER)
+            } else if (!isLocalTeamDead && deadTroopType == ItemIDRef.DEFENSETOWER)
             {
                 RoomPlayerInfo player = GameRoom.Instance.CurrentRoomPlayers.Find(
                     x => x.MasterID != UnitySingleton<NetworkManager>.Instance.Client.MasterID);
@@ -778,7 +778,7 @@ namespace FensaRo.Garrison.Combat.UI
 
             // updates the UI elements when a skeleton unit has been spawned
             // this is strictly a functional UI element
-            if (spawnedUnit.ItemID == (int)ItemIDRef.TROOP_FOOTSOILDER &&
+            if (spawnedUnit.ItemID == (int)ItemIDRef.FOOTSOLDIER &&
                 spawnedUnit.TeamID == CombatManager.Instance.LocalTeam.TeamId)
             {
                 curFootSoldierNumber++;
@@ -868,7 +868,7 @@ namespace FensaRo.Garrison.Combat.UI
         {
             // This is captured in Start, so CheckTroopPanelSize must not run before Start.
             _InitSize = CombatCardParent.sizeDelta;
-            if (GameFlow.Instance._CombatSettings.Type != CombatType.TUTORIAL)
+            if (GameFlow.Instance._CombatSettings.Type != CombatType.CASUAL)
             {
                 TimerText.text = string.Empty;
             }
@@ -1103,10 +1103,10 @@ namespace FensaRo.Garrison.Combat.UI
             LoadPlayerCombatCards();
             switch (GameFlow.Instance._CombatSettings.Type)
             {
-                case CombatType.HIVE_PVP_ROOM:
+                case CombatType.PVP:
                     LoadTowerUI();
                     break;
-                case CombatType.TUTORIAL:
+                case CombatType.CASUAL:
                     LoadTowerUI();
                     break;
                 default:
@@ -1148,7 +1148,7 @@ namespace FensaRo.Garrison.Combat.UI
 
             // In quick match the countdown alone decides the loss. When time runs out the offline
             // engine reports a loss unless the local player has already won.
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICK_MATCH)
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH)
             {
                 // QM_BOSS mode, the only condition to trigger is countdown
                 if(remainingTime <= 0.0f
@@ -1235,7 +1235,7 @@ namespace FensaRo.Garrison.Combat.UI
                 ItemType itemType =
                     GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(troop.ItemID);
                 // Only hero-card items get a combat card.
-                if (itemType == ItemType.ITEM_TYPE_HEROCARD)
+                if (itemType == ItemType.Troops)
                 {
                     TroopItem item = CombatManager.Instance.LocalTeam.GetTroopByItemID(troop.ItemID);
                     TroopUnit troopcard = CombatManager.Instance.LocalTeam.GetHeroByType(item.TroopType);
@@ -1484,7 +1484,7 @@ namespace FensaRo.Garrison.Combat.UI
 
         public ItemIDRef GetHeroCardTroopTypeByIndex(int index)
         {
-            // The index must be within the child count. ItemIDRef.NULL is returned only when that
+            // The index must be within the child count. ItemIDRef.NA is returned only when that
             // child has no SingleCombatCard.
             Transform cardTrans = CombatCardParent.GetChild(index);
             if (cardTrans)
@@ -1496,7 +1496,7 @@ namespace FensaRo.Garrison.Combat.UI
                 }
             }
 
-            return ItemIDRef.NULL;
+            return ItemIDRef.NA;
         }
 
         // OnRespawnButtonClicked on a dead hero card

@@ -4,7 +4,7 @@ using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Combat.Troop;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine.UI;
 
 namespace FensaRo.Garrison.Combat.UI
@@ -106,11 +106,11 @@ namespace FensaRo.Garrison.Combat.UI
       // were and logs an error.
       switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
       {
-        case CombatType.ONLINE_QUICKMATCH:
+        case CombatType.QUICKMATCH:
           Btn_Start.gameObject.SetActive(enable);
           Btn_Quit.gameObject.SetActive(enable);
           // Boss battles never offer a refresh, even when the buttons are being enabled.
-          if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.BOSS_BATTLE)
+          if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
           {
             Btn_Refresh.gameObject.SetActive(false);
           }
@@ -126,7 +126,7 @@ namespace FensaRo.Garrison.Combat.UI
           }
           Timer.SetActive(enable);
           break;
-        case CombatType.GARRISONS_CAMPAIGN:
+        case CombatType.CAMPAIGN:
           Btn_Start.gameObject.SetActive(enable);
           Btn_Quit.gameObject.SetActive(enable);
           Timer.SetActive(enable);
@@ -164,10 +164,10 @@ namespace FensaRo.Garrison.Combat.UI
       startAnimation.SetActive(false);
       switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
       {
-        case CombatType.ONLINE_QUICKMATCH:
+        case CombatType.QUICKMATCH:
           QuickMatch.QuickMatchManager.Instance.PushNext(CombatStage.GAMING);
           break;
-        case CombatType.GARRISONS_CAMPAIGN:
+        case CombatType.CAMPAIGN:
           Campaign.CampaignManager.Instance.PushNext(CombatStage.GAMING);
           break;
         default:
@@ -182,7 +182,7 @@ namespace FensaRo.Garrison.Combat.UI
       UnitySingleton<SoundManager>.Instance.PlayBattleBeginSound();
 
       // Every combat type other than quick match goes to the campaign manager.
-      if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.ONLINE_QUICKMATCH)
+      if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH)
         QuickMatch.QuickMatchManager.Instance.OnClickStartCombat();
       else
         Campaign.CampaignManager.Instance.OnClickStartCombat();
@@ -231,7 +231,7 @@ namespace FensaRo.Garrison.Combat.UI
       LeftPlayerLevel.text = GarrisonSingleton<PlayerXpManager>.Instance.GetCurrentLevel().ToString();
 
       // Even in a boss battle an opponent must be found above, or nothing on the screen is filled.
-      if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.BOSS_BATTLE)
+      if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
       {
         TroopArtAsset bossArtAsset = TroopArt.imgList.Find(x => x.id == UnitySingleton<GameFlow>.Instance._CombatSettings.BossItemID);
         Texture2D bossTexture = (Texture2D)bossArtAsset.squareThumbnail;

@@ -255,7 +255,7 @@ namespace FensaRo.Garrison.Combat.UI {
 					m_levelUpMessage.gameObject.SetActive(true);
 				}
 
-				if (GameFlow.Instance._CombatSettings.Type == MySqlSerialization.CombatType.RANKED) {
+				if (GameFlow.Instance._CombatSettings.Type == MySqlSerialization.CombatType.PVP) {
 					// This depends on _totalBravePoints and _CurrentRankUpgradeInfo. Both are set
 					// by InitRankedUI only if it has already run.
 					int victoryPointsGained = CalculateVictoryPointsGained();
@@ -347,7 +347,7 @@ namespace FensaRo.Garrison.Combat.UI {
 	
 		private void PopulateRankedUI(int currentRank, int currentRankStars, int totalBravePoints) {
 			// In non-ranked matches this returns before storing the rank fields.
-			if (GameFlow.Instance._CombatSettings.Type != MySqlSerialization.CombatType.RANKED) {
+			if (GameFlow.Instance._CombatSettings.Type != MySqlSerialization.CombatType.PVP) {
 				GroupRankedInfo.SetActive(false);
 				GroupVictoryPointBar.SetActive(false);
 				return;

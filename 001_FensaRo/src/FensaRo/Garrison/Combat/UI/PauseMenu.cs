@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.GarrisonManagers;
 using DG.Tweening;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.LanvoFen;
@@ -119,7 +118,7 @@ namespace FensaRo.Garrison.Combat.UI
         {
             // Players can only switch auto move in PVP and TUTORIAL. In every other mode the
             // control shows as on but greyed out, and its toggle component is disabled.
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.PVP || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.TUTORIAL)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.PVP || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.CASUAL)
             {
                 AutoMoveText.color = new Color32(244, 244, 244, 255);
                 AutoMoveText.material = null;
@@ -251,7 +250,7 @@ namespace FensaRo.Garrison.Combat.UI
         /// </summary>
         public void OnAutoMoveClicked(float value)
         {
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.PVP || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.TUTORIAL)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.PVP || UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.CASUAL)
             {
                 // Only exactly 1f counts as on. Any other slider value is treated as off.
                 bool toggleValue = value == 1f ? true : false;
@@ -341,7 +340,7 @@ namespace FensaRo.Garrison.Combat.UI
         {
             string popUpTitle = LOC.TXT("__WARNING");
             string popUpContent = LOC.TXT("__SURRENDERWARNING");
-            int popUpIconType = (int)UIMessageView.IconType.WARNING;
+            UIMessageView.IconType popUpIconType = UIMessageView.IconType.WARNING;
             bool isSignInPopUp = false;
 
             List<UnityEngine.Events.UnityAction> buttonFuntions = new List<UnityEngine.Events.UnityAction>();
@@ -359,7 +358,7 @@ namespace FensaRo.Garrison.Combat.UI
         public void OnResumeClicked()
         {
             // In a tutorial, the tutorial UI is shown again before play resumes.
-            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.TUTORIAL)
+            if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == MySqlSerialization.CombatType.CASUAL)
             {
                 CombatManager.Instance.TutorialManager.ToggleTutorialUI(true);
             }
@@ -378,14 +377,14 @@ namespace FensaRo.Garrison.Combat.UI
                 case MySqlSerialization.CombatType.PVP:
                     UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pvp_quit, Mathf.RoundToInt(CombatManager.Instance.CombatTimer));
                     break;
-                case MySqlSerialization.CombatType.RANKED:
+                case MySqlSerialization.CombatType.QUICKMATCH:
                     switch (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType)
                     {
-                        case MySqlSerialization.MatchType.RANKED_QUICK:
+                        case MySqlSerialization.MatchType.STANDARD:
                             UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.quickmatch_quit);
                             break;
 
-                        case MySqlSerialization.MatchType.RANKED_SIEGE:
+                        case MySqlSerialization.MatchType.WEEKLY_BOSS_MATCH:
                             UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.siegemode_quit);
                             break;
 
@@ -393,11 +392,11 @@ namespace FensaRo.Garrison.Combat.UI
                             break;
                     }
                     break;
-                case MySqlSerialization.CombatType.PVE:
+                case MySqlSerialization.CombatType.CAMPAIGN:
                     UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.GameProgressAnalytics(UnityAnalyticsHelper.Analytics_GameProgress.pve_quit);
                     break;
 
-                case MySqlSerialization.CombatType.TUTORIAL:
+                case MySqlSerialization.CombatType.CASUAL:
                     CombatManager.Instance.TutorialManager.SkipTutorial();
                     break;
             }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using AudioType = FensaRo.Garrison.Common.AudioType;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.GarrisonManagers;
 using UnityEngine.UI;
 
 namespace FensaRo.Garrison.Combat.UI

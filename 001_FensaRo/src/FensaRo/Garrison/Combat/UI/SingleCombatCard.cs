@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DigitalRubyShared;
-using DigitalRubyShared.Examples;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.Troop;
@@ -42,7 +40,7 @@ namespace FensaRo.Garrison.Combat.UI
         public Image CoolDownMaskImage;
 
         [Header("Animation FX Elements")]
-        public Animation OnDeathAnimation;
+        public UnityEngine.Animation OnDeathAnimation;
         public GameObject ReadyToSpawnFX;
         public GameObject HeroSpawnedFX;
         
@@ -184,7 +182,7 @@ namespace FensaRo.Garrison.Combat.UI
             }
 
             // in the tutorial, disable this check until the player collects the first resource
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.Tutorial &&
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.CASUAL &&
                 GameFlow.Instance.CurrentTutorialStage == 2 &&
                 CombatManager.Instance.LocalTeam.TeamResPoints.Count == 0)
             {
@@ -307,7 +305,7 @@ namespace FensaRo.Garrison.Combat.UI
             }
             else if (currentState == SingleCombatCardState.Alive)
             {
-                if (GameFlow.Instance._CombatSettings.Type != CombatType.HappyTime)
+                if (GameFlow.Instance._CombatSettings.Type != CombatType.QUICKMATCH)
                 {
                     CombatManager.Instance.FocusOnLocalHero(TroopItem.TroopType);
                 }
@@ -365,7 +363,7 @@ namespace FensaRo.Garrison.Combat.UI
             OnDeathAnimation.Stop();
             OnDeathAnimation.enabled = true;
             
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.HappyTime)
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH)
             {
                 // Forced so every widget is set even when the state already equals the field's
                 // initial value.
@@ -421,7 +419,7 @@ namespace FensaRo.Garrison.Combat.UI
                     hpPercent.fillAmount = 0f;
                     
                     HeroSpawnedFX.SetActive(false);
-                    ReadyToSpawnFX.SetActive(GameFlow.Instance._CombatSettings.Type != CombatType.HappyTime);
+                    ReadyToSpawnFX.SetActive(GameFlow.Instance._CombatSettings.Type != CombatType.QUICKMATCH);
                     // The respawn button and ready mark stay hidden while cooling down or on maps
                     // without respawn. TimerMaskUpdate reapplies the state when the cooldown ends.
                     if (_CoolingDown || !CombatManager.Instance.MapConfig.EnableTroopRespawn) // cooling down

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Common;
-using Assets.Localization;
 using System;
 
 namespace FensaRo.Garrison.Combat.UI {

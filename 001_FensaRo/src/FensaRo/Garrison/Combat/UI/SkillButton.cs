@@ -1,4 +1,3 @@
-using DigitalRubyShared.Examples;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.Combat.Troop;
 using UnityEngine;

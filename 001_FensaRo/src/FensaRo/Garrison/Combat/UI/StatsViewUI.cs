@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.Utils;
-using FensaRo.Garrison.Utils.GarrisonManagers;
 using System;
 using FensaRo.Garrison.Manager;
 using DG.Tweening;
@@ -157,7 +156,7 @@ namespace FensaRo.Garrison.Combat.UI
                 // In siege matches, every opponent troop shows the boss level. Otherwise the level
                 // comes from the opponent's room troop data, falling back to 1 if that troop is
                 // not listed.
-                if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MySqlSerialization.MatchType.RANKED_SIEGE)
+                if (UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == MySqlSerialization.MatchType.WEEKLY_BOSS_MATCH)
                 { troopLevel = UnitySingleton<GameFlow>.Instance._CombatSettings.BossLevel; }
                 else 
                 { troopLevel = troopdata != null ? troopdata.Level : 1; }

@@ -6,7 +6,7 @@ using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Combat;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers
 {
@@ -53,33 +53,19 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 					// on GameRoom, listed troop types are spawned, and anything else is logged.
 					if (obj.IsCreateNew())
 					{
-						if ( itemID == TroopType.CASTLE.GetHashCode() )
+						if ( itemID == ItemIDRef.CASTLE.GetHashCode() )
 						{
 							GameRoom.Instance.AddCastleInfo(obj);
 						}
-						else if( itemID == TroopType.RESOURCE.GetHashCode() )
+						else if( itemID == ItemIDRef.RESOURCEPOINT.GetHashCode() )
 						{
 							GameRoom.Instance.AddResourcePointInfo(obj);
 						}
-						else if( itemID == TroopType.TYPE_TOWER.GetHashCode() )
+						else if( itemID == ItemIDRef.DEFENSETOWER.GetHashCode() )
 						{
 							GameRoom.Instance.AddDefenseTowerInfo(obj);
 						}
-						else if( itemID == TroopType.TYPE_KING.GetHashCode()
-							|| itemID == TroopType.TYPE_QUEEN.GetHashCode()
-							|| itemID == TroopType.TYPE_ADMIRAL.GetHashCode()
-							|| itemID == TroopType.EAGLE_SCOUT.GetHashCode()
-							|| itemID == TroopType.WOLF_SCOUT.GetHashCode()
-							|| itemID == TroopType.HUNTRESS.GetHashCode()
-							|| itemID == TroopType.SKELETON_CANNON.GetHashCode()
-							|| itemID == TroopType.BONE_BIRD.GetHashCode()
-							|| itemID == TroopType.SKELETON_TANK.GetHashCode()
-							|| itemID == TroopType.SKELETON_WARRIOR.GetHashCode()
-							|| itemID == TroopType.TWINWOLF.GetHashCode()
-							|| itemID == TroopType.BIRD_OF_FLIGHT.GetHashCode()
-							|| itemID == TroopType.OGRE_TANK.GetHashCode()
-							|| itemID == TroopType.TYPE_KING_02.GetHashCode()
-							|| itemID == TroopType.SKELETON_TANK_02.GetHashCode()  )
+						else if( IsTroopUnit(itemID, true) )
 						{
 							// While reconnecting, new troops go to OnDumpCombatInfoHandler instead
 							// of being spawned directly.
@@ -118,13 +104,13 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 							}
 							else
 							{
-								if ( itemID == TroopType.CASTLE.GetHashCode() )
+								if ( itemID == ItemIDRef.CASTLE.GetHashCode() )
 								{
 									// This is return, not continue, so a castle or resource update
 									// also stops processing of every later entry in the list.
 									return;
 								}
-								else if ( itemID == TroopType.RESOURCE.GetHashCode() )
+								else if ( itemID == ItemIDRef.RESOURCEPOINT.GetHashCode() )
 								{
 									return;
 								}

@@ -4,6 +4,7 @@ using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Data;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers
 {
@@ -23,7 +24,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 			{
 				switch (evt.Response.MessageType)
 				{
-				case NMOperation.ChatAction.MessageType.MESSAGE_TYPE_PRIVATE:
+				case NMOperation.ChatAction.MessageType.Private:
 					// The echo of your own message goes to ChatResponseSelf, and notifications are
 					// not updated.
 					if (evt.Response.From == ProfileManager.Instance.MasterId)
@@ -36,7 +37,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 						PlayerInfo player = FriendsManager.Instance.GetFriendByPlayerID(evt.Response.From);
 						// Private messages are shown only from players whose FriendType is FRIEND.
 						// Others are logged and dropped.
-						if(player != null && player.FriendType == (int)FriendsManager.FriendType.FRIEND && GameFlow.Instance.CurrentStage == OverallStage.WORLD)
+						if(player != null && player.FriendType == (int)FriendTypes.Friend && GameFlow.Instance.CurrentStage == OverallStage.WORLD)
 						{
 							WorldManager.Instance._UI._FriendView.ChatResponse(player, evt.Response.Message);
 							WorldManager.Instance._UI._WorldView.UpdateNotifications();
@@ -49,7 +50,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 					}
 					break;
 					
-				case NMOperation.ChatAction.MessageType.MESSAGE_TYPE_GUILD:
+				case NMOperation.ChatAction.MessageType.Guild:
 					if (evt.Response.From == ProfileManager.Instance.MasterId)
 					{
 						if(GameFlow.Instance.CurrentStage == OverallStage.WORLD)
@@ -74,7 +75,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 					break;
 				// A guild chat request passes true as the first argument. There is no self-check
 				// here, so the sender must also be a guild member.
-				case NMOperation.ChatAction.MessageType.MESSAGE_TYPE_GUILD_CHAT_REQUEST:
+				case NMOperation.ChatAction.MessageType.GuildPrivate:
 					PlayerInfo player2 = GuildManager.Instance.GetMember(evt.Response.From);
 					if(player2 != null&& GameFlow.Instance.CurrentStage == OverallStage.WORLD)
 					{

@@ -3,7 +3,7 @@ using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.World;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers
 {
@@ -30,13 +30,13 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 				
 				switch (combine.combineType)
 				{
-				case CombineType.COMBINE_TYPE_PROMOTE: //Promotion combination
+				case CombineType.RuneCombine: //Promotion combination
 					//Temporarily do not need to deal with this kind of combination
 					break;
-				case CombineType.COMBINE_TYPE_SPECIAL: //Special combination 
+				case CombineType.SouldstoneCombine: //Special combination 
 					//Temporarily do not need to deal with this kind of combination
 					break;
-				case CombineType.COMBINE_TYPE_MERGE: //Merger combination
+				case CombineType.FragmentsCombine: //Merger combination
 					UnitySingleton<SoundManager>.Instance.PlayWorldUISound(MenuSFX.MENU_UPGRADE_ITEM);
 					// The level update and skill-unlock check run before the troop lookup. They
 					// take effect even if the lookup fails and the tavern view is not refreshed.

@@ -4,7 +4,7 @@ using FensaRo.Garrison.LanvoFen;
 
 using System.Collections.Generic;
 using FensaRo.Garrison.World;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 using FensaRo.Garrison.Common;
 

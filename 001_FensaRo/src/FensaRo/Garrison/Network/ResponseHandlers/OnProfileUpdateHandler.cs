@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Common;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using UnityEngine.Events;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers {

@@ -13,7 +13,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers {
         public static string lastCoupon = string.Empty;
         
 		public static void HandleEvent(NMOperation.Promotion evt) {
-			if (evt.ReturnCode == NMOperation.Error.NoError) {
+			if (evt.ReturnCode == FensaRo.Utils.ReturnCodes.OK) {
 				UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__COUPON_SUCC"), lastCoupon), UIMessageView.IconType.NONE, false,
 					new List<UnityEngine.Events.UnityAction>() { delegate {} });
 

@@ -17,7 +17,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
         /// </summary>
         public static void HandleEvent(NMOperation.RewardAction evt)
         {
-            if (evt.ReturnCode == NMOperation.Error.NoError) 
+            if (evt.ReturnCode == FensaRo.Utils.ReturnCodes.OK) 
             {
                 if (GameFlow.Instance.CurrentStage != OverallStage.WORLD)
                 {
@@ -37,7 +37,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                         // marked finished here.
                         var item = ItemManager.Instance.GetItemById(reward.info.element.b1);
                         // this is a skill reward
-                        if(item != null && item.itemType == MySqlSerialization.ItemType.SKILL)
+                        if(item != null && item.itemType == MySqlSerialization.ItemType.Skills)
                         {
                             InventoryManager.Instance.AcquireNewSkill(reward.info.element.b1);
                             WorldManager.Instance._UI._TavernView.m_skillsView.UpdateTroopInfo(null, true);

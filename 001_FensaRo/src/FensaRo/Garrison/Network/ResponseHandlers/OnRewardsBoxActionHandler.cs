@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.LanvoFen;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Data.Runes;
 using System;
 using UnityEngine;
@@ -15,7 +15,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers {
 
 		public static void HandleEvent(NMOperation.RewardsBoxAction evt) {
 
-			if (evt.ReturnCode == NMOperation.Error.NoError) {
+			if (evt.ReturnCode == FensaRo.Utils.ReturnCodes.OK) {
 
 				var reward = new RewardData();
 				var rewardDataInfos = new List<ItemData>();
@@ -26,12 +26,12 @@ namespace FensaRo.Garrison.Network.ResponseHandlers {
 				foreach (KeyValuePair<int, object> _info in rewards) {
 
 					var item = ItemManager.Instance.GetItemById(_info.Key);
-					if (item.itemType == ItemType.RAWRUNE) {
+					if (item.itemType == ItemType.Runes) {
 						RawRunesContainer runes = new RawRunesContainer((Dictionary<byte, object>)_info.Value);
 						InventoryManager.Instance.AddRawRune(runes);
 						rewardDataInfos.Add(new RawruneData() { info = item, quantity = runes.Count, rarity = runes.Rarity});
 					}
-					if (item.itemType == ItemType.COIN) {
+					if (item.itemType == ItemType.VirtualCurrency) {
 						rewardDataInfos.Add(new ItemData() { info = item, quantity = (int)_info.Value });
 					} 		
 				}

@@ -5,7 +5,7 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Data.Runes;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers

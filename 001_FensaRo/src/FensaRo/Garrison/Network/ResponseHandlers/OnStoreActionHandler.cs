@@ -5,7 +5,7 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.World;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers
 {
@@ -36,14 +36,14 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                 {
                     // Only the first item of the store entry decides how the purchase is handled.
                     // Any other items are not read here.
-                    if (storeData.items[0].info.itemType == ItemType.troop)
+                    if (storeData.items[0].info.itemType == ItemType.Troops)
                     {
                         // unlock troop
                         UnitySingleton<SoundManager>.Instance.PlayWorldUISound(MenuSFX.MENU_UPGRADE_ITEM);
                         GarrisonSingleton<InventoryManager>.Instance.UnlockTroop(storeData.items[0].info.element.itemid);
                         WorldManager.Instance._UI._TavernView.UnlockTroopResponse(storeData.items[0].info.element.name);
                     }
-                    else if (storeData.items[0].info.itemType == ItemType.trooper_upgrade)
+                    else if (storeData.items[0].info.itemType == ItemType.Skills)
                     {
                         // If the troop already has the skill, it is upgraded. Otherwise it is
                         // unlocked.
@@ -67,12 +67,12 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                     else
                     {
                         string succMsg = string.Empty;
-                        if (storeData.items[0].info.itemType == ItemType.currency)
+                        if (storeData.items[0].info.itemType == ItemType.VirtualCurrency)
                         {
                             int itemId = storeData.items[0].info.element.itemid;
                             // A currency entry whose item is a rune sends a rune event, and the
                             // switch below may send a currency event too.
-                            if (GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(itemId) == ItemType.rune)
+                            if (GarrisonSingleton<ItemManager>.Instance.GetItemTypeById(itemId) == ItemType.Runes)
                             {
                                 UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.MonetizationAnalytics(UnityAnalyticsHelper.Analytics_Monetization.item_acquired_soft, "Rune", storeData.element.storeid, storeData.items[0].quantity + "rune");
                             }
@@ -93,7 +93,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                 case CurrencyType.Energy:
                                     UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.MonetizationAnalytics(UnityAnalyticsHelper.Analytics_Monetization.item_acquired_soft, "Energy", storeData.element.storeid, storeData.items[0].quantity + "energy");
                                     break;
-                                case CurrencyType.Soulstone:
+                                case CurrencyType.SoulStone:
                                     UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.MonetizationAnalytics(UnityAnalyticsHelper.Analytics_Monetization.item_acquired_soft, "Soulstone", storeData.element.storeid, storeData.items[0].quantity + "soulstone");
                                     break;
                             }
@@ -114,7 +114,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                             // result text
                             succMsg = string.Format(LOC.TXT("__BUYSUCCEED") + "{0}", LOC.TXT(LocalizedStrings.GetCurrencyLOC(ct)));
                         }
-                        else if (storeData.items[0].info.itemType == ItemType.build)
+                        else if (storeData.items[0].info.itemType == ItemType.LockBox)
                         {
                             if(storeData.element.storetype == (byte)StoreItemType.direct_deal)
                             {
@@ -138,7 +138,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                         }
 
                         // show content
-                        if (storeData.items[0].info.itemType == ItemType.currency)
+                        if (storeData.items[0].info.itemType == ItemType.VirtualCurrency)
                         {
                             // show reward view
                             RewardInfo rewardInfo = StoreItemManager.ConvertStoreInfoToRewardInfo(storeData);
@@ -151,7 +151,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                 }
                             });
                         }
-                        else if (storeData.items[0].info.itemType != ItemType.build)
+                        else if (storeData.items[0].info.itemType != ItemType.LockBox)
                         {
                             // Purchases that are neither currency nor build show an info message.
                             // Build purchases show nothing here.

@@ -7,7 +7,7 @@ using FensaRo.Garrison.World;
 using FensaRo.Garrison.Manager;
 using FensaRo.Garrison.Data;
 using FensaRo.Utils;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Garrison.Data.Runes;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers
@@ -43,7 +43,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                         {
                             ItemInfo itemInfo = GarrisonSingleton<ItemManager>.Instance.GetItemById(resultList[i].Key);
 
-                            if (itemInfo.itemType == ItemType.rune)
+                            if (itemInfo.itemType == ItemType.Runes)
                             {
                                 RawRunesContainer rrc = new RawRunesContainer((Dictionary<byte, object>)resultList[i].Value);
                                 // Raw runes are added to the inventory here. Currency rewards are
@@ -58,7 +58,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                 });
                             }
 
-                            if (itemInfo.itemType == ItemType.currency)
+                            if (itemInfo.itemType == ItemType.VirtualCurrency)
                             {
                                 itemList.Add(
                                     new ItemData()

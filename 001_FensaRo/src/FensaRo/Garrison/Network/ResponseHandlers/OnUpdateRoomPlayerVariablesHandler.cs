@@ -46,10 +46,10 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                             if (MasterIDController.IsValidRobotID(playerInfo.MasterID))
                             {
                                 RoomVariable robotMarker = new RoomVariable("isRobotEnemy", true);
-                                Network.GameRoom.Instance.AddVariable(robotMarker);
+                                GameRoom.Instance.AddVariable(robotMarker);
                             }
                             
-                            Network.GameRoom.Instance.AddPlayerInfo(playerInfo);
+                            GameRoom.Instance.AddPlayerInfo(playerInfo);
                             break;
                         }
                     case 2:
@@ -58,14 +58,14 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                             // GameRoom is dropped. Keys 1 and 3 require GameRoom.Instance to
                             // exist.
                             if (GameRoom.Instance != null) {
-                                Network.GameRoom.Instance.SetPlayerResource(item.MasterID, (int)item.Value);
+                                GameRoom.Instance.SetPlayerResource(item.MasterID, (int)item.Value);
                             }
                                 
                             break;
                         }
                     case 3:
                         {
-                            Network.GameRoom.Instance.SetPlayerAutoMove(item.MasterID, (bool)item.Value);
+                            GameRoom.Instance.SetPlayerAutoMove(item.MasterID, (bool)item.Value);
                             break;
                         }
                     default:

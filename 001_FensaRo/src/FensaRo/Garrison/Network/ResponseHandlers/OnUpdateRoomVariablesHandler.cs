@@ -112,14 +112,14 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                 }
                                 // Energy is charged only here, when the room becomes ready: PvP
                                 // pays pvpcost, and quick match pays qmcost only with
-                                // MatchType.UseEnergy. Other combat types cost nothing.
+                                // MatchType.STANDARD. Other combat types cost nothing.
                                 if (Garrison.Common.UnitySingleton<GameFlow>.Instance._CombatSettings.Type == Utils.MySqlSerialization.CombatType.PVP)
                                 {
                                     Garrison.Common.GarrisonSingleton<Manager.TimedRewardManager>.Instance.ConsumeEnergy(Garrison.Common.GarrisonSingleton<Manager.GameSettingsManager>.Instance.Settings.pvpcost);
                                     Garrison.Common.UnitySingleton<Garrison.Common.SDKManager>.Instance.UnityAnalyticsSDK.StopPvPWaiting();
                                 }
-                                else if (Garrison.Common.UnitySingleton<GameFlow>.Instance._CombatSettings.Type == Utils.MySqlSerialization.CombatType.QM &&
-                            Garrison.Common.UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == Utils.MySqlSerialization.MatchType.UseEnergy)
+                                else if (Garrison.Common.UnitySingleton<GameFlow>.Instance._CombatSettings.Type == Utils.MySqlSerialization.CombatType.QUICKMATCH &&
+                            Garrison.Common.UnitySingleton<GameFlow>.Instance._CombatSettings.MatchType == Utils.MySqlSerialization.MatchType.STANDARD)
                                 {
                                     Garrison.Common.GarrisonSingleton<Manager.TimedRewardManager>.Instance.ConsumeEnergy(Garrison.Common.GarrisonSingleton<Manager.GameSettingsManager>.Instance.Settings.qmcost);
                                 }
@@ -148,7 +148,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                             {
                                 break;
                             }
-                            Network.GameRoom.Instance.ServerTime = (int)item.Value;
+                            GameRoom.Instance.ServerTime = (int)item.Value;
                             break;
                         }
                     case RoomVariableNames.ROOM_STATUS_GAME_OVER_INFO:
@@ -168,7 +168,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                         Garrison.Combat.CombatManager.Instance.OnGameOver(info);
                                         break;
                                     }
-                                case Utils.MySqlSerialization.CombatType.QM:
+                                case Utils.MySqlSerialization.CombatType.QUICKMATCH:
                                     {
                                         // If the first status code is OPPONENT_LEFT, OnGameOver is
                                         // skipped, but EndCombat still runs. GameOverStatusCode
@@ -180,7 +180,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                         Garrison.QuickMatch.QuickMatchManager.Instance.EndCombat();
                                         break;
                                     }
-                                case Utils.MySqlSerialization.CombatType.TIMED:
+                                case Utils.MySqlSerialization.CombatType.MOBA:
                                     {
                                         Garrison.Campaign.CampaignManager.Instance.EndCombat();
                                         break;

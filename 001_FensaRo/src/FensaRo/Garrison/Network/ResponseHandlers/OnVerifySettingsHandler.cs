@@ -5,7 +5,6 @@ using FensaRo.Garrison.World;
 using FensaRo.Garrison.Common;
 using System;
 using System.Collections.Generic;
-using FensaRo.Garrison.Network.Player;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers
 {

@@ -20,7 +20,7 @@ namespace FensaRo.Garrison.Network.StatusResponse
         {
             string title = Manager.LOC.TXT("__NO_INTERNET_TITLE");
 			string msg =  Manager.LOC.TXT("__NO_INTERNET");
-			UIMessageView.IconType ic = UIMessageView.IconType.ConnectionError;
+			UIMessageView.IconType ic = UIMessageView.IconType.Error;
 			bool close = false;
 			List<UnityAction> action = new List<UnityAction>
 			{ () =>{ GameFlow.RestartGame(); }, };

@@ -1,6 +1,5 @@
 using FensaRo.Garrison.Combat.UI;
-using FensaRo.Garrison.LanvoFen.NMOperation;
-using FensaRo.Garrison.Utils.MySqlSerialization;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 using FensaRo.Utils;
 using System.Collections;
 using UnityEngine;
@@ -25,7 +24,7 @@ namespace FensaRo.Garrison.QuickMatch.UI
             {
                 yield return new WaitForEndOfFrame();
             }
-            _CombatView.InitializeCombatUI(CombatType.QM_STANDARD);
+            _CombatView.InitializeCombatUI(CombatType.QUICKMATCH);
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace FensaRo.Garrison.Combat
+{
+    public enum AttackState
+    {
+        ENTER
+    }
+}

@@ -1,0 +1,9 @@
+namespace FensaRo.Garrison.Combat
+{
+    public enum CombatResult
+    {
+        NA,
+        Win,
+        Lose
+    }
+}

@@ -1,0 +1,8 @@
+namespace FensaRo.Garrison.Common
+{
+    public enum EndGameMusic
+    {
+        VICTORY,
+        DEFEAT
+    }
+}

@@ -1,0 +1,9 @@
+namespace FensaRo.Garrison.Common
+{
+    public enum InGameMusic
+    {
+        PVP,
+        QUICKMATCH,
+        BOSS_MODE
+    }
+}

@@ -1,0 +1,9 @@
+namespace FensaRo.Garrison.Common
+{
+    public enum RewardChestSize
+    {
+        SMALL,
+        MEDIUM,
+        LARGE
+    }
+}

@@ -1,0 +1,7 @@
+namespace FensaRo.Garrison.Common
+{
+    public enum SoundStage
+    {
+        NA = 0
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace FensaRo.Garrison.Network
+{
+    public class DownloadException : Exception
+    {
+        public DownloadException(string message, Exception inner) : base(message, inner)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FensaRo.Garrison.World
+{
+    public enum NotiType
+    {
+        FRIENDONOFF,
+        GUILDONOFF,
+        ADDFRIEND
+    }
+}

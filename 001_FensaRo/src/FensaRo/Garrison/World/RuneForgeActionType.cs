@@ -1,0 +1,12 @@
+namespace FensaRo.Garrison.World
+{
+    public enum RuneForgeActionType
+    {
+        IDENTIFY,
+        UPGRADE,
+        COMBINE,
+        SELL,
+        EQUIP,
+        COMPARE
+    }
+}

@@ -1,0 +1,9 @@
+namespace FensaRo.Utils
+{
+    /// <summary>
+    /// The shared return codes under the name some handlers use.
+    /// </summary>
+    public class ReturnCode : ReturnCodes
+    {
+    }
+}
