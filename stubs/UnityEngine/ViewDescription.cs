@@ -269,6 +269,16 @@ namespace UnityEngine
                 object o = Reference(value, root);
                 return typeof(Object).IsAssignableFrom(type) || type.IsInterface ? Fit(o, type, value) : o;
             }
+            if (value.StartsWith("{") && value.EndsWith("}") && type.IsClass && !typeof(Object).IsAssignableFrom(type))
+            {
+                object o = Activator.CreateInstance(type, true);
+                foreach (string part in value.Substring(1, value.Length - 2).Split(';'))
+                {
+                    string[] kv = part.Split(new[] { '=' }, 2);
+                    if (kv.Length == 2) Assign(o, kv[0].Trim(), kv[1].Trim(), root);
+                }
+                return o;
+            }
             if (type == typeof(string)) return Unquote(value);
             if (type == typeof(bool)) return bool.Parse(value);
             if (type.IsEnum) return Enum.Parse(type, value.Replace('|', ','), true);

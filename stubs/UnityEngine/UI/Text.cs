@@ -3,7 +3,7 @@ namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
-        public string text = "";
+        public string text { get; set; } = "";
         public int fontSize = 14;
         public FontStyle fontStyle = FontStyle.Normal;
 

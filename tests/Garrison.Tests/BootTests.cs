@@ -1,0 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using FensaRo.Utils;
+using GarrisonGameServer;
+using Xunit;
+
+namespace Garrison.Tests
+{
+    /// <summary>
+    /// Boots the game as the Player starts it (a process of its own, so every boot is a fresh one)
+    /// against the game-server stand-in hosted here, and reads what it prints.
+    /// </summary>
+    [Collection("Server")]
+    public class BootTests : IDisposable
+    {
+        internal static readonly string Repo = FindRepo();
+        internal static readonly string Assets = Path.Combine(Repo, "001_FensaRo", "StreamingAssets");
+
+        readonly GameServer server = new GameServer(Assets);
+        readonly string persistent = Path.Combine(Path.GetTempPath(), "garrison-boot-" + Guid.NewGuid().ToString("N"));
+
+        public BootTests()
+        {
+            server.Start(0, GameServer.DefaultPhotonPort);
+            Directory.CreateDirectory(persistent);
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        static string FindRepo()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Garrison.sln")))
+                dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        /// <summary>Runs the Player with the typed lines and returns all it printed.</summary>
+        internal static string Play(GameServer server, string persistent, string lines)
+        {
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            start.ArgumentList.Add(typeof(Player.Program).Assembly.Location);
+            start.ArgumentList.Add(persistent);
+            start.ArgumentList.Add(Assets);
+            start.Environment["GARRISON_SERVER_HTTP"] = "http://127.0.0.1:" + server.HttpPort;
+            using (Process p = Process.Start(start))
+            {
+                var err = p.StandardError.ReadToEndAsync();
+                p.StandardInput.Write(lines.Replace("\n", Environment.NewLine));
+                p.StandardInput.Close();
+                string output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(120000));
+                return output + err.Result;
+            }
+        }
+
+        void Save(string authType, string name, string password)
+        {
+            UnityEngine.Application.persistentDataPath = persistent;
+            SaveData save = new SaveData();
+            save.SetValue("PlayerName", name);
+            save.SetValue("PlayerPassword", password);
+            save.SetValue("AuthType", authType);
+            SaveLoad.Save(save);
+        }
+
+        string SavedValue(string key)
+        {
+            UnityEngine.Application.persistentDataPath = persistent;
+            return SaveLoad.Load()?.GetValue(key);
+        }
+
+        [Fact]
+        public void FirstBootRegistersAGuestAndReachesTheIntroScreen()
+        {
+            string output = Play(server, persistent, "wait 15\nscreen\nquit\n");
+
+            Assert.Contains("Login succeeded for user: 1000001", output);
+            Assert.Contains("LOADING -> INTRO", output);
+            Assert.Contains("IntroView", output.Substring(output.LastIndexOf("--- screen")));
+            Assert.Equal("1000001", SavedValue("PlayerName"));
+            Assert.Equal("MasterID", SavedValue("AuthType"));
+        }
+
+        [Fact]
+        public void RefusedLoginShowsTheErrorDialogAndNoWorld()
+        {
+            Save("MasterID", "1000099", "wrong");
+
+            string output = Play(server, persistent, "wait 6\nscreen\nquit\n");
+
+            Assert.Contains("auth failed 100", output);
+            Assert.Contains("Body: \"Your account could not be verified.\"", output);
+            Assert.DoesNotContain("WorldRoot", output);
+        }
+
+        [Fact]
+        public void RequiredUpdateStopsTheBootAtItsDialog()
+        {
+            server.Version = "5;5";
+
+            string output = Play(server, persistent, "wait 6\nscreen\nquit\n");
+
+            string screen = output.Substring(output.LastIndexOf("--- screen"));
+            Assert.Contains("WarningWindow", screen);
+            Assert.DoesNotContain("Login succeeded", output);
+            Assert.Null(SavedValue("PlayerName"));
+        }
+
+        [Fact]
+        public void SaveWithAnUnknownAuthTypeIsDeleted()
+        {
+            Save("Carrier", "1000099", "x");
+
+            string output = Play(server, persistent, "wait 12\nquit\n");
+
+            Assert.Contains("not supported auth type", output);
+            Assert.Equal("MasterID", SavedValue("AuthType"));
+        }
+    }
+}
