@@ -2,6 +2,7 @@
 // [streamingAssetsPath], defaults ./persistent and the repository's StreamingAssets), registers the scene builders,
 // loads "Loading", runs frames, and takes typed lines from standard input:
 //   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
+//   tap <object path>             a user's tap on that object (pointer down, up and click)
 //   wait <seconds>                run frames for that long
 //   screen                        print the active objects with their texts
 //   quit                          end (so does the end of input)
@@ -11,6 +12,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -46,6 +48,12 @@ namespace Player
             List<string> words = Split(line);
             string head = words[0];
             if (head == "screen") { Console.Out.Write(Screen()); return; }
+            if (head == "tap")
+            {
+                Tap(string.Join(" ", words.GetRange(1, words.Count - 1)));
+                EngineLoop.RunFrame();
+                return;
+            }
             if (head == "wait")
             {
                 EngineLoop.RunSeconds(words.Count > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
@@ -76,6 +84,17 @@ namespace Player
                 return;
             }
             throw new MissingMethodException(type.Name + " has no public method " + methodName + " taking " + args.Count + " argument(s)");
+        }
+
+        /// <summary>Pointer down, up and click on the active object at that path, as the event system sends a tap.</summary>
+        static void Tap(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            if (target == null || !target.activeInHierarchy) throw new ArgumentException("no active object '" + path + "'");
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
         }
 
         static Type FindType(string name)

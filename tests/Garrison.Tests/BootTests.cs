@@ -118,6 +118,32 @@ namespace Garrison.Tests
         }
 
         [Fact]
+        public void FacebookSaveLogsInAsTheLinkedAccount()
+        {
+            // The server knows one account, linked to Facebook id fb-42.
+            var start = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
+            var account = new System.Text.Json.Nodes.JsonObject
+            {
+                ["MasterID"] = 1000077, ["Password"] = "secret", ["Facebook"] = "fb-42",
+                ["Profile"] = start["profile"].DeepClone(), ["Troops"] = start["troops"].DeepClone(),
+            };
+            server.Stop();
+            server.DataFile = Path.Combine(persistent, "accounts.json");
+            File.WriteAllText(server.DataFile, new System.Text.Json.Nodes.JsonArray(account).ToJsonString());
+            server.Start(0, GameServer.DefaultPhotonPort);
+            Save("Facebook", "1000077", "");
+            UnityEngine.Application.persistentDataPath = persistent;
+            SaveData save = SaveLoad.Load();
+            save.SetValue("FacebookID", "fb-42");
+            SaveLoad.Save(save);
+
+            string output = Play(server, persistent, "wait 15\nquit\n");
+
+            Assert.Contains("Login succeeded for user: 1000077", output);
+            Assert.Contains("LOADING -> INTRO", output);
+        }
+
+        [Fact]
         public void SaveWithAnUnknownAuthTypeIsDeleted()
         {
             Save("Carrier", "1000099", "x");
