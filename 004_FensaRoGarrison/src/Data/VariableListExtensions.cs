@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using FensaRo.Utils;
 
@@ -11,23 +12,22 @@ namespace FensaRo.Garrison.Data
     {
         public static List<PlayerVariable> GetPlayerVariableList(this Dictionary<byte, object> data, byte key)
         {
-            object[] list = data.GetValue<object[]>(key);
-            if (list == null)
-                return null;
-            List<PlayerVariable> result = new List<PlayerVariable>();
-            foreach (object one in list)
-                result.Add(new PlayerVariable((Dictionary<byte, object>)one));
-            return result;
+            return GetList(data, key, one => new PlayerVariable(one));
         }
 
         public static List<RoomVariable> GetRoomVariableList(this Dictionary<byte, object> data, byte key)
         {
+            return GetList(data, key, one => new RoomVariable(one));
+        }
+
+        static List<T> GetList<T>(Dictionary<byte, object> data, byte key, Func<Dictionary<byte, object>, T> read)
+        {
             object[] list = data.GetValue<object[]>(key);
             if (list == null)
                 return null;
-            List<RoomVariable> result = new List<RoomVariable>();
+            List<T> result = new List<T>();
             foreach (object one in list)
-                result.Add(new RoomVariable((Dictionary<byte, object>)one));
+                result.Add(read((Dictionary<byte, object>)one));
             return result;
         }
     }
