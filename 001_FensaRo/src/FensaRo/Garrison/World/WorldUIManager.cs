@@ -265,6 +265,7 @@ namespace FensaRo.Garrison.World
                     mask |= _FooterView.Mask;
                     mask |= _WorldView.Mask;
                     break;
+                case WorldStage.RUNE:
                 case WorldStage.TAVERN:
                     mask |= _TavernView.Mask;
                     mask |= _BannerView.Mask;
@@ -562,6 +563,7 @@ namespace FensaRo.Garrison.World
         public void OnRuneBegin()
         {
             UnitySingleton<SDKManager>.Instance.UnityAnalyticsSDK.ApplicationNavigationAnalytics(UnityAnalyticsHelper.Analytics_ApplicationNavigation.screen_visit, "Rune");
+            _TavernView.InitTavern();
         }
 
         public void OnTutorialSelectionBegin()
