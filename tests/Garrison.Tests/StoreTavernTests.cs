@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using GarrisonGameServer;
+using Xunit;
+
+namespace Garrison.Tests
+{
+    /// <summary>
+    /// One Player session of a player past the tutorial (stubs/GameServer/veteran-player.json):
+    /// daily reward, energy, coupon, store (soft currency, not enough, real money unpaid), tavern
+    /// (browse, upgrade, unlock) and the rune forge stage.
+    /// </summary>
+    public class StoreTavernSession : IDisposable
+    {
+        public readonly string Output;
+
+        const string Lines = @"wait 12
+DailyRewardViewUI.OnClaimClicked
+wait 1
+DailyRewardViewUI.OnCloseClicked
+wait 1
+WorldViewUI.OnCouponClicked
+WorldRoot/WorldUI/WorldView(Clone)/couponContent/Text.set_text WELCOME
+WorldViewUI.OnCouponResult true
+wait 1
+screen
+tap UIMessageView/GeneralWindow/Button0
+WorldViewUI.OnCouponClicked
+WorldViewUI.OnCouponResult true
+wait 1
+screen
+tap UIMessageView/GeneralWindow/Button0
+BannerViewUI.OnAddEnergyButtonClicked
+tap UIMessageView/GeneralWindow/Button0
+wait 1
+RewardCollectedViewUI.OnOKButtonPressed
+BannerViewUI.OnAddEnergyButtonClicked
+screen
+tap UIMessageView/GeneralWindow/Button0
+wait 1
+RewardCollectedViewUI.OnOKButtonPressed
+WorldManager.PushNext STORE
+wait 1
+screen
+UICamera/StoreView(Clone)/Screens/Diamond/Content/StoreItem(Clone)[0]/StoreItemBehaviour.Buy
+wait 1
+UICamera/StoreView(Clone)/Screens/Gold/Content/StoreItem(Clone)[2]/StoreItemBehaviour.Buy
+tap UIMessageView/GeneralWindow/Button0
+wait 1
+RewardCollectedViewUI.OnOKButtonPressed
+UICamera/StoreView(Clone)/Screens/Soulstone/Content/StoreItem(Clone)[1]/StoreItemBehaviour.Buy
+wait 0.5
+screen
+tap UIMessageView/WarningWindow/Button0
+WorldManager.PushNext RUNE
+wait 1
+screen
+TavernViewUI.OnFilterTabClicked 1
+screen
+TavernViewUI.OnFilterTabClicked 0
+UICamera/TavernView(Clone)/Select/Cards/TavernItemCard(Clone)[0]/TavernItemCard.OnCardClicked
+wait 0.5
+TavernViewUI.NextTroop
+TavernInfoViewUI.OnPanelTabPressed 3
+screen
+TavernViewUI.PreviousTroop
+TavernInfoViewUI.OnPanelTabPressed 0
+TavernStatsViewUI.OnUpgradeButtonPressed
+TavernStatsViewUI.OnConfirmButtonPressed
+wait 1
+screen
+tap UIMessageView/GeneralWindow/Button0
+TavernViewUI.OnBackPressed
+WorldManager.PushNext TAVERN
+wait 1
+UICamera/TavernView(Clone)/Select/Cards/TavernItemCard(Clone)[4]/TavernItemCard.OnCardClicked
+wait 0.5
+TavernStatsViewUI.OnUnlockButtonPressed
+tap UIMessageView/GeneralWindow/Button0
+wait 1
+screen
+quit
+";
+
+        public StoreTavernSession()
+        {
+            GameServer server = new GameServer(BootTests.Assets) { StartPlayerPath = Path.Combine(BootTests.Repo, "stubs", "GameServer", "veteran-player.json") };
+            server.Start(0, GameServer.DefaultPhotonPort);
+            string persistent = Path.Combine(Path.GetTempPath(), "garrison-store-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(persistent);
+            try
+            {
+                Output = BootTests.Play(server, persistent, Lines);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+
+        /// <summary>The text of the n-th (from 0) "screen" print.</summary>
+        public string Screen(int n)
+        {
+            string[] parts = Output.Split("--- screen");
+            return n + 1 < parts.Length ? parts[n + 1].Substring(0, parts[n + 1].IndexOf("\n---\n") + 1) : "";
+        }
+    }
+
+    [Collection("Server")]
+    public class StoreTavernTests : IClassFixture<StoreTavernSession>
+    {
+        readonly StoreTavernSession s;
+
+        public StoreTavernTests(StoreTavernSession session)
+        {
+            s = session;
+        }
+
+        [Fact]
+        public void DailyRewardIsClaimedAndPaid() // #39, #43
+        {
+            Assert.Contains("Garrison switch: LOADING -> DAILYREWARD", s.Output);
+            Assert.Contains("OnWealthUpdate: Gold: 5100, Diamond: 200", s.Output);
+        }
+
+        [Fact]
+        public void EnergyPriceRisesPerPurchase() // #22
+        {
+            Assert.Contains("Body: \"Spend 20 Diamond for 20 Energy?\"", s.Screen(2));
+            Assert.Contains("CurrentEnergyText: \"50/30\"", s.Screen(2));
+            Assert.Contains("CurrentDiamondText: \"190\"", s.Screen(2));
+        }
+
+        [Fact]
+        public void CouponIsRedeemedOnce() // #38
+        {
+            Assert.Contains("Code WELCOME redeemed!", s.Screen(0));
+            Assert.Contains("That code is not valid.", s.Screen(1));
+        }
+
+        [Fact]
+        public void StoreTabsShowDealsAndPacks() // #35
+        {
+            Assert.Contains("itemName: \"Vault of gold\"", s.Screen(3));
+            Assert.Contains("costQuantity: \"120\"", s.Screen(3));
+        }
+
+        [Fact]
+        public void RealMoneyPurchaseEndsUnpaid() // #37
+        {
+            Assert.Contains("purchase of diamonds_60 failed: PaymentDeclined", s.Output);
+        }
+
+        [Fact]
+        public void SoftCurrencyPurchaseAndNotEnough() // #36
+        {
+            Assert.Contains("OnWealthUpdate: Gold: 19100, Diamond: 70", s.Output);
+            Assert.Contains("Body: \"Not enough Diamond.\"", s.Screen(4));
+        }
+
+        [Fact]
+        public void RuneForgeShowsTheTavernAndHeroesFilterAndPage() // #24, #25, #31 (stage)
+        {
+            Assert.Contains("BannerText: \"Rune Forge\"", s.Screen(5));
+            Assert.Contains("m_itemName: \"Darkwitch\"", s.Screen(5));
+            Assert.DoesNotContain("m_itemName: \"Gladiator\"", s.Screen(6));
+            Assert.Contains("HeroDescription: \"__GLADIATOR_BIO\"", s.Screen(7));
+        }
+
+        [Fact]
+        public void HeroIsUpgradedAndUnlocked() // #26, #27
+        {
+            Assert.Contains("m_level: \"Lv.2\"", s.Screen(8));
+            Assert.Contains("Body: \"Purchase complete: Storm\"", s.Screen(9));
+            Assert.Contains("CurrentSoulstoneText: \"80\"", s.Screen(9));
+        }
+    }
+}
