@@ -82,10 +82,11 @@ namespace FensaRo.Garrison.Common
             gestures.Clear();
         }
 
+        /// <summary>Fed between frames: the next frame sees the touch begin (move, end).</summary>
         public void TouchDown(float x, float y)
         {
             touching = true;
-            beginFrame = Time.frameCount;
+            beginFrame = Time.frameCount + 1;
             beginPosition = position = new Vector2(x, y);
         }
 
@@ -93,7 +94,7 @@ namespace FensaRo.Garrison.Common
         {
             if (!touching)
                 return;
-            moveFrame = Time.frameCount;
+            moveFrame = Time.frameCount + 1;
             position = new Vector2(x, y);
         }
 
@@ -102,7 +103,7 @@ namespace FensaRo.Garrison.Common
             if (!touching)
                 return;
             touching = false;
-            endFrame = Time.frameCount;
+            endFrame = Time.frameCount + 1;
         }
 
         public bool IsTouchBegin(bool ignoreUI = false, int index = 0)
