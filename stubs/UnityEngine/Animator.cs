@@ -41,9 +41,12 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[name] = value;
         public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b ? b : triggers.Contains(name);
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) ? System.Convert.ToInt32(v) : 0;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? System.Convert.ToSingle(v) : 0f;
+        public bool GetBool(string name) => Value(name, out object v) && v is bool b ? b : triggers.Contains(name);
+        public int GetInteger(string name) => Value(name, out object v) ? System.Convert.ToInt32(v) : 0;
+        public float GetFloat(string name) => Value(name, out object v) ? System.Convert.ToSingle(v) : 0f;
+
+        /// <summary>A parameter's value: the one set, else the controller's default.</summary>
+        bool Value(string name, out object v) => parameters.TryGetValue(name, out v) || controller != null && controller.parameters.TryGetValue(name, out v);
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);

@@ -115,6 +115,13 @@ namespace UnityEngine
                         controller.states.Add(state);
                         continue;
                     }
+                    if (kind == "controller" && line.StartsWith("param "))
+                    {
+                        string[] kv = line.Substring(6).Split(new[] { '=' }, 2);
+                        string v = kv[1].Trim();
+                        controller.parameters[kv[0].Trim()] = bool.TryParse(v, out bool b) ? b : int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int n) ? (object)n : ParseFloat(v);
+                        continue;
+                    }
                     if (kind == "controller" && line.StartsWith("->"))
                     {
                         state.transitions.Add(ParseTransition(line.Substring(2).Trim()));

@@ -429,7 +429,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						}
 					};
 					leftTeamTroops.AddRange(rightTeamTroops);
@@ -446,7 +446,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						},
 
 						new RoomTroopData {
@@ -457,7 +457,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						},
 
 						new RoomTroopData {
@@ -468,7 +468,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						}
 					};
 					leftTeamTroops.AddRange(rightTeamTroops);
@@ -485,7 +485,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						},
 
 						new RoomTroopData {
@@ -496,7 +496,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						},
 
 						new RoomTroopData {
@@ -507,7 +507,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						}
 					};
 					leftTeamTroops.AddRange(rightTeamTroops);
@@ -525,7 +525,7 @@ namespace FensaRo.Garrison.Tutorial {
 							Level = 1,
 							RunesEquipped = string.Empty,
 							RunewordsEquipped = string.Empty,
-							Skills = "1,2"
+							Skills = "1;2"
 						});
 					}
 					leftTeamTroops.AddRange(rightTeamTroops);
