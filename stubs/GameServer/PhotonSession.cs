@@ -200,7 +200,7 @@ namespace GarrisonGameServer
 
         /// <summary>
         /// Join (room type 2 PvP or 4 quick match/boss, with a troop list): a new room with a
-        /// robot opponent; the player infos (op 201) and room-ready (op 200) follow the answer.
+        /// robot opponent playing the same troops (levels and skills of the player's rows, no runes); the player infos (op 201) and room-ready (op 200) follow the answer.
         /// Quit leaves the room; rejoin answers the room the player is in.
         /// </summary>
         private void RoomAction(Dictionary<byte, object> p)
@@ -240,8 +240,8 @@ namespace GarrisonGameServer
             {
                 account.RoomName = "room-" + number;
                 account.RoomType = type;
-                me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops);
-                opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, null);
+                me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
+                opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
@@ -259,7 +259,7 @@ namespace GarrisonGameServer
         /// A RoomPlayerInfo with the chosen troops, taken from the owner's TroopData rows when it
         /// has them (level 1 and nothing equipped otherwise).
         /// </summary>
-        private static Dictionary<byte, object> PlayerInfo(int mid, string name, byte team, int xp, int avatar, int[] troops, JsonArray owned)
+        private static Dictionary<byte, object> PlayerInfo(int mid, string name, byte team, int xp, int avatar, int[] troops, JsonArray owned, JsonObject profile = null)
         {
             JsonObject[] rows = troops.Select(id => owned?.OfType<JsonObject>().FirstOrDefault(o => (int?)o["itemid"] == id)).ToArray();
             Func<JsonObject, string, string> text = (o, f) => (string)o?[f] ?? string.Empty;
@@ -269,12 +269,24 @@ namespace GarrisonGameServer
                 { Keys.PlayerXP, xp }, { Keys.PlayerAvatar, avatar },
                 { Keys.PlayerItemIDs, troops },
                 { Keys.PlayerLevels, rows.Select(o => (int?)o?["lvl"] ?? 1).ToArray() },
-                { Keys.PlayerRunes, rows.Select(o => text(o, "runes")).ToArray() },
+                { Keys.PlayerRunes, rows.Select(o => EquippedRunes(o, profile)).ToArray() },
                 { Keys.PlayerSkills, rows.Select(o => text(o, "skills")).ToArray() },
                 { Keys.PlayerFrags, rows.Select(o => text(o, "frags")).ToArray() },
                 { Keys.PlayerFormations, rows.Select(o => text(o, "formation")).ToArray() },
                 { Keys.PlayerRunewords, rows.Select(o => text(o, "runewords")).ToArray() },
             };
+        }
+
+        /// <summary>
+        /// A troop's six rune slots as a room sends them: the record of each equipped rune (from the
+        /// profile's rune0..rune4 lists, by unique id) and "0" for an empty slot.
+        /// </summary>
+        private static string EquippedRunes(JsonObject troop, JsonObject profile)
+        {
+            string[] ids = ((string)troop?["runes"] ?? string.Empty).Split(';');
+            string[] records = Enumerable.Range(0, 5).SelectMany(i => ((string)profile?["rune" + i] ?? string.Empty).Split(';')).ToArray();
+            return string.Join(";", Enumerable.Range(0, 6).Select(i => i < ids.Length && ids[i] != "-1" && ids[i] != string.Empty
+                ? records.FirstOrDefault(r => r.Split(',')[0] == ids[i]) ?? "0" : "0"));
         }
 
         private static Dictionary<byte, object> RoomVariable(byte key, object value)

@@ -18,7 +18,7 @@ namespace FensaRo.Garrison.Combat.Troop
         private CapsuleCollider collider;
         [SerializeField]
         private Vector3 previousPosition;
-        public int[] Coordinate;
+        [System.NonSerialized] public int[] Coordinate;
         private int[] newCoordinate;
         public FormationGrid grid;
 
