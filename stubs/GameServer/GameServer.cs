@@ -82,6 +82,8 @@ namespace GarrisonGameServer
             return accounts.TryGetValue(masterID, out a) ? a : null;
         }
 
+        internal IEnumerable<Account> Accounts { get { return accounts.Values; } }
+
         internal int NewRoomNumber()
         {
             return Interlocked.Increment(ref roomCount);

@@ -13,7 +13,7 @@ namespace GarrisonGameServer
     /// One Photon stand-in connection to the "GWorld" application: WorldLogin checks the token
     /// from URL_Login, then each operation is answered on the same connection.
     /// </summary>
-    internal class PhotonSession
+    internal partial class PhotonSession
     {
         /// <summary>VerifySettings keys and the table each one flags.</summary>
         private static readonly (byte Key, string File)[] Tables =
@@ -99,6 +99,12 @@ namespace GarrisonGameServer
                     break;
                 case Keys.OpRoomAction:
                     RoomAction(p);
+                    break;
+                case OpLeaderboardAction:
+                    Send(code, Keys.ReturnOk, Leaderboards());
+                    break;
+                case OpUserRankAction:
+                    Send(code, Keys.ReturnOk, UserRank());
                     break;
                 case Keys.OpProfileUpdate:
                     ProfileUpdate(p);
