@@ -82,10 +82,13 @@ namespace FensaRo.Garrison.Common
             gestures.Clear();
         }
 
+        /// <summary>
+        /// The platform feeds a touch between frames, so the next frame's Update reads it.
+        /// </summary>
         public void TouchDown(float x, float y)
         {
             touching = true;
-            beginFrame = Time.frameCount;
+            beginFrame = Time.frameCount + 1;
             beginPosition = position = new Vector2(x, y);
         }
 
@@ -93,7 +96,7 @@ namespace FensaRo.Garrison.Common
         {
             if (!touching)
                 return;
-            moveFrame = Time.frameCount;
+            moveFrame = Time.frameCount + 1;
             position = new Vector2(x, y);
         }
 
@@ -102,7 +105,7 @@ namespace FensaRo.Garrison.Common
             if (!touching)
                 return;
             touching = false;
-            endFrame = Time.frameCount;
+            endFrame = Time.frameCount + 1;
         }
 
         public bool IsTouchBegin(bool ignoreUI = false, int index = 0)
