@@ -258,6 +258,7 @@ namespace GarrisonGameServer
                 Troops = start["troops"].AsArray(),
             };
             a.Profile["masterid"] = a.MasterID;
+            a.Profile["username"] = a.MasterID.ToString();
             return a;
         }
 

@@ -107,8 +107,10 @@ namespace GarrisonGameServer
                     Send(code, Keys.ReturnOk, UserRank());
                     break;
                 case Keys.OpProfileUpdate:
-                    ProfileUpdate(p);
-                    Send(code, Keys.ReturnOk, p);
+                    int? diamond = ProfileUpdate(p);
+                    Send(code, diamond < 0 ? ReturnUpdateFailed : Keys.ReturnOk, p);
+                    if (diamond >= 0)
+                        Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = new Dictionary<byte, object> { { 0, diamond } } });
                     break;
                 case Keys.OpUpdateRoomPlayerVariables:
                     Send(code, Keys.ReturnOk, p);
@@ -298,11 +300,23 @@ namespace GarrisonGameServer
             return (Get(p, Keys.VariableList) as object[] ?? new object[0]).OfType<Dictionary<byte, object>>();
         }
 
-        /// <summary>Keeps the record fields a ProfileUpdate carries, and links or unlinks outside ids.</summary>
-        private void ProfileUpdate(Dictionary<byte, object> p)
+        /// <summary>
+        /// Keeps the record fields a ProfileUpdate carries, and links or unlinks outside ids. A new
+        /// nickname costs ChangeNameCost diamonds: answers the diamonds left after a rename, -1 (and
+        /// keeps nothing) when there are too few, else null.
+        /// </summary>
+        private int? ProfileUpdate(Dictionary<byte, object> p)
         {
             lock (server.Sync)
             {
+                int? left = null;
+                if (Get(p, 1) is string name && name != (string)account.Profile["nickname"])
+                {
+                    left = ((int?)account.Profile["diamond"] ?? 0) - ChangeNameCost();
+                    if (left < 0)
+                        return -1;
+                    account.Profile["diamond"] = left.Value;
+                }
                 foreach ((byte key, string field) in ProfileFields)
                 {
                     object v = Get(p, key);
@@ -318,6 +332,7 @@ namespace GarrisonGameServer
                 if (Get(p, Keys.ProfileFacebook) is string facebook)
                     account.Facebook = facebook == Keys.ProfileUnlink ? null : facebook;
                 server.Save();
+                return left;
             }
         }
 

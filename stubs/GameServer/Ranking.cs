@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GarrisonGameServer
 {
     /// <summary>
-    /// Rank and leaderboards: UserRankAction (124) answers the player's rank, stars and brave
+    /// Profile, rank and leaderboards: the rename cost of ProfileUpdate (107); UserRankAction (124) answers the player's rank, stars and brave
     /// points with the season (a calendar month) and the season reward waiting to be claimed;
     /// LeaderboardAction (120) answers the PvP, quick-match and boss boards built from all players.
     /// </summary>
@@ -15,6 +16,14 @@ namespace GarrisonGameServer
         private const byte OpLeaderboardAction = 120;
         private const byte OpUserRankAction = 124;
         private const int BoardSize = 50;
+        private const short ReturnUpdateFailed = 100;
+
+        /// <summary>ChangeNameCost of info_gamesettings.json.</summary>
+        private int ChangeNameCost()
+        {
+            JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(server.StreamingAssetsPath, "json", "info_gamesettings.json")));
+            return (int?)(settings is JsonArray a ? a[0] : settings)?["ChangeNameCost"] ?? 0;
+        }
 
         private Dictionary<byte, object> UserRank()
         {
