@@ -21,7 +21,10 @@ namespace GarrisonGameServer
         /// <summary>ChangeNameCost of info_gamesettings.json.</summary>
         private int ChangeNameCost()
         {
-            JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(server.StreamingAssetsPath, "json", "info_gamesettings.json")));
+            string path = Path.Combine(server.StreamingAssetsPath, "json", "info_gamesettings.json");
+            if (!File.Exists(path))
+                return 0;
+            JsonNode settings = JsonNode.Parse(File.ReadAllText(path));
             return (int?)(settings is JsonArray a ? a[0] : settings)?["ChangeNameCost"] ?? 0;
         }
 
