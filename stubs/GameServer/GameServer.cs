@@ -82,6 +82,8 @@ namespace GarrisonGameServer
             return accounts.TryGetValue(masterID, out a) ? a : null;
         }
 
+        internal IEnumerable<Account> Accounts { get { return accounts.Values; } }
+
         internal int NewRoomNumber()
         {
             return Interlocked.Increment(ref roomCount);
@@ -256,6 +258,7 @@ namespace GarrisonGameServer
                 Troops = start["troops"].AsArray(),
             };
             a.Profile["masterid"] = a.MasterID;
+            a.Profile["username"] = a.MasterID.ToString();
             return a;
         }
 

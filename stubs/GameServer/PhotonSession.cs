@@ -13,7 +13,7 @@ namespace GarrisonGameServer
     /// One Photon stand-in connection to the "GWorld" application: WorldLogin checks the token
     /// from URL_Login, then each operation is answered on the same connection.
     /// </summary>
-    internal class PhotonSession
+    internal partial class PhotonSession
     {
         /// <summary>VerifySettings keys and the table each one flags.</summary>
         private static readonly (byte Key, string File)[] Tables =
@@ -100,9 +100,17 @@ namespace GarrisonGameServer
                 case Keys.OpRoomAction:
                     RoomAction(p);
                     break;
+                case OpLeaderboardAction:
+                    Send(code, Keys.ReturnOk, Leaderboards());
+                    break;
+                case OpUserRankAction:
+                    Send(code, Keys.ReturnOk, UserRank());
+                    break;
                 case Keys.OpProfileUpdate:
-                    ProfileUpdate(p);
-                    Send(code, Keys.ReturnOk, p);
+                    int? diamond = ProfileUpdate(p);
+                    Send(code, diamond < 0 ? ReturnUpdateFailed : Keys.ReturnOk, p);
+                    if (diamond >= 0)
+                        Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = new Dictionary<byte, object> { { 0, diamond } } });
                     break;
                 case Keys.OpUpdateRoomPlayerVariables:
                     Send(code, Keys.ReturnOk, p);
@@ -323,11 +331,23 @@ namespace GarrisonGameServer
             return (Get(p, Keys.VariableList) as object[] ?? new object[0]).OfType<Dictionary<byte, object>>();
         }
 
-        /// <summary>Keeps the record fields a ProfileUpdate carries, and links or unlinks outside ids.</summary>
-        private void ProfileUpdate(Dictionary<byte, object> p)
+        /// <summary>
+        /// Keeps the record fields a ProfileUpdate carries, and links or unlinks outside ids. A new
+        /// nickname costs ChangeNameCost diamonds: answers the diamonds left after a rename, -1 (and
+        /// keeps nothing) when there are too few, else null.
+        /// </summary>
+        private int? ProfileUpdate(Dictionary<byte, object> p)
         {
             lock (server.Sync)
             {
+                int? left = null;
+                if (Get(p, 1) is string name && name != (string)account.Profile["nickname"])
+                {
+                    left = ((int?)account.Profile["diamond"] ?? 0) - ChangeNameCost();
+                    if (left < 0)
+                        return -1;
+                    account.Profile["diamond"] = left.Value;
+                }
                 foreach ((byte key, string field) in ProfileFields)
                 {
                     object v = Get(p, key);
@@ -343,6 +363,7 @@ namespace GarrisonGameServer
                 if (Get(p, Keys.ProfileFacebook) is string facebook)
                     account.Facebook = facebook == Keys.ProfileUnlink ? null : facebook;
                 server.Save();
+                return left;
             }
         }
 

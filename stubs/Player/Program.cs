@@ -15,6 +15,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Player
@@ -144,6 +145,12 @@ namespace Player
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(bool)) return bool.Parse(text);
+            // a vector argument is written x,y[,z]
+            if (type == typeof(Vector3) || type == typeof(Vector2))
+            {
+                float[] v = Array.ConvertAll((text + ",0,0").Split(','), w => float.Parse(w, CultureInfo.InvariantCulture));
+                return type == typeof(Vector3) ? new Vector3(v[0], v[1], v[2]) : (object)new Vector2(v[0], v[1]);
+            }
             return Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
         }
 
@@ -181,6 +188,8 @@ namespace Player
                 PropertyInfo p = c.GetType().GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
                 if (p != null && p.PropertyType == typeof(string) && p.CanRead && !(c is Behaviour b && !b.enabled))
                     sb.Append(": \"").Append(p.GetValue(c)).Append('"');
+                if (c is Toggle t) sb.Append(t.isOn ? " [on]" : " [off]");
+                if (c is Slider s) sb.Append(" [").Append(s.value.ToString(CultureInfo.InvariantCulture)).Append(']');
             }
             sb.Append('\n');
             for (int i = 0; i < go.transform.childCount; i++) Print(go.transform.GetChild(i).gameObject, depth + 1, sb);
