@@ -110,7 +110,7 @@ namespace GarrisonGameServer
                     if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
                         Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
                     break;
-                case 108: case 110: case 112: case 113: case 116: case 125: case 126:
+                case 108: case 109: case 110: case 112: case 113: case 116: case 125: case 126:
                     Shop(code, p);
                     break;
                 default:
@@ -120,14 +120,14 @@ namespace GarrisonGameServer
             }
         }
 
-        /// <summary>The store, reward, chest, hero-upgrade, coupon and paid-purchase rules (Shop), then the new wealth.</summary>
+        /// <summary>The store, reward, rune, chest, hero-upgrade, coupon and paid-purchase rules (Shop), then the new wealth.</summary>
         private void Shop(byte code, Dictionary<byte, object> p)
         {
             Shop shop = new Shop(server.StreamingAssetsPath, account);
             (short rc, Dictionary<byte, object> r) result;
             lock (server.Sync)
             {
-                result = code == 108 ? shop.Reward(p) : code == 110 ? shop.Timed(p) : code == 112 ? shop.Store(p) : code == 113 ? shop.Iap(p)
+                result = code == 108 ? shop.Reward(p) : code == 109 ? shop.Rune(p) : code == 110 ? shop.Timed(p) : code == 112 ? shop.Store(p) : code == 113 ? shop.Iap(p)
                     : code == 116 ? shop.Combine(p) : code == 125 ? shop.Deals() : shop.Coupon(p);
                 server.Save();
             }

@@ -140,11 +140,11 @@ namespace GarrisonGameServer
                 return (Failed, p);
             int gold = 100 * Int(row, "dur");
             Add(Gold, gold);
-            AddRawRunes(3000, 1, 1);
+            AddRawRunes(1, 1, 1);
             return (Ok, new Dictionary<byte, object>
             {
                 { 0, id }, { 1, new[] { Gold, 3000 } },
-                { 2, new object[] { gold, new Dictionary<byte, object> { { 0, 3000 }, { 1, 1 }, { 2, 1 } } } },
+                { 2, new object[] { gold, new Dictionary<byte, object> { { 0, 1 }, { 1, 1 }, { 2, 1 } } } },
             });
         }
 
@@ -195,6 +195,236 @@ namespace GarrisonGameServer
                 return (Failed, p);
             Add(Int(store, "type1"), Int(store, "quantity1") + Int(store, "extra1"));
             return (Ok, p);
+        }
+
+        /// <summary>
+        /// RuneAction (109): equip (the rune put over another destroys it, as the client does),
+        /// unequip (its gold price), identify raw runes into runes with rolled attributes,
+        /// combine three raw runes into one of the next rarity, upgrade a rune a level, sell runes
+        /// or raw runes, and equip a rune-word set on chosen slots. Costs come from
+        /// info_runeupgrade, info_combine and info_runeattr; the answer carries what the client's
+        /// handler applies.
+        /// </summary>
+        public (short, Dictionary<byte, object>) Rune(Dictionary<byte, object> p)
+        {
+            List<string[]> runes = string.Join(";", Enumerable.Range(0, 5).Select(n => (string)Profile["rune" + n] ?? "")).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(e => e.Split(',')).ToList();
+            Dictionary<byte, object> r = new Dictionary<byte, object>();
+            short rc = Failed;
+            if (p.TryGetValue(1, out object eq) && eq is object[] e && e.Length == 3)
+                rc = EquipRune(runes, Convert.ToInt32(e[0]), Convert.ToInt32(e[1]), Convert.ToInt64(e[2])) ? Ok : Failed;
+            else if (p.TryGetValue(2, out object un) && un is int[] u && u.Length == 2)
+                rc = UnequipRune(runes, u[0], u[1]) ? Ok : Failed;
+            else if (p.TryGetValue(0, out object id) && id is int[] ident && ident.Length == 2)
+                rc = Identify(runes, ident[0], ident[1], r) ? Ok : Failed;
+            else if (p.TryGetValue(4, out object co) && co is int[] comb && comb.Length == 2)
+                rc = CombineRaw(comb[0] - 126, r) ? Ok : Failed;
+            else if (p.TryGetValue(3, out object up) && up is long uid)
+                rc = Upgrade(runes, uid, r) ? Ok : Failed;
+            else if (p.TryGetValue(5, out object se) && se is long sold)
+                rc = SellRune(runes, sold) ? Ok : Failed;
+            else if (p.TryGetValue(6, out object sr) && sr is int[] raw && raw.Length == 3 && RawCount(raw[1]) >= raw[2] && raw[2] > 0)
+            {
+                AddRawRunes(1, raw[1], -raw[2]);
+                Add(Gold, raw[2] * Int(RuneRow(1, raw[1]), "sellprice"));
+                rc = Ok;
+            }
+            else if (p.TryGetValue(7, out object set) && set is short[] word)
+                rc = EquipWord(runes, word, r) ? Ok : Failed;
+            if (rc != Ok)
+                return (rc, p);
+            Profile["rune0"] = string.Join(";", runes.Select(x => string.Join(",", x)));
+            for (int n = 1; n < 5; n++)
+                Profile["rune" + n] = "";
+            foreach ((byte key, object v) in p)
+            {
+                if (!r.ContainsKey(key) && key != 0 && key != 3 && key != 4 && key != 7)
+                    r[key] = v;
+            }
+            return (Ok, r);
+        }
+
+        private JsonObject RuneRow(int runeid, int rarity)
+        {
+            return Table("info_runeupgrade.json").FirstOrDefault(x => Int(x, "runeid") == runeid && Int(x, "rarity") == rarity) ?? new JsonObject();
+        }
+
+        private int RawCount(int rarity)
+        {
+            string entry = ((string)Profile["rawrunes"] ?? "").Split(';').FirstOrDefault(x => x.Split(',')[0] == "1");
+            return entry == null || rarity < 1 || rarity > 5 ? 0 : int.Parse(entry.Split(',')[rarity]);
+        }
+
+        private static int Field(string[] rune, int i) { return int.Parse(rune[i]); }
+
+        private static string[] Slots(JsonObject troop)
+        {
+            string[] slots = ((string)troop?["runes"] ?? "").Split(';');
+            return slots.Length == 6 ? slots : Enumerable.Repeat("-1", 6).ToArray();
+        }
+
+        /// <summary>Rolls a rune's attributes for its rarity and level (the row's attr list, as many as its points).</summary>
+        private string[] Roll(long uid, int runeid, int rarity, int level, int troop)
+        {
+            JsonObject row = RuneRow(runeid, rarity);
+            List<string> rune = new List<string> { uid.ToString(), runeid.ToString(), rarity.ToString(), level.ToString(), troop.ToString() };
+            foreach (string a in ((string)row["attr"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Take(Math.Max(1, Int(row, "points"))))
+            {
+                JsonObject attr = Table("info_runeattr.json").FirstOrDefault(x => Int(x, "attrid") == int.Parse(a) && Int(x, "rarity") == rarity) ?? new JsonObject();
+                double min = (double?)attr["lv" + (level - 1) + "min"] ?? 0, max = (double?)attr["lv" + (level - 1) + "max"] ?? 0;
+                rune.AddRange(new[] { a, Int(attr, "pts").ToString(), Math.Round(min + (max - min) * Random.Shared.NextDouble(), 1).ToString(CultureInfo.InvariantCulture) });
+            }
+            return rune.ToArray();
+        }
+
+        private static Dictionary<byte, object> Package(string[] rune)
+        {
+            object[] attrs = Enumerable.Range(0, (rune.Length - 5) / 3).Select(i => (object)new Dictionary<byte, object>
+            {
+                { 0, int.Parse(rune[5 + i * 3]) }, { 1, int.Parse(rune[6 + i * 3]) }, { 2, float.Parse(rune[7 + i * 3], CultureInfo.InvariantCulture) },
+            }).ToArray();
+            return new Dictionary<byte, object> { { 1, Field(rune, 1) }, { 2, Field(rune, 2) }, { 3, Field(rune, 3) }, { 4, attrs }, { 5, long.Parse(rune[0]) }, { 6, Field(rune, 4) } };
+        }
+
+        private long NextUid(List<string[]> runes)
+        {
+            return Math.Max(1000000000000L, runes.Select(x => long.Parse(x[0])).DefaultIfEmpty(0).Max()) + 1;
+        }
+
+        private bool EquipRune(List<string[]> runes, int slot, int troopid, long uid)
+        {
+            JsonObject troop = Troop(troopid);
+            string[] rune = runes.FirstOrDefault(x => x[0] == uid.ToString());
+            string[] slots = Slots(troop);
+            if (troop == null || rune == null || slot < 0 || slot > 5 || Field(rune, 4) != 0)
+                return false;
+            runes.RemoveAll(x => x[0] == slots[slot]);
+            slots[slot] = uid.ToString();
+            rune[4] = troopid.ToString();
+            troop["runes"] = string.Join(";", slots);
+            troop["runewords"] = string.Join(";", ((string)troop["runewords"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Where(w => !WordSlots(w).Contains(slot)));
+            return true;
+        }
+
+        private static IEnumerable<int> WordSlots(string word)
+        {
+            string[] f = word.Split(',');
+            return Enumerable.Range(0, int.Parse(f[4])).Select(i => int.Parse(f[5 + i * 3]));
+        }
+
+        private bool UnequipRune(List<string[]> runes, int slot, int troopid)
+        {
+            JsonObject troop = Troop(troopid);
+            string[] slots = Slots(troop);
+            string[] rune = slot < 0 || slot > 5 ? null : runes.FirstOrDefault(x => x[0] == slots[slot]);
+            if (troop == null || rune == null || !Add(Gold, -Int(RuneRow(Field(rune, 1), Field(rune, 2)), "unequip")))
+                return false;
+            rune[4] = "0";
+            slots[slot] = "-1";
+            troop["runes"] = string.Join(";", slots);
+            return true;
+        }
+
+        private bool Identify(List<string[]> runes, int count, int rarity, Dictionary<byte, object> r)
+        {
+            int[] ids = Table("info_runeupgrade.json").Where(x => Int(x, "rarity") == rarity && Int(x, "runeid") != 1).Select(x => Int(x, "runeid")).ToArray();
+            if (count < 1 || RawCount(rarity) < count || ids.Length == 0 || !Add(Gold, -count * Int(RuneRow(1, rarity), "idcost")))
+                return false;
+            AddRawRunes(1, rarity, -count);
+            List<object> made = new List<object>();
+            for (int i = 0; i < count; i++)
+            {
+                long uid = NextUid(runes);
+                string[] rune = Roll(uid, ids[Random.Shared.Next(ids.Length)], rarity, 1, 0);
+                runes.Add(rune);
+                made.Add(Package(rune));
+            }
+            r[0] = true;
+            r[11] = made.ToArray();
+            return true;
+        }
+
+        private bool CombineRaw(int rarity, Dictionary<byte, object> r)
+        {
+            JsonObject row = Table("info_combine.json").FirstOrDefault(x => Int(x, "combinetype") == 1 && Int(x, "src2lvl") == rarity);
+            if (row == null || RawCount(rarity) < Int(row, "src2q") || Balance(Int(row, "src1")) < Int(row, "src1q"))
+                return false;
+            Add(Int(row, "src1"), -Int(row, "src1q"));
+            AddRawRunes(1, rarity, -Int(row, "src2q"));
+            AddRawRunes(1, Int(row, "lvl"), 1);
+            r[4] = true;
+            r[11] = new object[] { new Dictionary<byte, object> { { 0, 1 }, { 1, Int(row, "lvl") }, { 2, 1 } } };
+            return true;
+        }
+
+        private bool Upgrade(List<string[]> runes, long uid, Dictionary<byte, object> r)
+        {
+            string[] rune = runes.FirstOrDefault(x => x[0] == uid.ToString());
+            int level = rune == null ? 0 : Field(rune, 3);
+            if (rune == null || level < 1 || level > 4 || !Add(Gold, -Int(RuneRow(Field(rune, 1), Field(rune, 2)), "lv" + level + "src1")))
+                return false;
+            string[] up = Roll(uid, Field(rune, 1), Field(rune, 2), level + 1, Field(rune, 4));
+            runes[runes.IndexOf(rune)] = up;
+            r[3] = Package(up);
+            return true;
+        }
+
+        private bool SellRune(List<string[]> runes, long uid)
+        {
+            string[] rune = runes.FirstOrDefault(x => x[0] == uid.ToString());
+            if (rune == null || Field(rune, 4) != 0)
+                return false;
+            runes.Remove(rune);
+            Add(Gold, Int(RuneRow(Field(rune, 1), Field(rune, 2)), "sellprice"));
+            return true;
+        }
+
+        /// <summary>
+        /// EquipSet [word id, troop, slot, rune id, ...]: the finest unequipped rune of each id
+        /// goes into its slot (what those slots held is destroyed); the word's rarity is the
+        /// lowest of its runes, its attributes the word's list at that rarity.
+        /// </summary>
+        private bool EquipWord(List<string[]> runes, short[] p, Dictionary<byte, object> r)
+        {
+            JsonObject word = Table("info_runewords.json").FirstOrDefault(x => Int(x, "wordid") == p[0]);
+            JsonObject troop = Troop(p[1]);
+            if (word == null || troop == null || p.Length < 4 || p.Length % 2 != 0)
+                return false;
+            List<string[]> chosen = new List<string[]>();
+            for (int i = 2; i < p.Length; i += 2)
+            {
+                string[] rune = runes.Where(x => Field(x, 1) == p[i + 1] && Field(x, 4) == 0 && !chosen.Contains(x)).OrderByDescending(x => Field(x, 2)).ThenByDescending(x => Field(x, 3)).FirstOrDefault();
+                if (rune == null || p[i] < 0 || p[i] > 5)
+                    return false;
+                chosen.Add(rune);
+            }
+            string[] slots = Slots(troop);
+            byte[] wordSlots = Enumerable.Range(0, chosen.Count).Select(i => (byte)p[2 + i * 2]).ToArray();
+            runes.RemoveAll(x => wordSlots.Any(s => slots[s] == x[0]));
+            for (int i = 0; i < chosen.Count; i++)
+            {
+                slots[wordSlots[i]] = chosen[i][0];
+                chosen[i][4] = p[1].ToString();
+            }
+            int rarity = chosen.Min(x => Field(x, 2));
+            List<string> attrs = new List<string>();
+            foreach (string a in ((string)word["wordattrids"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonObject attr = Table("info_runeattr.json").FirstOrDefault(x => Int(x, "attrid") == int.Parse(a) && Int(x, "rarity") == rarity) ?? new JsonObject();
+                attrs.AddRange(new[] { a, Int(attr, "pts").ToString(), (((double?)attr["lv0min"] ?? 0) + ((double?)attr["lv0max"] ?? 0)) / 2 + "" });
+            }
+            long uid = NextUid(runes);
+            string text = string.Join(",", new[] { uid.ToString(), p[0].ToString(), rarity.ToString(), "1", chosen.Count.ToString() }
+                .Concat(Enumerable.Range(0, chosen.Count).SelectMany(i => new[] { wordSlots[i].ToString(), chosen[i][1], chosen[i][0] })).Concat(attrs));
+            troop["runes"] = string.Join(";", slots);
+            troop["runewords"] = string.Join(";", ((string)troop["runewords"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Where(w => !WordSlots(w).Intersect(wordSlots.Select(b => (int)b)).Any()).Append(text));
+            r[7] = new Dictionary<byte, object>
+            {
+                { 0, uid }, { 1, (int)p[0] }, { 2, wordSlots }, { 3, chosen.Select(x => short.Parse(x[1])).ToArray() }, { 4, rarity }, { 5, 1 },
+                { 6, Enumerable.Range(0, attrs.Count / 3).Select(i => (object)new Dictionary<byte, object> { { 0, int.Parse(attrs[i * 3]) }, { 1, int.Parse(attrs[i * 3 + 1]) }, { 2, float.Parse(attrs[i * 3 + 2], CultureInfo.InvariantCulture) } }).ToArray() },
+                { 7, chosen.Select(x => long.Parse(x[0])).ToArray() },
+            };
+            r[8] = (int)p[1];
+            return true;
         }
 
         private void AddRawRunes(int runeid, int rarity, int count)
