@@ -132,6 +132,8 @@ namespace GarrisonGameServer
                 server.Save();
             }
             Send(code, result.rc, result.r);
+            if (shop.Box != null)
+                Send(123, Keys.ReturnOk, shop.Box);
             if (shop.WealthChanged)
                 Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
         }
@@ -175,16 +177,17 @@ namespace GarrisonGameServer
                 r[Keys.VerifyTroops] = new JsonObject { ["Items"] = account.Troops.DeepClone() }.ToJsonString();
             }
             r[Keys.VerifyContinuousLogin] = 1;
-            r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"));
+            r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"), new Shop(server.StreamingAssetsPath, account));
             r[Keys.VerifyServerTime] = DateTime.Now.ToBinary();
             return r;
         }
 
         /// <summary>
         /// Triples (timedid, count, seconds) for every row of info_timed.json: the energy row
-        /// starts full (its uplimit), the others empty.
+        /// starts full (its uplimit), the chests hold the player's ready ones with a whole timer
+        /// to the next.
         /// </summary>
-        private static int[] TimedStatus(string path)
+        private static int[] TimedStatus(string path, Shop shop)
         {
             List<int> status = new List<int>();
             if (!File.Exists(path))
@@ -193,8 +196,9 @@ namespace GarrisonGameServer
             {
                 foreach (JsonObject row in Rows(JsonNode.Parse(File.ReadAllText(path))))
                 {
-                    int count = (int?)row["acquireid"] == EnergyItemID ? (int?)row["uplimit"] ?? 0 : 0;
-                    status.AddRange(new[] { (int)row["timedid"], count, 0 });
+                    bool energy = (int?)row["acquireid"] == EnergyItemID;
+                    int count = energy ? (int?)row["uplimit"] ?? 0 : shop.ChestCount((int)row["timedid"]);
+                    status.AddRange(new[] { (int)row["timedid"], count, energy ? 0 : ((int?)row["dur"] ?? 0) * 60 });
                 }
             }
             catch (Exception)

@@ -16,10 +16,12 @@ namespace GarrisonGameServer
     internal class Shop
     {
         public const short Ok = 0, Failed = 100;
-        private const int Diamond = 1, Gold = 2, Energy = 3, Cash = 4, SoulStone = 8;
+        private const int Diamond = 1, Gold = 2, Energy = 3, Cash = 4, SoulStone = 8, LockBox = 8, RawRuneItem = 3000;
         private readonly string json;
         private readonly Account account;
         public bool WealthChanged;
+        /// <summary>A lockbox bought: its contents, sent as a RewardsBoxAction (123).</summary>
+        public Dictionary<byte, object> Box;
 
         public Shop(string streamingAssetsPath, Account account)
         {
@@ -80,7 +82,7 @@ namespace GarrisonGameServer
         /// <summary>
         /// StoreAction (112): charges the row's first cost (less its discount percent; energy at
         /// the settings' price for the purchase count) and gives its first item: a currency
-        /// (quantity plus extra), a hero (a new troop row) or a skill; real-money rows are sold
+        /// (quantity plus extra), a hero (a new troop row) or a skill (kept on its troop); real-money rows are sold
         /// only through IAPAction.
         /// </summary>
         public (short, Dictionary<byte, object>) Store(Dictionary<byte, object> p)
@@ -108,7 +110,30 @@ namespace GarrisonGameServer
                 Add(item, Int(row, "quantity1") + Int(row, "extra1"));
             else if (Int(row, "storetype") == 8 && Troop(item) == null)
                 account.Troops.Add(new JsonObject { ["itemid"] = item, ["lvl"] = 1, ["runes"] = "-1;-1;-1;-1;-1;-1", ["frags"] = "", ["skills"] = "", ["runewords"] = "", ["formation"] = "" });
+            else if (Int(row, "storetype") == 7)
+                LearnSkill(item);
+            else if (Table("info_itemtable.json").Any(r => Int(r, "itemid") == item && Int(r, "itemtype") == LockBox))
+            {
+                JsonObject chest = Table("info_timed.json").FirstOrDefault(r => Int(r, "acquireid") == item);
+                Dictionary<byte, object> opened = Open(chest == null ? 0 : 100 * Int(chest, "dur"));
+                Box = new Dictionary<byte, object> { { 0, opened[1] }, { 1, opened[2] } };
+            }
             return (Ok, p);
+        }
+
+        /// <summary>A skill item (its iteminfo is the skill's key) replaces the troop's skill of the same skill id, or is added.</summary>
+        private void LearnSkill(int item)
+        {
+            JsonObject info = Table("info_itemtable.json").FirstOrDefault(r => Int(r, "itemid") == item);
+            JsonObject[] skills = Table("info_skill.json");
+            JsonObject skill = info == null ? null : skills.FirstOrDefault(r => Int(r, "id_key_skill").ToString() == (string)info["iteminfo"]);
+            JsonObject troop = skill == null ? null : Troop(Int(skill, "itemid"));
+            if (troop == null)
+                return;
+            List<string> keys = ((string)troop["skills"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries)
+                .Where(k => !skills.Any(r => Int(r, "id_key_skill").ToString() == k && Int(r, "skill_id") == Int(skill, "skill_id"))).ToList();
+            keys.Add(Int(skill, "id_key_skill").ToString());
+            troop["skills"] = string.Join(";", keys);
         }
 
         private JsonObject Troop(int itemid)
@@ -129,23 +154,39 @@ namespace GarrisonGameServer
         }
 
         /// <summary>
-        /// TimedAction (110): opening a chest (timed rows 2 and 3) gives gold (100 a minute of its
-        /// timer) and one raw rune of rarity 1, handed back as item id / value pairs.
+        /// TimedAction (110): opening a chest (timed rows 2 and 3) takes one of the player's ready
+        /// chests (profile "timed": timedid,count;...) and gives gold (100 a minute of its timer)
+        /// and one raw rune of rarity 1, handed back as item id / value pairs.
         /// </summary>
         public (short, Dictionary<byte, object>) Timed(Dictionary<byte, object> p)
         {
             int id = p.TryGetValue(0, out object v) && v is int i ? i : 0;
             JsonObject row = Table("info_timed.json").FirstOrDefault(r => Int(r, "timedid") == id);
-            if (row == null || id != 2 && id != 3)
+            if (row == null || id != 2 && id != 3 || ChestCount(id) < 1)
                 return (Failed, p);
-            int gold = 100 * Int(row, "dur");
+            Profile["timed"] = string.Join(";", ((string)Profile["timed"]).Split(';').Select(e => e.Split(',')[0] == id.ToString() ? id + "," + (ChestCount(id) - 1) : e));
+            Dictionary<byte, object> r = Open(100 * Int(row, "dur"));
+            r[0] = id;
+            return (Ok, r);
+        }
+
+        /// <summary>Ready chests of a timed row, from the profile's "timed" list.</summary>
+        public int ChestCount(int timedid)
+        {
+            string entry = ((string)Profile["timed"] ?? "").Split(';').FirstOrDefault(e => e.Split(',')[0] == timedid.ToString());
+            return entry == null ? 0 : int.Parse(entry.Split(',')[1]);
+        }
+
+        /// <summary>A chest's contents (gold and a raw rune of rarity 1) given to the player: 1 item ids, 2 values.</summary>
+        private Dictionary<byte, object> Open(int gold)
+        {
             Add(Gold, gold);
             AddRawRunes(1, 1, 1);
-            return (Ok, new Dictionary<byte, object>
+            return new Dictionary<byte, object>
             {
-                { 0, id }, { 1, new[] { Gold, 3000 } },
+                { 0, 0 }, { 1, new[] { Gold, RawRuneItem } },
                 { 2, new object[] { gold, new Dictionary<byte, object> { { 0, 1 }, { 1, 1 }, { 2, 1 } } } },
-            });
+            };
         }
 
         /// <summary>CombineAction (116): pays the combine row's sources and raises the hero to its level.</summary>
