@@ -118,7 +118,7 @@ namespace GarrisonGameServer
                     if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
                         Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
                     break;
-                case 108: case 110: case 112: case 113: case 116: case 125: case 126:
+                case 108: case 109: case 110: case 112: case 113: case 116: case 125: case 126:
                     Shop(code, p);
                     break;
                 default:
@@ -128,18 +128,20 @@ namespace GarrisonGameServer
             }
         }
 
-        /// <summary>The store, reward, chest, hero-upgrade, coupon and paid-purchase rules (Shop), then the new wealth.</summary>
+        /// <summary>The store, reward, rune, chest, hero-upgrade, coupon and paid-purchase rules (Shop), then the new wealth.</summary>
         private void Shop(byte code, Dictionary<byte, object> p)
         {
             Shop shop = new Shop(server.StreamingAssetsPath, account);
             (short rc, Dictionary<byte, object> r) result;
             lock (server.Sync)
             {
-                result = code == 108 ? shop.Reward(p) : code == 110 ? shop.Timed(p) : code == 112 ? shop.Store(p) : code == 113 ? shop.Iap(p)
+                result = code == 108 ? shop.Reward(p) : code == 109 ? shop.Rune(p) : code == 110 ? shop.Timed(p) : code == 112 ? shop.Store(p) : code == 113 ? shop.Iap(p)
                     : code == 116 ? shop.Combine(p) : code == 125 ? shop.Deals() : shop.Coupon(p);
                 server.Save();
             }
             Send(code, result.rc, result.r);
+            if (shop.Box != null)
+                Send(123, Keys.ReturnOk, shop.Box);
             if (shop.WealthChanged)
                 Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
         }
@@ -183,16 +185,17 @@ namespace GarrisonGameServer
                 r[Keys.VerifyTroops] = new JsonObject { ["Items"] = account.Troops.DeepClone() }.ToJsonString();
             }
             r[Keys.VerifyContinuousLogin] = 1;
-            r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"));
+            r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"), new Shop(server.StreamingAssetsPath, account));
             r[Keys.VerifyServerTime] = DateTime.Now.ToBinary();
             return r;
         }
 
         /// <summary>
         /// Triples (timedid, count, seconds) for every row of info_timed.json: the energy row
-        /// starts full (its uplimit), the others empty.
+        /// starts full (its uplimit), the chests hold the player's ready ones with a whole timer
+        /// to the next.
         /// </summary>
-        private static int[] TimedStatus(string path)
+        private static int[] TimedStatus(string path, Shop shop)
         {
             List<int> status = new List<int>();
             if (!File.Exists(path))
@@ -201,8 +204,9 @@ namespace GarrisonGameServer
             {
                 foreach (JsonObject row in Rows(JsonNode.Parse(File.ReadAllText(path))))
                 {
-                    int count = (int?)row["acquireid"] == EnergyItemID ? (int?)row["uplimit"] ?? 0 : 0;
-                    status.AddRange(new[] { (int)row["timedid"], count, 0 });
+                    bool energy = (int?)row["acquireid"] == EnergyItemID;
+                    int count = energy ? (int?)row["uplimit"] ?? 0 : shop.ChestCount((int)row["timedid"]);
+                    status.AddRange(new[] { (int)row["timedid"], count, energy ? 0 : ((int?)row["dur"] ?? 0) * 60 });
                 }
             }
             catch (Exception)
