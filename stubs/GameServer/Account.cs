@@ -20,5 +20,8 @@ namespace GarrisonGameServer
         [JsonIgnore] public long Token;
         [JsonIgnore] public string RoomName;
         [JsonIgnore] public short RoomType;
+        [JsonIgnore] internal PvpRoom Room;
+        /// <summary>The connection the player is logged in on; a newer login kicks it.</summary>
+        [JsonIgnore] internal PhotonSession Session;
     }
 }

@@ -74,6 +74,54 @@ namespace GarrisonGameServer
                 s.Close();
         }
 
+        /// <summary>
+        /// An operator's command, as typed to the server or scheduled with --at: "drop" cuts every
+        /// Photon connection, "mute" leaves them open but silent, "stop" takes the server down,
+        /// "start" brings it back, "restart" brings it back as a new server (new ServerGuid),
+        /// "kick MID" sends KickFromServer to that player. Returns what was done.
+        /// </summary>
+        public string Command(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            PhotonSession[] open;
+            lock (Sync)
+                open = sessions.ToArray();
+            switch (words.Length > 0 ? words[0] : string.Empty)
+            {
+                case "drop":
+                    foreach (PhotonSession s in open)
+                        s.Close();
+                    return "dropped " + open.Length + " connection(s)";
+                case "mute":
+                    foreach (PhotonSession s in open)
+                        s.Muted = true;
+                    return "muted " + open.Length + " connection(s)";
+                case "stop":
+                    Stop();
+                    return "stopped";
+                case "start":
+                    Start(HttpPort, PhotonPort);
+                    return "started";
+                case "restart":
+                    Stop();
+                    ServerGuid = Guid.NewGuid().ToString();
+                    Start(HttpPort, PhotonPort);
+                    return "restarted as " + ServerGuid;
+                case "kick":
+                    int mid;
+                    Account a;
+                    lock (Sync)
+                        a = words.Length > 1 && int.TryParse(words[1], out mid) ? FindAccount(mid) : null;
+                    PhotonSession session = a?.Session;
+                    if (session == null)
+                        return "not logged in";
+                    session.Kick(Keys.KickAnotherDeviceLogin);
+                    return "kicked " + a.MasterID;
+                default:
+                    return "commands: drop, mute, stop, start, restart, kick MID, quit";
+            }
+        }
+
         internal string BaseUrl { get { return "http://127.0.0.1:" + HttpPort + "/"; } }
 
         internal Account FindAccount(int masterID)

@@ -13,6 +13,17 @@ namespace GarrisonGameServer
         public const byte OpPing = 190;
         public const byte OpUpdateRoomVariables = 200;
         public const byte OpUpdateRoomPlayerVariables = 201;
+        public const byte OpCharTransform = 202;
+        public const byte OpTroopAttack = 203;
+        public const byte OpDumpCombatInfo = 204;
+
+        // events: WealthUpdate (1 gold), CombatFinishedReward, KickFromServer (0 reason: 2 another device)
+        public const byte EventWealthUpdate = 1;
+        public const byte EventCombatFinishedReward = 2;
+        public const byte EventKickFromServer = 5;
+        public const int KickAnotherDeviceLogin = 2;
+        public const int GoldItemID = 2;
+        public const int LockboxPvP = 200;
 
         public const short ReturnOk = 0;
         public const short ReturnInvalidCredential = 100;
@@ -50,8 +61,12 @@ namespace GarrisonGameServer
         public const byte RPVarMasterID = 4;
         public const byte RoomReady = 20;
         public const byte ReadyToPlay = 21;
+        public const byte CombatTime = 23;
+        public const byte GameOver = 24;
+        public const byte Surrender = 26;
         public const byte RPSyncFinished = 0;
         public const byte RPPlayerInfo = 1;
+        public const byte RPResource = 2;
 
         // RoomPlayerInfo
         public const byte PlayerMasterID = 0;

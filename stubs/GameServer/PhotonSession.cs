@@ -39,7 +39,11 @@ namespace GarrisonGameServer
         private readonly GameServer server;
         private readonly TcpClient client;
         private NetworkStream stream;
+        private readonly object writing = new object();
         private Account account;
+
+        /// <summary>A muted connection stays open but answers nothing (a link gone silent).</summary>
+        internal bool Muted;
 
         public PhotonSession(GameServer server, TcpClient client)
         {
@@ -78,10 +82,24 @@ namespace GarrisonGameServer
         public void Close()
         {
             client.Close();
+            lock (server.Sync)
+            {
+                if (account != null && account.Session == this)
+                    account.Session = null;
+            }
+        }
+
+        /// <summary>Event 5 (KickFromServer) with its reason, then the connection is closed.</summary>
+        internal void Kick(int reason)
+        {
+            SendEvent(Keys.EventKickFromServer, new Dictionary<byte, object> { { 0, reason } });
+            Close();
         }
 
         private void Handle(byte code, Dictionary<byte, object> p)
         {
+            if (Muted)
+                return;
             if (code == Keys.OpWorldLogin)
             {
                 WorldLogin(p);
@@ -103,6 +121,18 @@ namespace GarrisonGameServer
                 case Keys.OpProfileUpdate:
                     ProfileUpdate(p);
                     Send(code, Keys.ReturnOk, p);
+                    break;
+                case Keys.OpCharTransform when account.Room != null:
+                    account.Room.Transform(p);
+                    break;
+                case Keys.OpTroopAttack when account.Room != null:
+                    account.Room.Attack(p);
+                    break;
+                case Keys.OpUpdateRoomVariables when account.Room != null && account.Room.Surrender(p):
+                    break;
+                case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
+                    Send(code, Keys.ReturnOk, p);
+                    account.Room.Ready();
                     break;
                 case Keys.OpUpdateRoomPlayerVariables:
                     Send(code, Keys.ReturnOk, p);
@@ -130,7 +160,10 @@ namespace GarrisonGameServer
                     Send(Keys.OpWorldLogin, Keys.ReturnInvalidCredential, r, "invalid token");
                     return;
                 }
+                if (a.Session != null && a.Session != this)
+                    a.Session.Kick(Keys.KickAnotherDeviceLogin);
                 account = a;
+                a.Session = this;
                 r[Keys.LoginInProgressRoom] = a.RoomName ?? string.Empty;
                 r[Keys.LoginServerGuid] = server.ServerGuid;
             }
@@ -209,7 +242,11 @@ namespace GarrisonGameServer
             if (Get(p, Keys.RoomQuit) is true)
             {
                 lock (server.Sync)
+                {
                     account.RoomName = null;
+                    account.Room?.Leave();
+                    account.Room = null;
+                }
                 Send(Keys.OpRoomAction, Keys.ReturnOk, new Dictionary<byte, object> { { Keys.RoomQuit, true }, { Keys.RoomMasterID, mid } });
                 return;
             }
@@ -218,7 +255,10 @@ namespace GarrisonGameServer
                 if (account.RoomName == null)
                     Send(Keys.OpRoomAction, Keys.ReturnJoinFailed, p);
                 else
+                {
                     Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, account.RoomType, mid));
+                    account.Room?.SendDump();
+                }
                 return;
             }
             short type = Get(p, Keys.RoomNewRoomType) is short s ? s : (short)0;
@@ -247,6 +287,13 @@ namespace GarrisonGameServer
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } },
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
+            if (type == 2)
+            {
+                PvpRoom room = new PvpRoom(server, account, robot);
+                lock (server.Sync)
+                    account.Room = room;
+                room.Open();
+            }
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
         }
 
@@ -326,9 +373,33 @@ namespace GarrisonGameServer
             return Convert.ToHexString(SHA1.HashData(data)).ToLowerInvariant();
         }
 
-        private void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
+        /// <summary>Writes one response; several threads (the room's clock) may send, one at a time.</summary>
+        internal void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
         {
-            Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+            lock (writing)
+            {
+                try
+                {
+                    Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+                }
+                catch (Exception) when (!client.Connected)
+                {
+                }
+            }
+        }
+
+        internal void SendEvent(byte code, Dictionary<byte, object> parameters)
+        {
+            lock (writing)
+            {
+                try
+                {
+                    Protocol.WriteEvent(stream, new EventData { Code = code, Parameters = parameters });
+                }
+                catch (Exception) when (!client.Connected)
+                {
+                }
+            }
         }
     }
 }
