@@ -2,6 +2,7 @@
 // [streamingAssetsPath], defaults ./persistent and the repository's StreamingAssets), registers the scene builders,
 // loads "Loading", runs frames, and takes typed lines from standard input:
 //   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
+//   <path>/<Component>.<Method> [args]  the same on that component of the object at that path
 //   tap <object path>             a user's tap on that object (pointer down, up and click)
 //   wait <seconds>                run frames for that long
 //   screen                        print the active objects with their texts
@@ -61,15 +62,18 @@ namespace Player
             }
             int dot = head.LastIndexOf('.');
             if (dot <= 0) throw new ArgumentException("unknown command '" + head + "'");
-            Call(head.Substring(0, dot), head.Substring(dot + 1), words.GetRange(1, words.Count - 1));
+            int slash = head.LastIndexOf('/', dot);
+            Call(head.Substring(slash + 1, dot - slash - 1), head.Substring(dot + 1), words.GetRange(1, words.Count - 1), slash < 0 ? null : head.Substring(0, slash));
             EngineLoop.RunFrame();
         }
 
-        static void Call(string typeName, string methodName, List<string> args)
+        static void Call(string typeName, string methodName, List<string> args, string path = null)
         {
             Type type = FindType(typeName);
             object target = null;
-            foreach (Object o in Object.FindObjectsOfType(type))
+            if (path != null)
+                target = (Find(path) ?? throw new ArgumentException("no active object '" + path + "'")).GetComponent(type);
+            else foreach (Object o in Object.FindObjectsOfType(type))
                 if (target == null || o is Behaviour b && b.isActiveAndEnabled && !(target is Behaviour tb && tb.isActiveAndEnabled)) target = o;
             foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
@@ -89,12 +93,33 @@ namespace Player
         /// <summary>Pointer down, up and click on the active object at that path, as the event system sends a tap.</summary>
         static void Tap(string path)
         {
-            GameObject target = GameObject.Find(path);
+            GameObject target = Find(path);
             if (target == null || !target.activeInHierarchy) throw new ArgumentException("no active object '" + path + "'");
             PointerEventData data = new PointerEventData(EventSystem.current);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>The active object at that path; a part "Name[n]" takes the n-th (from 0) active child of that name.</summary>
+        static GameObject Find(string path)
+        {
+            IEnumerable<GameObject> level = EngineLoop.RootObjects();
+            GameObject found = null;
+            foreach (string part in path.Split('/'))
+            {
+                int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                string name = open < 0 ? part : part.Substring(0, open);
+                int index = open < 0 ? 0 : int.Parse(part.Substring(open + 1, part.Length - open - 2));
+                found = null;
+                foreach (GameObject go in level)
+                    if (go.activeInHierarchy && go.name == name && index-- == 0) { found = go; break; }
+                if (found == null) return path.IndexOf('[') < 0 ? GameObject.Find(path) : null;
+                List<GameObject> children = new List<GameObject>();
+                for (int i = 0; i < found.transform.childCount; i++) children.Add(found.transform.GetChild(i).gameObject);
+                level = children;
+            }
+            return found;
         }
 
         static Type FindType(string name)
