@@ -281,15 +281,20 @@ namespace GarrisonGameServer
                 account.RoomName = "room-" + number;
                 account.RoomType = type;
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops);
-                opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, null);
+                opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
+            }
+            PvpRoom room = type == 2 ? new PvpRoom(server, account, robot) : null;
+            if (room != null)
+            {
+                room.AddBuildings(me);
+                room.AddBuildings(opponent);
             }
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } },
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
-            if (type == 2)
+            if (room != null)
             {
-                PvpRoom room = new PvpRoom(server, account, robot);
                 lock (server.Sync)
                     account.Room = room;
                 room.Open();

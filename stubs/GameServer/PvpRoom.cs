@@ -24,7 +24,7 @@ namespace GarrisonGameServer
             public float[] Position = new float[3];
         }
 
-        private const int CastleID = 1000, ResourcePointID = 3500, TowerID = 5000;
+        private const int CastleID = 1000, ResourcePointID = 3500, FootSoldierID = 3600, TowerID = 5000;
         private const int ResourcePoints = 3, TowersPerTeam = 2;
         private const int WinGold = 100, LoseGold = 20;
 
@@ -33,7 +33,7 @@ namespace GarrisonGameServer
         private readonly int robot;
         private readonly object sync = new object();
         private readonly Dictionary<int, Unit> units = new Dictionary<int, Unit>();
-        private readonly List<JsonObject> troopRows;
+        private readonly List<JsonObject> troopRows, skillRows;
         private readonly JsonObject settings;
         private int nextID = 1;
         private int resource;
@@ -48,6 +48,7 @@ namespace GarrisonGameServer
             this.robot = robot;
             string json = Path.Combine(server.StreamingAssetsPath, "json");
             troopRows = JsonNode.Parse(File.ReadAllText(Path.Combine(json, "info_troops.json"))).AsArray().OfType<JsonObject>().ToList();
+            skillRows = JsonNode.Parse(File.ReadAllText(Path.Combine(json, "info_skill.json"))).AsArray().OfType<JsonObject>().ToList();
             JsonNode s = JsonNode.Parse(File.ReadAllText(Path.Combine(json, "info_gamesettings.json")));
             settings = (s as JsonArray)?[0]?.AsObject() ?? s.AsObject();
             resource = Setting("pvpinitrp");
@@ -58,6 +59,22 @@ namespace GarrisonGameServer
         private int Setting(string name)
         {
             return (int)((double?)settings[name] ?? 0);
+        }
+
+        /// <summary>
+        /// A PvP team also lists its castle, resource point, foot soldier and tower (the client
+        /// loads their prefabs and skills from the team's list), with their skills from info_skill.json.
+        /// </summary>
+        public void AddBuildings(Dictionary<byte, object> info)
+        {
+            int[] items = { CastleID, ResourcePointID, FootSoldierID, TowerID };
+            string[] skills = items.Select(id => string.Join(";", skillRows.Where(o => (int?)o["itemid"] == id).Select(o => (int)o["skill_id"]))).ToArray();
+            info[Keys.PlayerItemIDs] = ((int[])info[Keys.PlayerItemIDs]).Concat(items).ToArray();
+            info[Keys.PlayerLevels] = ((int[])info[Keys.PlayerLevels]).Concat(items.Select(_ => 1)).ToArray();
+            info[Keys.PlayerSkills] = ((string[])info[Keys.PlayerSkills]).Concat(skills).ToArray();
+            info[Keys.PlayerFrags] = ((string[])info[Keys.PlayerFrags]).Concat(items.Select(_ => "0;0;0")).ToArray();
+            foreach (byte key in new[] { Keys.PlayerRunes, Keys.PlayerFormations, Keys.PlayerRunewords })
+                info[key] = ((string[])info[key]).Concat(items.Select(_ => string.Empty)).ToArray();
         }
 
         /// <summary>Castles, resource points (with their "rp" room variables) and towers.</summary>
@@ -79,6 +96,7 @@ namespace GarrisonGameServer
                         created.Add(Create(TowerID, team, 1));
             }
             Send(Keys.OpCharTransform, Keys.VariableList, created.ToArray());
+            SendResource(true);
         }
 
         /// <summary>The player finished loading: the robot is ready too, the clock starts.</summary>
@@ -92,7 +110,6 @@ namespace GarrisonGameServer
                 timer = new Timer(_ => Tick(), null, 1000, 1000);
             }
             SendClock();
-            SendResource();
         }
 
         private void Tick()
@@ -276,12 +293,17 @@ namespace GarrisonGameServer
             Send(Keys.OpUpdateRoomVariables, Keys.VariableList, RoomVariable(Keys.CombatTime, Math.Max(0, GameTime - elapsed)));
         }
 
-        private void SendResource()
+        /// <summary>The player's resource (op 201 key 2); with the robot's (which spends nothing) too.</summary>
+        private void SendResource(bool both = false)
         {
-            Send(Keys.OpUpdateRoomPlayerVariables, Keys.VariableList, new Dictionary<byte, object>
+            Func<int, int, Dictionary<byte, object>> variable = (mid, value) => new Dictionary<byte, object>
             {
-                { Keys.RPVarKey, Keys.RPResource }, { Keys.RPVarValue, resource }, { Keys.RPVarMasterID, account.MasterID },
-            });
+                { Keys.RPVarKey, Keys.RPResource }, { Keys.RPVarValue, value }, { Keys.RPVarMasterID, mid },
+            };
+            if (both)
+                Send(Keys.OpUpdateRoomPlayerVariables, Keys.VariableList, variable(account.MasterID, resource), variable(robot, Setting("pvpinitrp")));
+            else
+                Send(Keys.OpUpdateRoomPlayerVariables, Keys.VariableList, variable(account.MasterID, resource));
         }
 
         private Dictionary<byte, object> Create(int itemID, int team, int level)
