@@ -193,9 +193,14 @@ namespace FensaRo.Garrison.Common
             Time.timeScale = pause ? 0f : 1f;
         }
 
+        /// <summary>
+        /// The connection is back (or given up for a restart): the reconnect tries start over and
+        /// the reconnecting notice goes.
+        /// </summary>
         public void ResetConnection()
         {
             NetworkManager.Instance.ResetConnection();
+            UIMessageView.ToggleReconnectingScreen(false);
         }
 
         /// <summary>
