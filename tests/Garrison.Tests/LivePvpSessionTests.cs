@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using GarrisonGameServer;
+using Xunit;
+
+namespace Garrison.Tests
+{
+    /// <summary>
+    /// One Player session of a player past the tutorials (jobs #54 and #10): a live PvP match from
+    /// the Battle building, the link cut in the fight (the client logs in again and rejoins the
+    /// room), surrender from the pause menu to the match end with its reward, then the account
+    /// logged in elsewhere (the server kicks this client).
+    /// </summary>
+    [Collection("Server")]
+    public class LivePvpSessionTests : IClassFixture<LivePvpSessionTests.Session>
+    {
+        public class Session : IDisposable
+        {
+            const string Lines =
+                "wait 14\n" +
+                "DailyRewardViewUI.OnCloseClicked\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[10]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.RandomFill\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 14\n" +
+                "screen\n" +
+                "CombatViewUI.PauseGame\n" +
+                "PauseMenu.OnQuitMatchClicked\n" +
+                "wait 1\n" +
+                "tap UIMessageView/WarningWindow/Button0\n" +
+                "wait 6\n" +
+                "screen\n" +
+                "wait 3\n" +
+                "screen\n" +
+                "quit\n";
+
+            public readonly string Output;
+            readonly GameServer server = new GameServer(BootTests.Assets);
+            readonly string persistent = Path.Combine(Path.GetTempPath(), "garrison-pvp-" + Guid.NewGuid().ToString("N"));
+
+            public Session()
+            {
+                Directory.CreateDirectory(persistent);
+                JsonNode start = JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
+                start["profile"]["tutorial_complete"] = 2047;
+                foreach (JsonNode troop in start["troops"].AsArray())
+                    troop["runes"] = string.Empty;
+                server.StartPlayerPath = Path.Combine(persistent, "start.json");
+                File.WriteAllText(server.StartPlayerPath, start.ToJsonString());
+                server.Start(0, GameServer.DefaultPhotonPort);
+                // the server's operator acts when the client shows it got there
+                Output = Play(new Dictionary<string, string>
+                {
+                    { "game_start game_type=pvp", "drop" },
+                    { "GAMING -> MATCHEND", "kick 1000001" },
+                });
+            }
+
+            string Play(Dictionary<string, string> actions)
+            {
+                var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+                start.ArgumentList.Add(typeof(Player.Program).Assembly.Location);
+                start.ArgumentList.Add(persistent);
+                start.ArgumentList.Add(BootTests.Assets);
+                start.Environment["GARRISON_SERVER_HTTP"] = "http://127.0.0.1:" + server.HttpPort;
+                StringBuilder output = new StringBuilder();
+                using (Process p = Process.Start(start))
+                {
+                    p.OutputDataReceived += (s, e) =>
+                    {
+                        if (e.Data == null)
+                            return;
+                        lock (output)
+                            output.AppendLine(e.Data);
+                        foreach (var a in actions.Where(a => e.Data.Contains(a.Key)).ToList())
+                        {
+                            actions.Remove(a.Key);
+                            lock (output)
+                                output.AppendLine("[server] " + server.Command(a.Value));
+                        }
+                    };
+                    p.BeginOutputReadLine();
+                    var err = p.StandardError.ReadToEndAsync();
+                    p.StandardInput.Write(Lines.Replace("\n", Environment.NewLine));
+                    p.StandardInput.Close();
+                    Assert.True(p.WaitForExit(120000));
+                    p.WaitForExit();
+                    lock (output)
+                        return output + err.Result;
+                }
+            }
+
+            public void Dispose()
+            {
+                server.Stop();
+            }
+        }
+
+        readonly string output;
+
+        public LivePvpSessionTests(Session session)
+        {
+            output = session.Output;
+        }
+
+        string Screen(int n)
+        {
+            string[] parts = output.Split("--- screen");
+            return n < parts.Length ? parts[n] : "";
+        }
+
+        [Fact]
+        public void PvpMatchStartsAgainstTheRobotWithTheServerClock()
+        {
+            Assert.Contains("successfully joined room room-1(2)", output);
+            Assert.Contains("game flow: WORLD -> COMBAT", output);
+            Assert.Contains("Combat switch: LOADING -> GAMING", output);
+            Assert.Contains("SERVER UPDATE TIMER ACTIVATED time : 300", output);
+        }
+
+        [Fact]
+        public void CutLinkInTheFightLogsInAgainAndRejoinsTheRoom()
+        {
+            int cut = output.IndexOf("[server] dropped 1 connection(s)");
+            Assert.True(cut > 0);
+            string after = output.Substring(cut);
+            Assert.Contains("Combat switch: GAMING -> RECONNECT", after);
+            Assert.Contains("reconnect successful: 1000001", after);
+            Assert.Contains("Combat switch: RECONNECT -> GAMING", after);
+            Assert.Contains("CombatView", Screen(1));
+        }
+
+        [Fact]
+        public void SurrenderEndsTheMatchWithItsRewardAndWealth()
+        {
+            Assert.Contains("Reward is currency Gold, quantity is 20", output);
+            Assert.Contains("OnWealthUpdate: Gold: 5020", output);
+            Assert.Contains("game_over game_type=pvp result=lose", output);
+            Assert.Contains("Combat switch: GAMING -> MATCHEND", output);
+            Assert.Contains("QuantityText: \"20\"", Screen(2));
+        }
+
+        [Fact]
+        public void KickFromTheServerShowsItsDialogAndNoReconnect()
+        {
+            int kick = output.IndexOf("kicked by server AnotherDeviceLogin");
+            Assert.True(kick > 0);
+            Assert.DoesNotContain("Connecting to", output.Substring(kick));
+            Assert.Contains("Title: \"Warning\"", Screen(3));
+        }
+    }
+}
