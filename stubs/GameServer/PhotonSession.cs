@@ -39,7 +39,11 @@ namespace GarrisonGameServer
         private readonly GameServer server;
         private readonly TcpClient client;
         private NetworkStream stream;
+        private readonly object writing = new object();
         private Account account;
+
+        /// <summary>A muted connection stays open but answers nothing (a link gone silent).</summary>
+        internal bool Muted;
 
         public PhotonSession(GameServer server, TcpClient client)
         {
@@ -78,10 +82,24 @@ namespace GarrisonGameServer
         public void Close()
         {
             client.Close();
+            lock (server.Sync)
+            {
+                if (account != null && account.Session == this)
+                    account.Session = null;
+            }
+        }
+
+        /// <summary>Event 5 (KickFromServer) with its reason, then the connection is closed.</summary>
+        internal void Kick(int reason)
+        {
+            SendEvent(Keys.EventKickFromServer, new Dictionary<byte, object> { { 0, reason } });
+            Close();
         }
 
         private void Handle(byte code, Dictionary<byte, object> p)
         {
+            if (Muted)
+                return;
             if (code == Keys.OpWorldLogin)
             {
                 WorldLogin(p);
@@ -111,6 +129,18 @@ namespace GarrisonGameServer
                     Send(code, diamond < 0 ? ReturnUpdateFailed : Keys.ReturnOk, p);
                     if (diamond >= 0)
                         Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = new Dictionary<byte, object> { { 0, diamond } } });
+                    break;
+                case Keys.OpCharTransform when account.Room != null:
+                    account.Room.Transform(p);
+                    break;
+                case Keys.OpTroopAttack when account.Room != null:
+                    account.Room.Attack(p);
+                    break;
+                case Keys.OpUpdateRoomVariables when account.Room != null && account.Room.Surrender(p):
+                    break;
+                case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
+                    Send(code, Keys.ReturnOk, p);
+                    account.Room.Ready();
                     break;
                 case Keys.OpUpdateRoomPlayerVariables:
                     Send(code, Keys.ReturnOk, p);
@@ -159,7 +189,10 @@ namespace GarrisonGameServer
                     Send(Keys.OpWorldLogin, Keys.ReturnInvalidCredential, r, "invalid token");
                     return;
                 }
+                if (a.Session != null && a.Session != this)
+                    a.Session.Kick(Keys.KickAnotherDeviceLogin);
                 account = a;
+                a.Session = this;
                 r[Keys.LoginInProgressRoom] = a.RoomName ?? string.Empty;
                 r[Keys.LoginServerGuid] = server.ServerGuid;
             }
@@ -240,7 +273,11 @@ namespace GarrisonGameServer
             if (Get(p, Keys.RoomQuit) is true)
             {
                 lock (server.Sync)
+                {
                     account.RoomName = null;
+                    account.Room?.Leave();
+                    account.Room = null;
+                }
                 Send(Keys.OpRoomAction, Keys.ReturnOk, new Dictionary<byte, object> { { Keys.RoomQuit, true }, { Keys.RoomMasterID, mid } });
                 return;
             }
@@ -249,7 +286,10 @@ namespace GarrisonGameServer
                 if (account.RoomName == null)
                     Send(Keys.OpRoomAction, Keys.ReturnJoinFailed, p);
                 else
+                {
                     Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, account.RoomType, mid));
+                    account.Room?.SendDump();
+                }
                 return;
             }
             short type = Get(p, Keys.RoomNewRoomType) is short s ? s : (short)0;
@@ -274,10 +314,22 @@ namespace GarrisonGameServer
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
+            PvpRoom room = type == 2 ? new PvpRoom(server, account, robot) : null;
+            if (room != null)
+            {
+                room.AddBuildings(me);
+                room.AddBuildings(opponent);
+            }
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } },
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
+            if (room != null)
+            {
+                lock (server.Sync)
+                    account.Room = room;
+                room.Open();
+            }
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
         }
 
@@ -382,9 +434,33 @@ namespace GarrisonGameServer
             return Convert.ToHexString(SHA1.HashData(data)).ToLowerInvariant();
         }
 
-        private void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
+        /// <summary>Writes one response; several threads (the room's clock) may send, one at a time.</summary>
+        internal void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
         {
-            Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+            lock (writing)
+            {
+                try
+                {
+                    Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+                }
+                catch (Exception) when (!client.Connected)
+                {
+                }
+            }
+        }
+
+        internal void SendEvent(byte code, Dictionary<byte, object> parameters)
+        {
+            lock (writing)
+            {
+                try
+                {
+                    Protocol.WriteEvent(stream, new EventData { Code = code, Parameters = parameters });
+                }
+                catch (Exception) when (!client.Connected)
+                {
+                }
+            }
         }
     }
 }
