@@ -37,10 +37,10 @@ namespace Garrison.Tests
             save.SetValue("AuthType", "MasterID");
             SaveLoad.Save(save);
 
-            // The quick-match building sits at (25, 0, 10): its screen point under the world camera.
+            // The quick-match building is reached through its world label (the twelfth building).
             Output = BootTests.Play(server, persistent,
                 "wait 12\nWorldManager.PushNext MAIN\nwait 1\n" +
-                "CrossPlatformInput.TouchDown 2129 -395\nwait 0.2\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\nwait 1\nscreen\n" +
                 "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" +
                 "FormationMenu.OnClickStartCombat\nwait 5\nscreen\nquit\n");
         }
