@@ -16,6 +16,11 @@ namespace GarrisonGameServer
         public string Facebook { get; set; }
         public JsonObject Profile { get; set; }
         public JsonArray Troops { get; set; }
+        /// <summary>Relations to other players (FriendTypes by MasterID), guild membership and rank, mails.</summary>
+        public System.Collections.Generic.Dictionary<int, int> Friends { get; set; } = new System.Collections.Generic.Dictionary<int, int>();
+        public int GuildID { get; set; }
+        public int GuildRank { get; set; }
+        public JsonArray Mails { get; set; }
 
         [JsonIgnore] public long Token;
         [JsonIgnore] public string RoomName;

@@ -41,11 +41,13 @@ namespace GarrisonGameServer
         private HttpListener http;
         private TcpListener tcp;
         private int roomCount;
+        internal readonly Social Social;
 
         public GameServer(string streamingAssetsPath)
         {
             StreamingAssetsPath = Path.GetFullPath(streamingAssetsPath);
             StartPlayerPath = Path.Combine(AppContext.BaseDirectory, "start-player.json");
+            Social = new Social(this);
         }
 
         public void Start(int httpPort = DefaultHttpPort, int photonPort = DefaultPhotonPort)
@@ -80,6 +82,23 @@ namespace GarrisonGameServer
         {
             Account a;
             return accounts.TryGetValue(masterID, out a) ? a : null;
+        }
+
+        internal IEnumerable<Account> Accounts()
+        {
+            return accounts.Values;
+        }
+
+        /// <summary>The logged-in connections, and the one of that player if online.</summary>
+        internal List<PhotonSession> OnlineSessions()
+        {
+            lock (Sync)
+                return sessions.Where(s => s.Account != null).ToList();
+        }
+
+        internal PhotonSession SessionOf(int masterID)
+        {
+            return OnlineSessions().LastOrDefault(s => s.Account.MasterID == masterID);
         }
 
         internal int NewRoomNumber()
@@ -192,6 +211,11 @@ namespace GarrisonGameServer
                     Reply(ctx, 200, "text/plain", UpdateUrl ?? BaseUrl);
                 else if (path == "/game/get/downloadurl")
                     Reply(ctx, 200, "text/plain", BaseUrl + "res/{0}/");
+                else if (path == "/admin/announce")
+                {
+                    Social.Announce(q["text"] ?? "");
+                    Reply(ctx, 200, "text/plain", "ok");
+                }
                 else if (path == "/game/get/events")
                 {
                     string events = Path.Combine(StreamingAssetsPath, "events", "events_all.json");

@@ -41,6 +41,8 @@ namespace GarrisonGameServer
         private NetworkStream stream;
         private Account account;
 
+        internal Account Account { get { return account; } }
+
         public PhotonSession(GameServer server, TcpClient client)
         {
             this.server = server;
@@ -110,6 +112,9 @@ namespace GarrisonGameServer
                     if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
                         Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
                     break;
+                case byte c when Social.Handles(c):
+                    server.Social.Handle(this, code, p);
+                    break;
                 default:
                     // Ping (190) and every other operation: return code 0 and the request's fields
                     Send(code, Keys.ReturnOk, p);
@@ -155,6 +160,7 @@ namespace GarrisonGameServer
                 r[Keys.VerifyProfile] = account.Profile.ToJsonString();
                 r[Keys.VerifyTroops] = new JsonObject { ["Items"] = account.Troops.DeepClone() }.ToJsonString();
             }
+            server.Social.AddLoginData(account, r);
             r[Keys.VerifyContinuousLogin] = 1;
             r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"));
             r[Keys.VerifyServerTime] = DateTime.Now.ToBinary();
@@ -326,9 +332,17 @@ namespace GarrisonGameServer
             return Convert.ToHexString(SHA1.HashData(data)).ToLowerInvariant();
         }
 
-        private void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
+        internal void Send(byte code, short returnCode, Dictionary<byte, object> parameters, string debugMessage = null)
         {
-            Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+            // other players' sessions push here too: one frame at a time
+            lock (client)
+                Protocol.WriteResponse(stream, new OperationResponse { OperationCode = code, ReturnCode = returnCode, DebugMessage = debugMessage, Parameters = parameters });
+        }
+
+        internal void SendEvent(byte code, Dictionary<byte, object> parameters)
+        {
+            lock (client)
+                Protocol.WriteEvent(stream, new EventData { Code = code, Parameters = parameters });
         }
     }
 }

@@ -3,6 +3,7 @@
 // loads "Loading", runs frames, and takes typed lines from standard input:
 //   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
 //   tap <object path>             a user's tap on that object (pointer down, up and click)
+//   type <object path> <text>     a user's typing into that object's InputField (then the end of the edit)
 //   wait <seconds>                run frames for that long
 //   screen                        print the active objects with their texts
 //   quit                          end (so does the end of input)
@@ -48,6 +49,12 @@ namespace Player
             List<string> words = Split(line);
             string head = words[0];
             if (head == "screen") { Console.Out.Write(Screen()); return; }
+            if (head == "type" && words.Count > 1)
+            {
+                TypeInto(words[1], string.Join(" ", words.GetRange(2, words.Count - 2)));
+                EngineLoop.RunFrame();
+                return;
+            }
             if (head == "tap")
             {
                 Tap(string.Join(" ", words.GetRange(1, words.Count - 1)));
@@ -145,6 +152,15 @@ namespace Player
             foreach (GameObject root in EngineLoop.RootObjects()) Print(root, 0, sb);
             sb.Append("---\n");
             return sb.ToString();
+        }
+
+        static void TypeInto(string path, string text)
+        {
+            GameObject target = GameObject.Find(path);
+            UnityEngine.UI.InputField field = target != null && target.activeInHierarchy ? target.GetComponent<UnityEngine.UI.InputField>() : null;
+            if (field == null) throw new ArgumentException("no active input field '" + path + "'");
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
         }
 
         static void Print(GameObject go, int depth, StringBuilder sb)

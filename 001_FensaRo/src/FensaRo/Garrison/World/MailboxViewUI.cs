@@ -445,6 +445,8 @@ namespace FensaRo.Garrison.World
 				// goods collection yields them. With 6 goods, slots 0 to 3 are filled and 2 are
 				// left out.
 				int num_rewards = Mathf.Min(data.Goods.Count, available_rewards);
+				// Children are found among active objects, so the slots are shown first.
+				rewards.gameObject.SetActive(true);
 
 				foreach (KeyValuePair<int, int> rewardData in data.Goods)
 				{
@@ -456,6 +458,7 @@ namespace FensaRo.Garrison.World
 					// Slots are read by child index, so the first four children of the rewards
 					// object must be the reward slots, in order.
 					Transform tran = rewards.transform.GetChild(counter);
+					tran.gameObject.SetActive(true);
 
 					// Add the number of rewards
 					tran.GetComponentInChildren<Text>().text = rewardData.Value.ToString();
