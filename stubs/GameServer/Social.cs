@@ -255,7 +255,8 @@ namespace GarrisonGameServer
             }
             else if (p.TryGetValue(4, out object coll) && coll is true)
             {
-                if ((bool)mail["coll"] || string.IsNullOrEmpty((string)mail["goods"]))
+                // an event is not collected: its task is finished (op 127)
+                if ((bool)mail["coll"] || !(bool)mail["isMail"] || string.IsNullOrEmpty((string)mail["goods"]))
                 {
                     s.Send(OpMail, Failed, p);
                     return;
