@@ -1,6 +1,6 @@
-// The start: plays the Unity player's part. Sets the player's paths (args: [persistentDataPath]
+// The start: plays the Unity player's part (an Android player). Sets the player's paths (args: [persistentDataPath]
 // [streamingAssetsPath], defaults ./persistent and the repository's StreamingAssets), registers the scene builders,
-// loads "Loading", runs frames, and takes typed lines from standard input:
+// loads the first scene (GARRISON_FIRST_SCENE, default "Loading"), runs frames, and takes typed lines from standard input:
 //   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
 //   tap <object path>             a user's tap on that object (pointer down, up and click)
 //   type <object path> <text>     a user's typing into that object's InputField (then the end of the edit)
@@ -25,9 +25,10 @@ namespace Player
         {
             Application.persistentDataPath = args.Length > 0 ? args[0] : "persistent";
             Application.streamingAssetsPath = args.Length > 1 ? args[1] : Application.streamingAssetsPath;
+            Application.platform = RuntimePlatform.Android;
             EngineLoop.PaceToWallClock = true;
             SceneBuilders.Register();
-            SceneManager.LoadScene("Loading");
+            SceneManager.LoadScene(Environment.GetEnvironmentVariable("GARRISON_FIRST_SCENE") ?? "Loading");
             EngineLoop.RunFrame();
 
             string line;

@@ -125,7 +125,7 @@ namespace Garrison.Tests
             Shot("joined", "wait 2");
             Shot("guildchat", "GuildViewUI.OnGuildChatClicked\nwait 1\ntype UICamera/GuildView(Clone)/MyGuild/GuildChat/MessageInput hi all\nChatView.OnSendClicked\nwait 2");
             Shot("left", "GuildViewUI.OnLeaveGuildClicked\nwait 1\ntap UIMessageView/GeneralWindow/Button0\nwait 2");
-            Shot("created", "GuildViewUI.OnCreateGuildClicked\ntype UICamera/GuildView(Clone)/CreateGuildNameInput Lions\nGuildViewUI.OnConfirmCreateGuildClicked\nwait 2");
+            Shot("created", "tap UIMessageView/GeneralWindow/Button0\nGuildViewUI.OnCreateGuildClicked\ntype UICamera/GuildView(Clone)/CreateGuildNameInput Lions\nGuildViewUI.OnConfirmCreateGuildClicked\nwait 2");
 
             // #51 a friend request arriving while playing
             Run("WorldManager.PushNext MAIN\nwait 1", null);
@@ -134,7 +134,7 @@ namespace Garrison.Tests
             Shot("tapped", "tap WorldRoot/WorldUI/NotificationView/NotiButton\nwait 2");
 
             // #6 bind the Facebook account from the profile, then unbind it (restart)
-            Shot("bound", "WorldManager.PushNext PROFILE\nwait 2\nProfileViewUI.ConnectFacebook\nwait 2");
+            Shot("bound", "tap UIMessageView/GeneralWindow/Button0\nWorldManager.PushNext PROFILE\nwait 2\nProfileViewUI.ConnectFacebook\nwait 2");
             Run("ProfileViewUI.ConnectFacebook\nwait 1\ntap UIMessageView/WarningWindow/Button0\nwait 6", "Facebook ID is __cancel__");
             Run("wait 3\nquit", "\u0000");
             player.WaitForExit(60000);

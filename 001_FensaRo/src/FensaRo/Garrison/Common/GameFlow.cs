@@ -101,7 +101,8 @@ namespace FensaRo.Garrison.Common
         /// <summary>
         /// Switches the top-level stage; pushing the current one again is ignored unless forced.
         /// LOADING opens the Loading scene. WORLD opens the World scene beside the loading screen,
-        /// which is still running; from any other stage it goes back through the loading screen,
+        /// which is still running; from any other stage, or with no loading screen running (the
+        /// login form's scene), it goes back through the loading screen,
         /// which then pushes WORLD itself. COMBAT opens the scene of the chosen combat type.
         /// </summary>
         public void PushNext(OverallStage next, bool force = false)
@@ -123,7 +124,7 @@ namespace FensaRo.Garrison.Common
                     ClientUtils.PushScene(CONST.SCENE_LOADING, LoadSceneMode.Single);
                     break;
                 case OverallStage.WORLD:
-                    if (previous == OverallStage.LOADING)
+                    if (previous == OverallStage.LOADING && FensaRo.Garrison.World.LoadingViewUI.Instance != null)
                     {
                         ClientUtils.PushScene(CONST.SCENE_WORLD, LoadSceneMode.Additive);
                     }

@@ -73,7 +73,8 @@ namespace FensaRo.Garrison.Common
         public bool FriendNotiON = true;
         public bool GuildNotiON = true;
         public bool ChatNotiON = true;
-        public bool GoogleLoginEnabled = false;
+        /// <summary>Play Games sign-in exists on Android only (GoogleLoginManager); a saved choice overrides.</summary>
+        public bool GoogleLoginEnabled = UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android;
         public bool AppleLoginEnabled = false;
 
         public bool DailyRewardEnabled = true;

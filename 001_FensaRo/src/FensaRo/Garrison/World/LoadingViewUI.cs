@@ -301,11 +301,13 @@ namespace FensaRo.Garrison.World
             {
                 // This order is required. LoadIntroMusic may replace AssetBundleIP before
                 // DownloadAssetBundle formats it. RegisterPlayer creates the save data that later
-                // steps read. ConnectServer runs last and waits for a server-assigned MasterID.
+                // steps read; the third-party sign-in before it supplies the id it registers with.
+                // ConnectServer runs last and waits for a server-assigned MasterID.
                 var loadingActions = new List<IEnumerator>
                 {
                     LoadIntroMusic(),
                     VerifyVersion(),
+                    ThirdPartyLogin(),
                     RegisterPlayer(),
                     DownloadAssetBundle(),
                     ConnectServer(),
@@ -314,8 +316,8 @@ namespace FensaRo.Garrison.World
                 for (int i = 0; i < loadingActions.Count; i++)
                 {
                     // The bar is set before each step runs, so it shows the step's end value while
-                    // the step is in progress. With 5 steps it reads 0.14, 0.28, 0.42, 0.56 and
-                    // 0.70, and it is never allowed above m_loadingClamp.
+                    // the step is in progress. With 6 steps it reads about 0.12, 0.23, 0.35, 0.47,
+                    // 0.58 and 0.70, and it is never allowed above m_loadingClamp.
                     m_loadingProgress = (((float)(i + 1) / loadingActions.Count) * m_preLoadPct);
                     m_loadingProgressSlider.DOValue(Mathf.Clamp(m_loadingProgress, 0, m_loadingClamp), 0.1f).SetEase(Ease.Linear);
                     yield return StartCoroutine(loadingActions[i]);
