@@ -5,6 +5,7 @@
 //   tap <object path>             a user's tap on that object (pointer down, up and click)
 //   type <object path> <text>     a user's typing into that object's InputField (then the end of the edit)
 //   wait <seconds>                run frames for that long
+//   pause / resume                the app goes to the background / comes back (OnApplicationPause)
 //   screen                        print the active objects with their texts
 //   quit                          end (so does the end of input)
 using System;
@@ -50,6 +51,12 @@ namespace Player
             List<string> words = Split(line);
             string head = words[0];
             if (head == "screen") { Console.Out.Write(Screen()); return; }
+            if (head == "pause" || head == "resume")
+            {
+                EngineLoop.Pause(head == "pause");
+                EngineLoop.RunFrame();
+                return;
+            }
             if (head == "type" && words.Count > 1)
             {
                 TypeInto(words[1], string.Join(" ", words.GetRange(2, words.Count - 2)));

@@ -54,7 +54,7 @@ namespace Garrison.Tests
             }
         }
 
-        public readonly GameServer Server = new GameServer(BootTests.Assets);
+        public readonly GameServer Server;
         public readonly string Persistent = Path.Combine(Path.GetTempPath(), "garrison-social-" + Guid.NewGuid().ToString("N"));
         public readonly Dictionary<string, string> Shots = new Dictionary<string, string>();
         public int Me;
@@ -67,6 +67,17 @@ namespace Garrison.Tests
         public SocialSession()
         {
             Directory.CreateDirectory(Persistent);
+            // the server's tables allow push notifications
+            string assets = Path.Combine(Persistent, "assets");
+            foreach (string file in Directory.GetFiles(BootTests.Assets, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(assets, Path.GetRelativePath(BootTests.Assets, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            string settings = Path.Combine(assets, "json", "info_gamesettings.json");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"UsePushNotification\":0", "\"UsePushNotification\":1"));
+            Server = new GameServer(assets);
             JsonNode start = JsonNode.Parse(File.ReadAllText(Server.StartPlayerPath));
             start["profile"]["tutorial_complete"] = 2047;
             Server.StartPlayerPath = Path.Combine(Persistent, "veteran.json");
@@ -132,6 +143,10 @@ namespace Garrison.Tests
             Login("Finn").Do(Friend(f => f.AddFriend = Me), 114);
             Shot("notified", "wait 2");
             Shot("tapped", "tap WorldRoot/WorldUI/NotificationView/NotiButton\nwait 2");
+
+            // #51 local reminders while the game is in the background
+            Shot("paused", "pause\nwait 1");
+            Run("resume\nwait 1", null);
 
             // #6 bind the Facebook account from the profile, then unbind it (restart)
             Shot("bound", "tap UIMessageView/GeneralWindow/Button0\nWorldManager.PushNext PROFILE\nwait 2\nProfileViewUI.ConnectFacebook\nwait 2");
@@ -317,6 +332,7 @@ namespace Garrison.Tests
             Assert.Contains("Message: \"Maintenance at noon\"", Screen("announce"));
             Assert.Contains("NotiText: \"sent you a friend request.", Screen("notified"));
             Assert.Contains("ReceivedFriendRequest: \"Received: 1\"", Screen("tapped"));
+            Assert.Contains("- Your daily reward is waiting!", s.Shots["paused"]);
         }
 
         [Fact]

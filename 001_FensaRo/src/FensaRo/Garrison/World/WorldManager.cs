@@ -116,8 +116,19 @@ namespace FensaRo.Garrison.World
         {
         }
 
+        /// <summary>
+        /// Going to the background schedules the local reminders (energy full, chest ready, daily
+        /// login), when the settings table allows push; coming back cancels them.
+        /// </summary>
         void OnApplicationPause( bool pause )
         {
+            if (pause)
+            {
+                MobileNotificationManager.Instance.Init();
+                MobileNotificationManager.Instance.SendGamePauseNoitfications();
+            }
+            else
+                MobileNotificationManager.Instance.CancelAllNoitification();
         }
         #endregion
 
