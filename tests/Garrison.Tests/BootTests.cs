@@ -40,7 +40,7 @@ namespace Garrison.Tests
         }
 
         /// <summary>Runs the Player with the typed lines and returns all it printed.</summary>
-        internal static string Play(GameServer server, string persistent, string lines)
+        internal static string Play(GameServer server, string persistent, string lines, params (string Name, string Value)[] env)
         {
             var start = new ProcessStartInfo("dotnet")
             {
@@ -53,6 +53,8 @@ namespace Garrison.Tests
             start.ArgumentList.Add(persistent);
             start.ArgumentList.Add(Assets);
             start.Environment["GARRISON_SERVER_HTTP"] = "http://127.0.0.1:" + server.HttpPort;
+            foreach (var (name, value) in env)
+                start.Environment[name] = value;
             using (Process p = Process.Start(start))
             {
                 var err = p.StandardError.ReadToEndAsync();

@@ -155,7 +155,6 @@ namespace Garrison.Tests
             player.WaitForExit(60000);
             Output = output.ToString();
             FriendHistory = File.ReadAllText(Path.Combine(Persistent, "nmfiles", "ChatHistory", "Friends", (Me + 3) + ".txt"));
-            File.WriteAllText("/tmp/w14-social.txt", Output); // DEBUG
         }
 
         public void Dispose()
