@@ -200,8 +200,7 @@ namespace GarrisonGameServer
 
         /// <summary>
         /// A private message goes to a friend, a guild message to every member, a guild-private
-        /// one to that member, a lobby message to everyone online; senders other than guild-private
-        /// ones get their own line back.
+        /// one to that member, a lobby message to everyone online; the sender gets its own line back.
         /// </summary>
         private void ChatAction(PhotonSession s, Dictionary<byte, object> p)
         {
@@ -223,7 +222,7 @@ namespace GarrisonGameServer
                     s.Send(OpChat, NotInGuild, p);
                     return;
                 }
-                receivers = type == Guild ? g.Members.ToArray() : g.Members.Contains(to) ? new[] { to } : null;
+                receivers = type == Guild ? g.Members.ToArray() : g.Members.Contains(to) ? new[] { to, me.MasterID } : null;
             }
             else if (type == Lobby)
                 receivers = server.OnlineSessions().Select(x => x.Account.MasterID).ToArray();

@@ -135,11 +135,16 @@ namespace Garrison.Tests
             eve.Do(Chat(0, "welcome", NMOperation.ChatAction.MessageType.Guild), 117);
             Shot("joined", "wait 2");
             Shot("guildchat", "GuildViewUI.OnGuildChatClicked\nwait 1\ntype UICamera/GuildView(Clone)/MyGuild/GuildChat/MessageInput hi all\nChatView.OnSendClicked\nwait 2");
+            Run("GuildMemberItem.Chat\nwait 1\ntype UICamera/GuildView(Clone)/MyGuild/GuildChat/MessageInput just you\nChatView.OnSendClicked\nwait 2", null);
+            eve.Do(Chat(Me, "just me", NMOperation.ChatAction.MessageType.GuildPrivate), 117);
+            Shot("guildprivate", "wait 2");
             Shot("left", "GuildViewUI.OnLeaveGuildClicked\nwait 1\ntap UIMessageView/GeneralWindow/Button0\nwait 2");
             Shot("created", "tap UIMessageView/GeneralWindow/Button0\nGuildViewUI.OnCreateGuildClicked\ntype UICamera/GuildView(Clone)/CreateGuildNameInput Lions\nGuildViewUI.OnConfirmCreateGuildClicked\nwait 2");
 
             // #51 a friend request arriving while playing
-            Run("WorldManager.PushNext MAIN\nwait 1", null);
+            Run("WorldManager.PushNext MAIN\nwait 1\nWorldViewUI.OnChatClicked\ntype WorldRoot/WorldUI/WorldView(Clone)/ChatView/MessageInput hello world\nChatView.OnSendClicked\nwait 1", null);
+            bob.Do(Chat(0, "hi everyone", NMOperation.ChatAction.MessageType.Lobby), 117);
+            Shot("worldchat", "wait 2");
             Login("Finn").Do(Friend(f => f.AddFriend = Me), 114);
             Shot("notified", "wait 2");
             Shot("tapped", "tap WorldRoot/WorldUI/NotificationView/NotiButton\nwait 2");
@@ -311,6 +316,8 @@ namespace Garrison.Tests
             Assert.Contains("PlayerName: \"Dan\"\n          PlayerLevel: \"Lv.1\"\n          LoginStatus: \"Online\"\n          ChatNotification", Screen("unread"));
             Assert.Contains("Dan: are you there?", s.FriendHistory);
             Assert.Contains("ChatLog: \"Eve: welcome\nGuest: hi all\"", Screen("guildchat"));
+            Assert.Contains("ChatTitle: \"Eve\"\n        ChatLog: \"Guest: just you\nEve: just me\"", Screen("guildprivate"));
+            Assert.Contains("ChatLog: \"Guest: hello world\nBob: hi everyone\"", Screen("worldchat"));
         }
 
         [Fact]

@@ -73,9 +73,15 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 						}
 					}
 					break;
-				// A guild chat request passes true as the first argument. There is no self-check
-				// here, so the sender must also be a guild member.
+				// A guild chat request passes true as the first argument; the echo of your own
+				// message goes to the member's channel on screen.
 				case NMOperation.ChatAction.MessageType.GuildPrivate:
+					if (evt.Response.From == ProfileManager.Instance.MasterId)
+					{
+						if (GameFlow.Instance.CurrentStage == OverallStage.WORLD)
+							WorldManager.Instance._UI._GuildView.ChatResponseSelf(true, evt.Response.Message);
+						break;
+					}
 					PlayerInfo player2 = GuildManager.Instance.GetMember(evt.Response.From);
 					if(player2 != null&& GameFlow.Instance.CurrentStage == OverallStage.WORLD)
 					{
@@ -87,6 +93,11 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 						Debug.LogError("Can not find guild member!");
 						return ;
 					}
+					break;
+				// The world chat: everyone online, shown with the sender's name.
+				case NMOperation.ChatAction.MessageType.Lobby:
+					if (GameFlow.Instance.CurrentStage == OverallStage.WORLD)
+						WorldManager.Instance._UI._WorldView.ChatView.AddLine(ChatView.GENERAL_CHANNEL, evt.Response.Name + ": " + evt.Response.Message);
 					break;
 				// Any other message type is ignored.
 				default:
