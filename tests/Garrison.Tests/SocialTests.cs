@@ -156,7 +156,7 @@ namespace Garrison.Tests
             // #6 bind the Facebook account from the profile, then unbind it (restart)
             Shot("bound", "tap UIMessageView/GeneralWindow/Button0\nWorldManager.PushNext PROFILE\nwait 2\nProfileViewUI.ConnectFacebook\nwait 2");
             Run("ProfileViewUI.ConnectFacebook\nwait 1\ntap UIMessageView/WarningWindow/Button0\nwait 6", "Facebook ID is __cancel__");
-            Run("wait 3\nquit", "\u0000");
+            Run("wait 12\nquit", "\u0000");
             player.WaitForExit(60000);
             Output = output.ToString();
             FriendHistory = File.ReadAllText(Path.Combine(Persistent, "nmfiles", "ChatHistory", "Friends", (Me + 3) + ".txt"));
@@ -346,6 +346,8 @@ namespace Garrison.Tests
         {
             Assert.Contains("Facebook ID is fb-314", s.Output);
             Assert.Contains("Facebook ID is __cancel__", s.Output);
+            string restarted = s.Output.Substring(s.Output.IndexOf("Facebook ID is __cancel__"));
+            Assert.Contains("Login succeeded for user: " + s.Me, restarted);
             UnityEngine.Application.persistentDataPath = s.Persistent;
             Assert.Equal("MasterID", SaveLoad.Load().GetValue("AuthType"));
         }
