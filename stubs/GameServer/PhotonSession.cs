@@ -44,6 +44,7 @@ namespace GarrisonGameServer
 
         /// <summary>A muted connection stays open but answers nothing (a link gone silent).</summary>
         internal bool Muted;
+        internal Account Account { get { return account; } }
 
         public PhotonSession(GameServer server, TcpClient client)
         {
@@ -151,6 +152,9 @@ namespace GarrisonGameServer
                 case 108: case 109: case 110: case 112: case 113: case 116: case 125: case 126:
                     Shop(code, p);
                     break;
+                case byte c when Social.Handles(c):
+                    server.Social.Handle(this, code, p);
+                    break;
                 default:
                     // Ping (190) and every other operation: return code 0 and the request's fields
                     Send(code, Keys.ReturnOk, p);
@@ -217,6 +221,7 @@ namespace GarrisonGameServer
                 r[Keys.VerifyProfile] = account.Profile.ToJsonString();
                 r[Keys.VerifyTroops] = new JsonObject { ["Items"] = account.Troops.DeepClone() }.ToJsonString();
             }
+            server.Social.AddLoginData(account, r);
             r[Keys.VerifyContinuousLogin] = 1;
             r[Keys.VerifyTimedStatus] = TimedStatus(Path.Combine(json, "info_timed.json"), new Shop(server.StreamingAssetsPath, account));
             r[Keys.VerifyServerTime] = DateTime.Now.ToBinary();

@@ -1,10 +1,12 @@
-// The start: plays the Unity player's part. Sets the player's paths (args: [persistentDataPath]
+// The start: plays the Unity player's part (an Android player). Sets the player's paths (args: [persistentDataPath]
 // [streamingAssetsPath], defaults ./persistent and the repository's StreamingAssets), registers the scene builders,
-// loads "Loading", runs frames, and takes typed lines from standard input:
+// loads the first scene (GARRISON_FIRST_SCENE, default "Loading"), runs frames, and takes typed lines from standard input:
 //   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
 //   <path>/<Component>.<Method> [args]  the same on that component of the object at that path
 //   tap <object path>             a user's tap on that object (pointer down, up and click)
+//   type <object path> <text>     a user's typing into that object's InputField (then the end of the edit)
 //   wait <seconds>                run frames for that long
+//   pause / resume                the app goes to the background / comes back (OnApplicationPause)
 //   screen                        print the active objects with their texts
 //   quit                          end (so does the end of input)
 using System;
@@ -26,9 +28,10 @@ namespace Player
         {
             Application.persistentDataPath = args.Length > 0 ? args[0] : "persistent";
             Application.streamingAssetsPath = args.Length > 1 ? args[1] : Application.streamingAssetsPath;
+            Application.platform = RuntimePlatform.Android;
             EngineLoop.PaceToWallClock = true;
             SceneBuilders.Register();
-            SceneManager.LoadScene("Loading");
+            SceneManager.LoadScene(Environment.GetEnvironmentVariable("GARRISON_FIRST_SCENE") ?? "Loading");
             EngineLoop.RunFrame();
 
             string line;
@@ -50,6 +53,18 @@ namespace Player
             List<string> words = Split(line);
             string head = words[0];
             if (head == "screen") { Console.Out.Write(Screen()); return; }
+            if (head == "pause" || head == "resume")
+            {
+                EngineLoop.Pause(head == "pause");
+                EngineLoop.RunFrame();
+                return;
+            }
+            if (head == "type" && words.Count > 1)
+            {
+                TypeInto(words[1], string.Join(" ", words.GetRange(2, words.Count - 2)));
+                EngineLoop.RunFrame();
+                return;
+            }
             if (head == "tap")
             {
                 Tap(string.Join(" ", words.GetRange(1, words.Count - 1)));
@@ -177,6 +192,15 @@ namespace Player
             foreach (GameObject root in EngineLoop.RootObjects()) Print(root, 0, sb);
             sb.Append("---\n");
             return sb.ToString();
+        }
+
+        static void TypeInto(string path, string text)
+        {
+            GameObject target = GameObject.Find(path);
+            UnityEngine.UI.InputField field = target != null && target.activeInHierarchy ? target.GetComponent<UnityEngine.UI.InputField>() : null;
+            if (field == null) throw new ArgumentException("no active input field '" + path + "'");
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
         }
 
         static void Print(GameObject go, int depth, StringBuilder sb)
