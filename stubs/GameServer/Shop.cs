@@ -141,13 +141,21 @@ namespace GarrisonGameServer
             return account.Troops.OfType<JsonObject>().FirstOrDefault(t => Int(t, "itemid") == itemid);
         }
 
-        /// <summary>RewardAction (108): gives the reward row's currencies (b1..b3 with their quantities).</summary>
+        /// <summary>
+        /// RewardAction (108): gives the reward row's currencies (b1..b3 with their quantities); a
+        /// daily, weekly or one-time reward (types 1-3) is kept in the profile's d/w/otfinished
+        /// list and claimed once.
+        /// </summary>
         public (short, Dictionary<byte, object>) Reward(Dictionary<byte, object> p)
         {
             int id = p.TryGetValue(0, out object v) && v is int i ? i : 0;
             JsonObject row = Table("info_rewards.json").FirstOrDefault(r => Int(r, "rewardid") == id);
-            if (row == null)
+            string list = row == null ? null : new[] { null, "dfinished", "wfinished", "otfinished" }.ElementAtOrDefault(Int(row, "rewardtype"));
+            List<string> finished = list == null ? null : ((string)Profile[list] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (row == null || finished != null && finished.Contains(id.ToString()))
                 return (Failed, p);
+            if (finished != null)
+                Profile[list] = string.Join(";", finished.Append(id.ToString()));
             for (int b = 1; b <= 3; b++)
                 Add(Int(row, "b" + b), Int(row, "b" + b + "q"));
             return (Ok, p);

@@ -8,7 +8,8 @@ namespace Garrison.Tests
     /// <summary>
     /// One Player session of a player past the tutorial (stubs/GameServer/veteran-player.json):
     /// daily reward, energy, coupon, store (soft currency, not enough, real money unpaid), tavern
-    /// (browse, upgrade, unlock) and the rune forge stage.
+    /// (browse, upgrade, unlock), the rune forge stage, and a daily quest and an achievement
+    /// claimed (the veteran has one PvP win today and 5000 gold collected).
     /// </summary>
     public class StoreTavernSession : IDisposable
     {
@@ -77,6 +78,24 @@ UICamera/TavernView(Clone)/Select/Cards/TavernItemCard(Clone)[4]/TavernItemCard.
 wait 0.5
 TavernStatsViewUI.OnUnlockButtonPressed
 tap UIMessageView/GeneralWindow/Button0
+wait 1
+screen
+TavernViewUI.OnBackPressed
+WorldManager.PushNext QUESTS
+wait 1
+UICamera/QuestView(Clone)/Screens/Daily/Content/SingleQuestView(Clone)[0]/SingleQuestView.ClaimQuestReward
+wait 1
+screen
+RewardCollectedViewUI.OnOKButtonPressed
+UICamera/RewardCollectedView(Clone)/Backdrop/OuterClickUIClose.CloseRewardCollectedPage
+wait 1
+screen
+QuestViewUI.SwitchTag 2
+wait 1
+UICamera/QuestView(Clone)/Screens/Achievement/Content/SingleQuestView(Clone)[0]/SingleQuestView.ClaimQuestReward
+wait 1
+RewardCollectedViewUI.OnOKButtonPressed
+UICamera/RewardCollectedView(Clone)/Backdrop/OuterClickUIClose.CloseRewardCollectedPage
 wait 1
 screen
 quit
@@ -177,6 +196,18 @@ quit
             Assert.Contains("m_level: \"Lv.2\"", s.Screen(8));
             Assert.Contains("Body: \"Purchase complete: Storm\"", s.Screen(9));
             Assert.Contains("CurrentSoulstoneText: \"80\"", s.Screen(9));
+        }
+
+        [Fact]
+        public void DailyQuestAndAchievementAreClaimed() // #41, #42, #43
+        {
+            Assert.Contains("QuestProgressText: \"1 / 1\"\n            ClaimRewardGroup", s.Screen(10));
+            Assert.Contains("QuantityText: \"200\"", s.Screen(10));
+            Assert.Contains("OnWealthUpdate: Gold: 18300, Diamond: 70", s.Output);
+            Assert.Contains("QuestProgressText: \"1 / 1\"\n            QuestCompletedGroup", s.Screen(11));
+            Assert.DoesNotContain("RewardCollectedView", s.Screen(11));
+            Assert.Contains("OnWealthUpdate: Gold: 18300, Diamond: 80", s.Output);
+            Assert.Contains("QuestProgressText: \"5000 / 5000\"\n            QuestCompletedGroup", s.Screen(12));
         }
     }
 }
