@@ -7,6 +7,7 @@ using System.Text.Json;
 using System.Threading;
 using FensaRo.Connectors;
 using FensaRo.Garrison.Common;
+using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Manager;
 using GarrisonGameServer;
 using UnityEngine;
@@ -20,10 +21,11 @@ namespace Garrison.Tests
     /// <summary>
     /// #37 paid path, in process: the project's UnityIAPHelper buys a store pack from the app-store
     /// stand-in, its IAPAction goes through NetworkManager's GarrisonConnector to the server hosted
-    /// here, and the answer reaches OnIAPActionHandler, which confirms the pending purchase.
+    /// here, and the answer reaches OnIAPActionHandler, which confirms the pending purchase; and
+    /// the reward rule the quest claims rest on (#41, #42).
     /// </summary>
     [Collection("Server")]
-    public class PaidPurchaseTests : IDisposable
+    public class StoreRulesTests : IDisposable
     {
         /// <summary>The game's connector, keeping what arrives; events are only kept (their UI handlers need the world).</summary>
         class Connector : GarrisonConnector
@@ -38,7 +40,8 @@ namespace Garrison.Tests
             public override void OnOperationResponse(byte operationCode, byte returnCode, Dictionary<byte, object> data)
             {
                 Calls.Add("op " + operationCode + " " + returnCode);
-                base.OnOperationResponse(operationCode, returnCode, data);
+                if (operationCode == 113)
+                    base.OnOperationResponse(operationCode, returnCode, data);
             }
             public override void OnEvent(byte evtCode, Dictionary<byte, object> evtData, bool isWorld, bool isGame)
             {
@@ -61,7 +64,7 @@ namespace Garrison.Tests
         readonly Connector connector;
         readonly UnityIAPHelper iap;
 
-        public PaidPurchaseTests()
+        public StoreRulesTests()
         {
             NMConnector.ResetServerGuid();
             server.Start(0, GameServer.DefaultPhotonPort);
@@ -111,6 +114,21 @@ namespace Garrison.Tests
             iap.UnityIAPPay("1", "");
             Assert.True(connector.Until(() => connector.Wealth.Count > 1));
             Assert.Equal(320, (int)connector.Wealth[1][0]);
+        }
+
+        [Fact]
+        public void QuestRewardIsPaidOnceAndUnknownRewardRefused()
+        {
+            foreach (int id in new[] { 101, 101, 9999 })
+            {
+                var claim = NMOperation.RewardAction.CreateCommand<NMOperation.RewardAction>();
+                claim.Request.RewardID = id;
+                connector.QueryServerEvent(claim);
+            }
+            Assert.True(connector.Until(() => connector.Calls.FindAll(c => c.StartsWith("op 108")).Count == 3));
+            Assert.Equal(new[] { "op 108 0", "op 108 100", "op 108 100" }, connector.Calls.FindAll(c => c.StartsWith("op 108")));
+            Assert.Single(connector.Wealth);
+            Assert.Equal(5200, (int)connector.Wealth[0][1]);
         }
     }
 }
