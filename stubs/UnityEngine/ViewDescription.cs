@@ -56,6 +56,7 @@ namespace UnityEngine
             GameObject root = null, lastObject = null;
             object lastTarget = null;
             RuntimeAnimatorController controller = null;
+            BehaviorDesigner.Runtime.BehaviorTreeDescription tree = null;
             AnimatorControllerState state = null;
             List<(int indent, GameObject go)> stack = new List<(int, GameObject)>();
             for (int i = 0; i < lines.Length; i++)
@@ -73,6 +74,12 @@ namespace UnityEngine
                         root = lastObject = null; stack.Clear(); state = null; lastTarget = null;
                         if (kind == "prefab") pendingPrefab = w[1];
                         else if (kind == "controller") { controller = new RuntimeAnimatorController { name = w[1] }; entries[w[1]] = controller; }
+                        else if (kind == "tree")
+                        {
+                            tree = new BehaviorDesigner.Runtime.BehaviorTreeDescription { name = w[1] };
+                            if (w.Length > 3 && w[2] == "every") tree.interval = ParseFloat(w[3]);
+                            entries[w[1]] = tree;
+                        }
                         else if (kind == "asset") { Object a = MakeAsset(w[1], w.Length > 2 ? w[2] : "Object", w.Length > 3 ? w[3] : null); entries[w[1]] = a; lastTarget = a; }
                         else throw new FormatException("unknown entry '" + kind + "'");
                         continue;
@@ -125,6 +132,11 @@ namespace UnityEngine
                     if (kind == "controller" && line.StartsWith("->"))
                     {
                         state.transitions.Add(ParseTransition(line.Substring(2).Trim()));
+                        continue;
+                    }
+                    if (kind == "tree" && (line.StartsWith("when ") || line.StartsWith("else ")) && line.Contains("->"))
+                    {
+                        tree.rules.Add(line);
                         continue;
                     }
                     if (kind != "prefab") throw new FormatException("unexpected line");
