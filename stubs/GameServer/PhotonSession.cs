@@ -139,6 +139,18 @@ namespace GarrisonGameServer
                     break;
                 case Keys.OpUpdateRoomVariables when account.Room != null && account.Room.Surrender(p):
                     break;
+                case Keys.OpUpdateRoomVariables when Variables(p).Any(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver && Get(v, Keys.RoomVarValue) is bool):
+                    {
+                        // an offline match's end (the quick match's win or loss): GAME_OVER_INFO as a live room sends it
+                        bool win = (bool)Variables(p).First(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver)[Keys.RoomVarValue];
+                        Dictionary<byte, object> info = new Dictionary<byte, object>
+                        {
+                            { 0, new[] { account.MasterID, 0 } }, { 1, new short[] { (short)(win ? 2 : 3), (short)(win ? 3 : 2) } },
+                            { 2, new[] { 0, 0 } }, { 3, new[] { 0, 0 } }, { 4, new[] { win ? 1 : 0, win ? 0 : 1 } },
+                        };
+                        Send(code, Keys.ReturnOk, VariableList(RoomVariable(Keys.GameOver, info)));
+                        break;
+                    }
                 case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
                     Send(code, Keys.ReturnOk, p);
                     account.Room.Ready();

@@ -123,7 +123,7 @@ namespace FensaRo.Garrison.Combat
 
 			UnitBaseInfo info = CombatUnitManager.Instance.GetTroopBaseInfoById(NetworkID);
 			TroopItem newTroop = CombatManager.Instance.GetTeamManagerById(newTeam.TeamID).TeamTroopCollection.Find(o => o.TroopType == ItemIDRef.RESOURCEPOINT);
-			_resPointUI.SetLevelText(newTroop.level);
+			if (newTroop != null) _resPointUI.SetLevelText(newTroop.level);
 			_resPointUI.InitTeamColors(newTeam.TeamID);
 			info.MAXHP = unitStats.MaxHp;
 			info.ClearAllHit();
