@@ -14,6 +14,8 @@ namespace Garrison.Tests
     public class QuickMatchSession : IDisposable
     {
         public readonly string Output;
+        /// <summary>The local team's AEGIS (network ids are handed out in spawn order).</summary>
+        public const string Aegis = "QuickMatchRoot/Troops/[id9][team1]AEGIS";
         readonly GameServer server = new GameServer(BootTests.Assets);
 
         public QuickMatchSession()
@@ -42,13 +44,29 @@ namespace Garrison.Tests
                 "wait 12\nWorldManager.PushNext MAIN\nwait 1\n" +
                 "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\nwait 1\nscreen\n" +
                 "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" +
-                "FormationMenu.OnClickStartCombat\nwait 5\nscreen\nquit\n");
+                "FormationMenu.OnClickStartCombat\nwait 5\nscreen\n" +
+                Aegis + "/Transform.TransformPoint 0,0,0\n" +
+                Aegis + "/TroopAI.OnPlayerCommandMove -32,0,-20\nwait 3\n" +
+                Aegis + "/Transform.TransformPoint 0,0,0\n" +
+                "CombatViewUI.PauseGame\nwait 1\nscreen\nPauseMenu.OnResumeClicked\n" +
+                "wait 20\nscreen\nwait 80\nscreen\nquit\n");
         }
 
         public void Dispose()
         {
             server.Stop();
         }
+
+        /// <summary>The positions the typed TransformPoint lines printed, in order.</summary>
+        public UnityEngine.Vector3[] Positions()
+        {
+            var list = new System.Collections.Generic.List<UnityEngine.Vector3>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(Output, @"^= \((-?[\d.]+), (-?[\d.]+), (-?[\d.]+)\)", System.Text.RegularExpressions.RegexOptions.Multiline))
+                list.Add(new UnityEngine.Vector3(Float(m.Groups[1].Value), Float(m.Groups[2].Value), Float(m.Groups[3].Value)));
+            return list.ToArray();
+        }
+
+        static float Float(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
         public string Screen(int n)
         {
@@ -105,6 +123,57 @@ namespace Garrison.Tests
             Assert.DoesNotContain("[id0][team1]", fight);
             Assert.DoesNotContain("[id0][team2]", fight);
             Assert.Contains("]MARKSMAN", fight);
+        }
+
+        // #63/#64: the behaviour tree walks the heroes down the lane; a move command sends one to the point.
+        [Fact]
+        public void HeroesWalkTheLaneAndFollowAMoveCommand()
+        {
+            UnityEngine.Vector3[] p = s.Positions();
+            Assert.Equal(2, p.Length);
+            Assert.True(p[0].x > -30f, "the hero left its spawn (x -32) along the lane: " + p[0]);
+            UnityEngine.Vector3 target = new UnityEngine.Vector3(-32, 0, -20);
+            Assert.True(UnityEngine.Vector3.Distance(p[1], target) < UnityEngine.Vector3.Distance(p[0], target) - 5f, "it heads to the commanded point: " + p[0] + " -> " + p[1]);
+        }
+
+        // #65/#67: automatic attacks through the sensors, on heroes and on the resource points.
+        [Fact]
+        public void HeroesAttackEnemiesAndResourcePointsOnTheirOwn()
+        {
+            Assert.Matches(@"\[id\d\]\[team1\]\w+ - Request attack - \[id\d\]\[team2\]", s.Output);
+            Assert.Matches(@"\[id\d\]\[team2\]\w+ - Request attack - \[id\d\]\[team1\]", s.Output);
+            Assert.Contains("Request attack - [id0][team0]RESOURCEPOINT", s.Output);
+        }
+
+        // #70: the pause menu with its toggles, and resume back to the fight.
+        [Fact]
+        public void PauseShowsTheMenuAndResumeReturnsToTheFight()
+        {
+            Assert.Contains("Combat switch: GAMING -> PAUSE_MENU", s.Output);
+            Assert.Contains("PauseMenu(Clone)", s.Screen(4));
+            Assert.Contains("AutoMove [1]", s.Screen(4));
+            Assert.Contains("Combat switch: PAUSE_MENU -> GAMING", s.Output);
+        }
+
+        // #71: the clock runs down from the map's combat time (3 minutes).
+        [Fact]
+        public void TheClockRunsDown()
+        {
+            Assert.Matches("TimerText: \"0[23]:[0-5][0-9]\"", s.Screen(3));
+            Assert.Matches("TimerText: \"02:[0-4][0-9]\"", s.Screen(5));
+        }
+
+        // #72: a side whose heroes all fell ends the match; the end screen shows the result the code computed.
+        [Fact]
+        public void AllHeroesOfASideDeadEndsTheMatchWithItsResult()
+        {
+            Assert.Contains("Combat switch: GAMING -> MATCHEND", s.Output);
+            string end = s.Screen(6);
+            Assert.Contains("MatchEndMenu(Clone)", end);
+            if (s.Output.Contains("game_over game_type=quickmatch result=win"))
+                Assert.Contains("VICTORY", end);
+            else
+                Assert.Contains("game_over game_type=quickmatch result=lose", s.Output);
         }
     }
 }
