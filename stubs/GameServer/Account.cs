@@ -21,6 +21,10 @@ namespace GarrisonGameServer
         public int GuildID { get; set; }
         public int GuildRank { get; set; }
         public JsonArray Mails { get; set; }
+        /// <summary>Boss mode: the boss heroes offered, the level reached and the last level whose reward was claimed.</summary>
+        public int[] BossIDs { get; set; }
+        public int BossLevel { get; set; }
+        public int BossClaimed { get; set; }
 
         [JsonIgnore] public long Token;
         [JsonIgnore] public string RoomName;

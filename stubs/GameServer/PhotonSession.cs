@@ -149,7 +149,7 @@ namespace GarrisonGameServer
                     if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
                         Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
                     break;
-                case 108: case 109: case 110: case 112: case 113: case 116: case 125: case 126:
+                case 108: case 109: case 110: case 112: case 113: case 116: case 122: case 125: case 126:
                     Shop(code, p);
                     break;
                 case byte c when Social.Handles(c):
@@ -170,7 +170,7 @@ namespace GarrisonGameServer
             lock (server.Sync)
             {
                 result = code == 108 ? shop.Reward(p) : code == 109 ? shop.Rune(p) : code == 110 ? shop.Timed(p) : code == 112 ? shop.Store(p) : code == 113 ? shop.Iap(p)
-                    : code == 116 ? shop.Combine(p) : code == 125 ? shop.Deals() : shop.Coupon(p);
+                    : code == 116 ? shop.Combine(p) : code == 122 ? shop.Boss(p) : code == 125 ? shop.Deals() : shop.Coupon(p);
                 server.Save();
             }
             Send(code, result.rc, result.r);

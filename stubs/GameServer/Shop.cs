@@ -468,6 +468,52 @@ namespace GarrisonGameServer
             return true;
         }
 
+        /// <summary>
+        /// GameModeAction (122), boss mode: three boss heroes (troop ids with boss stats) and the level reached
+        /// (answered as Level, the client shows one above). ClaimRewards hands over the lockbox of
+        /// each reward row (info_bossrewards) up to the level reached not yet claimed (its loot
+        /// sets at their win minimum); BossModeRefresh draws three new bosses for 20 gold.
+        /// </summary>
+        public (short, Dictionary<byte, object>) Boss(Dictionary<byte, object> p)
+        {
+            bool claim = p.TryGetValue(2, out object c) && c is bool cb && cb, reroll = p.TryGetValue(3, out object f) && f is bool fb && fb;
+            if (reroll && !Add(Gold, -20))
+                return (Failed, p);
+            if (account.BossIDs == null || reroll)
+            {
+                // a boss is a hero whose role has boss stats (info_bossstats)
+                HashSet<int> roles = Table("info_bossstats.json").Select(b => Int(b, "role")).ToHashSet();
+                int[] ids = Table("info_troops.json").Where(t => roles.Contains(Int(t, "role"))).Select(t => Int(t, "itemid")).Distinct().ToArray();
+                account.BossIDs = ids.OrderBy(x => Random.Shared.Next()).Take(3).ToArray();
+            }
+            Dictionary<int, object> rewards = new Dictionary<int, object>();
+            for (int l = account.BossClaimed + 1; claim && l <= account.BossLevel; l++)
+            {
+                JsonObject box = Table("info_bossrewards.json").FirstOrDefault(r => Int(r, "bosslvl") == l);
+                JsonObject loot = box == null ? null : Table("info_loottable.json").FirstOrDefault(r => Int(r, "lockboxid") == Int(box, "lockboxid"));
+                foreach (string set in ((string)loot?["setid"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    JsonObject row = Table("info_lootset.json").First(r => Int(r, "setid") == int.Parse(set));
+                    int item = Int(row, "itemid"), n = Int(row, "winmin");
+                    if (item == RawRuneItem)
+                    {
+                        AddRawRunes(1, 1, n);
+                        int had = rewards.TryGetValue(item, out object o) ? (int)((Dictionary<byte, object>)o)[2] : 0;
+                        rewards[item] = new Dictionary<byte, object> { { 0, 1 }, { 1, 1 }, { 2, had + n } };
+                    }
+                    else if (Add(item, n))
+                        rewards[item] = (rewards.TryGetValue(item, out object o) ? (int)o : 0) + n;
+                }
+            }
+            if (claim)
+                account.BossClaimed = Math.Max(account.BossClaimed, account.BossLevel);
+            // a claim that gave nothing answers as the plain load (the client shows no reward)
+            Dictionary<byte, object> r = new Dictionary<byte, object> { { 0, account.BossIDs }, { 1, account.BossLevel }, { 2, rewards.Count > 0 }, { 3, reroll } };
+            if (rewards.Count > 0)
+                r[4] = rewards;
+            return (Ok, r);
+        }
+
         private void AddRawRunes(int runeid, int rarity, int count)
         {
             List<string> entries = ((string)Profile["rawrunes"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
