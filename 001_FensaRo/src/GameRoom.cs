@@ -278,6 +278,8 @@ public class GameRoom
                         CurrentRoomPlayers.Add(new RoomPlayerInfo());
                         CurrentRoomPlayers[1].MasterID = 0;
                         CurrentRoomPlayers[1].TeamID = (byte)MySqlSerialization.PlayerTeam.ROBOT;
+                        // the boss side's defence towers take their skills from its tower entry
+                        CurrentRoomPlayers[1].Troops = new List<RoomTroopData> { new RoomTroopData { ItemID = (int)MySqlSerialization.ItemIDRef.DEFENSETOWER, Level = 1, RunesEquipped = "", RunewordsEquipped = "", Skills = MySqlSerialization.SkillIDRef.SkillPrimaryKey[MySqlSerialization.ItemIDRef.DEFENSETOWER].Standard.ToString(), FragsEquipped = "", Formation = "" } };
                     }
 
                 }

@@ -43,6 +43,7 @@ namespace GarrisonGameServer
 
         // RoomAction
         public const byte RoomNewRoomType = 1;
+        public const byte RoomNewMatchType = 2;
         public const byte RoomQuit = 3;
         public const byte RoomJoined = 4;
         public const byte RoomTroopList = 5;

@@ -34,6 +34,7 @@ namespace GarrisonGameServer
 
         private const int RobotIDBegin = 100000;
         private const int RobotCount = 800000;
+        private const short BossMatch = 20;
         private const int EnergyItemID = 3;
 
         private readonly GameServer server;
@@ -326,9 +327,13 @@ namespace GarrisonGameServer
                 room.AddBuildings(opponent);
             }
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
-            Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
-                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } },
-                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
+            Dictionary<byte, object> mine = new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } };
+            // a boss fight (match type 20) has the player alone: the client puts the boss on the other side
+            if (Get(p, Keys.RoomNewMatchType) is short m && m == BossMatch)
+                Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(mine));
+            else
+                Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(mine,
+                    new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
             if (room != null)
             {
                 lock (server.Sync)

@@ -481,9 +481,10 @@ namespace GarrisonGameServer
                 return (Failed, p);
             if (account.BossIDs == null || reroll)
             {
-                // a boss is a hero whose role has boss stats (info_bossstats)
+                // a boss is a hero (item type 3) whose role has boss stats (info_bossstats)
                 HashSet<int> roles = Table("info_bossstats.json").Select(b => Int(b, "role")).ToHashSet();
-                int[] ids = Table("info_troops.json").Where(t => roles.Contains(Int(t, "role"))).Select(t => Int(t, "itemid")).Distinct().ToArray();
+                HashSet<int> heroes = Table("info_itemtable.json").Where(i => Int(i, "itemtype") == 3).Select(i => Int(i, "itemid")).ToHashSet();
+                int[] ids = Table("info_troops.json").Where(t => roles.Contains(Int(t, "role")) && heroes.Contains(Int(t, "itemid"))).Select(t => Int(t, "itemid")).Distinct().ToArray();
                 account.BossIDs = ids.OrderBy(x => Random.Shared.Next()).Take(3).ToArray();
             }
             Dictionary<int, object> rewards = new Dictionary<int, object>();

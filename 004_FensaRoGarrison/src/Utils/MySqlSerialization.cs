@@ -1343,11 +1343,12 @@ namespace FensaRo.Garrison.Utils
 
 
 		/// <summary>
-		/// Team id given to a robot opponent; the same 0 the offline "Computer" player gets.
+		/// Team id given to the robot side of a boss fight: the red team (2), where the boss and
+		/// its towers are placed.
 		/// </summary>
 		public enum PlayerTeam
 		{
-			ROBOT = 0
+			ROBOT = 2
 		}
 
 

@@ -118,7 +118,9 @@ namespace FensaRo.Garrison.World
             // none.
             int troopLimit = CombatManager.GetCurrentModeTroopLimit();
             int spawnCount = 0;
-            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH)
+            // (before the boss room is joined, as in the world's matchmaking view, the saved selection)
+            if (GameFlow.Instance._CombatSettings.Type == CombatType.QUICKMATCH && GameFlow.Instance._CombatSettings.MatchType == MatchType.WEEKLY_BOSS_MATCH
+                && GameRoom.Instance != null && GameRoom.Instance.CurrentRoomPlayers.Exists(x => x.MasterID == UnitySingleton<NetworkManager>.Instance.Client.MasterID))
             {
                 // Boss battles take troops from the room entry whose MasterID matches the local
                 // client. Items that are not troops are skipped and not counted.
