@@ -29,6 +29,7 @@ namespace GarrisonGameServer
         [JsonIgnore] public long Token;
         [JsonIgnore] public string RoomName;
         [JsonIgnore] public short RoomType;
+        [JsonIgnore] public int[] RoomTroops;
         [JsonIgnore] internal PvpRoom Room;
         /// <summary>The connection the player is logged in on; a newer login kicks it.</summary>
         [JsonIgnore] internal PhotonSession Session;

@@ -150,6 +150,9 @@ namespace GarrisonGameServer
                     if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
                         Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
                     break;
+                case 205 when account.RoomName != null && account.RoomType == 4:
+                    RefreshOpponent(p);
+                    break;
                 case 108: case 109: case 110: case 112: case 113: case 116: case 122: case 125: case 126:
                     Shop(code, p);
                     break;
@@ -317,6 +320,7 @@ namespace GarrisonGameServer
             {
                 account.RoomName = "room-" + number;
                 account.RoomType = type;
+                account.RoomTroops = troops;
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
@@ -341,6 +345,28 @@ namespace GarrisonGameServer
                 room.Open();
             }
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
+        }
+
+        /// <summary>A quick match's new robot opponent (op 201, team 2) for the refresh cost, or NOT_ENOUGH_GOLD (100).</summary>
+        private void RefreshOpponent(Dictionary<byte, object> p)
+        {
+            Shop shop = new Shop(server.StreamingAssetsPath, account);
+            Dictionary<byte, object> opponent;
+            lock (server.Sync)
+            {
+                if (!shop.RefreshOpponent())
+                {
+                    Send(205, GarrisonGameServer.Shop.Failed, p);
+                    return;
+                }
+                server.Save();
+                int number = server.NewRoomNumber();
+                opponent = PlayerInfo(RobotIDBegin + number % RobotCount, "Robot " + number, 2, 0, 1, account.RoomTroops, account.Troops);
+            }
+            Send(205, Keys.ReturnOk, p);
+            Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
+            Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
+                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, opponent[Keys.PlayerMasterID] } }));
         }
 
         private static Dictionary<byte, object> Joined(string room, short type, int mid)

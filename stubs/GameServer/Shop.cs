@@ -515,6 +515,12 @@ namespace GarrisonGameServer
             return (Ok, r);
         }
 
+        /// <summary>InGameAction (205), a new quick-match opponent: takes the table's SkirmishRefreshCost in gold.</summary>
+        public bool RefreshOpponent()
+        {
+            return Add(Gold, -Int(Table("info_gamesettings.json")[0], "SkirmishRefreshCost"));
+        }
+
         private void AddRawRunes(int runeid, int rarity, int count)
         {
             List<string> entries = ((string)Profile["rawrunes"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
