@@ -152,7 +152,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
                 StartCoroutine(JoinQuickMatchDelayed(selectedIDs));
                 break;
             case CombatType.CAMPAIGN:
-                Debug.LogError("campaign is not supported");
+                JoinCampaignRoom(selectedIDs);
                 break;
             case CombatType.CASUAL:
                 Debug.LogError("casual is not supported");
@@ -161,6 +161,22 @@ public class NetworkManager : UnitySingleton<NetworkManager>
                 Debug.LogError("invalid combat mode");
                 break;
         }
+    }
+
+    /// <summary>
+    /// A campaign fight is played against the offline engine in a local room, as the tutorial's:
+    /// the player (team 1) with the chosen heroes, whose data the fight takes from the inventory;
+    /// the "Computer" joins while the fight loads.
+    /// </summary>
+    private void JoinCampaignRoom(int[] selectedIDs)
+    {
+        Client.JoinRoom(Client.MasterID + "_Campaign_" + GameFlow.Instance.PlayerEnteredCampaignLevel);
+        List<FensaRo.Garrison.Data.RoomTroopData> troops = new List<FensaRo.Garrison.Data.RoomTroopData>();
+        foreach (int id in selectedIDs)
+            troops.Add(new FensaRo.Garrison.Data.RoomTroopData { ItemID = id, Level = ((TroopItem)InventoryManager.Instance.GetItemById(id)).level, Formation = string.Empty, FragsEquipped = "0;0;0", RunesEquipped = string.Empty, RunewordsEquipped = string.Empty, Skills = string.Empty });
+        ProfileData profile = GarrisonSingleton<ProfileManager>.Instance.Info.data;
+        Client.JoinedRoom.AddPlayerInfo(new FensaRo.Garrison.Data.RoomPlayerInfo { Avatar = profile.avatar, MasterID = Client.MasterID, NickName = profile.nickname, TeamID = 1, Troops = troops, XP = profile.xp });
+        GameFlow.Instance.PushNext(OverallStage.COMBAT, false);
     }
 
     private IEnumerator JoinQuickMatchDelayed(int[] selectedIDs)
