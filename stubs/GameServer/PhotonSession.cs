@@ -140,6 +140,9 @@ namespace GarrisonGameServer
                     break;
                 case Keys.OpUpdateRoomVariables when account.Room != null && account.Room.Surrender(p):
                     break;
+                case Keys.OpUpdateRoomVariables when Variables(p).FirstOrDefault(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver) is Dictionary<byte, object> result && Get(result, Keys.RoomVarValue) is bool won:
+                    LocalGameOver(won);
+                    break;
                 case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
                     Send(code, Keys.ReturnOk, p);
                     account.Room.Ready();
@@ -345,6 +348,23 @@ namespace GarrisonGameServer
                 room.Open();
             }
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
+        }
+
+        /// <summary>
+        /// The result of a fight the client plays itself (quick match, boss, campaign: room variable
+        /// 24 with a bool) answered as its GAME_OVER_INFO: the player won (2) or lost (3) against
+        /// the other side; the player leaves the room.
+        /// </summary>
+        private void LocalGameOver(bool won)
+        {
+            lock (server.Sync)
+                account.RoomName = null;
+            Dictionary<byte, object> info = new Dictionary<byte, object>
+            {
+                { 0, new[] { account.MasterID, 0 } }, { 1, new short[] { (short)(won ? 2 : 3), (short)(won ? 3 : 2) } },
+                { 2, new[] { 0, 0 } }, { 3, new[] { 0, 0 } }, { 4, new[] { won ? 1 : 0, won ? 0 : 1 } },
+            };
+            Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.GameOver, info)));
         }
 
         /// <summary>A quick match's new robot opponent (op 201, team 2) for the refresh cost, or NOT_ENOUGH_GOLD (100).</summary>

@@ -71,6 +71,12 @@ namespace Player
                 EngineLoop.RunFrame();
                 return;
             }
+            if (head == "gui" && words.Count > 2)
+            {
+                ClickGui(words[1], string.Join(" ", words.GetRange(2, words.Count - 2)));
+                EngineLoop.RunFrame();
+                return;
+            }
             if (head == "wait")
             {
                 EngineLoop.RunSeconds(words.Count > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
@@ -104,6 +110,18 @@ namespace Player
                 return;
             }
             throw new MissingMethodException(type.Name + " has no public method " + methodName + " taking " + args.Count + " argument(s)");
+        }
+
+        /// <summary>Runs the active component's OnGUI once with the button of that text clicked.</summary>
+        static void ClickGui(string typeName, string text)
+        {
+            Object target = Array.Find(Object.FindObjectsOfType(FindType(typeName)), o => o is Behaviour b && b.isActiveAndEnabled)
+                ?? throw new InvalidOperationException("no active " + typeName);
+            MethodInfo onGui = target.GetType().GetMethod("OnGUI", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                ?? throw new MissingMethodException(typeName + " has no OnGUI");
+            GUI.Clicked = text;
+            try { onGui.Invoke(target, null); }
+            finally { GUI.Clicked = null; }
         }
 
         /// <summary>Pointer down, up and click on the active object at that path, as the event system sends a tap.</summary>

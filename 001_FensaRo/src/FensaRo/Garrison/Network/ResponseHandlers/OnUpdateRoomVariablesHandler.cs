@@ -160,6 +160,8 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                             {
                                 case Utils.MySqlSerialization.CombatType.CAMPAIGN:
                                     {
+                                        // the match end shows as in the other modes, then the engine goes
+                                        Garrison.Combat.CombatManager.Instance.OnGameOver(info);
                                         Garrison.Common.UnitySingleton<NetworkManager>.Instance.DestroyOfflineEngine();
                                         break;
                                     }
