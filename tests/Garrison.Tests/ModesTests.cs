@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using FensaRo.Utils;
+using GarrisonGameServer;
+using Xunit;
+
+namespace Garrison.Tests
+{
+    /// <summary>
+    /// One session of a player past the tutorials who has cleared boss level 1 and not claimed its
+    /// reward: the claim at the world's entry (#58), the boss screen with a reroll and a boss fight
+    /// (#59), a quick match's opponent refreshed (#57), a PvP matchmaking cancelled (#53), and a
+    /// campaign level fought and won with the debug button (#60, #73).
+    /// </summary>
+    public class ModesSession : IDisposable
+    {
+        const string Lines =
+                "wait 12\n" +
+                "WorldManager.PushNext MAIN\n" +
+                "wait 1\n" +
+                "screen\n" +
+                "RewardCollectedViewUI.OnOKButtonPressed\n" +
+                "wait 1\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[12]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "BossViewUI.UpdatePopup 2\n" +
+                "BossViewUI.ToggleRewardPopup true\n" +
+                "screen\n" +
+                "BossViewUI.RequestReroll\n" +
+                "tap UIMessageView/GeneralWindow/Button0\n" +
+                "wait 1\n" +
+                "screen\n" +
+                "BossViewUI.OnChallengeButtonPressed\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.RandomFill\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 8\n" +
+                "FormationMenu.OnClickStartCombat\n" +
+                "wait 3\n" +
+                "screen\n" +
+                "GameFlow.QuitMatch\n" +
+                "wait 8\n" +
+                "WorldManager.PushNext MAIN\n" +
+                "wait 1\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.RandomFill\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 8\n" +
+                "screen\n" +
+                "FormationMenu.OnClickRefreshOpponent\n" +
+                "wait 5\n" +
+                "screen\n" +
+                "GameFlow.QuitMatch\n" +
+                "wait 8\n" +
+                "WorldManager.PushNext MAIN\n" +
+                "wait 1\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[10]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.RandomFill\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 0.2\n" +
+                "MatchMakingCombatViewUI.OnCancelMatch\n" +
+                "wait 8\n" +
+                "WorldManager.PushNext MAIN\n" +
+                "wait 1\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[13]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "screen\n" +
+                "CampaignViewUI.OnLevelBtnClicked 1\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.RandomFill\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 8\n" +
+                "FormationMenu.OnClickStartCombat\n" +
+                "wait 3\n" +
+                "screen\n" +
+                "gui CampaignManager Win\n" +
+                "wait 3\n" +
+                "screen\n" +
+                "quit\n";
+
+        public readonly string Output;
+        readonly GameServer server = new GameServer(BootTests.Assets);
+
+        public ModesSession()
+        {
+            string persistent = Path.Combine(Path.GetTempPath(), "garrison-modes-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(persistent);
+            JsonNode start = JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
+            start["profile"]["tutorial_complete"] = 2047;
+            var account = new JsonObject
+            {
+                ["MasterID"] = 1000078, ["Password"] = "secret",
+                ["Profile"] = start["profile"].DeepClone(), ["Troops"] = start["troops"].DeepClone(),
+                ["BossIDs"] = new JsonArray(1003, 1008, 1007), ["BossLevel"] = 1, ["BossClaimed"] = 0,
+            };
+            server.DataFile = Path.Combine(persistent, "accounts.json");
+            File.WriteAllText(server.DataFile, new JsonArray(account).ToJsonString());
+            server.Start(0, GameServer.DefaultPhotonPort);
+            UnityEngine.Application.persistentDataPath = persistent;
+            SaveData save = new SaveData();
+            save.SetValue("PlayerName", "1000078");
+            save.SetValue("PlayerPassword", "secret");
+            save.SetValue("AuthType", "MasterID");
+            SaveLoad.Save(save);
+            Output = BootTests.Play(server, persistent, Lines);
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        public string Screen(int n)
+        {
+            string[] parts = Output.Split("--- screen");
+            return n < parts.Length ? parts[n] : string.Empty;
+        }
+    }
+
+    [Collection("Server")]
+    public class ModesTests : IClassFixture<ModesSession>
+    {
+        readonly ModesSession s;
+
+        public ModesTests(ModesSession session)
+        {
+            s = session;
+        }
+
+        [Fact]
+        public void ClearedBossLevelsRewardIsClaimedAtTheWorldsEntry()
+        {
+            Assert.Contains("Claim Boss Reward Response!", s.Output);
+            Assert.Contains("RewardCollectedView(Clone)", s.Screen(1));
+        }
+
+        [Fact]
+        public void BossScreenShowsTheBossesAndRerollsThemForGold()
+        {
+            Assert.Contains("Garrison switch: MAIN -> BOSS", s.Output);
+            Assert.Contains("BossCard(Clone)", s.Screen(2));
+            Assert.Contains("LevelText: \"Lv. 2\"", s.Screen(2));
+            Assert.Contains("Boss Reroll Response!", s.Output);
+            Assert.Contains("Gold: 5030", s.Output);
+        }
+
+        [Fact]
+        public void ChallengeLeadsToABossFightWithTheBossOnTheOtherSide()
+        {
+            Assert.Contains("Garrison switch: BOSS -> PRECOMBAT", s.Output);
+            Assert.Contains("Combat switch: FORMATION -> GAMING", s.Output);
+            Assert.Contains("[team2]", s.Screen(4));
+        }
+
+        [Fact]
+        public void RefreshingTheOpponentCostsGoldAndBringsAnotherRobot()
+        {
+            Assert.Contains("RightPlayerNameText: \"Robot", s.Screen(5));
+            Assert.Contains("spend_amount=10", s.Output);
+            Assert.Contains("RightPlayerNameText: \"Robot", s.Screen(6));
+            Assert.NotEqual(Line(s.Screen(5), "RightPlayerNameText"), Line(s.Screen(6), "RightPlayerNameText"));
+        }
+
+        [Fact]
+        public void CancellingMatchmakingLeavesTheRoomForTheWorld()
+        {
+            Assert.Contains("left Game: room-", s.Output);
+        }
+
+        [Fact]
+        public void CampaignLevelIsFoughtAndWonWithTheDebugButton()
+        {
+            Assert.Contains("Garrison switch: MAIN -> CAMPAIGN", s.Output);
+            Assert.Contains("load scene Campaign (Single)", s.Output);
+            Assert.Contains("CampaignRoot", s.Screen(8));
+            Assert.Contains("game_over game_type=pve result=win", s.Output);
+        }
+
+        static string Line(string screen, string name)
+        {
+            return screen.Split('\n').FirstOrDefault(l => l.Contains(name + ":"));
+        }
+    }
+}
