@@ -34,6 +34,7 @@ namespace GarrisonGameServer
 
         private const int RobotIDBegin = 100000;
         private const int RobotCount = 800000;
+        private const short BossMatch = 20;
         private const int EnergyItemID = 3;
 
         private readonly GameServer server;
@@ -139,18 +140,9 @@ namespace GarrisonGameServer
                     break;
                 case Keys.OpUpdateRoomVariables when account.Room != null && account.Room.Surrender(p):
                     break;
-                case Keys.OpUpdateRoomVariables when Variables(p).Any(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver && Get(v, Keys.RoomVarValue) is bool):
-                    {
-                        // an offline match's end (the quick match's win or loss): GAME_OVER_INFO as a live room sends it
-                        bool win = (bool)Variables(p).First(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver)[Keys.RoomVarValue];
-                        Dictionary<byte, object> info = new Dictionary<byte, object>
-                        {
-                            { 0, new[] { account.MasterID, 0 } }, { 1, new short[] { (short)(win ? 2 : 3), (short)(win ? 3 : 2) } },
-                            { 2, new[] { 0, 0 } }, { 3, new[] { 0, 0 } }, { 4, new[] { win ? 1 : 0, win ? 0 : 1 } },
-                        };
-                        Send(code, Keys.ReturnOk, VariableList(RoomVariable(Keys.GameOver, info)));
-                        break;
-                    }
+                case Keys.OpUpdateRoomVariables when Variables(p).FirstOrDefault(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver) is Dictionary<byte, object> result && Get(result, Keys.RoomVarValue) is bool won:
+                    LocalGameOver(won);
+                    break;
                 case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
                     Send(code, Keys.ReturnOk, p);
                     account.Room.Ready();
@@ -161,7 +153,10 @@ namespace GarrisonGameServer
                     if (account.RoomName != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished))
                         Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.ReadyToPlay, true)));
                     break;
-                case 108: case 109: case 110: case 112: case 113: case 116: case 125: case 126:
+                case 205 when account.RoomName != null && account.RoomType == 4:
+                    RefreshOpponent(p);
+                    break;
+                case 108: case 109: case 110: case 112: case 113: case 116: case 122: case 125: case 126:
                     Shop(code, p);
                     break;
                 case byte c when Social.Handles(c):
@@ -182,7 +177,7 @@ namespace GarrisonGameServer
             lock (server.Sync)
             {
                 result = code == 108 ? shop.Reward(p) : code == 109 ? shop.Rune(p) : code == 110 ? shop.Timed(p) : code == 112 ? shop.Store(p) : code == 113 ? shop.Iap(p)
-                    : code == 116 ? shop.Combine(p) : code == 125 ? shop.Deals() : shop.Coupon(p);
+                    : code == 116 ? shop.Combine(p) : code == 122 ? shop.Boss(p) : code == 125 ? shop.Deals() : shop.Coupon(p);
                 server.Save();
             }
             Send(code, result.rc, result.r);
@@ -328,6 +323,7 @@ namespace GarrisonGameServer
             {
                 account.RoomName = "room-" + number;
                 account.RoomType = type;
+                account.RoomTroops = troops;
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
@@ -338,9 +334,13 @@ namespace GarrisonGameServer
                 room.AddBuildings(opponent);
             }
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
-            Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
-                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } },
-                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
+            Dictionary<byte, object> mine = new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } };
+            // a boss fight (match type 20) has the player alone: the client puts the boss on the other side
+            if (Get(p, Keys.RoomNewMatchType) is short m && m == BossMatch)
+                Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(mine));
+            else
+                Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(mine,
+                    new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
             if (room != null)
             {
                 lock (server.Sync)
@@ -348,6 +348,45 @@ namespace GarrisonGameServer
                 room.Open();
             }
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
+        }
+
+        /// <summary>
+        /// The result of a fight the client plays itself (quick match, boss, campaign: room variable
+        /// 24 with a bool) answered as its GAME_OVER_INFO: the player won (2) or lost (3) against
+        /// the other side; the player leaves the room.
+        /// </summary>
+        private void LocalGameOver(bool won)
+        {
+            lock (server.Sync)
+                account.RoomName = null;
+            Dictionary<byte, object> info = new Dictionary<byte, object>
+            {
+                { 0, new[] { account.MasterID, 0 } }, { 1, new short[] { (short)(won ? 2 : 3), (short)(won ? 3 : 2) } },
+                { 2, new[] { 0, 0 } }, { 3, new[] { 0, 0 } }, { 4, new[] { won ? 1 : 0, won ? 0 : 1 } },
+            };
+            Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.GameOver, info)));
+        }
+
+        /// <summary>A quick match's new robot opponent (op 201, team 2) for the refresh cost, or NOT_ENOUGH_GOLD (100).</summary>
+        private void RefreshOpponent(Dictionary<byte, object> p)
+        {
+            Shop shop = new Shop(server.StreamingAssetsPath, account);
+            Dictionary<byte, object> opponent;
+            lock (server.Sync)
+            {
+                if (!shop.RefreshOpponent())
+                {
+                    Send(205, GarrisonGameServer.Shop.Failed, p);
+                    return;
+                }
+                server.Save();
+                int number = server.NewRoomNumber();
+                opponent = PlayerInfo(RobotIDBegin + number % RobotCount, "Robot " + number, 2, 0, 1, account.RoomTroops, account.Troops);
+            }
+            Send(205, Keys.ReturnOk, p);
+            Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
+            Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
+                new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, opponent[Keys.PlayerMasterID] } }));
         }
 
         private static Dictionary<byte, object> Joined(string room, short type, int mid)
