@@ -21,7 +21,7 @@ namespace Garrison.Tests
                 "WorldManager.PushNext MAIN\n" +
                 "wait 1\n" +
                 "screen\n" +
-                "RewardCollectedViewUI.OnOKButtonPressed\n" +
+                "RewardCollectedViewUI.OnOKButtonPressed\nUICamera/RewardCollectedView(Clone)/Backdrop/OuterClickUIClose.CloseRewardCollectedPage\nwait 1\n" +
                 "wait 1\n" +
                 "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[12]/WorldLabel.OnLabelPress\n" +
                 "wait 1\n" +

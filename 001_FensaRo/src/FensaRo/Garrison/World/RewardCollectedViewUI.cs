@@ -284,8 +284,6 @@ namespace FensaRo.Garrison.World
         public void OnOKButtonPressed()
         {
             UnitySingleton<SoundManager>.Instance.PlayWorldUISound(MenuSFX.MENU_BUTTON_POSITIVE);
-            // the OK button closes the view (OnDisable brings the world's HUD back)
-            gameObject.SetActive(false);
         }
     }
 }
