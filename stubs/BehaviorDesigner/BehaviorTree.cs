@@ -21,7 +21,6 @@ namespace BehaviorDesigner.Runtime
         public BehaviorTreeDescription tree;
         public bool IsRunning { get; private set; }
 
-        static readonly bool TraceTree = Environment.GetEnvironmentVariable("GARRISON_TREE_TRACE") == "1";
         int active = -1;
         float waited;
 
@@ -66,7 +65,6 @@ namespace BehaviorDesigner.Runtime
             if (chosen != active)
             {
                 if (active >= 0) Run(active, '~');
-                if (TraceTree) Debug.Log("tree " + name + ": " + (chosen < 0 ? "-" : tree.rules[chosen].Substring(0, Math.Min(60, tree.rules[chosen].Length))));
                 active = chosen;
                 if (chosen >= 0) Run(chosen, ' ');
             }
