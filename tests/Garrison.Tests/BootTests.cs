@@ -66,6 +66,13 @@ namespace Garrison.Tests
             }
         }
 
+        /// <summary>The output's n-th part cut at the screen prints (0: what came before the first).</summary>
+        internal static string Screen(string output, int n)
+        {
+            string[] parts = output.Split("--- screen");
+            return n < parts.Length ? parts[n] : string.Empty;
+        }
+
         void Save(string authType, string name, string password)
         {
             UnityEngine.Application.persistentDataPath = persistent;

@@ -114,11 +114,7 @@ namespace Garrison.Tests
             server.Stop();
         }
 
-        public string Screen(int n)
-        {
-            string[] parts = Output.Split("--- screen");
-            return n < parts.Length ? parts[n] : string.Empty;
-        }
+        public string Screen(int n) => BootTests.Screen(Output, n);
     }
 
     [Collection("Server")]

@@ -68,11 +68,7 @@ namespace Garrison.Tests
 
         static float Float(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
-        public string Screen(int n)
-        {
-            string[] parts = Output.Split("--- screen");
-            return n < parts.Length ? parts[n] : string.Empty;
-        }
+        public string Screen(int n) => BootTests.Screen(Output, n);
     }
 
     [Collection("Server")]

@@ -124,8 +124,8 @@ quit
         /// <summary>The text of the n-th (from 0) "screen" print.</summary>
         public string Screen(int n)
         {
-            string[] parts = Output.Split("--- screen");
-            return n + 1 < parts.Length ? parts[n + 1].Substring(0, parts[n + 1].IndexOf("\n---\n") + 1) : "";
+            string part = BootTests.Screen(Output, n + 1);
+            return part.Substring(0, part.IndexOf("\n---\n") + 1);
         }
     }
 
