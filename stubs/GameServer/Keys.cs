@@ -48,6 +48,7 @@ namespace GarrisonGameServer
         public const byte RoomJoined = 4;
         public const byte RoomTroopList = 5;
         public const byte RoomMasterID = 6;
+        public const byte RoomLevel = 7;
         public const byte RoomRejoin = 8;
         public const short ReturnNoTroops = 100;
         public const short ReturnInvalidCombatType = 101;

@@ -324,6 +324,7 @@ namespace GarrisonGameServer
                 account.RoomName = "room-" + number;
                 account.RoomType = type;
                 account.RoomTroops = troops;
+                account.RoomBossLevel = Get(p, Keys.RoomNewMatchType) is short bm && bm == BossMatch && Get(p, Keys.RoomLevel) is int l ? l : 0;
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
@@ -353,12 +354,17 @@ namespace GarrisonGameServer
         /// <summary>
         /// The result of a fight the client plays itself (quick match, boss, campaign: room variable
         /// 24 with a bool) answered as its GAME_OVER_INFO: the player won (2) or lost (3) against
-        /// the other side; the player leaves the room.
+        /// the other side; the player leaves the room. A won boss fight raises the level reached to the one fought.
         /// </summary>
         private void LocalGameOver(bool won)
         {
             lock (server.Sync)
+            {
                 account.RoomName = null;
+                if (won)
+                    account.BossLevel = Math.Max(account.BossLevel, account.RoomBossLevel);
+                server.Save();
+            }
             Dictionary<byte, object> info = new Dictionary<byte, object>
             {
                 { 0, new[] { account.MasterID, 0 } }, { 1, new short[] { (short)(won ? 2 : 3), (short)(won ? 3 : 2) } },
