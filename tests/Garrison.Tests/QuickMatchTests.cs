@@ -16,6 +16,8 @@ namespace Garrison.Tests
         public readonly string Output;
         /// <summary>The local team's AEGIS (network ids are handed out in spawn order).</summary>
         public const string Aegis = "QuickMatchRoot/Troops/[id9][team1]AEGIS";
+        const string SkillButton = "QuickMatchRoot/QuickMatchUI/CombatView(Clone)/Skills/Skill0";
+        const string Robots = "QuickMatchRoot/Troops";
         readonly GameServer server = new GameServer(BootTests.Assets);
 
         public QuickMatchSession()
@@ -45,6 +47,11 @@ namespace Garrison.Tests
                 "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\nwait 1\nscreen\n" +
                 "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" +
                 "FormationMenu.OnClickStartCombat\nwait 5\nscreen\n" +
+                // #66: hold the skill button (range), the click's UseTroopSkill, the stun and its end.
+                "wait 7\ntap " + SkillButton + "\nscreen\nCombatViewUI.UseTroopSkill 0\nwait 0.3\nscreen\nwait 2.5\nscreen\n" +
+                Robots + "/[id4][team2]MARKSMAN/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
+                Robots + "/[id5][team2]GLADIATOR/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
+                Robots + "/[id6][team2]AEGIS/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove -32,0,-20\nwait 3\n" +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
@@ -66,7 +73,7 @@ namespace Garrison.Tests
             return list.ToArray();
         }
 
-        static float Float(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+        public static float Float(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
         public string Screen(int n) => BootTests.Screen(Output, n);
     }
@@ -141,13 +148,29 @@ namespace Garrison.Tests
             Assert.Contains("Request attack - [id0][team0]RESOURCEPOINT", s.Output);
         }
 
+        // #66: the button shows the range, casts with a cooldown on it; the stun shows on the enemy hit and ends
+        // after its 1.5 s; the robot heroes cast their skills themselves (the tree's cast rule).
+        [Fact]
+        public void AHeroSkillCastsWithCooldownStunsItsTargetAndRobotsAutoCast()
+        {
+            string held = s.Screen(4), cast = s.Screen(5), later = s.Screen(6);
+            Assert.Matches(@"\[id9\]\[team1\]AEGIS\n(      .*\n)*?      PFB_AOEGraspOfDeath\(Clone\)", held);
+            Assert.DoesNotContain("PFB_AOEGraspOfDeath(Clone)", cast);
+            Assert.Contains("skillCoolDownText: \"10\"", cast);
+            Assert.Matches(@"\[team2\]\w+\n(      .*\n)*?      StunEffect", cast);
+            Assert.Contains("skillCoolDownText: \"8\"", later);
+            Assert.DoesNotMatch(@"\[team2\]\w+\n(      .*\n)*?      StunEffect", later);
+            var cooldowns = System.Text.RegularExpressions.Regex.Matches(s.Output, @"^= ([\d.E-]+)\r?$", System.Text.RegularExpressions.RegexOptions.Multiline);
+            Assert.Contains(cooldowns, m => QuickMatchSession.Float(m.Groups[1].Value) > 0f);
+        }
+
         // #70: the pause menu with its toggles, and resume back to the fight.
         [Fact]
         public void PauseShowsTheMenuAndResumeReturnsToTheFight()
         {
             Assert.Contains("Combat switch: GAMING -> PAUSE_MENU", s.Output);
-            Assert.Contains("PauseMenu(Clone)", s.Screen(4));
-            Assert.Contains("AutoMove [1]", s.Screen(4));
+            Assert.Contains("PauseMenu(Clone)", s.Screen(7));
+            Assert.Contains("AutoMove [1]", s.Screen(7));
             Assert.Contains("Combat switch: PAUSE_MENU -> GAMING", s.Output);
         }
 
@@ -156,7 +179,7 @@ namespace Garrison.Tests
         public void TheClockRunsDown()
         {
             Assert.Matches("TimerText: \"0[23]:[0-5][0-9]\"", s.Screen(3));
-            Assert.Matches("TimerText: \"02:[0-4][0-9]\"", s.Screen(5));
+            Assert.Matches("TimerText: \"02:[0-4][0-9]\"", s.Screen(8));
         }
 
         // #72: a side whose heroes all fell ends the match; the end screen shows the result the code computed.
@@ -164,7 +187,7 @@ namespace Garrison.Tests
         public void AllHeroesOfASideDeadEndsTheMatchWithItsResult()
         {
             Assert.Contains("Combat switch: GAMING -> MATCHEND", s.Output);
-            string end = s.Screen(6);
+            string end = s.Screen(9);
             Assert.Contains("MatchEndMenu(Clone)", end);
             if (s.Output.Contains("game_over game_type=quickmatch result=win"))
                 Assert.Contains("VICTORY", end);
