@@ -3,7 +3,8 @@
 // loads the first scene (GARRISON_FIRST_SCENE, default "Loading"), runs frames, and takes typed lines from standard input:
 //   <Component>.<Method> [args]   call that public method on the active instance (then one frame)
 //   <path>/<Component>.<Method> [args]  the same on that component of the object at that path
-//   tap <object path>             a user's tap on that object (pointer down, up and click)
+//   tap <object path> [@x,y]      a user's tap on that object (pointer down, up and click), at that screen point
+//   drag <object path> x,y x,y... a user's drag on that object through those screen points (a frame each)
 //   type <object path> <text>     a user's typing into that object's InputField (then the end of the edit)
 //   wait <seconds>                run frames for that long
 //   pause / resume                the app goes to the background / comes back (OnApplicationPause)
@@ -67,7 +68,14 @@ namespace Player
             }
             if (head == "tap")
             {
-                Tap(string.Join(" ", words.GetRange(1, words.Count - 1)));
+                string at = words[words.Count - 1].StartsWith("@") ? words[words.Count - 1].Substring(1) : null;
+                Tap(string.Join(" ", words.GetRange(1, words.Count - (at == null ? 1 : 2))), at == null ? Vector2.zero : (Vector2)Parse(at, typeof(Vector2)));
+                EngineLoop.RunFrame();
+                return;
+            }
+            if (head == "drag" && words.Count > 2)
+            {
+                Drag(words[1], words.GetRange(2, words.Count - 2));
                 EngineLoop.RunFrame();
                 return;
             }
@@ -125,14 +133,32 @@ namespace Player
         }
 
         /// <summary>Pointer down, up and click on the active object at that path, as the event system sends a tap.</summary>
-        static void Tap(string path)
+        static void Tap(string path, Vector2 position)
         {
             GameObject target = Find(path);
             if (target == null || !target.activeInHierarchy) throw new ArgumentException("no active object '" + path + "'");
-            PointerEventData data = new PointerEventData(EventSystem.current);
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = position };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>Pointer down at the first point, begin drag, a drag to each point (a frame each), end drag and pointer up.</summary>
+        static void Drag(string path, List<string> points)
+        {
+            GameObject target = Find(path);
+            if (target == null || !target.activeInHierarchy) throw new ArgumentException("no active object '" + path + "'");
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = (Vector2)Parse(points[0], typeof(Vector2)) };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+            foreach (string point in points)
+            {
+                data.position = (Vector2)Parse(point, typeof(Vector2));
+                ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
+                EngineLoop.RunFrame();
+            }
+            ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         }
 
         /// <summary>The active object at that path; a part "Name[n]" takes the n-th (from 0) active child of that name.</summary>
