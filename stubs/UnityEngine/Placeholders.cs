@@ -28,6 +28,14 @@ namespace UnityEngine
                 }
         }
 
+        public static void FillData(ScriptableObject o)
+        {
+            for (Type t = o.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (IsSerialized(f) && f.GetValue(o) == null && (f.FieldType == typeof(string) || f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
+                        f.SetValue(o, Make(f.FieldType, f.Name, null));
+        }
+
         static object Make(Type type, string name, Transform owner)
         {
             if (type == typeof(string)) return "";

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ScriptableObject (engine): a data asset object; CreateInstance runs its
-// Awake and OnEnable as Unity does.
+// Awake and OnEnable as Unity does, its null serialized strings, arrays and lists made empty first.
 using System;
 
 namespace UnityEngine
@@ -11,6 +11,7 @@ namespace UnityEngine
         {
             ScriptableObject o = (ScriptableObject)Activator.CreateInstance(type, true);
             o.name = "";
+            Placeholders.FillData(o);
             foreach (string m in new[] { "Awake", "OnEnable" })
             {
                 System.Reflection.MethodInfo mi = EngineLoop.FindMethod(type, m, false);
