@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using GarrisonGameServer;
 using UnityEngine;
 using Xunit;
@@ -10,7 +11,7 @@ namespace Garrison.Tests
     /// One first boot of a new guest played through the tutorials: the intro's start button opens
     /// combat tutorial 0, whose steps advance on the tutorial's forced taps; surrendering skips it
     /// (and then tutorial 1, started by the tutorial selection); the world then runs the guided
-    /// menu tutorial.
+    /// menu tutorial; the first PvP start plays the first AI match (tutorial 3), surrendered.
     /// </summary>
     [Collection("Server")]
     public class TutorialTests : IClassFixture<TutorialTests.Session>
@@ -31,7 +32,11 @@ namespace Garrison.Tests
                     "tap CombatTutorialManager(Clone)/TutorialUI/TextGroup/TutorialNextButton\nwait 2\nscreen\n" +
                     skip + "screen\n" + skip +
                     "DailyRewardViewUI.OnCloseClicked\nwait 3\nscreen\n" +
-                    "tap WorldRoot/TutorialManager/TutorialUI/TextGroup/TutorialNextButton\nwait 2\nscreen\nquit\n");
+                    "UICamera/RewardCollectedView(Clone)/Backdrop/OuterClickUIClose.CloseRewardCollectedPage\n" +
+                    "tap WorldRoot/TutorialManager/TutorialUI/TextGroup/TutorialNextButton\nwait 2\nscreen\n" +
+                    "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[10]/WorldLabel.OnLabelPress\nwait 1\n" +
+                    "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 5\nscreen\n" +
+                    "CombatViewUI.PauseGame\nPauseMenu.OnQuitMatchClicked\ntap UIMessageView/WarningWindow/Button0\nwait 3\nquit\n");
             }
 
             public void Dispose() => server.Stop();
@@ -87,6 +92,19 @@ namespace Garrison.Tests
         }
 
         [Fact]
+        public void FirstPvpStartPlaysTheFirstAiMatchTutorial()
+        {
+            int pvp = s.Output.IndexOf("Garrison switch: MAIN -> PRECOMBAT", StringComparison.Ordinal);
+            Assert.True(pvp > 0);
+            string after = s.Output.Substring(pvp);
+            Assert.Contains("tutorial_start tutorial_id=Combat3", after);
+            Assert.Contains("1000001_Tutorial_3", after);
+            Assert.Contains("TutorialText: \"__TUTORIAL3_WELCOME\"", s.Screen(6));
+            Assert.Contains("tutorial_skip tutorial_id=Combat3", after);
+            Assert.Contains("\n1920\n", after);
+        }
+
+        [Fact]
         public void TutorialControllerStartsIdleAndPicksTheTutorialByStage()
         {
             Application.streamingAssetsPath = BootTests.Assets;
@@ -102,6 +120,93 @@ namespace Garrison.Tests
             Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
             Assert.Contains(controller.states, st => st.name == "CloseTutorialText_FreeToPlayNow");
             UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+
+    /// <summary>
+    /// A new guest who has done the combat tutorials (progress 1792): the guided menu tutorial by
+    /// forced taps on the tavern, a hero card and the quest building (the world camera's screen
+    /// points), the skill unlock it waits for, and its last step on the skirmish building; then the
+    /// skirmish tutorial at pre-combat and formation, and the colossus tutorial at the boss view and
+    /// its formation.
+    /// </summary>
+    [Collection("Server")]
+    public class MenuTutorialTests : IClassFixture<MenuTutorialTests.Session>
+    {
+        public class Session : IDisposable
+        {
+            const string Next = "tap WorldRoot/TutorialManager/TutorialUI/TextGroup/TutorialNextButton\nwait 1\n";
+            const string CombatNext = "tap CombatTutorialManager(Clone)/TutorialUI/TextGroup/TutorialNextButton\nwait 1\n";
+            const string Tavern = "UICamera/TavernView(Clone)/";
+            public readonly string Output;
+            readonly GameServer server = new GameServer(BootTests.Assets);
+
+            public Session()
+            {
+                string persistent = Path.Combine(Path.GetTempPath(), "garrison-menututorial-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(persistent);
+                JsonNode start = JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
+                start["profile"]["tutorial_complete"] = 1792;
+                server.StartPlayerPath = Path.Combine(persistent, "start.json");
+                File.WriteAllText(server.StartPlayerPath, start.ToJsonString());
+                server.Start(0, GameServer.DefaultPhotonPort);
+                // buildings are tapped at their screen points: TAVERN, QUEST, COMBAT_QUICKMATCH
+                Output = BootTests.Play(server, persistent,
+                    "wait 14\nDailyRewardViewUI.OnCloseClicked\nwait 3\n" + Next +
+                    "CrossPlatformInput.TouchDown 750.5 483.9\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
+                    "tap " + Tavern + "Select/Cards/TavernItemCard(Clone)[0]\nwait 1\n" +
+                    Tavern + "Select/Cards/TavernItemCard(Clone)[0]/TavernItemCard.OnCardClicked\nwait 0.5\n" +
+                    "TavernInfoViewUI.OnPanelTabPressed 1\nwait 0.5\n" +
+                    Tavern + "Info/Skills/List/SingleTavernSkill(Clone)[1]/SingleTavernSkill.OnUnlockButtonPressed\nwait 0.5\n" +
+                    "tap UIMessageView/GeneralWindow/Button0\nwait 1\nscreen\n" + Next +
+                    "TavernViewUI.OnBackPressed\nwait 1\n" +
+                    "CrossPlatformInput.TouchDown 1169.5 483.9\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" + Next +
+                    "QuestViewUI.OnBackButtonPressed\nwait 1\nscreen\n" +
+                    "CrossPlatformInput.TouchDown 1815.9 790.6\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
+                    "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" + CombatNext +
+                    "GameFlow.QuitMatch\nwait 8\nWorldManager.PushNext MAIN\nwait 1\n" +
+                    "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[12]/WorldLabel.OnLabelPress\nwait 1\nscreen\n" + Next +
+                    "BossViewUI.OnChallengeButtonPressed\nwait 1\n" +
+                    "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" + CombatNext + "quit\n");
+            }
+
+            public void Dispose() => server.Stop();
+        }
+
+        readonly Session s;
+
+        public MenuTutorialTests(Session session) { s = session; }
+
+        [Fact]
+        public void GuidedMenuTutorialRunsOnForcedTapsToItsCompletion()
+        {
+            Assert.Contains("Garrison switch: MAIN -> TAVERN", BootTests.Screen(s.Output, 0));
+            Assert.Contains("TutorialText: \"__MENUTUTORIAL4_HEROES\"", BootTests.Screen(s.Output, 1));
+            Assert.Contains("\n1856\n", BootTests.Screen(s.Output, 1));
+            Assert.Contains("TutorialText: \"__MENUTUTORIAL5_SKILL\"", BootTests.Screen(s.Output, 2));
+            Assert.Contains("Garrison switch: MAIN -> QUESTS", BootTests.Screen(s.Output, 2));
+            Assert.Contains("TutorialText: \"__MENUTUTORIAL6_QUESTLIST\"", BootTests.Screen(s.Output, 3));
+            Assert.Contains("\n1888\n", BootTests.Screen(s.Output, 2));
+            Assert.Contains("TutorialText: \"__MENUTUTORIAL7_SKIRMISH\"", BootTests.Screen(s.Output, 4));
+            Assert.Contains("\n1912\n", BootTests.Screen(s.Output, 3));
+        }
+
+        [Fact]
+        public void SkirmishTutorialRunsAtPreCombatAndFormation()
+        {
+            Assert.Contains("Garrison switch: MAIN -> PRECOMBAT", BootTests.Screen(s.Output, 4));
+            Assert.Contains("TutorialText: \"__SKIRMISHTUTORIAL_PICKTEAM\"", BootTests.Screen(s.Output, 5));
+            Assert.Contains("TutorialText: \"__SKIRMISHTUTORIAL_FORMATION\"", BootTests.Screen(s.Output, 6));
+            Assert.Contains("\n1916\n", BootTests.Screen(s.Output, 6));
+        }
+
+        [Fact]
+        public void ColossusTutorialRunsAtTheBossViewAndItsFormation()
+        {
+            Assert.Contains("TutorialText: \"__COLOSSUSTUTORIAL_BOSS\"", BootTests.Screen(s.Output, 7));
+            Assert.Contains("\n1918\n", BootTests.Screen(s.Output, 7));
+            Assert.Contains("TutorialText: \"__COLOSSUSTUTORIAL_FORMATION\"", BootTests.Screen(s.Output, 8));
+            Assert.Contains("\n1919\n", BootTests.Screen(s.Output, 8));
         }
     }
 }
