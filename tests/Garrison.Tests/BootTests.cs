@@ -66,6 +66,32 @@ namespace Garrison.Tests
             }
         }
 
+        /// <summary>
+        /// A Player folder with the saved login of account mid, which the server's data file holds
+        /// with the starting player's profile and troops, its tutorials done (2047), plus fields.
+        /// </summary>
+        internal static string SavedVeteran(GameServer server, int mid, System.Text.Json.Nodes.JsonObject fields = null)
+        {
+            string persistent = Path.Combine(Path.GetTempPath(), "garrison-" + mid + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(persistent);
+            var start = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
+            start["profile"]["tutorial_complete"] = 2047;
+            fields = fields ?? new System.Text.Json.Nodes.JsonObject();
+            fields["MasterID"] = mid;
+            fields["Password"] = "secret";
+            fields["Profile"] = start["profile"].DeepClone();
+            fields["Troops"] = start["troops"].DeepClone();
+            server.DataFile = Path.Combine(persistent, "accounts.json");
+            File.WriteAllText(server.DataFile, new System.Text.Json.Nodes.JsonArray(fields).ToJsonString());
+            UnityEngine.Application.persistentDataPath = persistent;
+            SaveData save = new SaveData();
+            save.SetValue("PlayerName", mid.ToString());
+            save.SetValue("PlayerPassword", "secret");
+            save.SetValue("AuthType", "MasterID");
+            SaveLoad.Save(save);
+            return persistent;
+        }
+
         /// <summary>The output's n-th part cut at the screen prints (0: what came before the first).</summary>
         internal static string Screen(string output, int n)
         {

@@ -87,25 +87,11 @@ namespace Garrison.Tests
 
         public ModesSession()
         {
-            string persistent = Path.Combine(Path.GetTempPath(), "garrison-modes-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(persistent);
-            JsonNode start = JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
-            start["profile"]["tutorial_complete"] = 2047;
-            var account = new JsonObject
+            string persistent = BootTests.SavedVeteran(server, 1000078, new JsonObject
             {
-                ["MasterID"] = 1000078, ["Password"] = "secret",
-                ["Profile"] = start["profile"].DeepClone(), ["Troops"] = start["troops"].DeepClone(),
                 ["BossIDs"] = new JsonArray(1003, 1008, 1007), ["BossLevel"] = 1, ["BossClaimed"] = 0,
-            };
-            server.DataFile = Path.Combine(persistent, "accounts.json");
-            File.WriteAllText(server.DataFile, new JsonArray(account).ToJsonString());
+            });
             server.Start(0, GameServer.DefaultPhotonPort);
-            UnityEngine.Application.persistentDataPath = persistent;
-            SaveData save = new SaveData();
-            save.SetValue("PlayerName", "1000078");
-            save.SetValue("PlayerPassword", "secret");
-            save.SetValue("AuthType", "MasterID");
-            SaveLoad.Save(save);
             Output = BootTests.Play(server, persistent, Lines);
         }
 

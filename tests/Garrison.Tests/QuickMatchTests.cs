@@ -22,24 +22,8 @@ namespace Garrison.Tests
 
         public QuickMatchSession()
         {
-            string persistent = Path.Combine(Path.GetTempPath(), "garrison-qm-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(persistent);
-            JsonNode start = JsonNode.Parse(File.ReadAllText(server.StartPlayerPath));
-            start["profile"]["tutorial_complete"] = 2047;
-            var account = new JsonObject
-            {
-                ["MasterID"] = 1000077, ["Password"] = "secret",
-                ["Profile"] = start["profile"].DeepClone(), ["Troops"] = start["troops"].DeepClone(),
-            };
-            server.DataFile = Path.Combine(persistent, "accounts.json");
-            File.WriteAllText(server.DataFile, new JsonArray(account).ToJsonString());
+            string persistent = BootTests.SavedVeteran(server, 1000077);
             server.Start(0, GameServer.DefaultPhotonPort);
-            UnityEngine.Application.persistentDataPath = persistent;
-            SaveData save = new SaveData();
-            save.SetValue("PlayerName", "1000077");
-            save.SetValue("PlayerPassword", "secret");
-            save.SetValue("AuthType", "MasterID");
-            SaveLoad.Save(save);
 
             // The quick-match building is reached through its world label (the twelfth building).
             Output = BootTests.Play(server, persistent,
