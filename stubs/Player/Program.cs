@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using FensaRo.Garrison.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -151,14 +152,19 @@ namespace Player
             PointerEventData data = new PointerEventData(EventSystem.current) { position = (Vector2)Parse(points[0], typeof(Vector2)) };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+            // A touch on the world (not on the UI) also reaches the game's touch input.
+            CrossPlatformInput input = target.GetComponent<UnityEngine.UI.Graphic>() != null ? null : UnitySingleton<CrossPlatformInput>.Instance;
+            input?.TouchDown(data.position.x, data.position.y);
             foreach (string point in points)
             {
                 data.position = (Vector2)Parse(point, typeof(Vector2));
                 ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
+                input?.TouchMove(data.position.x, data.position.y);
                 EngineLoop.RunFrame();
             }
             ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+            input?.TouchUp();
         }
 
         /// <summary>The active object at that path; a part "Name[n]" takes the n-th (from 0) active child of that name.</summary>

@@ -82,6 +82,21 @@ namespace FensaRo.Garrison.Common
             gestures.Clear();
         }
 
+        /// <summary>
+        /// A drag on the battlefield while rectangle selection is on spans a selection rectangle
+        /// from where it began to where it is; it ends with the touch.
+        /// </summary>
+        private void Update()
+        {
+            CameraController cam = CameraController.Instance;
+            if (cam == null || Combat.CombatManager.Instance == null)
+                return;
+            if (touching && TouchReleaseDistance > DRAG_THRESHOLD && IsGestureActive(GestureType.RectangleSelection))
+                cam.EnterRectangleSelection((beginPosition + position) / 2f, new Vector2(Mathf.Abs(position.x - beginPosition.x), Mathf.Abs(position.y - beginPosition.y)));
+            else if (!touching && cam.IsInRectangleSelection)
+                cam.QuitRectangleSelection();
+        }
+
         /// <summary>Fed between frames: the next frame sees the touch begin (move, end).</summary>
         public void TouchDown(float x, float y)
         {
