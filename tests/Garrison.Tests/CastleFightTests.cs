@@ -17,6 +17,8 @@ namespace Garrison.Tests
         public readonly string Output;
         public readonly JsonNode Profile;
         const string Aegis = "CombatRoot/Troops/[id16][team1]AEGIS";
+        const string Card = "CombatRoot/CombatUI/CombatView(Clone)/Cards/SingleCombatCard(Clone)";
+        const string T1 = "CombatRoot/Troops/[id1";
         const string MiniMap = "CombatRoot/CombatUI/CombatView(Clone)/MiniMapFrame/MiniMap";
         readonly GameServer server = new GameServer(BootTests.Assets);
 
@@ -40,6 +42,17 @@ namespace Garrison.Tests
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove 24,0,7\nwait 10\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove 40,0,0\nwait 40\nscreen\n" +
+                "MatchEndMenu.OnContinueClicked\nwait 12\nscreen\n" +
+                "tap CombatTutorialManager(Clone)/TutorialUI/TextGroup/TutorialNextButton\nwait 1\n" +
+                Card + "[0]/SingleCombatCard.OnClicked\nwait 1\n" + Card + "[1]/SingleCombatCard.OnClicked\nwait 1\n" +
+                Card + "[2]/SingleCombatCard.OnClicked\nwait 2\n" +
+                "tap " + MiniMap + " @925,525\nwait 1\n" +
+                "drag CombatRoot/Arena(Clone)/Ground 2,2 900,500 1918,1078\nwait 1\nscreen\n" +
+                T1 + "0][team1]AEGIS/TroopAI.OnPlayerCommandMove 24,0,7\n" + T1 + "1][team1]STORM/TroopAI.OnPlayerCommandMove 24,0,6\n" +
+                T1 + "2][team1]CLERIC/TroopAI.OnPlayerCommandMove 23,0,7\nwait 10\n" +
+                Card + "[0]/SingleCombatCard.OnClicked\nCombatViewUI.UseTroopSkill 0\nwait 1\n" +
+                T1 + "0][team1]AEGIS/TroopAI.OnPlayerCommandMove 40,0,0\n" + T1 + "1][team1]STORM/TroopAI.OnPlayerCommandMove 38,0,1\n" +
+                T1 + "2][team1]CLERIC/TroopAI.OnPlayerCommandMove 37,0,0\nwait 60\nscreen\n" +
                 "MatchEndMenu.OnContinueClicked\nwait 12\nscreen\nquit\n");
             Profile = JsonNode.Parse(File.ReadAllText(server.DataFile))[0]["Profile"];
         }
@@ -73,10 +86,32 @@ namespace Garrison.Tests
             Assert.Contains("tutorial_complete tutorial_id=Combat0", s.Output);
             Assert.Contains("\n1024\n", s.Output);
             Assert.Contains("MatchEndMenu(Clone)\n      Victory", s.Screen(2));
-            Assert.Equal(1024, (int)s.Profile["tutorial_complete"]);
-            Assert.Equal("245", (string)s.Profile["otfinished"]);
-            Assert.Equal(5200, (int)s.Profile["gold"]);
+            Assert.Contains("OnWealthUpdate: Gold: 5200,", s.Output);
             Assert.Contains("TutorialText: \"__TUTORIAL1_WELCOME\"", s.Screen(3));
+        }
+
+        [Fact]
+        public void TutorialOneIsPlayedThroughItsStepsToTheWinRecordingTutorialTwoToo()
+        {
+            string t1 = s.Output.Substring(s.Output.IndexOf("tutorial_start tutorial_id=Combat1", StringComparison.Ordinal));
+            foreach (int step in new[] { 11, 12, 13, 14, 15 })
+                Assert.Contains("step_index=" + step + " ", t1);
+            Assert.Contains("[id10][team1]AEGIS - Request attack - CASTLE(Clone)", t1);
+            Assert.Contains("tutorial_complete tutorial_id=Combat1", t1);
+            Assert.Contains("\n1536\n1792\n", t1);
+            Assert.Contains("MatchEndMenu(Clone)\n      Victory", s.Screen(5));
+            Assert.Equal(1792, (int)s.Profile["tutorial_complete"]);
+            Assert.Equal("245;246", (string)s.Profile["otfinished"]);
+            Assert.Equal(5500, (int)s.Profile["gold"]);
+        }
+
+        [Fact]
+        public void ADragOverTheBattlefieldSelectsTheHeroesInsideItsRectangle()
+        {
+            string select = s.Screen(4);
+            Assert.Equal(3, select.Split("selectedRing").Length - 1);
+            Assert.Equal(3, select.Split("toggleIcon").Length - 1);
+            Assert.Contains("step_index=13 ", s.Output);
         }
 
         [Fact]
