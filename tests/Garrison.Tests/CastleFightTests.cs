@@ -103,6 +103,7 @@ namespace Garrison.Tests
             Assert.Equal(1792, (int)s.Profile["tutorial_complete"]);
             Assert.Equal("245;246", (string)s.Profile["otfinished"]);
             Assert.Equal(5500, (int)s.Profile["gold"]);
+            Assert.Contains("Garrison switch: LOADING -> DAILYREWARD", t1);
         }
 
         [Fact]
