@@ -32,6 +32,7 @@ namespace GarrisonGameServer
         [JsonIgnore] public int[] RoomTroops;
         /// <summary>The boss level fought in the room (0 outside a boss fight).</summary>
         [JsonIgnore] public int RoomBossLevel;
+        [JsonIgnore] public short RoomMatchType;
         [JsonIgnore] internal PvpRoom Room;
         /// <summary>The connection the player is logged in on; a newer login kicks it.</summary>
         [JsonIgnore] internal PhotonSession Session;

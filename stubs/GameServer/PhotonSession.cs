@@ -324,6 +324,7 @@ namespace GarrisonGameServer
                 account.RoomName = "room-" + number;
                 account.RoomType = type;
                 account.RoomTroops = troops;
+                account.RoomMatchType = Get(p, Keys.RoomNewMatchType) is short mt ? mt : (short)0;
                 account.RoomBossLevel = Get(p, Keys.RoomNewMatchType) is short bm && bm == BossMatch && Get(p, Keys.RoomLevel) is int l ? l : 0;
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
@@ -371,6 +372,25 @@ namespace GarrisonGameServer
                 { 2, new[] { 0, 0 } }, { 3, new[] { 0, 0 } }, { 4, new[] { won ? 1 : 0, won ? 0 : 1 } },
             };
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.GameOver, info)));
+            if (account.RoomType != 4)
+                return;
+            // a quick match's loot (event 2, CombatFinishedReward) and the new wealth
+            Shop shop = new Shop(server.StreamingAssetsPath, account);
+            Dictionary<int, object> loot;
+            lock (server.Sync)
+            {
+                loot = shop.MatchLoot(account.RoomMatchType, won);
+                server.Save();
+            }
+            if (loot == null)
+                return;
+            Dictionary<byte, object> reward = new Dictionary<byte, object>
+            {
+                { 0, new Dictionary<byte, object> { { 0, loot.Keys.ToArray() }, { 1, loot.Values.ToArray() } } },
+                { 2, (int?)account.Profile["rank"] ?? 1 }, { 3, (int?)account.Profile["rankStar"] ?? 0 }, { 4, (int?)account.Profile["bravePoint"] ?? 0 },
+            };
+            Protocol.WriteEvent(stream, new EventData { Code = Keys.EventCombatFinishedReward, Parameters = reward });
+            Protocol.WriteEvent(stream, new EventData { Code = Keys.EventWealthUpdate, Parameters = shop.Wealth() });
         }
 
         /// <summary>A quick match's new robot opponent (op 201, team 2) for the refresh cost, or NOT_ENOUGH_GOLD (100).</summary>

@@ -16,7 +16,7 @@ namespace GarrisonGameServer
     internal class Shop
     {
         public const short Ok = 0, Failed = 100;
-        private const int Diamond = 1, Gold = 2, Energy = 3, Cash = 4, SoulStone = 8, LockBox = 8, RawRuneItem = 3000;
+        private const int Diamond = 1, Gold = 2, Energy = 3, Cash = 4, SoulStone = 8, LockBox = 8, RawRuneItem = 3000, Xp = 100;
         private readonly string json;
         private readonly Account account;
         public bool WealthChanged;
@@ -503,15 +503,7 @@ namespace GarrisonGameServer
                 foreach (string set in ((string)loot?["setid"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
                 {
                     JsonObject row = Table("info_lootset.json").First(r => Int(r, "setid") == int.Parse(set));
-                    int item = Int(row, "itemid"), n = Int(row, "winmin");
-                    if (item == RawRuneItem)
-                    {
-                        AddRawRunes(1, 1, n);
-                        int had = rewards.TryGetValue(item, out object o) ? (int)((Dictionary<byte, object>)o)[2] : 0;
-                        rewards[item] = new Dictionary<byte, object> { { 0, 1 }, { 1, 1 }, { 2, had + n } };
-                    }
-                    else if (Add(item, n))
-                        rewards[item] = (rewards.TryGetValue(item, out object o) ? (int)o : 0) + n;
+                    Grant(rewards, Int(row, "itemid"), Int(row, "winmin"));
                 }
             }
             if (claim)
@@ -521,6 +513,42 @@ namespace GarrisonGameServer
             if (rewards.Count > 0)
                 r[4] = rewards;
             return (Ok, r);
+        }
+
+        /// <summary>
+        /// A quick match's result (match type 0, 10 or 11: lockbox 201, 205 or 206; else null): each
+        /// of the lockbox's loot sets at its win or lose minimum, kept in the record (XP item 100 too).
+        /// </summary>
+        public Dictionary<int, object> MatchLoot(short matchType, bool won)
+        {
+            int box = matchType == 0 ? 201 : matchType == 10 ? 205 : matchType == 11 ? 206 : 0;
+            JsonObject loot = Table("info_loottable.json").FirstOrDefault(r => Int(r, "lockboxid") == box);
+            if (loot == null)
+                return null;
+            Dictionary<int, object> rewards = new Dictionary<int, object>();
+            foreach (string set in ((string)loot["setid"]).Split(';', StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonObject row = Table("info_lootset.json").First(r => Int(r, "setid") == int.Parse(set));
+                Grant(rewards, Int(row, "itemid"), Int(row, won ? "winmin" : "losemin"));
+            }
+            return rewards;
+        }
+
+        /// <summary>Gives n of an item (currency, XP, raw runes of rune 1 rarity 1) and adds it to rewards.</summary>
+        private void Grant(Dictionary<int, object> rewards, int item, int n)
+        {
+            if (item == RawRuneItem)
+            {
+                AddRawRunes(1, 1, n);
+                int had = rewards.TryGetValue(item, out object o) ? (int)((Dictionary<byte, object>)o)[2] : 0;
+                rewards[item] = new Dictionary<byte, object> { { 0, 1 }, { 1, 1 }, { 2, had + n } };
+                return;
+            }
+            if (item == Xp)
+                Profile["xp"] = Int(Profile, "xp") + n;
+            else if (!Add(item, n))
+                return;
+            rewards[item] = (rewards.TryGetValue(item, out object had2) ? (int)had2 : 0) + n;
         }
 
         /// <summary>InGameAction (205), a new quick-match opponent: takes the table's SkirmishRefreshCost in gold.</summary>
