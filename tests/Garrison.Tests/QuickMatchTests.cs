@@ -40,7 +40,11 @@ namespace Garrison.Tests
                 Aegis + "/TroopAI.OnPlayerCommandMove -32,0,-20\nwait 3\n" +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 "CombatViewUI.PauseGame\nwait 1\nscreen\nPauseMenu.OnResumeClicked\n" +
-                "wait 20\nscreen\nwait 80\nscreen\nquit\n");
+                // #71: a screen every 5 s, so each kill notice (shown 5.7 s) is seen; then #72: the match
+                // end with its loot, the stats, back to it and on to the world.
+                "wait 20\nscreen\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 5\nscreen\n", 16)) +
+                "MatchEndMenu.OnStatsClicked\nwait 1\nscreen\nStatsViewUI.BackToMatchEnd\nwait 1\n" +
+                "MatchEndMenu.OnContinueClicked\nwait 8\nscreen\nquit\n");
         }
 
         public void Dispose()
@@ -60,6 +64,11 @@ namespace Garrison.Tests
         public static float Float(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
         public string Screen(int n) => BootTests.Screen(Output, n);
+
+        /// <summary>The first screen print that shows the text (empty when none does).</summary>
+        public string ScreenWith(string text) => System.Array.Find(Output.Split("--- screen"), p => p.Contains(text)) ?? string.Empty;
+
+        public string LastScreen() => Screen(Output.Split("--- screen").Length - 1);
     }
 
     [Collection("Server")]
@@ -171,12 +180,59 @@ namespace Garrison.Tests
         public void AllHeroesOfASideDeadEndsTheMatchWithItsResult()
         {
             Assert.Contains("Combat switch: GAMING -> MATCHEND", s.Output);
-            string end = s.Screen(9);
+            string end = s.ScreenWith("MatchEndMenu(Clone)");
             Assert.Contains("MatchEndMenu(Clone)", end);
             if (s.Output.Contains("game_over game_type=quickmatch result=win"))
                 Assert.Contains("VICTORY", end);
             else
                 Assert.Contains("game_over game_type=quickmatch result=lose", s.Output);
+        }
+
+        // #71: a hero's fall shows a kill notice (attacker versus defender) over the fight.
+        [Fact]
+        public void AHerosFallShowsAKillNotice()
+        {
+            Assert.Matches(@"KillNotice\(Clone\)\n\s+AttackerImageFrame\n\s+AttackerRawImage\n\s+VersusImage\n\s+DefenderImageFrame", s.Output);
+        }
+
+        // #72: the server's reward (event 2) brings the quick-match lockbox's loot: gold and XP at the
+        // table's win (50, 20) or lose (25, 10) minimum, shown on the end screen and kept in the wealth.
+        [Fact]
+        public void MatchEndShowsTheLootOfTheResult()
+        {
+            bool won = s.Output.Contains("game_over game_type=quickmatch result=win");
+            string end = s.ScreenWith("MatchEndMenu(Clone)");
+            Assert.Contains("Reward is currency Gold, quantity is " + (won ? 50 : 25), s.Output);
+            Assert.Contains("QuantityText: \"" + (won ? 50 : 25) + "\"", end);
+            Assert.Contains("m_expGain: \"+ " + (won ? 20 : 10) + "\"", end);
+            Assert.Contains("OnWealthUpdate: Gold: " + (won ? 5050 : 5025), s.Output);
+        }
+
+        // #72: STATS lists each of the player's three heroes with kills, deaths, damage and heal, and
+        // the opponent's beside them.
+        [Fact]
+        public void StatsListEachHerosKillsDeathsDamageAndHeal()
+        {
+            Assert.Contains("Combat switch: MATCHEND -> STATS", s.Output);
+            string stats = s.ScreenWith("CombatStatsView(Clone)");
+            string mine = stats.Substring(stats.IndexOf("Mine"), stats.IndexOf("Opponent") - stats.IndexOf("Mine"));
+            var rows = System.Text.RegularExpressions.Regex.Matches(mine, "Kills: \"(\\d+)\"\\n\\s+Deaths: \"(\\d+)\"\\n\\s+Damage: \"(\\d+)\"\\n\\s+Heal: \"(\\d+)\"");
+            Assert.Equal(3, rows.Count);
+            Assert.Contains(rows, r => int.Parse(r.Groups[3].Value) > 0);
+            Assert.Matches("Opponent\\n\\s+Stats\\n\\s+SingleTroopStat\\(Clone\\)\\n\\s+Kills: \"\\d+\"", stats);
+        }
+
+        // #72: back from the stats, Continue leaves the match for the world, which shows the new gold.
+        [Fact]
+        public void ContinueReturnsToTheWorldWithTheNewGold()
+        {
+            Assert.Contains("Combat switch: STATS -> MATCHEND", s.Output);
+            Assert.Contains("game flow: COMBAT -> LOADING", s.Output);
+            string world = s.LastScreen();
+            Assert.Contains("WorldRoot", world);
+            Assert.DoesNotContain("QuickMatchRoot", world);
+            bool won = s.Output.Contains("game_over game_type=quickmatch result=win");
+            Assert.Contains("CurrentGoldText: \"" + (won ? "5,050" : "5,025") + "\"", world);
         }
     }
 }
