@@ -355,10 +355,12 @@ namespace GarrisonGameServer
         /// <summary>
         /// The result of a fight the client plays itself (quick match, boss, campaign: room variable
         /// 24 with a bool) answered as its GAME_OVER_INFO: the player won (2) or lost (3) against
-        /// the other side; the player leaves the room. A won boss fight raises the level reached to the one fought.
+        /// the other side; the player leaves the room. A won boss fight raises the level reached to the one fought;
+        /// a quick match's room brings its loot (event 2) and the new wealth.
         /// </summary>
         private void LocalGameOver(bool won)
         {
+            bool quickMatch = account.RoomName != null && account.RoomType == 4;
             lock (server.Sync)
             {
                 account.RoomName = null;
@@ -372,7 +374,7 @@ namespace GarrisonGameServer
                 { 2, new[] { 0, 0 } }, { 3, new[] { 0, 0 } }, { 4, new[] { won ? 1 : 0, won ? 0 : 1 } },
             };
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.GameOver, info)));
-            if (account.RoomType != 4)
+            if (!quickMatch)
                 return;
             // a quick match's loot (event 2, CombatFinishedReward) and the new wealth
             Shop shop = new Shop(server.StreamingAssetsPath, account);
