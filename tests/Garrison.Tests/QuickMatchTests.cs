@@ -219,6 +219,11 @@ namespace Garrison.Tests
             var rows = System.Text.RegularExpressions.Regex.Matches(mine, "Kills: \"(\\d+)\"\\n\\s+Deaths: \"(\\d+)\"\\n\\s+Damage: \"(\\d+)\"\\n\\s+Heal: \"(\\d+)\"");
             Assert.Equal(3, rows.Count);
             Assert.Contains(rows, r => int.Parse(r.Groups[3].Value) > 0);
+            // the side whose three heroes all fell counts three deaths
+            bool won = s.Output.Contains("game_over game_type=quickmatch result=win");
+            Assert.Contains(won ? "WinGroup" : "LoseGroup", stats);
+            if (!won)
+                Assert.Equal(3, System.Linq.Enumerable.Sum(rows, r => int.Parse(r.Groups[2].Value)));
             Assert.Matches("Opponent\\n\\s+Stats\\n\\s+SingleTroopStat\\(Clone\\)\\n\\s+Kills: \"\\d+\"", stats);
         }
 
