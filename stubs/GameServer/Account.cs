@@ -30,9 +30,9 @@ namespace GarrisonGameServer
         [JsonIgnore] public string RoomName;
         [JsonIgnore] public short RoomType;
         [JsonIgnore] public int[] RoomTroops;
-        /// <summary>The boss level fought in the room (0 outside a boss fight).</summary>
-        [JsonIgnore] public int RoomBossLevel;
         [JsonIgnore] public short RoomMatchType;
+        /// <summary>The level asked for at the join (a boss fight's boss level).</summary>
+        [JsonIgnore] public int RoomLevel;
         [JsonIgnore] internal PvpRoom Room;
         /// <summary>The connection the player is logged in on; a newer login kicks it.</summary>
         [JsonIgnore] internal PhotonSession Session;

@@ -325,7 +325,7 @@ namespace GarrisonGameServer
                 account.RoomType = type;
                 account.RoomTroops = troops;
                 account.RoomMatchType = Get(p, Keys.RoomNewMatchType) is short mt ? mt : (short)0;
-                account.RoomBossLevel = Get(p, Keys.RoomNewMatchType) is short bm && bm == BossMatch && Get(p, Keys.RoomLevel) is int l ? l : 0;
+                account.RoomLevel = Get(p, Keys.RoomLevel) is int l ? l : 0;
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
@@ -364,8 +364,8 @@ namespace GarrisonGameServer
             lock (server.Sync)
             {
                 account.RoomName = null;
-                if (won)
-                    account.BossLevel = Math.Max(account.BossLevel, account.RoomBossLevel);
+                if (won && account.RoomMatchType == BossMatch)
+                    account.BossLevel = Math.Max(account.BossLevel, account.RoomLevel);
                 server.Save();
             }
             Dictionary<byte, object> info = new Dictionary<byte, object>

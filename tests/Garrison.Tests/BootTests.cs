@@ -99,6 +99,13 @@ namespace Garrison.Tests
             return n < parts.Length ? parts[n] : string.Empty;
         }
 
+        /// <summary>The n-th screen print (from 1) alone, without what was logged after it.</summary>
+        internal static string ScreenPrint(string output, int n)
+        {
+            string part = Screen(output, n);
+            return part.Substring(0, part.IndexOf("\n---\n") + 1);
+        }
+
         void Save(string authType, string name, string password)
         {
             UnityEngine.Application.persistentDataPath = persistent;

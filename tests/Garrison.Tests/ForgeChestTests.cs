@@ -73,11 +73,7 @@ namespace Garrison.Tests
         {
         }
 
-        public string Screen(int n)
-        {
-            string part = BootTests.Screen(Output, n + 1);
-            return part.Substring(0, part.IndexOf("\n---\n") + 1);
-        }
+        public string Screen(int n) => BootTests.ScreenPrint(Output, n + 1);
     }
 
     [Collection("Server")]

@@ -41,13 +41,7 @@ namespace Garrison.Tests
 
             public void Dispose() => server.Stop();
 
-            public string Screen(int n)
-            {
-                int at = -1;
-                for (int i = 0; i < n; i++) at = Output.IndexOf("--- screen", at + 1, StringComparison.Ordinal);
-                int end = Output.IndexOf("\n---\n", at, StringComparison.Ordinal);
-                return Output.Substring(at, end - at);
-            }
+            public string Screen(int n) => BootTests.ScreenPrint(Output, n);
         }
 
         readonly Session s;
