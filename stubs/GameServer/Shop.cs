@@ -499,12 +499,8 @@ namespace GarrisonGameServer
             for (int l = account.BossClaimed + 1; claim && l <= account.BossLevel; l++)
             {
                 JsonObject box = Table("info_bossrewards.json").FirstOrDefault(r => Int(r, "bosslvl") == l);
-                JsonObject loot = box == null ? null : Table("info_loottable.json").FirstOrDefault(r => Int(r, "lockboxid") == Int(box, "lockboxid"));
-                foreach (string set in ((string)loot?["setid"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
-                {
-                    JsonObject row = Table("info_lootset.json").First(r => Int(r, "setid") == int.Parse(set));
-                    Grant(rewards, Int(row, "itemid"), Int(row, "winmin"));
-                }
+                if (box != null)
+                    OpenLockbox(rewards, Int(box, "lockboxid"), "winmin");
             }
             if (claim)
                 account.BossClaimed = Math.Max(account.BossClaimed, account.BossLevel);
@@ -522,16 +518,20 @@ namespace GarrisonGameServer
         public Dictionary<int, object> MatchLoot(short matchType, bool won)
         {
             int box = matchType == 0 ? 201 : matchType == 10 ? 205 : matchType == 11 ? 206 : 0;
-            JsonObject loot = Table("info_loottable.json").FirstOrDefault(r => Int(r, "lockboxid") == box);
-            if (loot == null)
-                return null;
             Dictionary<int, object> rewards = new Dictionary<int, object>();
-            foreach (string set in ((string)loot["setid"]).Split(';', StringSplitOptions.RemoveEmptyEntries))
+            return OpenLockbox(rewards, box, won ? "winmin" : "losemin") ? rewards : null;
+        }
+
+        /// <summary>Grants each loot set of the lockbox (info_loottable) at that column's amount; false when the table has no such lockbox.</summary>
+        private bool OpenLockbox(Dictionary<int, object> rewards, int lockbox, string amount)
+        {
+            JsonObject loot = Table("info_loottable.json").FirstOrDefault(r => Int(r, "lockboxid") == lockbox);
+            foreach (string set in ((string)loot?["setid"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
             {
                 JsonObject row = Table("info_lootset.json").First(r => Int(r, "setid") == int.Parse(set));
-                Grant(rewards, Int(row, "itemid"), Int(row, won ? "winmin" : "losemin"));
+                Grant(rewards, Int(row, "itemid"), Int(row, amount));
             }
-            return rewards;
+            return loot != null;
         }
 
         /// <summary>Gives n of an item (currency, XP, raw runes of rune 1 rarity 1) and adds it to rewards.</summary>
