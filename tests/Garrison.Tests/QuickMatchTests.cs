@@ -18,6 +18,11 @@ namespace Garrison.Tests
         public const string Aegis = "QuickMatchRoot/Troops/[id9][team1]AEGIS";
         const string SkillButton = "QuickMatchRoot/QuickMatchUI/CombatView(Clone)/Skills/Skill0";
         const string Robots = "QuickMatchRoot/Troops";
+        /// <summary>The robot heroes' skill cooldowns, read twice in the fight (a fallen hero prints no value).</summary>
+        const string RobotCooldowns =
+            Robots + "/[id4][team2]MARKSMAN/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
+            Robots + "/[id5][team2]GLADIATOR/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
+            Robots + "/[id6][team2]AEGIS/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n";
         readonly GameServer server = new GameServer(BootTests.Assets);
 
         public QuickMatchSession()
@@ -33,13 +38,11 @@ namespace Garrison.Tests
                 "FormationMenu.OnClickStartCombat\nwait 5\nscreen\n" +
                 // #66: hold the skill button (range), the click's UseTroopSkill, the stun and its end.
                 "wait 7\ntap " + SkillButton + "\nscreen\nCombatViewUI.UseTroopSkill 0\nwait 0.3\nscreen\nwait 2.5\nscreen\n" +
-                Robots + "/[id4][team2]MARKSMAN/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
-                Robots + "/[id5][team2]GLADIATOR/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
-                Robots + "/[id6][team2]AEGIS/AreaSkill(Clone)/StandardAreaSkill.get_CDTime\n" +
+                RobotCooldowns +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove -32,0,-20\nwait 3\n" +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
-                "CombatViewUI.PauseGame\nwait 1\nscreen\nPauseMenu.OnResumeClicked\n" +
+                "CombatViewUI.PauseGame\nwait 1\nscreen\nPauseMenu.OnResumeClicked\n" + RobotCooldowns +
                 // #71: a screen every 5 s, so each kill notice (shown 5.7 s) is seen; then #72: the match
                 // end with its loot, the stats, back to it and on to the world.
                 "wait 20\nscreen\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 5\nscreen\n", 16)) +
@@ -68,7 +71,8 @@ namespace Garrison.Tests
         /// <summary>The first screen print that shows the text (empty when none does).</summary>
         public string ScreenWith(string text) => System.Array.Find(Output.Split("--- screen"), p => p.Contains(text)) ?? string.Empty;
 
-        public string LastScreen() => Screen(Output.Split("--- screen").Length - 1);
+        /// <summary>The last screen print alone (the errors the Player wrote come after it).</summary>
+        public string LastScreen() => BootTests.ScreenPrint(Output, Output.Split("--- screen").Length - 1);
     }
 
     [Collection("Server")]
