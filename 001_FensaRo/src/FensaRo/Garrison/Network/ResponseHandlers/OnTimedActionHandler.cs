@@ -68,9 +68,10 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
                                     });
                             }
                         }
-                        rewardData.info = new RewardInfo() { rewards = itemList };
-                        // The reward is shown before the reward view is told which chest finished
-                        // collecting.
+                        rewardData.info = new RewardInfo() { rewards = itemList, rewardGroupType = RewardGroupType.SAVELOAD };
+                        // The reward (a chest's, SAVELOAD: built now, shown when the box's open
+                        // animation ends) is made before the reward view is told which chest
+                        // finished collecting.
                         WorldManager.Instance.OnRewardBoxClaimSucc(rewardData, true);
                         WorldManager.Instance._UI._RewardView.FinishCollectingReward(evt.Response.TimedID);
                         break;
