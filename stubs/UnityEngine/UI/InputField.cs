@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField (engine): the entered text, kept within the character limit and validation; a change calls onValueChanged and the end of an edit onEndEdit.
+// Stand-in for UnityEngine.UI.InputField (engine): the entered text, kept within the character limit and validation and shown in its textComponent; a change calls onValueChanged and the end of an edit onEndEdit.
 using System.Text;
 using UnityEngine.Events;
 
@@ -32,6 +32,7 @@ namespace UnityEngine.UI
         public int characterLimit;
         public ContentType contentType;
         public CharacterValidation characterValidation;
+        public Text textComponent;
         private string m_Text = "";
 
         public string text
@@ -45,6 +46,10 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_Text = next;
+                if (textComponent != null)
+                {
+                    textComponent.text = next;
+                }
                 onValueChanged.Invoke(next);
             }
         }
