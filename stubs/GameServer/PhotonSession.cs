@@ -237,8 +237,8 @@ namespace GarrisonGameServer
 
         /// <summary>
         /// Triples (timedid, count, seconds) for every row of info_timed.json: the energy row
-        /// starts full (its uplimit), the chests hold the player's ready ones with a whole timer
-        /// to the next.
+        /// holds the record's energy and the seconds to its next one, the chests hold the player's
+        /// ready ones with a whole timer to the next.
         /// </summary>
         private static int[] TimedStatus(string path, Shop shop)
         {
@@ -249,9 +249,8 @@ namespace GarrisonGameServer
             {
                 foreach (JsonObject row in Rows(JsonNode.Parse(File.ReadAllText(path))))
                 {
-                    bool energy = (int?)row["acquireid"] == EnergyItemID;
-                    int count = energy ? (int?)row["uplimit"] ?? 0 : shop.ChestCount((int)row["timedid"]);
-                    status.AddRange(new[] { (int)row["timedid"], count, energy ? 0 : ((int?)row["dur"] ?? 0) * 60 });
+                    int[] state = (int?)row["acquireid"] == EnergyItemID ? shop.AddEnergy(0) : new[] { shop.ChestCount((int)row["timedid"]), ((int?)row["dur"] ?? 0) * 60 };
+                    status.AddRange(new[] { (int)row["timedid"], state[0], state[1] });
                 }
             }
             catch (Exception)
@@ -348,6 +347,11 @@ namespace GarrisonGameServer
                 lock (server.Sync)
                     account.Room = room;
                 room.Open();
+            }
+            lock (server.Sync)
+            {
+                new Shop(server.StreamingAssetsPath, account).SpendJoin(type, account.RoomMatchType);
+                server.Save();
             }
             Send(Keys.OpUpdateRoomVariables, Keys.ReturnOk, VariableList(RoomVariable(Keys.RoomReady, true)));
         }

@@ -16,7 +16,7 @@ namespace GarrisonGameServer
     internal class Shop
     {
         public const short Ok = 0, Failed = 100;
-        private const int Diamond = 1, Gold = 2, Energy = 3, Cash = 4, SoulStone = 8, LockBox = 8, RawRuneItem = 3000, Xp = 100;
+        private const int Diamond = 1, Gold = 2, Energy = 3, Cash = 4, SoulStone = 8, RawRuneItem = 3000, Xp = 100;
         private readonly string json;
         private readonly Account account;
         public bool WealthChanged;
@@ -81,9 +81,9 @@ namespace GarrisonGameServer
 
         /// <summary>
         /// StoreAction (112): charges the row's first cost (less its discount percent; energy at
-        /// the settings' price for the purchase count) and gives its first item: a currency
-        /// (quantity plus extra), a hero (a new troop row) or a skill (kept on its troop); real-money rows are sold
-        /// only through IAPAction.
+        /// the settings' price for the purchase count, counted once paid) and gives its first item: a currency
+        /// (quantity plus extra), energy, a hero (a new troop row), a skill (kept on its troop) or a
+        /// lockbox (its loot table, sent as a RewardsBoxAction); real-money rows are sold only through IAPAction.
         /// </summary>
         public (short, Dictionary<byte, object>) Store(Dictionary<byte, object> p)
         {
@@ -96,10 +96,8 @@ namespace GarrisonGameServer
             if (item == Energy)
             {
                 int[] prices = ((string)Table("info_gamesettings.json")[0]["EnergyPrice"] ?? "").Split(';', ',').Select(s => int.TryParse(s, out int n) ? n : 0).ToArray();
-                int count = Int(Profile, "energyPurchaseCount");
                 if (prices.Length > 0)
-                    price = prices[Math.Min(count, prices.Length - 1)];
-                Profile["energyPurchaseCount"] = count + 1;
+                    price = prices[Math.Min(Int(Profile, "energyPurchaseCount"), prices.Length - 1)];
             }
             if (Balance(Int(row, "ctype1")) < price || Int(row, "ctype2") != 0 && Balance(Int(row, "ctype2")) < Int(row, "cquantity2"))
                 return (Failed, p);
@@ -108,15 +106,20 @@ namespace GarrisonGameServer
                 Add(Int(row, "ctype2"), -Int(row, "cquantity2"));
             if (Field(item) != null)
                 Add(item, Int(row, "quantity1") + Int(row, "extra1"));
+            else if (item == Energy)
+            {
+                Profile["energyPurchaseCount"] = Int(Profile, "energyPurchaseCount") + 1;
+                AddEnergy(Int(row, "quantity1") + Int(row, "extra1"));
+            }
             else if (Int(row, "storetype") == 8 && Troop(item) == null)
                 account.Troops.Add(new JsonObject { ["itemid"] = item, ["lvl"] = 1, ["runes"] = "-1;-1;-1;-1;-1;-1", ["frags"] = "", ["skills"] = "", ["runewords"] = "", ["formation"] = "" });
             else if (Int(row, "storetype") == 7)
                 LearnSkill(item);
-            else if (Table("info_itemtable.json").Any(r => Int(r, "itemid") == item && Int(r, "itemtype") == LockBox))
+            else
             {
-                JsonObject chest = Table("info_timed.json").FirstOrDefault(r => Int(r, "acquireid") == item);
-                Dictionary<byte, object> opened = Open(chest == null ? 0 : 100 * Int(chest, "dur"));
-                Box = new Dictionary<byte, object> { { 0, opened[1] }, { 1, opened[2] } };
+                Dictionary<int, object> rewards = new Dictionary<int, object>();
+                if (OpenLockbox(rewards, item, "winmin"))
+                    Box = new Dictionary<byte, object> { { 0, rewards.Keys.ToArray() }, { 1, rewards.Values.ToArray() } };
             }
             return (Ok, p);
         }
@@ -144,16 +147,19 @@ namespace GarrisonGameServer
         /// <summary>
         /// RewardAction (108): gives the reward row's currencies (b1..b3 with their quantities); a
         /// daily, weekly or one-time reward (types 1-3) is kept in the profile's d/w/otfinished
-        /// list and claimed once.
+        /// list and claimed once; the daily login reward (type 4, one a weekday) in dfinished, in
+        /// place of the last day's.
         /// </summary>
         public (short, Dictionary<byte, object>) Reward(Dictionary<byte, object> p)
         {
             int id = p.TryGetValue(0, out object v) && v is int i ? i : 0;
             JsonObject row = Table("info_rewards.json").FirstOrDefault(r => Int(r, "rewardid") == id);
-            string list = row == null ? null : new[] { null, "dfinished", "wfinished", "otfinished" }.ElementAtOrDefault(Int(row, "rewardtype"));
+            string list = row == null ? null : new[] { null, "dfinished", "wfinished", "otfinished", "dfinished" }.ElementAtOrDefault(Int(row, "rewardtype"));
             List<string> finished = list == null ? null : ((string)Profile[list] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
             if (row == null || finished != null && finished.Contains(id.ToString()))
                 return (Failed, p);
+            if (Int(row, "rewardtype") == 4)
+                finished.RemoveAll(f => Table("info_rewards.json").Any(r => Int(r, "rewardtype") == 4 && Int(r, "rewardid").ToString() == f));
             if (finished != null)
                 Profile[list] = string.Join(";", finished.Append(id.ToString()));
             for (int b = 1; b <= 3; b++)
@@ -163,8 +169,8 @@ namespace GarrisonGameServer
 
         /// <summary>
         /// TimedAction (110): opening a chest (timed rows 2 and 3) takes one of the player's ready
-        /// chests (profile "timed": timedid,count;...) and gives gold (100 a minute of its timer)
-        /// and one raw rune of rarity 1, handed back as item id / value pairs.
+        /// chests (profile "timed": timedid,count;...) and gives its item's loot table (each set at
+        /// its win minimum), handed back as item id / value pairs.
         /// </summary>
         public (short, Dictionary<byte, object>) Timed(Dictionary<byte, object> p)
         {
@@ -173,9 +179,43 @@ namespace GarrisonGameServer
             if (row == null || id != 2 && id != 3 || ChestCount(id) < 1)
                 return (Failed, p);
             Profile["timed"] = string.Join(";", ((string)Profile["timed"]).Split(';').Select(e => e.Split(',')[0] == id.ToString() ? id + "," + (ChestCount(id) - 1) : e));
-            Dictionary<byte, object> r = Open(100 * Int(row, "dur"));
-            r[0] = id;
-            return (Ok, r);
+            Dictionary<int, object> rewards = new Dictionary<int, object>();
+            OpenLockbox(rewards, Int(row, "acquireid"), "winmin");
+            return (Ok, new Dictionary<byte, object> { { 0, id }, { 1, rewards.Keys.ToArray() }, { 2, rewards.Values.ToArray() } });
+        }
+
+        /// <summary>
+        /// Adds n energy (negative spends, not below 0) to the record's, which refills one a timer
+        /// (the energy row of info_timed) up to its limit since "energytime" (full when not kept):
+        /// the count and the seconds to the next one.
+        /// </summary>
+        public int[] AddEnergy(int n)
+        {
+            JsonObject row = Table("info_timed.json").First(r => Int(r, "acquireid") == Energy);
+            int dur = Int(row, "dur") * 60, limit = Int(row, "uplimit");
+            DateTime now = DateTime.Now, at = Profile["energytime"] == null ? now : DateTime.Parse((string)Profile["energytime"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            int count = Profile["energy"] == null ? limit : Int(Profile, "energy");
+            if (count < limit)
+            {
+                int units = (int)(now - at).TotalSeconds / dur;
+                count = Math.Min(limit, count + units);
+                at = at.AddSeconds(units * dur);
+            }
+            if (count >= limit)
+                at = now;
+            if (n != 0)
+            {
+                Profile["energy"] = Math.Max(0, count + n);
+                Profile["energytime"] = at.ToString("o", CultureInfo.InvariantCulture);
+            }
+            return new[] { Math.Max(0, count + n), dur - (int)(now - at).TotalSeconds };
+        }
+
+        /// <summary>A join's energy, as the client charges it at room-ready: PvP (room type 2) its pvpcost, a standard quick match (match type 0) its qmcost.</summary>
+        public void SpendJoin(short roomType, short matchType)
+        {
+            if (roomType == 2 || matchType == 0)
+                AddEnergy(-Int(Table("info_gamesettings.json")[0], roomType == 2 ? "pvpcost" : "qmcost"));
         }
 
         /// <summary>Ready chests of a timed row, from the profile's "timed" list.</summary>
@@ -183,18 +223,6 @@ namespace GarrisonGameServer
         {
             string entry = ((string)Profile["timed"] ?? "").Split(';').FirstOrDefault(e => e.Split(',')[0] == timedid.ToString());
             return entry == null ? 0 : int.Parse(entry.Split(',')[1]);
-        }
-
-        /// <summary>A chest's contents (gold and a raw rune of rarity 1) given to the player: 1 item ids, 2 values.</summary>
-        private Dictionary<byte, object> Open(int gold)
-        {
-            Add(Gold, gold);
-            AddRawRunes(1, 1, 1);
-            return new Dictionary<byte, object>
-            {
-                { 0, 0 }, { 1, new[] { Gold, RawRuneItem } },
-                { 2, new object[] { gold, new Dictionary<byte, object> { { 0, 1 }, { 1, 1 }, { 2, 1 } } } },
-            };
         }
 
         /// <summary>CombineAction (116): pays the combine row's sources and raises the hero to its level.</summary>
@@ -216,15 +244,22 @@ namespace GarrisonGameServer
             return (Ok, p);
         }
 
-        /// <summary>Promotion (126): a code is accepted once per player.</summary>
+        /// <summary>
+        /// Promotion (126): a code of the coupon list (coupons.json beside the program: code and
+        /// reward "item,quantity;...") pays its reward, once per player; any other code is refused.
+        /// </summary>
         public (short, Dictionary<byte, object>) Coupon(Dictionary<byte, object> p)
         {
             string code = p.TryGetValue(1, out object v) ? (v as string ?? "").Trim().ToUpperInvariant() : "";
             List<string> used = ((string)Profile["coupons"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (code.Length == 0 || used.Contains(code))
+            JsonObject coupon = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "coupons.json"))).AsArray().OfType<JsonObject>()
+                .FirstOrDefault(c => ((string)c["code"]).ToUpperInvariant() == code);
+            if (coupon == null || used.Contains(code))
                 return (Failed, p);
             used.Add(code);
             Profile["coupons"] = string.Join(";", used);
+            foreach (string[] goods in ((string)coupon["reward"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(g => g.Split(',')))
+                Grant(new Dictionary<int, object>(), int.Parse(goods[0]), int.Parse(goods[1]));
             return (Ok, p);
         }
 

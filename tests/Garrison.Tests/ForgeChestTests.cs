@@ -122,10 +122,12 @@ namespace Garrison.Tests
         [Fact]
         public void ReadyChestOpensOnceAndLockboxIsBought() // #40
         {
-            Assert.Contains("OnWealthUpdate: Gold: 9680,", s.Output);
+            Assert.Contains("OnWealthUpdate: Gold: 3730,", s.Output);
             Assert.Contains("Count: \"Limit 0/3\"", s.Screen(5));
             Assert.Contains("No reward is ready yet.", s.Screen(5));
-            Assert.Contains("OnWealthUpdate: Gold: 81680, Diamond: 150", s.Output);
+            Assert.Contains("CurrencyImage\n        QuantityText: \"50\"", s.Screen(5));
+            Assert.DoesNotContain("InvisibleMask", s.Screen(5));
+            Assert.Contains("OnWealthUpdate: Gold: 5730, Diamond: 152", s.Output);
         }
     }
 }

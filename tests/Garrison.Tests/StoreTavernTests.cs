@@ -7,7 +7,7 @@ namespace Garrison.Tests
 {
     /// <summary>
     /// One Player session of a player past the tutorial (stubs/GameServer/veteran-player.json):
-    /// daily reward, energy, coupon, store (soft currency, not enough, real money unpaid), tavern
+    /// daily reward, energy, coupon, store (soft currency, a deal, not enough, real money unpaid), tavern
     /// (browse, upgrade, unlock), the rune forge stage, and a daily quest and an achievement
     /// claimed (the veteran has one PvP win today and 5000 gold collected).
     /// </summary>
@@ -21,7 +21,7 @@ wait 1
 DailyRewardViewUI.OnCloseClicked
 wait 1
 WorldViewUI.OnCouponClicked
-WorldRoot/WorldUI/WorldView(Clone)/couponContent/Text.set_text WELCOME
+type WorldRoot/WorldUI/WorldView(Clone)/couponWindow/couponContent WELCOME
 WorldViewUI.OnCouponResult true
 wait 1
 screen
@@ -49,6 +49,9 @@ UICamera/StoreView(Clone)/Screens/Gold/Content/StoreItem(Clone)[2]/StoreItemBeha
 tap UIMessageView/GeneralWindow/Button0
 wait 1
 RewardCollectedViewUI.OnOKButtonPressed
+UICamera/StoreView(Clone)/Screens/Deals/Content/StoreDeal(Clone)[4]/StoreItemBehaviour.Buy
+tap UIMessageView/GeneralWindow/Button0
+wait 1
 UICamera/StoreView(Clone)/Screens/Soulstone/Content/StoreItem(Clone)[1]/StoreItemBehaviour.Buy
 wait 0.5
 screen
@@ -147,13 +150,14 @@ quit
         {
             Assert.Contains("Body: \"Spend 20 Diamond for 20 Energy?\"", s.Screen(2));
             Assert.Contains("CurrentEnergyText: \"50/30\"", s.Screen(2));
-            Assert.Contains("CurrentDiamondText: \"190\"", s.Screen(2));
+            Assert.Contains("CurrentDiamondText: \"210\"", s.Screen(2));
         }
 
         [Fact]
         public void CouponIsRedeemedOnce() // #38
         {
             Assert.Contains("Code WELCOME redeemed!", s.Screen(0));
+            Assert.Contains("OnWealthUpdate: Gold: 5100, Diamond: 220", s.Output);
             Assert.Contains("That code is not valid.", s.Screen(1));
         }
 
@@ -173,8 +177,14 @@ quit
         [Fact]
         public void SoftCurrencyPurchaseAndNotEnough() // #36
         {
-            Assert.Contains("OnWealthUpdate: Gold: 19100, Diamond: 70", s.Output);
+            Assert.Contains("OnWealthUpdate: Gold: 19100, Diamond: 90", s.Output);
             Assert.Contains("Body: \"Not enough Diamond.\"", s.Screen(4));
+        }
+
+        [Fact]
+        public void DealGivesItsLootTable() // #36: the Gold bundle (2000 gold) for 15 diamonds less 20%
+        {
+            Assert.Contains("OnWealthUpdate: Gold: 21100, Diamond: 78", s.Output);
         }
 
         [Fact]
@@ -199,10 +209,10 @@ quit
         {
             Assert.Contains("QuestProgressText: \"1 / 1\"\n            ClaimRewardGroup", s.Screen(10));
             Assert.Contains("QuantityText: \"200\"", s.Screen(10));
-            Assert.Contains("OnWealthUpdate: Gold: 18300, Diamond: 70", s.Output);
+            Assert.Contains("OnWealthUpdate: Gold: 20300, Diamond: 78", s.Output);
             Assert.Contains("QuestProgressText: \"1 / 1\"\n            QuestCompletedGroup", s.Screen(11));
             Assert.DoesNotContain("RewardCollectedView", s.Screen(11));
-            Assert.Contains("OnWealthUpdate: Gold: 18300, Diamond: 80", s.Output);
+            Assert.Contains("OnWealthUpdate: Gold: 20300, Diamond: 88", s.Output);
             Assert.Contains("QuestProgressText: \"5000 / 5000\"\n            QuestCompletedGroup", s.Screen(12));
         }
     }
