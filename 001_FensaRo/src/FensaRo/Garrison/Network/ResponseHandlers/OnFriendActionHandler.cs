@@ -53,8 +53,8 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 				{
 					Debug.Log ("Server: Friend Accepted! ID: " + evt.Response.AcceptFriend.PlayerID.ToString () + " FriendType: " + evt.Response.AcceptFriend.FriendType.ToString ());
                     FriendsManager.Instance.ChangeFriendType(evt.Response.AcceptFriend);
-                    WorldManager.Instance._UI._FriendView.ServerAcceptFriendRequest (evt.Response.AcceptFriend);
 				    WorldManager.Instance._UI._FriendView.ClearFriendChatFile(evt.Response.AcceptFriend);
+                    WorldManager.Instance._UI._FriendView.ServerAcceptFriendRequest (evt.Response.AcceptFriend);
 				    WorldManager.Instance._UI._WorldView.UpdateNotifications();
 				}
 				else if (evt.Response.BeingAcceptedBy != null)
