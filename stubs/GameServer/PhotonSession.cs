@@ -128,7 +128,7 @@ namespace GarrisonGameServer
                     break;
                 case Keys.OpProfileUpdate:
                     int? diamond = ProfileUpdate(p);
-                    Send(code, diamond < 0 ? ReturnUpdateFailed : Keys.ReturnOk, p);
+                    Send(code, diamond == FacebookTaken ? ReturnUpdateFailedFacebook : diamond < 0 ? ReturnUpdateFailed : Keys.ReturnOk, p);
                     if (diamond >= 0)
                         Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = new Dictionary<byte, object> { { 0, diamond } } });
                     break;
@@ -474,13 +474,16 @@ namespace GarrisonGameServer
         /// <summary>
         /// Keeps the record fields a ProfileUpdate carries, and links or unlinks outside ids. A new
         /// nickname costs ChangeNameCost diamonds: answers the diamonds left after a rename, -1 (and
-        /// keeps nothing) when there are too few, else null.
+        /// keeps nothing) when there are too few, FacebookTaken (and keeps nothing) when another
+        /// player holds the Facebook id, else null.
         /// </summary>
         private int? ProfileUpdate(Dictionary<byte, object> p)
         {
             lock (server.Sync)
             {
                 int? left = null;
+                if (Get(p, Keys.ProfileFacebook) is string bound && server.Accounts.Any(o => o != account && o.Facebook == bound))
+                    return FacebookTaken;
                 if (Get(p, 1) is string name && name != (string)account.Profile["nickname"])
                 {
                     left = ((int?)account.Profile["diamond"] ?? 0) - ChangeNameCost();

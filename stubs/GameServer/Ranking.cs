@@ -16,7 +16,8 @@ namespace GarrisonGameServer
         private const byte OpLeaderboardAction = 120;
         private const byte OpUserRankAction = 124;
         private const int BoardSize = 50;
-        private const short ReturnUpdateFailed = 100;
+        private const short ReturnUpdateFailed = 100, ReturnUpdateFailedFacebook = 101;
+        private const int FacebookTaken = -2;
 
         /// <summary>ChangeNameCost of info_gamesettings.json.</summary>
         private int ChangeNameCost()
