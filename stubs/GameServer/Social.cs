@@ -142,6 +142,15 @@ namespace GarrisonGameServer
                         s.Send(OpGuild, GuildNameTaken, p);
                         return;
                     }
+                    // the guild costs GuildCreateCost diamonds (info_gamesettings.json)
+                    int left = ((int?)me.Profile["diamond"] ?? 0) - ((int?)GameSettings()?["GuildCreateCost"] ?? 0);
+                    if (left < 0)
+                    {
+                        s.Send(OpGuild, Failed, p);
+                        return;
+                    }
+                    me.Profile["diamond"] = left;
+                    s.SendEvent(1, new Dictionary<byte, object> { { 0, left } });
                     g = new GuildRecord { ID = guilds.Count == 0 ? 1 : guilds.Keys.Max() + 1, Name = (string)p[0], Desc = p.TryGetValue(8, out object d) ? d as string ?? "" : "", Avatar = (int?)me.Profile["avatar"] ?? 1 };
                     guilds[g.ID] = g;
                 }

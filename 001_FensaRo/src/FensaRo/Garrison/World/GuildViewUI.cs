@@ -6,6 +6,7 @@ using FensaRo.Garrison.Common;
 using FensaRo.Garrison.Data;
 using FensaRo.Garrison.LanvoFen;
 using FensaRo.Garrison.Manager;
+using static FensaRo.Garrison.Utils.MySqlSerialization;
 
 namespace FensaRo.Garrison.World
 {
@@ -319,6 +320,12 @@ namespace FensaRo.Garrison.World
         {
             if (string.IsNullOrEmpty(CreateGuildNameInput.text))
                 return;
+            if (GarrisonSingleton<ProfileManager>.Instance.GetCurrencyByType(CurrencyType.DIAMOND) < GarrisonSingleton<GameSettingsManager>.Instance.Settings.GuildCreateCost)
+            {
+                UIMessageView.Show(LOC.TXT("__ERROR"), string.Format(LOC.TXT("__CURRENCYNOTENOUGH0") + "{0}" + LOC.TXT("__CURRENCYNOTENOUGH1"), LOC.TXT(LocalizedStrings.GetCurrencyLOC(CurrencyType.DIAMOND))),
+                    UIMessageView.IconType.Error, false, new List<UnityAction> { delegate { } });
+                return;
+            }
 
             NMOperation.GuildAction action = NMOperation.GuildAction.CreateCommand<NMOperation.GuildAction>();
             action.Request.CreateGuild = CreateGuildNameInput.text;
