@@ -67,7 +67,7 @@ namespace Garrison.Tests
         public SocialSession()
         {
             Directory.CreateDirectory(Persistent);
-            // the server's tables allow push notifications
+            // the server's tables allow push notifications, and the others' names cost nothing (Eve pays for her guild)
             string assets = Path.Combine(Persistent, "assets");
             foreach (string file in Directory.GetFiles(BootTests.Assets, "*", SearchOption.AllDirectories))
             {
@@ -76,7 +76,7 @@ namespace Garrison.Tests
                 File.Copy(file, copy);
             }
             string settings = Path.Combine(assets, "json", "info_gamesettings.json");
-            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"UsePushNotification\":0", "\"UsePushNotification\":1"));
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"UsePushNotification\":0", "\"UsePushNotification\":1").Replace("\"ChangeNameCost\":50", "\"ChangeNameCost\":0"));
             Server = new GameServer(assets);
             JsonNode start = JsonNode.Parse(File.ReadAllText(Server.StartPlayerPath));
             start["profile"]["tutorial_complete"] = 2047;
@@ -128,6 +128,8 @@ namespace Garrison.Tests
             dan.Do(Chat(Me, "are you there?", NMOperation.ChatAction.MessageType.Private), 117);
             Shot("unread", "wait 2");
             Shot("removed", "FriendItem.RemoveFriend\nwait 2\ntap UIMessageView/GeneralWindow/Button0\nwait 1");
+            // the chat panel, still titled Bob, after Bob is removed: a line typed there is no world chat
+            Run("FriendViewUI.ShowCorrespondingFriendPanel 3\nwait 1\ntype UICamera/FriendView(Clone)/Chat/FriendChat/MessageInput still there\nFriendChatView.OnSendClicked", "failed ChatAction");
 
             // #49 guild: suggestions, join, guild chat, leave, create
             Shot("guilds", "WorldManager.PushNext MAIN\nwait 1\nWorldManager.PushNext GUILD\nwait 2");
@@ -318,6 +320,13 @@ namespace Garrison.Tests
             Assert.Contains("ChatLog: \"Eve: welcome\nGuest: hi all\"", Screen("guildchat"));
             Assert.Contains("ChatTitle: \"Eve\"\n        ChatLog: \"Guest: just you\nEve: just me\"", Screen("guildprivate"));
             Assert.Contains("ChatLog: \"Guest: hello world\nBob: hi everyone\"", Screen("worldchat"));
+        }
+
+        [Fact]
+        public void AFriendsLineStaysAFriendsLine()
+        {
+            Assert.Contains("failed ChatAction: 1", s.Output);
+            Assert.DoesNotContain("still there", Screen("worldchat"));
         }
 
         [Fact]
