@@ -81,13 +81,13 @@ namespace Garrison.Tests
         [Fact]
         public void DestroyingTheEnemyCastleWinsTutorialZeroWithItsRewardAndProgress()
         {
-            Assert.Contains("TutorialText: \"__TUTORIAL0_DESTROYCASTLE\"", s.Screen(1));
+            Assert.Contains("TutorialText: \"The lane is clear. Destroy the enemy castle!\"", s.Screen(1));
             Assert.Contains("AEGIS - Request attack - CASTLE(Clone)", s.Output);
             Assert.Contains("tutorial_complete tutorial_id=Combat0", s.Output);
             Assert.Contains("\n1024\n", s.Output);
             Assert.Contains("MatchEndMenu(Clone)\n      Victory", s.Screen(2));
             Assert.Contains("OnWealthUpdate: Gold: 5200,", s.Output);
-            Assert.Contains("TutorialText: \"__TUTORIAL1_WELCOME\"", s.Screen(3));
+            Assert.Contains("TutorialText: \"Now lead three heroes at once.\"", s.Screen(3));
         }
 
         [Fact]

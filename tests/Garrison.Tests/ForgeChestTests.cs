@@ -115,7 +115,7 @@ namespace Garrison.Tests
         public void SkillIsUnlockedAndKept() // #28
         {
             Assert.Contains("OnWealthUpdate: Gold: 3680, Diamond: 200, Soulstone: 190", s.Output);
-            Assert.Contains("Purchase complete: __SKILLS __UNLOCK", s.Screen(4));
+            Assert.Contains("Purchase complete: Skill Unlock", s.Screen(4));
             Assert.Contains("\"skills\":\"1;2;22\"", s.Record);
         }
 

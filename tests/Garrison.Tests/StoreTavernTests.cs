@@ -183,7 +183,7 @@ quit
             Assert.Contains("BannerText: \"Rune Forge\"", s.Screen(5));
             Assert.Contains("m_itemName: \"Darkwitch\"", s.Screen(5));
             Assert.DoesNotContain("m_itemName: \"Gladiator\"", s.Screen(6));
-            Assert.Contains("HeroDescription: \"__GLADIATOR_BIO\"", s.Screen(7));
+            Assert.Contains("HeroDescription: \"Gladiator spins through enemy lines and rallies allies with a battle cry.\"", s.Screen(7));
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace Garrison.Tests
         {
             Assert.Contains("tutorial_start tutorial_id=Combat0", s.Output);
             Assert.Contains("1000001_Tutorial_0", s.Output);
-            Assert.Contains("TutorialText: \"__TUTORIAL0_WELCOME\"", s.Screen(1));
+            Assert.Contains("TutorialText: \"Welcome, commander! Aegis will lead your first attack.\"", s.Screen(1));
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace Garrison.Tests
         {
             string screen = s.Screen(2);
             Assert.Contains("tutorial_step step_index=2", s.Output);
-            Assert.Contains("TutorialText: \"__TUTORIAL0_SPAWNAEGIS\"", screen);
+            Assert.Contains("TutorialText: \"Tap Aegis's card to send him into battle.\"", screen);
             Assert.Contains("TutorialBlock(Clone)", screen);
         }
 
@@ -71,7 +71,7 @@ namespace Garrison.Tests
             int zero = s.Output.IndexOf("\n1024\n", StringComparison.Ordinal);
             Assert.True(zero > 0);
             Assert.Contains("tutorial_start tutorial_id=Combat1", s.Output.Substring(zero));
-            Assert.Contains("TutorialText: \"__TUTORIAL1_WELCOME\"", s.Screen(3));
+            Assert.Contains("TutorialText: \"Now lead three heroes at once.\"", s.Screen(3));
             Assert.Contains("\n1536\n", s.Output);
             Assert.Contains("\n1792\n", s.Output);
             Assert.Contains("RewardCollectedView", s.Screen(4));
@@ -80,8 +80,8 @@ namespace Garrison.Tests
         [Fact]
         public void WorldRunsTheGuidedMenuTutorialByForcedTaps()
         {
-            Assert.Contains("TutorialText: \"__MENUTUTORIAL4_WELCOME\"", s.Screen(4));
-            Assert.Contains("TutorialText: \"__MENUTUTORIAL4_TAVERN\"", s.Screen(5));
+            Assert.Contains("TutorialText: \"Well done! Now meet your heroes.\"", s.Screen(4));
+            Assert.Contains("TutorialText: \"Tap the tavern.\"", s.Screen(5));
             Assert.Contains("M4TavernTapped", s.Output);
         }
 
@@ -93,7 +93,7 @@ namespace Garrison.Tests
             string after = s.Output.Substring(pvp);
             Assert.Contains("tutorial_start tutorial_id=Combat3", after);
             Assert.Contains("1000001_Tutorial_3", after);
-            Assert.Contains("TutorialText: \"__TUTORIAL3_WELCOME\"", s.Screen(6));
+            Assert.Contains("TutorialText: \"Your first match. Destroy the enemy castle!\"", s.Screen(6));
             Assert.Contains("tutorial_skip tutorial_id=Combat3", after);
             Assert.Contains("\n1920\n", after);
         }
@@ -175,13 +175,13 @@ namespace Garrison.Tests
         public void GuidedMenuTutorialRunsOnForcedTapsToItsCompletion()
         {
             Assert.Contains("Garrison switch: MAIN -> TAVERN", BootTests.Screen(s.Output, 0));
-            Assert.Contains("TutorialText: \"__MENUTUTORIAL4_HEROES\"", BootTests.Screen(s.Output, 1));
+            Assert.Contains("TutorialText: \"Tap a hero to see it.\"", BootTests.Screen(s.Output, 1));
             Assert.Contains("\n1856\n", BootTests.Screen(s.Output, 1));
-            Assert.Contains("TutorialText: \"__MENUTUTORIAL5_SKILL\"", BootTests.Screen(s.Output, 2));
+            Assert.Contains("TutorialText: \"Aegis has a new skill! See it in the tavern.\"", BootTests.Screen(s.Output, 2));
             Assert.Contains("Garrison switch: MAIN -> QUESTS", BootTests.Screen(s.Output, 2));
-            Assert.Contains("TutorialText: \"__MENUTUTORIAL6_QUESTLIST\"", BootTests.Screen(s.Output, 3));
+            Assert.Contains("TutorialText: \"Finish quests to earn rewards.\"", BootTests.Screen(s.Output, 3));
             Assert.Contains("\n1888\n", BootTests.Screen(s.Output, 2));
-            Assert.Contains("TutorialText: \"__MENUTUTORIAL7_SKIRMISH\"", BootTests.Screen(s.Output, 4));
+            Assert.Contains("TutorialText: \"Tap the skirmish to play a match.\"", BootTests.Screen(s.Output, 4));
             Assert.Contains("\n1912\n", BootTests.Screen(s.Output, 3));
         }
 
@@ -189,17 +189,17 @@ namespace Garrison.Tests
         public void SkirmishTutorialRunsAtPreCombatAndFormation()
         {
             Assert.Contains("Garrison switch: MAIN -> PRECOMBAT", BootTests.Screen(s.Output, 4));
-            Assert.Contains("TutorialText: \"__SKIRMISHTUTORIAL_PICKTEAM\"", BootTests.Screen(s.Output, 5));
-            Assert.Contains("TutorialText: \"__SKIRMISHTUTORIAL_FORMATION\"", BootTests.Screen(s.Output, 6));
+            Assert.Contains("TutorialText: \"Pick your heroes for the match.\"", BootTests.Screen(s.Output, 5));
+            Assert.Contains("TutorialText: \"Place your heroes, then start the match.\"", BootTests.Screen(s.Output, 6));
             Assert.Contains("\n1916\n", BootTests.Screen(s.Output, 6));
         }
 
         [Fact]
         public void ColossusTutorialRunsAtTheBossViewAndItsFormation()
         {
-            Assert.Contains("TutorialText: \"__COLOSSUSTUTORIAL_BOSS\"", BootTests.Screen(s.Output, 7));
+            Assert.Contains("TutorialText: \"Fight the colossus to win rewards.\"", BootTests.Screen(s.Output, 7));
             Assert.Contains("\n1918\n", BootTests.Screen(s.Output, 7));
-            Assert.Contains("TutorialText: \"__COLOSSUSTUTORIAL_FORMATION\"", BootTests.Screen(s.Output, 8));
+            Assert.Contains("TutorialText: \"Place your heroes, then start the fight.\"", BootTests.Screen(s.Output, 8));
             Assert.Contains("\n1919\n", BootTests.Screen(s.Output, 8));
         }
     }
