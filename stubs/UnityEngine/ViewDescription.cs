@@ -348,7 +348,18 @@ namespace UnityEngine
             List<string> items = new List<string>();
             string inner = value.Trim();
             if (inner.StartsWith("[") && inner.EndsWith("]")) inner = inner.Substring(1, inner.Length - 2);
-            foreach (string s in inner.Split(',')) if (s.Trim().Length > 0) items.Add(s.Trim());
+            int depth = 0, start = 0;
+            for (int i = 0; i <= inner.Length; i++)
+            {
+                char c = i < inner.Length ? inner[i] : ',';
+                if (c == '[' || c == '{') depth++;
+                else if (c == ']' || c == '}') depth--;
+                else if (c == ',' && depth == 0)
+                {
+                    if (inner.Substring(start, i - start).Trim().Length > 0) items.Add(inner.Substring(start, i - start).Trim());
+                    start = i + 1;
+                }
+            }
             return items;
         }
 

@@ -1551,6 +1551,7 @@ namespace FensaRo.Garrison.Combat
 				LoadDefenseTower();
 				break;
 			case CombatType.CAMPAIGN:
+				LoadCampaignCastle();
 				break;
 			default:
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type + ", game content will never be loaded!");

@@ -6,16 +6,16 @@ namespace FensaRo.Garrison.Combat
 {
     /// <summary>
     /// A lane troops march along. Each team has its own chain of nodes under the path: team 1
-    /// walks the points in order, team 2 walks them backwards.
+    /// walks the points in order, team 2 and the computer's team 0 walk them backwards.
     /// </summary>
     public class Path : MonoBehaviour
     {
         public int ID;
 
-        private static readonly int[] TEAMS = { 1, 2 };
+        private static readonly int[] TEAMS = { 0, 1, 2 };
 
         /// <summary>
-        /// Builds a path object with one node chain per player team from a map config entry.
+        /// Builds a path object with one node chain per team from a map config entry.
         /// </summary>
         public static Path CreatePath(PathAtrribute data)
         {
@@ -30,6 +30,8 @@ namespace FensaRo.Garrison.Combat
                 {
                     Vector3 point = team == 1 ? data.points[i] : data.points[count - 1 - i];
                     GameObject nodeGo = new GameObject(string.Format("Node_team{0}_{1}", team, i));
+                    nodeGo.layer = LayerConst.PathNode;
+                    nodeGo.AddComponent<SphereCollider>();
                     nodeGo.transform.SetParent(go.transform, false);
                     nodeGo.transform.position = point;
                     PathNode node = nodeGo.AddComponent<PathNode>();
