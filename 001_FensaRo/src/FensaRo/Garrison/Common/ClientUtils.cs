@@ -17,19 +17,17 @@ namespace FensaRo.Garrison.Common
         }
 
         /// <summary>
-        /// Loads a scene; async loads it in the background, otherwise at once.
+        /// Loads a scene; async loads it in the background (the load is returned), otherwise at once.
         /// </summary>
-        public static void PushScene(string sceneName, LoadSceneMode mode, bool async = true)
+        public static AsyncOperation PushScene(string sceneName, LoadSceneMode mode, bool async = true)
         {
             Debug.LogFormat("load scene {0} ({1})", sceneName, mode);
             if (async)
             {
-                SceneManager.LoadSceneAsync(sceneName, mode);
+                return SceneManager.LoadSceneAsync(sceneName, mode);
             }
-            else
-            {
-                SceneManager.LoadScene(sceneName, mode);
-            }
+            SceneManager.LoadScene(sceneName, mode);
+            return null;
         }
 
         public static void QuitApplication()

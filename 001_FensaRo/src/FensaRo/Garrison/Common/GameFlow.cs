@@ -161,16 +161,23 @@ namespace FensaRo.Garrison.Common
             {
                 scene = CONST.SCENE_CAMPAIGN;
             }
-            ClientUtils.PushScene(scene, LoadSceneMode.Single);
+            combatLoad = ClientUtils.PushScene(scene, LoadSceneMode.Single);
         }
 
+        private AsyncOperation combatLoad;
+
         /// <summary>
-        /// Plays the current fight again from its start.
+        /// Plays the current fight again from its start. The fight's scene takes its room with it
+        /// (CombatManager.OnDestroy), so the room is made again with the same players once the new
+        /// scene is there, before it starts loading the fight.
         /// </summary>
         public void RestartCombat()
         {
             Time.timeScale = 1f;
+            string room = GameRoom.Instance.Name;
+            List<FensaRo.Garrison.Data.RoomPlayerInfo> players = GameRoom.Instance.CurrentRoomPlayers;
             PushNext(OverallStage.COMBAT, true);
+            combatLoad.completed += load => players.ForEach(GameRoom.CreateInstance(room).AddPlayerInfo);
         }
 
         /// <summary>
