@@ -177,7 +177,11 @@ namespace FensaRo.Garrison.Common
             string room = GameRoom.Instance.Name;
             List<FensaRo.Garrison.Data.RoomPlayerInfo> players = GameRoom.Instance.CurrentRoomPlayers;
             PushNext(OverallStage.COMBAT, true);
-            combatLoad.completed += load => players.ForEach(GameRoom.CreateInstance(room).AddPlayerInfo);
+            combatLoad.completed += load =>
+            {
+                NetworkManager.Instance.Client.JoinRoom(room);
+                players.ForEach(GameRoom.Instance.AddPlayerInfo);
+            };
         }
 
         /// <summary>
