@@ -11,11 +11,14 @@ namespace Garrison.Tests
     /// <summary>
     /// One session of a player past the tutorials who has cleared boss level 1 and not claimed its
     /// reward: the claim at the world's entry (#58), the boss screen with a reroll and a boss fight
-    /// (#59), a quick match's opponent refreshed (#57), a PvP matchmaking cancelled (#53), and a
-    /// campaign level fought and won with the debug button (#60, #73).
+    /// (#59), a quick match's opponent refreshed (#57), restarted and surrendered (#70), a PvP
+    /// matchmaking cancelled (#53), a campaign level fought to its end (#60), and the level again,
+    /// restarted and won with the debug button (#70, #73).
     /// </summary>
     public class ModesSession : IDisposable
     {
+        /// <summary>Into the fight from the formation, then the pause menu's restart, back to the formation.</summary>
+        const string Restart = "FormationMenu.OnClickStartCombat\nwait 2\nCombatViewUI.PauseGame\nPauseMenu.OnRestartClicked\nwait 10\nscreen\n";
         const string Lines =
                 "wait 12\n" +
                 "WorldManager.PushNext MAIN\n" +
@@ -53,7 +56,10 @@ namespace Garrison.Tests
                 "FormationMenu.OnClickRefreshOpponent\n" +
                 "wait 5\n" +
                 "screen\n" +
-                "GameFlow.QuitMatch\n" +
+                Restart +
+                "FormationMenu.OnClickStartCombat\nwait 2\nCombatViewUI.PauseGame\nPauseMenu.OnQuitMatchClicked\n" +
+                "tap UIMessageView/WarningWindow/Button0\nwait 3\nscreen\n" +
+                "MatchEndMenu.OnContinueClicked\n" +
                 "wait 8\n" +
                 "WorldManager.PushNext MAIN\n" +
                 "wait 1\n" +
@@ -77,6 +83,22 @@ namespace Garrison.Tests
                 "FormationMenu.OnClickStartCombat\n" +
                 "wait 3\n" +
                 "screen\n" +
+                "CombatManager.SwitchAutoMove true\n" +
+                "wait 40\n" +
+                "screen\n" +
+                "MatchEndMenu.OnContinueClicked\n" +
+                "wait 8\n" +
+                "WorldManager.PushNext MAIN\n" +
+                "wait 1\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[13]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "CampaignViewUI.OnLevelBtnClicked 1\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 8\n" +
+                Restart +
+                "FormationMenu.OnClickStartCombat\n" +
+                "wait 3\n" +
                 "gui CampaignManager Win\n" +
                 "wait 3\n" +
                 "screen\n" +
@@ -154,12 +176,44 @@ namespace Garrison.Tests
         }
 
         [Fact]
-        public void CampaignLevelIsFoughtAndWonWithTheDebugButton()
+        public void RestartStartsTheSameQuickMatchAgainFromItsFormation()
+        {
+            Assert.Contains("game flow: COMBAT -> COMBAT", s.Output);
+            Assert.Contains("FormationMenu(Clone)", s.Screen(7));
+            Assert.Contains("][team2]", s.Screen(7));
+            Assert.Equal(Line(s.Screen(6), "RightPlayerNameText"), Line(s.Screen(7), "RightPlayerNameText"));
+        }
+
+        [Fact]
+        public void SurrenderInAQuickMatchEndsItInADefeat()
+        {
+            Assert.DoesNotContain("unhandled room variable at offline engine, key=26", s.Output);
+            Assert.Contains("game_over game_type=quickmatch result=lose", s.Output);
+            Assert.Contains("MatchEndMenu(Clone)", s.Screen(8));
+            Assert.Contains("DEFEAT", s.Screen(8));
+        }
+
+        [Fact]
+        public void CampaignLevelSpawnsTheChosenHeroesAndEndsWhenItsMonsterFalls()
         {
             Assert.Contains("Garrison switch: MAIN -> CAMPAIGN", s.Output);
-            Assert.Contains("load scene Campaign (Single)", s.Output);
-            Assert.Contains("CampaignRoot", s.Screen(8));
-            Assert.Contains("game_over game_type=pve result=win", s.Output);
+            Assert.Contains("CampaignView(Clone)", s.Screen(9));
+            string fight = BootTests.ScreenPrint(s.Output, 10);
+            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(fight, @"SingleCombatCard\(Clone\)").Count);
+            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(fight, @"\[id\d+\]\[team1\]").Count);
+            Assert.DoesNotContain("Fail to find path node", s.Output);
+            Assert.Contains("---> Troop Dead, team :0", s.Screen(10));
+            Assert.Contains("game_over game_type=pve result=win", s.Screen(10));
+            Assert.Contains("VICTORY", s.Screen(11));
+        }
+
+        [Fact]
+        public void CampaignLevelIsRestartedAndWonWithTheDebugButton()
+        {
+            Assert.Contains("FormationMenu(Clone)", s.Screen(12));
+            Assert.Contains("RightPlayerNameText: \"Computer\"", s.Screen(12));
+            Assert.Contains("game_over game_type=pve result=win", s.Screen(12));
+            Assert.Contains("CampaignRoot", s.Screen(13));
         }
 
         static string Line(string screen, string name)
