@@ -93,7 +93,8 @@ namespace FensaRo.Garrison.Common
         }
 
         /// <summary>
-        /// Lets go of every load of the asset, or of one when all is false.
+        /// Lets go of every load of the asset; when all is false, of one load but never the last,
+        /// so an object the caller keeps (a cached prefab) is not destroyed with its bundle.
         /// </summary>
         public void UnloadAsset(string name, bool all = true)
         {
@@ -102,7 +103,7 @@ namespace FensaRo.Garrison.Common
             {
                 return;
             }
-            int count = all ? refs.Count : 1;
+            int count = all ? refs.Count : Math.Min(1, refs.Count - 1);
             for (int i = 0; i < count && refs.Count > 0; i++)
             {
                 refs[refs.Count - 1].Release();
