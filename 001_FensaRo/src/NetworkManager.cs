@@ -37,6 +37,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
     bool heartBeatFlag;
     float updateRate = 5;
     Coroutine heartBeatCoroutine;
+    Coroutine checkHeartBeatCoroutine;
     public float UpdateRate
     {
         get { return updateRate; }
@@ -447,14 +448,18 @@ public class NetworkManager : UnitySingleton<NetworkManager>
         networkReachability = Application.internetReachability;
         CancelInvoke();
         // Zero means no reply yet, and CheckHeartBeat never times out before the first heartbeat
-        // arrives. The old ping loop is stopped first so reconnects do not double the pings.
+        // arrives. The old ping and check loops are stopped first so reconnects do not double them.
         heartBeatTime = 0;
         if (heartBeatCoroutine != null)
         {
             StopCoroutine(heartBeatCoroutine);
         }
+        if (checkHeartBeatCoroutine != null)
+        {
+            StopCoroutine(checkHeartBeatCoroutine);
+        }
         heartBeatCoroutine = StartCoroutine(HeartBeat());
-        StartCoroutine(CheckHeartBeat());
+        checkHeartBeatCoroutine = StartCoroutine(CheckHeartBeat());
     }
 
     public IEnumerator HeartBeat()

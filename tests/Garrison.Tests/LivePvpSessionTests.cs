@@ -55,14 +55,18 @@ namespace Garrison.Tests
                 File.WriteAllText(server.StartPlayerPath, start.ToJsonString());
                 server.Start(0, GameServer.DefaultPhotonPort);
                 // the server's operator acts when the client shows it got there
-                Output = Play(new Dictionary<string, string>
+                Output = Play(server, persistent, Lines, new List<(string, string)>
                 {
-                    { "game_start game_type=pvp", "drop" },
-                    { "GAMING -> MATCHEND", "kick 1000001" },
+                    ("game_start game_type=pvp", "drop"),
+                    ("GAMING -> MATCHEND", "kick 1000001"),
                 });
             }
 
-            string Play(Dictionary<string, string> actions)
+            /// <summary>
+            /// Runs the Player with the typed lines; the server's operator runs each action's command
+            /// once, in order, at the first output line (after the one before) holding its text.
+            /// </summary>
+            internal static string Play(GameServer server, string persistent, string lines, List<(string Text, string Command)> actions)
             {
                 var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
                 start.ArgumentList.Add(typeof(Player.Program).Assembly.Location);
@@ -78,16 +82,17 @@ namespace Garrison.Tests
                             return;
                         lock (output)
                             output.AppendLine(e.Data);
-                        foreach (var a in actions.Where(a => e.Data.Contains(a.Key)).ToList())
+                        if (actions.Count > 0 && e.Data.Contains(actions[0].Text))
                         {
-                            actions.Remove(a.Key);
+                            string command = actions[0].Command;
+                            actions.RemoveAt(0);
                             lock (output)
-                                output.AppendLine("[server] " + server.Command(a.Value));
+                                output.AppendLine("[server] " + server.Command(command));
                         }
                     };
                     p.BeginOutputReadLine();
                     var err = p.StandardError.ReadToEndAsync();
-                    p.StandardInput.Write(Lines.Replace("\n", Environment.NewLine));
+                    p.StandardInput.Write(lines.Replace("\n", Environment.NewLine));
                     p.StandardInput.Close();
                     Assert.True(p.WaitForExit(120000));
                     p.WaitForExit();
@@ -153,6 +158,39 @@ namespace Garrison.Tests
             Assert.True(kick > 0);
             Assert.DoesNotContain("Connecting to", output.Substring(kick));
             Assert.Contains("Title: \"Warning\"", Screen(3));
+        }
+    }
+
+    /// <summary>
+    /// Job #10 in the world: a silent link is found by the heartbeat and logged in again, and the
+    /// pings start again after that reconnect, so a second silent link is found the same way.
+    /// </summary>
+    [Collection("Server")]
+    public class HeartbeatSessionTests
+    {
+        [Fact]
+        public void SecondSilentLinkIsFoundAndReconnectedLikeTheFirst()
+        {
+            GameServer server = new GameServer(BootTests.Assets);
+            string persistent = BootTests.SavedVeteran(server, 1000079);
+            server.Start(0, GameServer.DefaultPhotonPort);
+            try
+            {
+                // the link goes silent each time the client reads itself connected
+                string output = LivePvpSessionTests.Session.Play(server, persistent,
+                    "wait 14\nNetworkManager.get_IsConnected\nwait 20\nNetworkManager.get_IsConnected\nwait 20\nNetworkManager.get_IsConnected\nquit\n",
+                    new List<(string, string)> { ("= True", "mute"), ("= True", "mute") });
+                // the log's errors (the heartbeat's) come after the rest: standard error is read apart
+                string[] parts = output.Split("[server] muted");
+                Assert.Equal(3, parts.Length);
+                Assert.Contains("Login succeeded for user: 1000079", parts[1]);
+                Assert.Contains("Login succeeded for user: 1000079", parts[2]);
+                Assert.Equal(2, parts[2].Split("Heart beat stopped").Length - 1);
+            }
+            finally
+            {
+                server.Stop();
+            }
         }
     }
 }

@@ -80,11 +80,13 @@ namespace FensaRo.Garrison.Common
         }
 
         /// <summary>
-        /// Drops the connection and all session state and boots again from the Loading scene.
+        /// Drops the connection and all session state and boots again from the Loading scene. The
+        /// persistent NetworkManager's heartbeat and connecting stop; the loading screen starts them.
         /// </summary>
         public static void RestartGame()
         {
             NetworkManager.RestartNetworkManager();
+            NetworkManager.Instance.StopAllCoroutines();
             NetworkManager.Instance.DestroyOfflineEngine();
             GameRoom.Destroy();
             GameFlow flow = Create();
@@ -195,12 +197,16 @@ namespace FensaRo.Garrison.Common
         }
 
         /// <summary>
-        /// The connection is back (or given up for a restart): the reconnect tries start over and
-        /// the reconnecting notice goes.
+        /// The connection is back (or given up for a restart): the reconnect tries start over, the
+        /// heartbeat starts again when connected, and the reconnecting notice goes.
         /// </summary>
         public void ResetConnection()
         {
             NetworkManager.Instance.ResetConnection();
+            if (NetworkManager.Instance.IsConnected)
+            {
+                NetworkManager.Instance.OnClientConnected();
+            }
             UIMessageView.ToggleReconnectingScreen(false);
         }
 
