@@ -92,7 +92,7 @@ wait 1
 screen
 QuestViewUI.SwitchTag 2
 wait 1
-UICamera/QuestView(Clone)/Screens/Achievement/Content/SingleQuestView(Clone)[0]/SingleQuestView.ClaimQuestReward
+UICamera/QuestView(Clone)/Screens/Achievement/Content/SingleQuestView(Clone)[1]/SingleQuestView.ClaimQuestReward
 wait 1
 RewardCollectedViewUI.OnOKButtonPressed
 UICamera/RewardCollectedView(Clone)/Backdrop/OuterClickUIClose.CloseRewardCollectedPage
