@@ -7,7 +7,8 @@ namespace FensaRo.Garrison.Common
     /// <summary>
     /// Client settings: the server addresses and the player's saved preferences. Every HTTP
     /// address is built from one base URL (GARRISON_SERVER_HTTP, default http://127.0.0.1:8080) and
-    /// the game server host is GARRISON_SERVER_PHOTON (default 127.0.0.1). The preferences are read
+    /// the game server host is GARRISON_SERVER_PHOTON (default 127.0.0.1); GARRISON_ENABLE_ROBOT=true
+    /// turns on the robot troops of a fight against a robot (off by default). The preferences are read
     /// from the save file when the settings are first used; callers write them back themselves.
     /// </summary>
     public class GameSettings
@@ -37,6 +38,7 @@ namespace FensaRo.Garrison.Common
             APIServerAddress = (string.IsNullOrEmpty(http) ? DefaultHttpServer : http).TrimEnd('/');
             GameServerIP = string.IsNullOrEmpty(photon) ? DefaultPhotonServer : photon;
             AssetBundleIP = APIServerAddress + "/res/{0}/";
+            bool.TryParse(Environment.GetEnvironmentVariable("GARRISON_ENABLE_ROBOT"), out EnableRobot);
         }
 
         public string APIServerAddress { get; private set; }
