@@ -39,7 +39,7 @@ namespace Garrison.Tests
                         Labels + "[3]/WorldLabel.OnLabelPress", "wait 1", "QuestViewUI.OnBackButtonPressed", "wait 1",
                         Labels + "[3]/NotificationIcon/Image.get_enabled",
                         "\"Main Camera/Transform.get_position\"", "CameraController.Zoom false 5",
-                        "\"Main Camera/Transform.get_position\"", "CameraController.NewDrag 0,0,0 1,0,0 -4,0,0",
+                        "\"Main Camera/Transform.get_position\"", "drag WorldRoot/WorldMap 900,500 700,500 400,500",
                         "\"Main Camera/Transform.get_position\"",
                         "BannerViewUI.OnSettingsClicked", "wait 1",
                         "tap " + Settings + "/Music", "tap " + Settings + "/AutoCast", Settings + "/MusicVolume/Slider.set_value 40",
@@ -120,7 +120,7 @@ namespace Garrison.Tests
             Assert.Contains("MAIN -> LEADERBOARD", s.Output);
             Assert.Contains("MAIN -> QUESTS", s.Output);
             Assert.Contains("\n= True\n", s.Output.Replace("\r", ""));
-            Assert.Contains("= (0.0, 20.0, -10.0)\n= (0.0, 6.8, -2.4)\n= (5.0, 6.8, -2.4)", s.Output.Replace("\r", ""));
+            Assert.Contains("= (0.0, 20.0, -10.0)\n= (0.0, 6.8, -2.4)\n= (4.1, 6.8, -2.4)", s.Output.Replace("\r", ""));
         }
 
         [Fact]

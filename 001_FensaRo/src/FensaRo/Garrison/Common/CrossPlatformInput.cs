@@ -33,6 +33,8 @@ namespace FensaRo.Garrison.Common
         private int endFrame = -1;
         private Vector2 beginPosition;
         private Vector2 position;
+        private Vector3 dragGround;
+        private Combat.Troop.FormationHelper formationDrag;
 
         /// <summary>
         /// Screen distance between where the last touch began and where it ended (or is now).
@@ -84,17 +86,44 @@ namespace FensaRo.Garrison.Common
 
         /// <summary>
         /// A drag on the battlefield while rectangle selection is on spans a selection rectangle
-        /// from where it began to where it is; it ends with the touch.
+        /// from where it began to where it is; it ends with the touch. While formation is on, a
+        /// touch that begins on a hero drags it over the grid; else a drag with the drag gesture
+        /// on pans the camera (while its control is on), keeping the ground point it began on
+        /// under the touch.
         /// </summary>
         private void Update()
         {
             CameraController cam = CameraController.Instance;
-            if (cam == null || Combat.CombatManager.Instance == null)
+            if (cam == null)
                 return;
-            if (touching && TouchReleaseDistance > DRAG_THRESHOLD && IsGestureActive(GestureType.RectangleSelection))
+            if (Combat.CombatManager.Instance != null && touching && TouchReleaseDistance > DRAG_THRESHOLD && IsGestureActive(GestureType.RectangleSelection))
                 cam.EnterRectangleSelection((beginPosition + position) / 2f, new Vector2(Mathf.Abs(position.x - beginPosition.x), Mathf.Abs(position.y - beginPosition.y)));
             else if (!touching && cam.IsInRectangleSelection)
                 cam.QuitRectangleSelection();
+            RaycastHit hit;
+            if (IsTouchBegin())
+            {
+                dragGround = GroundPoint();
+                formationDrag = IsGestureActive(GestureType.Formation) && Physics.Raycast(Camera.main.ScreenPointToRay(position), out hit, 1000f, LayerConst.Masks.Troops) ? hit.transform.GetComponent<Combat.Troop.FormationHelper>() : null;
+                if (formationDrag != null)
+                    formationDrag.OnDragBegin();
+            }
+            if (formationDrag != null && touching)
+                formationDrag.OnDrag(GroundPoint());
+            else if (formationDrag != null)
+            {
+                formationDrag.OnDragEnd();
+                formationDrag = null;
+            }
+            else if (IsOnDragGesture && cam.ControlEnabled)
+                cam.NewDrag(cam.transform.position, dragGround, GroundPoint());
+        }
+
+        /// <summary>The point of the ground plane (y 0) under the touch.</summary>
+        private Vector3 GroundPoint()
+        {
+            Ray ray = Camera.main.ScreenPointToRay(position);
+            return ray.origin - ray.direction * (ray.origin.y / ray.direction.y);
         }
 
         /// <summary>Fed between frames: the next frame sees the touch begin (move, end).</summary>
