@@ -531,7 +531,7 @@ namespace UnityEngine
             foreach (InvokeEntry e in invokes.ToArray())
             {
                 if (e.cancelled || e.owner.destroyed) { e.cancelled = true; continue; }
-                if (time < e.at - Eps || !e.owner.gameObject.activeInHierarchy) continue;
+                if (time < e.at - Eps) continue;
                 if (e.repeat > 0f) e.at += e.repeat; else e.cancelled = true;
                 CallByName(e.owner, e.method, null, false);
             }
