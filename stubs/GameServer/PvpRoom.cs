@@ -62,8 +62,9 @@ namespace GarrisonGameServer
         }
 
         /// <summary>
-        /// A PvP team also lists its castle, resource point, foot soldier and tower (the client
-        /// loads their prefabs and skills from the team's list), with their skills from info_skill.json.
+        /// A team (of a PvP room or a fight the client plays itself) also lists its castle, resource
+        /// point, foot soldier and tower (the client loads their prefabs, skills and levels from the
+        /// team's list), with their skills from info_skill.json.
         /// </summary>
         public void AddBuildings(Dictionary<byte, object> info)
         {

@@ -15,7 +15,7 @@ namespace Garrison.Tests
     {
         public readonly string Output;
         /// <summary>The local team's AEGIS (network ids are handed out in spawn order).</summary>
-        public const string Aegis = "QuickMatchRoot/Troops/[id9][team1]AEGIS";
+        public const string Aegis = "QuickMatchRoot/Troops/[id13][team1]AEGIS";
         const string SkillButton = "QuickMatchRoot/QuickMatchUI/CombatView(Clone)/Skills/Skill0";
         const string Robots = "QuickMatchRoot/Troops";
         /// <summary>The robot heroes' skill cooldowns, read twice in the fight (a fallen hero prints no value).</summary>
@@ -37,7 +37,7 @@ namespace Garrison.Tests
                 "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" +
                 "FormationMenu.OnClickStartCombat\nwait 5\nscreen\n" +
                 // #66: hold the skill button (range), the click's UseTroopSkill, the stun and its end.
-                "wait 7\ntap " + SkillButton + "\nscreen\nCombatViewUI.UseTroopSkill 0\nwait 0.3\nscreen\nwait 2.5\nscreen\n" +
+                "wait 6\ntap " + SkillButton + "\nscreen\nCombatViewUI.UseTroopSkill 0\nwait 0.3\nscreen\nwait 2.5\nscreen\n" +
                 RobotCooldowns +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove -32,0,-20\nwait 3\n" +
@@ -45,7 +45,7 @@ namespace Garrison.Tests
                 "CombatViewUI.PauseGame\nwait 1\nscreen\nPauseMenu.OnResumeClicked\n" + RobotCooldowns +
                 // #71: a screen every 5 s, so each kill notice (shown 5.7 s) is seen; then #72: the match
                 // end with its loot, the stats, back to it and on to the world.
-                "wait 20\nscreen\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 5\nscreen\n", 16)) +
+                string.Concat(System.Linq.Enumerable.Repeat("wait 5\nscreen\n", 20)) +
                 "MatchEndMenu.OnStatsClicked\nwait 1\nscreen\nStatsViewUI.BackToMatchEnd\nwait 1\n" +
                 "MatchEndMenu.OnContinueClicked\nwait 8\nscreen\nquit\n");
         }
@@ -140,9 +140,10 @@ namespace Garrison.Tests
         [Fact]
         public void HeroesAttackEnemiesAndResourcePointsOnTheirOwn()
         {
-            Assert.Matches(@"\[id\d\]\[team1\]\w+ - Request attack - \[id\d\]\[team2\]", s.Output);
-            Assert.Matches(@"\[id\d\]\[team2\]\w+ - Request attack - \[id\d\]\[team1\]", s.Output);
+            Assert.Matches(@"\[id\d+\]\[team1\]\w+ - Request attack - \[id\d+\]\[team2\]", s.Output);
+            Assert.Matches(@"\[id\d+\]\[team2\]\w+ - Request attack - \[id\d+\]\[team1\]", s.Output);
             Assert.Contains("Request attack - [id0][team0]RESOURCEPOINT", s.Output);
+            Assert.DoesNotContain("Unable to find resource point", s.Output);
         }
 
         // #66: the button shows the range, casts with a cooldown on it; the stun shows on the enemy hit and ends
@@ -151,7 +152,7 @@ namespace Garrison.Tests
         public void AHeroSkillCastsWithCooldownStunsItsTargetAndRobotsAutoCast()
         {
             string held = s.Screen(4), cast = s.Screen(5), later = s.Screen(6);
-            Assert.Matches(@"\[id9\]\[team1\]AEGIS\n(      .*\n)*?      PFB_AOEGraspOfDeath\(Clone\)", held);
+            Assert.Matches(@"\[id13\]\[team1\]AEGIS\n(      .*\n)*?      PFB_AOEGraspOfDeath\(Clone\)", held);
             Assert.DoesNotContain("PFB_AOEGraspOfDeath(Clone)", cast);
             Assert.Contains("skillCoolDownText: \"10\"", cast);
             Assert.Matches(@"\[team2\]\w+\n(      .*\n)*?      StunEffect", cast);
