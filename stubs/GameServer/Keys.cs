@@ -26,6 +26,7 @@ namespace GarrisonGameServer
         public const int LockboxPvP = 200;
 
         public const short ReturnOk = 0;
+        public const short ReturnNotInRoom = 2;
         public const short ReturnInvalidCredential = 100;
 
         // WorldLogin
@@ -66,6 +67,7 @@ namespace GarrisonGameServer
         public const byte CombatTime = 23;
         public const byte GameOver = 24;
         public const byte Surrender = 26;
+        public const byte CancelRoom = 27;
         public const byte RPSyncFinished = 0;
         public const byte RPPlayerInfo = 1;
         public const byte RPResource = 2;

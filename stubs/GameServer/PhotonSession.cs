@@ -143,6 +143,12 @@ namespace GarrisonGameServer
                 case Keys.OpUpdateRoomVariables when Variables(p).FirstOrDefault(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver) is Dictionary<byte, object> result && Get(result, Keys.RoomVarValue) is bool won:
                     LocalGameOver(won);
                     break;
+                case Keys.OpUpdateRoomVariables when account.RoomName == null || Variables(p).Any(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.CancelRoom):
+                    // cancelling the room (a quit formation) takes the player out of it: the update reaches no room
+                    if (account.RoomName != null)
+                        LeaveRoom();
+                    Send(code, Keys.ReturnNotInRoom, p);
+                    break;
                 case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
                     Send(code, Keys.ReturnOk, p);
                     account.Room.Ready();
@@ -284,12 +290,7 @@ namespace GarrisonGameServer
             int mid = account.MasterID;
             if (Get(p, Keys.RoomQuit) is true)
             {
-                lock (server.Sync)
-                {
-                    account.RoomName = null;
-                    account.Room?.Leave();
-                    account.Room = null;
-                }
+                LeaveRoom();
                 Send(Keys.OpRoomAction, Keys.ReturnOk, new Dictionary<byte, object> { { Keys.RoomQuit, true }, { Keys.RoomMasterID, mid } });
                 return;
             }
@@ -413,6 +414,17 @@ namespace GarrisonGameServer
             Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, opponent[Keys.PlayerMasterID] } }));
+        }
+
+        /// <summary>The player leaves the room it is in.</summary>
+        private void LeaveRoom()
+        {
+            lock (server.Sync)
+            {
+                account.RoomName = null;
+                account.Room?.Leave();
+                account.Room = null;
+            }
         }
 
         private static Dictionary<byte, object> Joined(string room, short type, int mid)
