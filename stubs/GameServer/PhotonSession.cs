@@ -143,6 +143,12 @@ namespace GarrisonGameServer
                 case Keys.OpUpdateRoomVariables when Variables(p).FirstOrDefault(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver) is Dictionary<byte, object> result && Get(result, Keys.RoomVarValue) is bool won:
                     LocalGameOver(won);
                     break;
+                case Keys.OpUpdateRoomVariables when account.RoomName == null || Variables(p).Any(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.CancelRoom):
+                    // cancelling the room (a quit formation) takes the player out of it: the update reaches no room
+                    if (account.RoomName != null)
+                        LeaveRoom();
+                    Send(code, Keys.ReturnNotInRoom, p);
+                    break;
                 case Keys.OpUpdateRoomPlayerVariables when account.Room != null && Variables(p).Any(v => Get(v, Keys.RPVarKey) is byte k && k == Keys.RPSyncFinished):
                     Send(code, Keys.ReturnOk, p);
                     account.Room.Ready();
@@ -283,12 +289,7 @@ namespace GarrisonGameServer
             int mid = account.MasterID;
             if (Get(p, Keys.RoomQuit) is true)
             {
-                lock (server.Sync)
-                {
-                    account.RoomName = null;
-                    account.Room?.Leave();
-                    account.Room = null;
-                }
+                LeaveRoom();
                 Send(Keys.OpRoomAction, Keys.ReturnOk, new Dictionary<byte, object> { { Keys.RoomQuit, true }, { Keys.RoomMasterID, mid } });
                 return;
             }
@@ -328,12 +329,9 @@ namespace GarrisonGameServer
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
-            PvpRoom room = type == 2 ? new PvpRoom(server, account, robot) : null;
-            if (room != null)
-            {
-                room.AddBuildings(me);
-                room.AddBuildings(opponent);
-            }
+            PvpRoom room = new PvpRoom(server, account, robot);
+            room.AddBuildings(me);
+            room.AddBuildings(opponent);
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
             Dictionary<byte, object> mine = new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } };
             // a boss fight (match type 20) has the player alone: the client puts the boss on the other side
@@ -342,7 +340,7 @@ namespace GarrisonGameServer
             else
                 Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(mine,
                     new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
-            if (room != null)
+            if (type == 2)
             {
                 lock (server.Sync)
                     account.Room = room;
@@ -415,10 +413,22 @@ namespace GarrisonGameServer
                 int number = server.NewRoomNumber();
                 opponent = PlayerInfo(RobotIDBegin + number % RobotCount, "Robot " + number, 2, 0, 1, account.RoomTroops, account.Troops);
             }
+            new PvpRoom(server, account, (int)opponent[Keys.PlayerMasterID]).AddBuildings(opponent);
             Send(205, Keys.ReturnOk, p);
             Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(
                 new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, opponent[Keys.PlayerMasterID] } }));
+        }
+
+        /// <summary>The player leaves the room it is in.</summary>
+        private void LeaveRoom()
+        {
+            lock (server.Sync)
+            {
+                account.RoomName = null;
+                account.Room?.Leave();
+                account.Room = null;
+            }
         }
 
         private static Dictionary<byte, object> Joined(string room, short type, int mid)
