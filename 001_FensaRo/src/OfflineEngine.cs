@@ -272,7 +272,7 @@ public class OfflineEngine
 
 			if (victim is ResUnit)
 			{
-				newHp = this.OnAttackRp(victim as ResUnit, attacker, newHp);
+				currentHPs[victim.NetworkID] = this.OnAttackRp(victim as ResUnit, attacker, newHp);
 			}
 		}
 
