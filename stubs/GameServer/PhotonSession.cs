@@ -329,9 +329,8 @@ namespace GarrisonGameServer
                 me = PlayerInfo(mid, (string)account.Profile["nickname"], 1, (int?)account.Profile["xp"] ?? 0, (int?)account.Profile["avatar"] ?? 0, troops, account.Troops, account.Profile);
                 opponent = PlayerInfo(robot, "Robot " + number, 2, 0, 1, troops, account.Troops);
             }
-            PvpRoom room = new PvpRoom(server, account, robot);
-            room.AddBuildings(me);
-            room.AddBuildings(opponent);
+            PvpRoom room = type == 2 ? new PvpRoom(server, account, robot) : null;
+            PvpRoom.AddBuildings(server, me, opponent);
             Send(Keys.OpRoomAction, Keys.ReturnOk, Joined(account.RoomName, type, mid));
             Dictionary<byte, object> mine = new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, me }, { Keys.RPVarMasterID, mid } };
             // a boss fight (match type 20) has the player alone: the client puts the boss on the other side
@@ -340,7 +339,7 @@ namespace GarrisonGameServer
             else
                 Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(mine,
                     new Dictionary<byte, object> { { Keys.RPVarKey, Keys.RPPlayerInfo }, { Keys.RPVarValue, opponent }, { Keys.RPVarMasterID, robot } }));
-            if (type == 2)
+            if (room != null)
             {
                 lock (server.Sync)
                     account.Room = room;
@@ -413,7 +412,7 @@ namespace GarrisonGameServer
                 int number = server.NewRoomNumber();
                 opponent = PlayerInfo(RobotIDBegin + number % RobotCount, "Robot " + number, 2, 0, 1, account.RoomTroops, account.Troops);
             }
-            new PvpRoom(server, account, (int)opponent[Keys.PlayerMasterID]).AddBuildings(opponent);
+            PvpRoom.AddBuildings(server, opponent);
             Send(205, Keys.ReturnOk, p);
             Protocol.WriteEvent(stream, new EventData { Code = 1, Parameters = shop.Wealth() });
             Send(Keys.OpUpdateRoomPlayerVariables, Keys.ReturnOk, VariableList(

@@ -33,7 +33,7 @@ namespace GarrisonGameServer
         private readonly int robot;
         private readonly object sync = new object();
         private readonly Dictionary<int, Unit> units = new Dictionary<int, Unit>();
-        private readonly List<JsonObject> troopRows, skillRows;
+        private readonly List<JsonObject> troopRows;
         private readonly JsonObject settings;
         private int nextID = 1;
         private int resource;
@@ -48,7 +48,6 @@ namespace GarrisonGameServer
             this.robot = robot;
             string json = Path.Combine(server.StreamingAssetsPath, "json");
             troopRows = JsonNode.Parse(File.ReadAllText(Path.Combine(json, "info_troops.json"))).AsArray().OfType<JsonObject>().ToList();
-            skillRows = JsonNode.Parse(File.ReadAllText(Path.Combine(json, "info_skill.json"))).AsArray().OfType<JsonObject>().ToList();
             JsonNode s = JsonNode.Parse(File.ReadAllText(Path.Combine(json, "info_gamesettings.json")));
             settings = (s as JsonArray)?[0]?.AsObject() ?? s.AsObject();
             resource = Setting("pvpinitrp");
@@ -66,16 +65,20 @@ namespace GarrisonGameServer
         /// point, foot soldier and tower (the client loads their prefabs, skills and levels from the
         /// team's list), with their skills from info_skill.json.
         /// </summary>
-        public void AddBuildings(Dictionary<byte, object> info)
+        public static void AddBuildings(GameServer server, params Dictionary<byte, object>[] infos)
         {
             int[] items = { CastleID, ResourcePointID, FootSoldierID, TowerID };
+            JsonObject[] skillRows = JsonNode.Parse(File.ReadAllText(Path.Combine(server.StreamingAssetsPath, "json", "info_skill.json"))).AsArray().OfType<JsonObject>().ToArray();
             string[] skills = items.Select(id => string.Join(";", skillRows.Where(o => (int?)o["itemid"] == id).Select(o => (int)o["skill_id"]))).ToArray();
-            info[Keys.PlayerItemIDs] = ((int[])info[Keys.PlayerItemIDs]).Concat(items).ToArray();
-            info[Keys.PlayerLevels] = ((int[])info[Keys.PlayerLevels]).Concat(items.Select(_ => 1)).ToArray();
-            info[Keys.PlayerSkills] = ((string[])info[Keys.PlayerSkills]).Concat(skills).ToArray();
-            info[Keys.PlayerFrags] = ((string[])info[Keys.PlayerFrags]).Concat(items.Select(_ => "0;0;0")).ToArray();
-            foreach (byte key in new[] { Keys.PlayerRunes, Keys.PlayerFormations, Keys.PlayerRunewords })
-                info[key] = ((string[])info[key]).Concat(items.Select(_ => string.Empty)).ToArray();
+            foreach (Dictionary<byte, object> info in infos)
+            {
+                info[Keys.PlayerItemIDs] = ((int[])info[Keys.PlayerItemIDs]).Concat(items).ToArray();
+                info[Keys.PlayerLevels] = ((int[])info[Keys.PlayerLevels]).Concat(items.Select(_ => 1)).ToArray();
+                info[Keys.PlayerSkills] = ((string[])info[Keys.PlayerSkills]).Concat(skills).ToArray();
+                info[Keys.PlayerFrags] = ((string[])info[Keys.PlayerFrags]).Concat(items.Select(_ => "0;0;0")).ToArray();
+                foreach (byte key in new[] { Keys.PlayerRunes, Keys.PlayerFormations, Keys.PlayerRunewords })
+                    info[key] = ((string[])info[key]).Concat(items.Select(_ => string.Empty)).ToArray();
+            }
         }
 
         /// <summary>Castles, resource points (with their "rp" room variables) and towers.</summary>

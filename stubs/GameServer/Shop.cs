@@ -153,13 +153,14 @@ namespace GarrisonGameServer
         public (short, Dictionary<byte, object>) Reward(Dictionary<byte, object> p)
         {
             int id = p.TryGetValue(0, out object v) && v is int i ? i : 0;
-            JsonObject row = Table("info_rewards.json").FirstOrDefault(r => Int(r, "rewardid") == id);
+            JsonObject[] rows = Table("info_rewards.json");
+            JsonObject row = rows.FirstOrDefault(r => Int(r, "rewardid") == id);
             string list = row == null ? null : new[] { null, "dfinished", "wfinished", "otfinished", "dfinished" }.ElementAtOrDefault(Int(row, "rewardtype"));
             List<string> finished = list == null ? null : ((string)Profile[list] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
             if (row == null || finished != null && finished.Contains(id.ToString()))
                 return (Failed, p);
             if (Int(row, "rewardtype") == 4)
-                finished.RemoveAll(f => Table("info_rewards.json").Any(r => Int(r, "rewardtype") == 4 && Int(r, "rewardid").ToString() == f));
+                finished.RemoveAll(f => rows.Any(r => Int(r, "rewardtype") == 4 && Int(r, "rewardid").ToString() == f));
             if (finished != null)
                 Profile[list] = string.Join(";", finished.Append(id.ToString()));
             for (int b = 1; b <= 3; b++)
