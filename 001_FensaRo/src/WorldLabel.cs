@@ -187,9 +187,10 @@ public class WorldLabel : MonoBehaviour
 				return LOC.TXT("__FRIENDS");
 			case BuildingType.GUILDS:
 				return LOC.TXT("__GUILD");
+			case BuildingType.COMBAT_CAMPAIGN:
+				return LOC.TXT("__CAMPAIGN");
 			default:
 				Debug.LogError("Missing Label for building!");
-				// Building types without a case, such as COMBAT_CAMPAIGN, show this placeholder.
 				return "?????";
 		}
 	}
