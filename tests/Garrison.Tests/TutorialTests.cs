@@ -147,16 +147,16 @@ namespace Garrison.Tests
                 // buildings are tapped at their screen points: TAVERN, QUEST, COMBAT_QUICKMATCH
                 Output = BootTests.Play(server, persistent,
                     "wait 14\nDailyRewardViewUI.OnCloseClicked\nwait 3\n" + Next +
-                    "CrossPlatformInput.TouchDown 750.5 483.9\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
+                    "CrossPlatformInput.TouchDown 473.8 409.8\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
                     "tap " + Tavern + "Select/Cards/TavernItemCard(Clone)[0]\nwait 1\n" +
                     Tavern + "Select/Cards/TavernItemCard(Clone)[0]/TavernItemCard.OnCardClicked\nwait 0.5\n" +
                     "TavernInfoViewUI.OnPanelTabPressed 1\nwait 0.5\n" +
                     Tavern + "Info/Skills/List/SingleTavernSkill(Clone)[1]/SingleTavernSkill.OnUnlockButtonPressed\nwait 0.5\n" +
                     "tap UIMessageView/GeneralWindow/Button0\nwait 1\nscreen\n" + Next +
                     "TavernViewUI.OnBackPressed\nwait 1\n" +
-                    "CrossPlatformInput.TouchDown 1169.5 483.9\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" + Next +
+                    "CrossPlatformInput.TouchDown 960 409.8\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" + Next +
                     "QuestViewUI.OnBackButtonPressed\nwait 1\nscreen\n" +
-                    "CrossPlatformInput.TouchDown 1815.9 790.6\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
+                    "CrossPlatformInput.TouchDown 320.2 1008.4\nCrossPlatformInput.TouchUp\nwait 1\nscreen\n" +
                     "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" + CombatNext +
                     "GameFlow.QuitMatch\nwait 8\nWorldManager.PushNext MAIN\nwait 1\n" +
                     "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[12]/WorldLabel.OnLabelPress\nwait 1\nscreen\n" + Next +

@@ -34,10 +34,12 @@ namespace Garrison.Tests
                     Output = BootTests.Play(server, Persistent, string.Join("\n",
                         "wait 15", "DailyRewardViewUI.OnCloseClicked", "wait 2",
                         // the LEADERBOARD building sits at this screen point of the world camera
-                        "CrossPlatformInput.TouchDown 446.5 790.6", "CrossPlatformInput.TouchUp", "wait 1",
+                        "CrossPlatformInput.TouchDown 574.1 770.8", "CrossPlatformInput.TouchUp", "wait 1",
                         "LeaderboardViewUI.OnBackClicked", "wait 1",
                         Labels + "[3]/WorldLabel.OnLabelPress", "wait 1", "QuestViewUI.OnBackButtonPressed", "wait 1",
                         Labels + "[3]/NotificationIcon/Image.get_enabled",
+                        "\"Main Camera/Transform.get_position\"", "drag WorldRoot/WorldMap 900,500 1000,300",
+                        "\"Main Camera/Transform.get_position\"", "drag WorldRoot/WorldMap 1000,300 900,500",
                         "\"Main Camera/Transform.get_position\"", "CameraController.Zoom false 5",
                         "\"Main Camera/Transform.get_position\"", "drag WorldRoot/WorldMap 900,500 700,500 400,500",
                         "\"Main Camera/Transform.get_position\"",
@@ -120,7 +122,13 @@ namespace Garrison.Tests
             Assert.Contains("MAIN -> LEADERBOARD", s.Output);
             Assert.Contains("MAIN -> QUESTS", s.Output);
             Assert.Contains("\n= True\n", s.Output.Replace("\r", ""));
-            Assert.Contains("= (0.0, 20.0, -10.0)\n= (0.0, 6.8, -2.4)\n= (4.1, 6.8, -2.4)", s.Output.Replace("\r", ""));
+            Assert.Contains("\n= (0.0, 9.0, -3.7)\n= (0.0, 6.8, -2.4)\n= (4.1, 6.8, -2.4)", s.Output.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void TheFirstDragInTheWorldPansTheCameraAlongItWithinTheBounds()
+        {
+            Assert.Contains("= (0.0, 9.0, -3.7)\n= (-1.0, 9.0, -3.7)\n= (0.0, 9.0, -3.7)\n", s.Output.Replace("\r", ""));
         }
 
         [Fact]
