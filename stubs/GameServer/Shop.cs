@@ -83,7 +83,8 @@ namespace GarrisonGameServer
         /// StoreAction (112): charges the row's first cost (less its discount percent; energy at
         /// the settings' price for the purchase count, counted once paid) and gives its first item: a currency
         /// (quantity plus extra), energy, a hero (a new troop row), a skill (kept on its troop) or a
-        /// lockbox (its loot table, sent as a RewardsBoxAction); real-money rows are sold only through IAPAction.
+        /// lockbox (its loot table, sent as a RewardsBoxAction, with the id of the LOCKBOX reward row
+        /// (grouptype 7) naming the item, if any, as key 2); real-money rows are sold only through IAPAction.
         /// </summary>
         public (short, Dictionary<byte, object>) Store(Dictionary<byte, object> p)
         {
@@ -120,6 +121,9 @@ namespace GarrisonGameServer
                 Dictionary<int, object> rewards = new Dictionary<int, object>();
                 if (OpenLockbox(rewards, item, "winmin"))
                     Box = new Dictionary<byte, object> { { 0, rewards.Keys.ToArray() }, { 1, rewards.Values.ToArray() } };
+                JsonObject lockbox = Table("info_rewards.json").FirstOrDefault(r => Int(r, "grouptype") == 7 && Int(r, "b1") == item);
+                if (Box != null && lockbox != null)
+                    Box[2] = Int(lockbox, "rewardid");
             }
             return (Ok, p);
         }
