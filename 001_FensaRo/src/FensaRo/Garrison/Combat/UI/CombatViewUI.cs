@@ -544,7 +544,7 @@ namespace FensaRo.Garrison.Combat.UI
                         // switch to card player clicked
                         selectedUnit = unit;
                         unit.GetComponent<PlayerInputManager>().OnPlayerSelected(isRespawn);
-                        unit.GetComponentInChildren<UnitUIManager>().OnPlayerSelected();
+                        unit.GetComponentInChildren<UnitUIManager>(true).OnPlayerSelected();
                         UpdateSkillCD();
                     }
 
