@@ -138,6 +138,11 @@ namespace GarrisonGameServer
                 case Keys.OpTroopAttack when account.Room != null:
                     account.Room.Attack(p);
                     break;
+                case Keys.OpCharTransform when account.RoomName == null:
+                case Keys.OpTroopAttack when account.RoomName == null:
+                    // a spawn or attack after the match end (the room is left) reaches no room
+                    Send(code, Keys.ReturnNotInRoom, p);
+                    break;
                 case Keys.OpUpdateRoomVariables when account.Room != null && account.Room.Surrender(p):
                     break;
                 case Keys.OpUpdateRoomVariables when Variables(p).FirstOrDefault(v => Get(v, Keys.RoomVarKey) is byte k && k == Keys.GameOver) is Dictionary<byte, object> result && Get(result, Keys.RoomVarValue) is bool won:
