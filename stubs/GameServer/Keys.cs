@@ -79,6 +79,7 @@ namespace GarrisonGameServer
         public const byte PlayerXP = 3;
         public const byte PlayerAvatar = 4;
         public const byte PlayerItemIDs = 10;
+        public const byte PlayerHitPoints = 11;
         public const byte PlayerRunes = 12;
         public const byte PlayerSkills = 13;
         public const byte PlayerLevels = 14;

@@ -63,12 +63,14 @@ namespace GarrisonGameServer
         /// <summary>
         /// A team (of a PvP room or a fight the client plays itself) also lists its castle, resource
         /// point, foot soldier and tower (the client loads their prefabs, skills and levels from the
-        /// team's list), with their skills from info_skill.json.
+        /// team's list), with their skills from info_skill.json; every item gets its HP at its level
+        /// from info_troops.json (key 11, which a PvP room's heroes start with).
         /// </summary>
         public static void AddBuildings(GameServer server, params Dictionary<byte, object>[] infos)
         {
             int[] items = { CastleID, ResourcePointID, FootSoldierID, TowerID };
             JsonObject[] skillRows = JsonNode.Parse(File.ReadAllText(Path.Combine(server.StreamingAssetsPath, "json", "info_skill.json"))).AsArray().OfType<JsonObject>().ToArray();
+            JsonObject[] troopRows = JsonNode.Parse(File.ReadAllText(Path.Combine(server.StreamingAssetsPath, "json", "info_troops.json"))).AsArray().OfType<JsonObject>().ToArray();
             string[] skills = items.Select(id => string.Join(";", skillRows.Where(o => (int?)o["itemid"] == id).Select(o => (int)o["skill_id"]))).ToArray();
             foreach (Dictionary<byte, object> info in infos)
             {
@@ -78,6 +80,8 @@ namespace GarrisonGameServer
                 info[Keys.PlayerFrags] = ((string[])info[Keys.PlayerFrags]).Concat(items.Select(_ => "0;0;0")).ToArray();
                 foreach (byte key in new[] { Keys.PlayerRunes, Keys.PlayerFormations, Keys.PlayerRunewords })
                     info[key] = ((string[])info[key]).Concat(items.Select(_ => string.Empty)).ToArray();
+                int[] levels = (int[])info[Keys.PlayerLevels];
+                info[Keys.PlayerHitPoints] = ((int[])info[Keys.PlayerItemIDs]).Select((id, i) => (float?)troopRows.FirstOrDefault(o => (int?)o["itemid"] == id && (int?)o["lvl"] == levels[i])?["hp"] ?? 0f).ToArray();
             }
         }
 

@@ -94,7 +94,7 @@ namespace Garrison.Tests
                     var err = p.StandardError.ReadToEndAsync();
                     p.StandardInput.Write(lines.Replace("\n", Environment.NewLine));
                     p.StandardInput.Close();
-                    Assert.True(p.WaitForExit(120000));
+                    Assert.True(p.WaitForExit(240000));
                     p.WaitForExit();
                     lock (output)
                         return output + err.Result;
@@ -158,6 +158,72 @@ namespace Garrison.Tests
             Assert.True(kick > 0);
             Assert.DoesNotContain("Connecting to", output.Substring(kick));
             Assert.Contains("Title: \"Warning\"", Screen(3));
+        }
+    }
+
+    /// <summary>
+    /// A Battle (live PvP) played to a win: each hero card's first tap spawns its hero once, the
+    /// heroes bring down an enemy tower, then the castle, and the match ends in Victory with the
+    /// server's reward, kept in the player record.
+    /// </summary>
+    [Collection("Server")]
+    public class BattleWinSessionTests : IClassFixture<BattleWinSessionTests.Session>
+    {
+        public class Session : IDisposable
+        {
+            const string Card = "CombatRoot/CombatUI/CombatView(Clone)/Cards/SingleCombatCard(Clone)";
+            const string T = "CombatRoot/Troops/[id1";
+            public readonly string Output;
+            public readonly JsonNode Profile;
+            readonly GameServer server = new GameServer(BootTests.Assets);
+
+            public Session()
+            {
+                string persistent = BootTests.SavedVeteran(server, 1000080);
+                server.Start(0, GameServer.DefaultPhotonPort);
+                Output = LivePvpSessionTests.Session.Play(server, persistent,
+                    "wait 14\nDailyRewardViewUI.OnCloseClicked\nWorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[10]/WorldLabel.OnLabelPress\nwait 1\n" +
+                    "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 9\n" +
+                    Card + "[0]/SingleCombatCard.OnClicked\nwait 1\nscreen\n" + Card + "[0]/SingleCombatCard.OnClicked\n" +
+                    Card + "[1]/SingleCombatCard.OnClicked\n" + Card + "[2]/SingleCombatCard.OnClicked\n" + Card + "[3]/SingleCombatCard.OnClicked\nwait 1\n" +
+                    T + "0][team1]MARKSMAN/TroopAI.OnPlayerCommandMove 18,0,-12\n" + T + "1][team1]GLADIATOR/TroopAI.OnPlayerCommandMove 20,0,-12\n" +
+                    T + "2][team1]AEGIS/TroopAI.OnPlayerCommandMove 20,0,-11\n" + T + "3][team1]CLERIC/TroopAI.OnPlayerCommandMove 17,0,-12\nwait 50\nscreen\n" +
+                    T + "0][team1]MARKSMAN/TroopAI.OnPlayerCommandMove 36,0,0\n" + T + "1][team1]GLADIATOR/TroopAI.OnPlayerCommandMove 38,0,0\n" +
+                    T + "2][team1]AEGIS/TroopAI.OnPlayerCommandMove 38,0,1\n" + T + "3][team1]CLERIC/TroopAI.OnPlayerCommandMove 35,0,0\nwait 60\nscreen\nquit\n",
+                    new List<(string, string)>());
+                Profile = JsonNode.Parse(File.ReadAllText(server.DataFile))[0]["Profile"];
+            }
+
+            public void Dispose()
+            {
+                server.Stop();
+            }
+        }
+
+        readonly Session s;
+
+        public BattleWinSessionTests(Session session)
+        {
+            s = session;
+        }
+
+        [Fact]
+        public void AHeroCardsFirstTapSpawnsItsHeroOnceAndShowsItAlive()
+        {
+            Assert.Contains("HeroSpawnedFX", BootTests.Screen(s.Output, 1));
+            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(s.Output, @"Respawn \[id\d+\]\[team1\](?!FOOTSOLDIER)").Count);
+            Assert.DoesNotContain("NullReferenceException", s.Output);
+        }
+
+        [Fact]
+        public void HeroesTakeATowerThenTheCastleAndWinWithTheServersReward()
+        {
+            Assert.Contains("DEFENSETOWER(Clone) - Request attack - [id11][team1]GLADIATOR", s.Output);
+            Assert.Contains("DEFENSETOWER(Clone)\n      Destroy", BootTests.Screen(s.Output, 2));
+            Assert.Contains("game_over game_type=pvp result=win", s.Output);
+            Assert.Contains("MatchEndMenu(Clone)\n      Victory", BootTests.Screen(s.Output, 3));
+            Assert.Contains("QuantityText: \"100\"", BootTests.Screen(s.Output, 3));
+            Assert.Equal(5100, (int)s.Profile["gold"]);
         }
     }
 
