@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using GarrisonGameServer;
 using Xunit;
 
@@ -133,6 +135,15 @@ quit
     {
         readonly StoreTavernSession s;
 
+        // The daily login reward is today's row (info_rewards.json type 4, grouptype = weekday): gold,
+        // or diamonds on Saturday. The amounts below are a Sunday's (100 gold); W moves them to today's.
+        static readonly JsonObject Daily = JsonNode.Parse(File.ReadAllText(Path.Combine(BootTests.Assets, "json", "info_rewards.json")))
+            .AsArray().OfType<JsonObject>().First(r => (int)r["rewardtype"] == 4 && ((int?)r["grouptype"] ?? 0) == (int)DateTime.Now.DayOfWeek);
+        static readonly int DailyDiamond = (int)Daily["b1"] == 1 ? (int)Daily["b1q"] : 0;
+
+        static string W(int gold, int diamond) =>
+            "OnWealthUpdate: Gold: " + (gold - 100 + (DailyDiamond == 0 ? (int)Daily["b1q"] : 0)) + ", Diamond: " + (diamond + DailyDiamond);
+
         public StoreTavernTests(StoreTavernSession session)
         {
             s = session;
@@ -142,7 +153,7 @@ quit
         public void DailyRewardIsClaimedAndPaid() // #39, #43
         {
             Assert.Contains("Garrison switch: LOADING -> DAILYREWARD", s.Output);
-            Assert.Contains("OnWealthUpdate: Gold: 5100, Diamond: 200", s.Output);
+            Assert.Contains(W(5100, 200), s.Output);
         }
 
         [Fact]
@@ -150,14 +161,14 @@ quit
         {
             Assert.Contains("Body: \"Spend 20 Diamond for 20 Energy?\"", s.Screen(2));
             Assert.Contains("CurrentEnergyText: \"50/30\"", s.Screen(2));
-            Assert.Contains("CurrentDiamondText: \"210\"", s.Screen(2));
+            Assert.Contains("CurrentDiamondText: \"" + (210 + DailyDiamond) + "\"", s.Screen(2));
         }
 
         [Fact]
         public void CouponIsRedeemedOnce() // #38
         {
             Assert.Contains("Code WELCOME redeemed!", s.Screen(0));
-            Assert.Contains("OnWealthUpdate: Gold: 5100, Diamond: 220", s.Output);
+            Assert.Contains(W(5100, 220), s.Output);
             Assert.Contains("That code is not valid.", s.Screen(1));
         }
 
@@ -177,14 +188,14 @@ quit
         [Fact]
         public void SoftCurrencyPurchaseAndNotEnough() // #36
         {
-            Assert.Contains("OnWealthUpdate: Gold: 19100, Diamond: 90", s.Output);
+            Assert.Contains(W(19100, 90), s.Output);
             Assert.Contains("Body: \"Not enough Diamond.\"", s.Screen(4));
         }
 
         [Fact]
         public void DealGivesItsLootTable() // #36: the Gold bundle (2000 gold) for 15 diamonds less 20%
         {
-            Assert.Contains("OnWealthUpdate: Gold: 21100, Diamond: 78", s.Output);
+            Assert.Contains(W(21100, 78), s.Output);
         }
 
         [Fact]
@@ -209,10 +220,10 @@ quit
         {
             Assert.Contains("QuestProgressText: \"1 / 1\"\n            ClaimRewardGroup", s.Screen(10));
             Assert.Contains("QuantityText: \"200\"", s.Screen(10));
-            Assert.Contains("OnWealthUpdate: Gold: 20300, Diamond: 78", s.Output);
+            Assert.Contains(W(20300, 78), s.Output);
             Assert.Contains("QuestProgressText: \"1 / 1\"\n            QuestCompletedGroup", s.Screen(11));
             Assert.DoesNotContain("RewardCollectedView", s.Screen(11));
-            Assert.Contains("OnWealthUpdate: Gold: 20300, Diamond: 88", s.Output);
+            Assert.Contains(W(20300, 88), s.Output);
             Assert.Contains("QuestProgressText: \"5000 / 5000\"\n            QuestCompletedGroup", s.Screen(12));
         }
     }
