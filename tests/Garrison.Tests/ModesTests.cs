@@ -82,6 +82,8 @@ namespace Garrison.Tests
                 "wait 8\n" +
                 "FormationMenu.OnClickStartCombat\n" +
                 "wait 3\n" +
+                "CampaignRoot/CampaignUI/CombatView(Clone)/Cards/SingleCombatCard(Clone)[0]/SingleCombatCard.OnClicked\n" +
+                "wait 1\n" +
                 "screen\n" +
                 "CombatManager.SwitchAutoMove true\n" +
                 "wait 40\n" +
@@ -205,6 +207,18 @@ namespace Garrison.Tests
             Assert.Contains("---> Troop Dead, team :0", s.Screen(10));
             Assert.Contains("game_over game_type=pve result=win", s.Screen(10));
             Assert.Contains("VICTORY", s.Screen(11));
+        }
+
+        // A campaign spawns every hero at its start; a tap on the first hero's card selects that hero.
+        [Fact]
+        public void TappingACampaignHerosCardSelectsThatHero()
+        {
+            string fight = BootTests.ScreenPrint(s.Output, 10);
+            var heroes = System.Text.RegularExpressions.Regex.Matches(fight, @"(?m)^    \[id\d+\]\[team1\]\w+\n((      .*\n)*)");
+            Assert.Equal(4, heroes.Count);
+            Assert.Contains("selectedRing", heroes[0].Groups[1].Value);
+            Assert.DoesNotContain(heroes, h => h != heroes[0] && h.Groups[1].Value.Contains("selectedRing"));
+            Assert.DoesNotContain("at FensaRo.Garrison.Combat.UI.CombatViewUI.OnRespawnUnitClicked", s.Output);
         }
 
         [Fact]

@@ -187,7 +187,9 @@ namespace FensaRo.Garrison.Combat.UI
 
             foreach (SingleCombatCard card in _SelectedCombatCards)
             {
-                OnRespawnUnitClicked(card);
+                // As SingleCombatCard.OnClicked does, a card whose hero came out shows alive.
+                if (OnRespawnUnitClicked(card))
+                    card.UpdateCurrentStage(SingleCombatCardState.Alive);
             }
         }
 

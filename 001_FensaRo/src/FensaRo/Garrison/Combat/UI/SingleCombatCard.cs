@@ -390,7 +390,7 @@ namespace FensaRo.Garrison.Combat.UI
         /// Applies the widgets for a state. A repeat is skipped unless forced, because Update calls
         /// this every frame. SkillIcons must hold at least two entries.
         /// </summary>
-        private void UpdateCurrentStage(SingleCombatCardState nextStage, bool force = false)
+        internal void UpdateCurrentStage(SingleCombatCardState nextStage, bool force = false)
         {
             // if already this state or not forced update, no need to update
             if (!force && currentState == nextStage)
