@@ -115,26 +115,30 @@ namespace BehaviorDesigner.Runtime
             return s;
         }
 
+        /// <summary>The component whose type name (short or full) starts the path, and the member names after it.</summary>
         (Component, string) Locate(string path)
         {
-            int dot = path.LastIndexOf('.');
-            string type = path.Substring(0, dot);
             foreach (Component c in GetComponents<Component>())
-                if (c.GetType().Name == type || c.GetType().FullName == type) return (c, path.Substring(dot + 1));
-            throw new MissingReferenceException("tree " + tree.name + ": no component " + type + " on " + name);
+                foreach (string type in new[] { c.GetType().Name, c.GetType().FullName })
+                    if (path.StartsWith(type + ".", StringComparison.Ordinal)) return (c, path.Substring(type.Length + 1));
+            throw new MissingReferenceException("tree " + tree.name + ": no component for " + path + " on " + name);
         }
 
-        /// <summary>A bool or object member, or a parameterless method, of a component on this object.</summary>
+        /// <summary>A bool or object member, or a parameterless method, of a component on this object, or a
+        /// member of that member (`TroopUnit.UnitStats.IsDead`).</summary>
         object Read(string path)
         {
-            (Component comp, string member) = Locate(path);
-            Type t = comp.GetType();
+            (Component comp, string members) = Locate(path);
+            object v = comp;
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            PropertyInfo p = t.GetProperty(member, all);
-            if (p != null) return p.GetValue(comp);
-            FieldInfo f = t.GetField(member, all);
-            if (f != null) return f.GetValue(comp);
-            return t.GetMethod(member, all, null, Type.EmptyTypes, null).Invoke(comp, null);
+            foreach (string member in members.Split('.'))
+            {
+                Type t = v.GetType();
+                PropertyInfo p = t.GetProperty(member, all);
+                FieldInfo f = p == null ? t.GetField(member, all) : null;
+                v = p != null ? p.GetValue(v) : f != null ? f.GetValue(v) : t.GetMethod(member, all, null, Type.EmptyTypes, null).Invoke(v, null);
+            }
+            return v;
         }
 
         static bool Truthy(object v)
