@@ -120,10 +120,12 @@ namespace GarrisonGameServer
             {
                 Dictionary<int, object> rewards = new Dictionary<int, object>();
                 if (OpenLockbox(rewards, item, "winmin"))
+                {
                     Box = new Dictionary<byte, object> { { 0, rewards.Keys.ToArray() }, { 1, rewards.Values.ToArray() } };
-                JsonObject lockbox = Table("info_rewards.json").FirstOrDefault(r => Int(r, "grouptype") == 7 && Int(r, "b1") == item);
-                if (Box != null && lockbox != null)
-                    Box[2] = Int(lockbox, "rewardid");
+                    JsonObject lockbox = Table("info_rewards.json").FirstOrDefault(r => Int(r, "grouptype") == 7 && Int(r, "b1") == item);
+                    if (lockbox != null)
+                        Box[2] = Int(lockbox, "rewardid");
+                }
             }
             return (Ok, p);
         }

@@ -139,10 +139,11 @@ quit
         // or diamonds on Saturday. The amounts below are a Sunday's (100 gold); W moves them to today's.
         static readonly JsonObject Daily = JsonNode.Parse(File.ReadAllText(Path.Combine(BootTests.Assets, "json", "info_rewards.json")))
             .AsArray().OfType<JsonObject>().First(r => (int)r["rewardtype"] == 4 && ((int?)r["grouptype"] ?? 0) == (int)DateTime.Now.DayOfWeek);
+        static readonly int DailyGold = (int)Daily["b1"] == 2 ? (int)Daily["b1q"] : 0;
         static readonly int DailyDiamond = (int)Daily["b1"] == 1 ? (int)Daily["b1q"] : 0;
 
         static string W(int gold, int diamond) =>
-            "OnWealthUpdate: Gold: " + (gold - 100 + (DailyDiamond == 0 ? (int)Daily["b1q"] : 0)) + ", Diamond: " + (diamond + DailyDiamond);
+            "OnWealthUpdate: Gold: " + (gold - 100 + DailyGold) + ", Diamond: " + (diamond + DailyDiamond);
 
         public StoreTavernTests(StoreTavernSession session)
         {
