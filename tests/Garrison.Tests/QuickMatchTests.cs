@@ -14,6 +14,7 @@ namespace Garrison.Tests
     public class QuickMatchSession : IDisposable
     {
         public readonly string Output;
+        public readonly JsonObject Record;
         /// <summary>The local team's AEGIS (network ids are handed out in spawn order).</summary>
         public const string Aegis = "QuickMatchRoot/Troops/[id13][team1]AEGIS";
         const string SkillButton = "QuickMatchRoot/QuickMatchUI/CombatView(Clone)/Skills/Skill0";
@@ -28,6 +29,10 @@ namespace Garrison.Tests
         public QuickMatchSession()
         {
             string persistent = BootTests.SavedVeteran(server, 1000077);
+            // 95 xp: the fight's 10 or 20 reaches level 2 (100)
+            JsonNode accounts = JsonNode.Parse(File.ReadAllText(server.DataFile));
+            accounts[0]["Profile"]["xp"] = 95;
+            File.WriteAllText(server.DataFile, accounts.ToJsonString());
             server.Start(0, GameServer.DefaultPhotonPort);
 
             // The quick-match building is reached through its world label (the twelfth building).
@@ -47,7 +52,8 @@ namespace Garrison.Tests
                 // end with its loot, the stats, back to it and on to the world.
                 string.Concat(System.Linq.Enumerable.Repeat("wait 5\nscreen\n", 20)) +
                 "MatchEndMenu.OnStatsClicked\nwait 1\nscreen\nStatsViewUI.BackToMatchEnd\nwait 1\n" +
-                "MatchEndMenu.OnContinueClicked\nwait 8\nscreen\nquit\n");
+                "MatchEndMenu.OnContinueClicked\nwait 8\nWorldManager.PushNext MAIN\nwait 1\nscreen\nquit\n");
+            Record = JsonNode.Parse(File.ReadAllText(server.DataFile))[0]["Profile"].AsObject();
         }
 
         public void Dispose()
@@ -232,7 +238,8 @@ namespace Garrison.Tests
             Assert.Matches("Opponent\\n\\s+Stats\\n\\s+SingleTroopStat\\(Clone\\)\\n\\s+Kills: \"\\d+\"", stats);
         }
 
-        // #72: back from the stats, Continue leaves the match for the world, which shows the new gold.
+        // #72: back from the stats, Continue leaves the match for the world, which shows the new gold (with the
+        // level-2 reward's 500).
         [Fact]
         public void ContinueReturnsToTheWorldWithTheNewGold()
         {
@@ -242,7 +249,18 @@ namespace Garrison.Tests
             Assert.Contains("WorldRoot", world);
             Assert.DoesNotContain("QuickMatchRoot", world);
             bool won = s.Output.Contains("game_over game_type=quickmatch result=win");
-            Assert.Contains("CurrentGoldText: \"" + (won ? "5,050" : "5,025") + "\"", world);
+            Assert.Contains("CurrentGoldText: \"" + (won ? "5,550" : "5,525") + "\"", world);
+        }
+
+        // A level gained in the fight: the match end asks for that level's reward (121: 500 gold), which
+        // the world shows on entering and the record keeps collected, its gold given once.
+        [Fact]
+        public void ALevelGainedInTheFightSendsItsRewardToTheWorld()
+        {
+            Assert.Contains("Level up!", s.Output);
+            Assert.Contains("RewardCollectedView(Clone)\n    Rewards\n      SingleRewardCard(Clone)\n        RuneImage\n        CurrencyImage\n        QuantityText: \"500\"", s.LastScreen());
+            Assert.Equal("121", (string)s.Record["otfinished"]);
+            Assert.Equal(s.Output.Contains("result=win") ? 5550 : 5525, (int)s.Record["gold"]);
         }
     }
 }

@@ -319,7 +319,7 @@ namespace FensaRo.Garrison.Manager
 			{
 				Debug.Log("Level up!");
 				RewardManager.Instance.UnlockRewards();
-                // The reward is only flagged during COMBAT; CheckForLevelUpRewards sends it later.
+                // The reward is only flagged during COMBAT; the match end sends it (CheckForLevelUpRewards).
                 if(GameFlow.Instance.CurrentStage == FensaRo.Garrison.Common.OverallStage.COMBAT)
 				    _LevelUpRewardIsAvailable = true;
 

@@ -229,6 +229,7 @@ namespace FensaRo.Garrison.Combat.UI {
 				// XP is granted before the level values are read, so the level, XP and bar show
 				// the state after the gain.
 				ProfileManager.Instance.GainXP(_RewardEXP);
+				ProfileManager.Instance.CheckForLevelUpRewards();
 				if (_RewardEXP == 0) {
 					Group_ExpPoints.SetActive(false);
 				} else {
