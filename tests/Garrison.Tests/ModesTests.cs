@@ -235,4 +235,41 @@ namespace Garrison.Tests
             return screen.Split('\n').FirstOrDefault(l => l.Contains(name + ":"));
         }
     }
+
+    /// <summary>
+    /// A Colossus fight at boss level 0 against Scramble, the player's heroes left to their own fighting:
+    /// they take the resource point, and when the boss hits them they turn on it.
+    /// </summary>
+    [Collection("Server")]
+    public class ColossusTests
+    {
+        [Fact]
+        public void HeroesTurnOnTheBossThatHitsThemOnceThePointFallsAndWin()
+        {
+            GameServer server = new GameServer(BootTests.Assets) { StartPlayerPath = Path.Combine(BootTests.Repo, "stubs", "GameServer", "veteran-player.json") };
+            try
+            {
+                string persistent = BootTests.SavedVeteran(server, 1000081, new JsonObject
+                {
+                    ["BossIDs"] = new JsonArray(1012, 1003, 1001), ["BossLevel"] = 0,
+                });
+                server.Start(0, GameServer.DefaultPhotonPort);
+                string output = BootTests.Play(server, persistent,
+                    "wait 14\nDailyRewardViewUI.OnCloseClicked\nwait 1\n" +
+                    "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[12]/WorldLabel.OnLabelPress\nwait 1\n" +
+                    "BossViewUI.OnChallengeButtonPressed\nwait 1\nPreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\n" +
+                    "FormationMenu.OnClickStartCombat\nwait 75\nMatchEndMenu.OnContinueClicked\nwait 10\n" +
+                    "WorldManager.PushNext MAIN\nwait 1\nscreen\nquit\n");
+                string afterFall = output.Substring(output.IndexOf("CLIENT_RESPOINT_DESTROYED"));
+                Assert.Matches(@"\[team1\]\w+ - Request attack - \[id\d+\]\[team2\]SCRAMBLE", afterFall);
+                Assert.Contains("game_over game_type=rankmatch result=win", output);
+                Assert.Contains("Claim Boss Reward Response!", output);
+                Assert.Contains("RewardCollectedView(Clone)", BootTests.Screen(output, 1));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
 }
