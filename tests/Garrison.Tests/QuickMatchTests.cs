@@ -263,4 +263,35 @@ namespace Garrison.Tests
             Assert.Equal(s.Output.Contains("result=win") ? 5550 : 5525, (int)s.Record["gold"]);
         }
     }
+
+    /// <summary>A skirmish with the first three cards (Aegis against the robot's Aegis), left to its own fighting.</summary>
+    [Collection("Server")]
+    public class TradingBlowsTests
+    {
+        // A hit taken while aiming at the target does not restart the attack: one request per AttackInterval (1 s or more).
+        [Fact]
+        public void UnitsTradingBlowsEachAttackOncePerInterval()
+        {
+            GameServer server = new GameServer(BootTests.Assets) { StartPlayerPath = Path.Combine(BootTests.Repo, "stubs", "GameServer", "veteran-player.json") };
+            try
+            {
+                string persistent = BootTests.SavedVeteran(server, 1000082);
+                server.Start(0, GameServer.DefaultPhotonPort);
+                string card = "UICamera/PreCombatView(Clone)/Panel/OwnedCards/PreCombatCard(Clone)";
+                string output = BootTests.Play(server, persistent,
+                    "wait 14\nDailyRewardViewUI.OnCloseClicked\nwait 1\n" +
+                    "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\nwait 1\n" +
+                    card + "[0]/PreCombatCard.OnCardClicked\n" + card + "[1]/PreCombatCard.OnCardClicked\n" + card + "[2]/PreCombatCard.OnCardClicked\n" +
+                    "PreCombatViewUI.OnStartClicked\nwait 8\nFormationMenu.OnClickStartCombat\nwait 25\nquit\n");
+                var seconds = System.Text.RegularExpressions.Regex.Matches(output, @"^\[([^\]]+)\] - (\[id\d+\]\[team1\]\w+) - Request attack - \[id\d+\]\[team2\]AEGIS", System.Text.RegularExpressions.RegexOptions.Multiline);
+                Assert.True(seconds.Count >= 5, "our heroes hit the robot's Aegis: " + seconds.Count);
+                foreach (var second in System.Linq.Enumerable.GroupBy(seconds, m => m.Groups[1].Value + m.Groups[2].Value))
+                    Assert.True(System.Linq.Enumerable.Count(second) == 1, "two attacks in one second: " + second.Key);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
 }
