@@ -264,11 +264,11 @@ namespace Garrison.Tests
         }
     }
 
-    /// <summary>A skirmish with the first three cards (Aegis against the robot's Aegis), left to its own fighting.</summary>
+    /// <summary>A skirmish with the first three cards (Aegis, Gladiator, Marksman against the robot's same), left to its own fighting.</summary>
     [Collection("Server")]
     public class TradingBlowsTests
     {
-        // A hit taken while aiming at the target does not restart the attack: one request per AttackInterval (1 s or more).
+        // A hit taken while aiming at the target does not restart the attack: one request on a target per AttackInterval (0.9 s or more).
         [Fact]
         public void UnitsTradingBlowsEachAttackOncePerInterval()
         {
@@ -283,9 +283,10 @@ namespace Garrison.Tests
                     "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\nwait 1\n" +
                     card + "[0]/PreCombatCard.OnCardClicked\n" + card + "[1]/PreCombatCard.OnCardClicked\n" + card + "[2]/PreCombatCard.OnCardClicked\n" +
                     "PreCombatViewUI.OnStartClicked\nwait 8\nFormationMenu.OnClickStartCombat\nwait 25\nquit\n");
-                var seconds = System.Text.RegularExpressions.Regex.Matches(output, @"^\[([^\]]+)\] - (\[id\d+\]\[team1\]\w+) - Request attack - \[id\d+\]\[team2\]AEGIS", System.Text.RegularExpressions.RegexOptions.Multiline);
-                Assert.True(seconds.Count >= 5, "our heroes hit the robot's Aegis: " + seconds.Count);
-                foreach (var second in System.Linq.Enumerable.GroupBy(seconds, m => m.Groups[1].Value + m.Groups[2].Value))
+                Assert.Matches(@"\[team2\]\w+ - Request attack - \[id\d+\]\[team1\]", output);
+                var attacks = System.Text.RegularExpressions.Regex.Matches(output, @"^\[[^\]]+\] - \[id\d+\]\[team1\]\w+ - Request attack - \S+", System.Text.RegularExpressions.RegexOptions.Multiline);
+                Assert.True(attacks.Count >= 5, "our heroes attack: " + attacks.Count);
+                foreach (var second in System.Linq.Enumerable.GroupBy(attacks, m => m.Value))
                     Assert.True(System.Linq.Enumerable.Count(second) == 1, "two attacks in one second: " + second.Key);
             }
             finally
