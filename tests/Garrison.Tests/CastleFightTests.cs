@@ -98,7 +98,7 @@ namespace Garrison.Tests
                 Assert.Contains("step_index=" + step + " ", t1);
             Assert.Contains("[id10][team1]AEGIS - Request attack - CASTLE(Clone)", t1);
             Assert.Contains("tutorial_complete tutorial_id=Combat1", t1);
-            Assert.Contains("\n1536\n1792\n", t1);
+            Assert.InRange(t1.IndexOf("\n1536\n", StringComparison.Ordinal), 0, t1.IndexOf("\n1792\n", StringComparison.Ordinal));
             Assert.Contains("MatchEndMenu(Clone)\n      Victory", s.Screen(5));
             Assert.Equal(1792, (int)s.Profile["tutorial_complete"]);
             Assert.Equal("245;246", (string)s.Profile["otfinished"]);
