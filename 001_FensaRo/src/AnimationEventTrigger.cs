@@ -38,9 +38,11 @@ public class AnimationEventTrigger : MonoBehaviour
 		evnt.stringParameter = fullEventName;
 		evnt.functionName = "OnAnimationEvent";
 		evnt.time = time;
-		// This drops every event already on the clip; their names stay in eventDict and keep
-		// blocking re-adds.
+		// Events already on the clip are added back after the reset.
+		AnimationEvent[] existingEvents = clip.events;
 		clip.events = null;// to avoid exception
+		foreach (AnimationEvent existing in existingEvents)
+			clip.AddEvent (existing);
 		clip.AddEvent (evnt);
 
 		eventDict.Add (fullEventName, listener);
