@@ -234,6 +234,7 @@ namespace Assets{
             {
                 // bdName is already loaded as a dependency, so that info object and its bundle are
                 // reused and shared by both maps.
+                baseBundleMap[bdName].childBundles = bInfo.childBundles;
                 bInfo = baseBundleMap[bdName];
                 bInfo.count++;
             }
@@ -248,6 +249,17 @@ namespace Assets{
                 // 并加载，因此会有重复加载的问题
                 assetBundleMap.Add(bdName, bInfo);
                 CreateAsset(name, bInfo.bundle, listener);
+            }
+            else
+            {
+                if (bInfo.childBundles != null)
+                {
+                    for (int i = 0; i < bInfo.childBundles.Length; i++)
+                    {
+                        ReleaseBaseBundle(bInfo.childBundles[i]);
+                    }
+                }
+                listener(name, null, -1);
             }
         }
 
