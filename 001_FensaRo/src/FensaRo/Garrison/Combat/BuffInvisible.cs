@@ -76,11 +76,11 @@ namespace FensaRo.Garrison.Combat
         public override void Finish()
         {
             base.Finish();
-            // Everything Execute changed is restored inside this check that the effect was
+            // Everything Execute changed is restored whether or not the effect was
             // spawned.
             if (invisibleEffect != null)
-            {
                 invisibleEffect.Finish();
+            {
                 Vector3 localPos = owner.GetComponent<CapsuleCollider>().center;
                 localPos.y = colliderY;
 
@@ -93,7 +93,8 @@ namespace FensaRo.Garrison.Combat
                     anim.ResumeLastAnim();
                 (owner as TroopUnit).TroopAI.walkAnim = AnimState.Walk;
                 (owner as TroopUnit).NavMeshAgent.avoidancePriority = 50;
-                SpawnBuff.Destroy(invisibleEffect.gameObject);
+                if (invisibleEffect != null)
+                    SpawnBuff.Destroy(invisibleEffect.gameObject);
                 owner.Invisible = false;
             }
 
