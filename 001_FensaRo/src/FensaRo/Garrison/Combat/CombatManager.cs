@@ -145,6 +145,10 @@ namespace FensaRo.Garrison.Combat
 
 		protected bool combatFin;
 
+		private Coroutine matchEndDataRoutine;
+
+		private bool gamingStartIssued;
+
 		public static CombatManager Instance { get; private set; }
 
 		public static CombatColorManager Color => Instance.colorManager;
@@ -631,7 +635,7 @@ namespace FensaRo.Garrison.Combat
 
 		public void EnterMatchEnd()
 		{
-			StartCoroutine(LoadMatchEndData());
+			matchEndDataRoutine = StartCoroutine(LoadMatchEndData());
 		}
 
 		private IEnumerator LoadMatchEndData()
@@ -651,7 +655,10 @@ namespace FensaRo.Garrison.Combat
 			// Only forces match end when the flow has neither reached it nor moved on to stats.
 			if (CurrentCombat != CombatStage.MATCHEND && CurrentCombat != CombatStage.STATS)
 			{
-				StopCoroutine(LoadMatchEndData());
+				if (matchEndDataRoutine != null)
+				{
+					StopCoroutine(matchEndDataRoutine);
+				}
 				PushNext(CombatStage.MATCHEND);
 				IsCombatRewardReceived = false;
 			}
@@ -1017,10 +1024,12 @@ namespace FensaRo.Garrison.Combat
 				Debug.LogError("unsupported game type: " + UnitySingleton<GameFlow>.Instance._CombatSettings.Type);
 				break;
 			}
-			// Event handlers, resource sync and start-up only run while IsCombatStarted is false.
-			// Quick match and campaign set it only when their start coroutine finishes.
-			if (!IsCombatStarted)
+			// Event handlers, resource sync and start-up only run on the first entry while
+			// IsCombatStarted is false. Quick match and campaign set it only when their start
+			// coroutine finishes.
+			if (!IsCombatStarted && !gamingStartIssued)
 			{
+				gamingStartIssued = true;
 				RegisterEventHandler();
 				SyncResource();
 				switch (UnitySingleton<GameFlow>.Instance._CombatSettings.Type)
