@@ -37,7 +37,7 @@ namespace Garrison.Tests
                 "CameraController.GetCameraFocusPoint\n" +
                 "tap " + MiniMap + " @970,550\nCameraController.GetCameraFocusPoint\n" +
                 "drag " + MiniMap + " 960,540 950,535 940,530\nCameraController.GetCameraFocusPoint\n" +
-                "wait 20\nscreen\n" +
+                "wait 20\nscreen\nCombatRoot/Troops/DEFENSETOWER(Clone)/DefenseTowerUnit.get_IsFootSoldierButtonInCD\n" +
                 "CombatManager.FocusOnLocalHero AEGIS\nwait 1\nCameraController.GetCameraFocusPoint\n" +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove 24,0,7\nwait 10\n" +
@@ -123,6 +123,8 @@ namespace Garrison.Tests
             Assert.Contains("Respawn [id18][team1]FOOTSOLDIER", s.Output.Substring(step4));
             Assert.Contains("Respawn [id20][team1]FOOTSOLDIER", s.Output);
             Assert.Contains("DEFENSETOWER(Clone) - Request attack - [id16][team1]AEGIS", s.Output);
+            // The button's 10 s cooldown has ended by the next screen, 20 s later.
+            Assert.Contains("\n= False\n", s.Output);
         }
 
         [Fact]

@@ -193,6 +193,8 @@ namespace FensaRo.Garrison.Combat.Troop
         public override void Update()
         {
             base.Update();
+            this.BtnCDUpdate();
+            this.BtnVisualUpdate();
         }
 
         private void BtnCDUpdate()
