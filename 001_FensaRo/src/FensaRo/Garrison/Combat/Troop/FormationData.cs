@@ -6,10 +6,13 @@ namespace FensaRo.Garrison.Combat.Troop
     /// <summary>
     /// Parallel lists: entry i of troopTypeList belongs with entry i of troopPosList.
     /// </summary>
+    [System.Serializable]
     public class FormationData
     {
         public int MasterId;
+        [SerializeField]
         private List<int> troopTypeList = new List<int>();
+        [SerializeField]
         private List<Vector3> troopPosList = new List<Vector3>();
 
         public void Flush()
