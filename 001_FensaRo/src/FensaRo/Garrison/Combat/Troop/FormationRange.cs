@@ -15,10 +15,17 @@ namespace FensaRo.Garrison.Combat.Troop
 
         private const float scalingFactor = 100;
 
+        private Vector3 baseScale;
+
+        private void Awake()
+        {
+            baseScale = colliderTrans.localScale;
+        }
+
         private void OnEnable()
         {            
-            // Runs on every enable, each time starting from the current collider scale.
-            SetRange(colliderTrans.localScale);
+            // Runs on every enable, each time starting from the collider scale captured at awake.
+            SetRange(baseScale);
         }
 
         private void SetRange(Vector3 newRange)
@@ -26,8 +33,8 @@ namespace FensaRo.Garrison.Combat.Troop
             Vector3 newScale = newRange;
             // The display uses the scale from before the shrink: x scale 20 gives width 2000 and a
             // collider x of 14.
-            float width = colliderTrans.localScale.x * scalingFactor;
-            float height = colliderTrans.localScale.z * scalingFactor;
+            float width = newRange.x * scalingFactor;
+            float height = newRange.z * scalingFactor;
 
             displayRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
             displayRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
