@@ -92,6 +92,8 @@ namespace FensaRo.Garrison.Combat.Troop
 
             this.TroopUnit.NavMeshAgent.SetDestination(origDest);
             lastDestination = origDest;
+            this.currentDestination = origDest;
+            this.Enabled = true;
         }
         public void SetFightPostion(Vector3 origDest, float targetRadius, bool ignoreEnemy)
         {
@@ -198,7 +200,8 @@ namespace FensaRo.Garrison.Combat.Troop
 
                 foreach (var hit in hits)
                 {
-                    if (hit.collider.GetComponent<UnitBase>().TeamID == this.TroopUnit.TeamID)
+                    UnitBase u = hit.collider.GetComponent<UnitBase>();
+                    if (u != null && u.TeamID == this.TroopUnit.TeamID)
                     {
                         isAllyObstaclesBetween = true;
                     }
