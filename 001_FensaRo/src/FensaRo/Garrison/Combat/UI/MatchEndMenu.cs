@@ -274,9 +274,10 @@ namespace FensaRo.Garrison.Combat.UI {
 					Group_VictoryPoints.SetActive(false);	
 				}
 
-				// These rank fields are set only in PopulateRankedUI. They stay 0 if that method
-				// returned early or never ran.
-				PlayRankFXAnimations(_IsWinner, _currentRank, _currentRankStars);
+				// The rank animation plays only in ranked (PVP) matches, the only ones whose rank
+				// fields PopulateRankedUI sets.
+				if (GameFlow.Instance._CombatSettings.Type == MySqlSerialization.CombatType.PVP)
+					PlayRankFXAnimations(_IsWinner, _currentRank, _currentRankStars);
 				
 				// Display all the runes rewarded from this match
 				// The runes are organized and displayed by Rarity
