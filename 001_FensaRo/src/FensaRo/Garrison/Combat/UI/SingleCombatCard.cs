@@ -78,6 +78,7 @@ namespace FensaRo.Garrison.Combat.UI
         private bool _IsTakenDamage;
         private float _TakeDamageTimer;
         private float _PingpongTimer;
+        private bool _IsPlayingTakeDamageFX;
 
         /// <summary>
         /// Seconds the damage tint stays armed after a hit. Every hit resets the countdown to this
@@ -108,6 +109,11 @@ namespace FensaRo.Garrison.Combat.UI
             // Registers the damage tint by coroutine name. BuffFXUpdate starts it whenever
             // TakeDamageFXCondition returns true.
             EnableFX("PlayTakeDamageFX", TakeDamageFXCondition);
+        }
+
+        private void OnDisable()
+        {
+            _IsPlayingTakeDamageFX = false;
         }
 
         // Update is called once per frame
@@ -221,6 +227,7 @@ namespace FensaRo.Garrison.Combat.UI
         /// </summary>
         private IEnumerator PlayTakeDamageFX()
         {
+            _IsPlayingTakeDamageFX = true;
             var lerpRatio = Mathf.PingPong(_PingpongTimer, 1);
             while (!(lerpRatio < PINGPONG_ROUND_ENDTIME && _PingpongTimer >= 1f))
             {
@@ -244,6 +251,7 @@ namespace FensaRo.Garrison.Combat.UI
 
             troopAvatar.color = Color.white;
             _PingpongTimer = 0;
+            _IsPlayingTakeDamageFX = false;
             yield return null;
         }
 
@@ -267,7 +275,7 @@ namespace FensaRo.Garrison.Combat.UI
                 return false;
             }
             
-            if (troopAvatar.color != Color.white)
+            if (troopAvatar.color != Color.white || _IsPlayingTakeDamageFX)
             {
                 return false;
             }
