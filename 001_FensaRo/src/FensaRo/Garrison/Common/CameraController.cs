@@ -339,6 +339,11 @@ namespace FensaRo.Garrison.Common {
 			{
 				Zoom(false, delta);
 				_currentZoomTimer += CameraSmoothTime * Time.deltaTime;
+				float zoomedSize = _Camera.orthographic ? _Camera.orthographicSize : this.GetCurrentPerspectiveZoomScale();
+				if (delta != 0 && Mathf.Approximately(zoomedSize, orthogSize))
+				{
+					_isZoomingToSize = false;
+				}
 			}
 		}
 		/// <summary>
