@@ -78,7 +78,7 @@ namespace FensaRo.Garrison.Common
 				}
 
 				if (!currentDrag.gameObject.activeSelf && this)
-					StartCoroutine (AvoidBlink ());
+					currentDrag.gameObject.SetActive (true);
 				
 				currentDrag.transform.position = initPos;
 				SetBackParent (currentDrag, currentDragParent);
