@@ -1,4 +1,4 @@
-// Stand-in for DG.Tweening.ShortcutExtensions (DOTween): the camera shake shortcut.
+// Stand-in for DG.Tweening.ShortcutExtensions (DOTween): the camera shake and transform scale shortcuts.
 using UnityEngine;
 
 namespace DG.Tweening
@@ -31,6 +31,16 @@ namespace DG.Tweening
                 }
                 tr.localPosition = origin + offset;
             };
+            return t;
+        }
+
+        // Scales the transform from its scale at the start to endValue.
+        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
+        {
+            Vector3 from = Vector3.zero;
+            Tweener t = new Tweener(target, duration);
+            t.begin = () => from = target.localScale;
+            t.apply = p => target.localScale = Vector3.LerpUnclamped(from, endValue, p);
             return t;
         }
     }

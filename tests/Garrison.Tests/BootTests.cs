@@ -151,10 +151,11 @@ namespace Garrison.Tests
         {
             server.Version = "5;5";
 
-            string output = Play(server, persistent, "wait 6\nscreen\nquit\n");
+            string output = Play(server, persistent, "wait 6\nscreen\nUIMessageView/WarningWindow/Transform.get_localScale\nquit\n");
 
             string screen = output.Substring(output.LastIndexOf("--- screen"));
             Assert.Contains("WarningWindow", screen);
+            Assert.Contains("= (1.0, 1.0, 1.0)", screen);
             Assert.DoesNotContain("Login succeeded", output);
             Assert.Null(SavedValue("PlayerName"));
         }

@@ -262,12 +262,14 @@ namespace FensaRo.Garrison.Common
                 Instance.warningWindow.gameObject.SetActive(true);
                 // The window is activated at zero scale.
                 Instance.warningWindow.transform.localScale = Vector3.zero;
+                Instance.warningWindow.transform.DOScale(Vector3.one, ANIMATION_EASE_IN_DURATION);
             }
 
             else
             {
                 Instance.generalWindow.gameObject.SetActive(true);
                 Instance.generalWindow.transform.localScale = Vector3.zero;
+                Instance.generalWindow.transform.DOScale(Vector3.one, ANIMATION_EASE_IN_DURATION);
             }
         }
 
