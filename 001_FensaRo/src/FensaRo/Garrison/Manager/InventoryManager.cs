@@ -585,6 +585,8 @@ namespace FensaRo.Garrison.Manager
                     return false;
                 }
 
+                troopItem.skills = Common.GarrisonSingleton<SkillManager>.Instance.GetDefaultSkillsByItemID(troopItem.ItemId);
+                troopItem.runeWords = new List<Data.Runes.RuneWord>();
                 m_items.Add(troopItem);
                 m_disabledTroopItems.Remove(troopItem);
             }
@@ -608,12 +610,13 @@ namespace FensaRo.Garrison.Manager
                 return false;
             }
 
-            troopItem.troopInfoBase = Common.GarrisonSingleton<TroopsManager>.Instance.GetTroopByItemIdAndLevel(troopItemId, level);
-            if (troopItem.troopInfoBase == null)
+            var newTroopInfoBase = Common.GarrisonSingleton<TroopsManager>.Instance.GetTroopByItemIdAndLevel(troopItemId, level);
+            if (newTroopInfoBase == null)
             {
                 Debug.LogError("[UpdateTroopLevel] Unable to find TroopInfo with item id: " + troopItemId + ", level: " + troopItem.level);
                 return false;
             }
+            troopItem.troopInfoBase = newTroopInfoBase;
 
             // The level is stored only after the new base stats are found and rebuilt.
             LoadTroopInfo(troopItem);
@@ -816,7 +819,7 @@ namespace FensaRo.Garrison.Manager
         public void RemoveRawRunesAll(int rarity)
         {
             // Remove all runes of a specific rarity
-            int allRunesCount = GetAllRawRunesByRarity(rarity).Count;
+            int allRunesCount = GetAllRawRunesByRarity(rarity).Sum(o => o.rawRunes.Count);
             RemoveRawRunes(rarity, allRunesCount);
         }
 
