@@ -23,6 +23,7 @@ namespace FensaRo.Garrison.Manager
             bool isRobotEnemy = (bool)GameRoom.Instance.RoomVar["isRobotEnemy"].Value;
             if (!isRobotEnemy) return;
             var robotTeam = CombatManager.Instance.GetTeamManagerById(2);
+            troopCollection.Clear();
             foreach (var item in robotTeam.TeamTroopCollection)
             {
                 troopCollection.Add(item.ItemId);
