@@ -284,7 +284,8 @@ namespace FensaRo.Garrison.Manager
 					continue;
 
 				// The level-1 row identifies the skill and its owning troop item.
-				SkillInfo skill = GetSkillByIdAndLevel(skillId, 1);
+				SkillInfo keyedSkill = GetSkillByIdKey(skillId);
+				SkillInfo skill = keyedSkill != null ? GetSkillByIdAndLevel(keyedSkill.element.skill_id, 1) : null;
 				if (skill != null)
 				{
 					if (skill.element.itemid != itemID)
