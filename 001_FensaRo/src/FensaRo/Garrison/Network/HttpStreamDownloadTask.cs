@@ -136,6 +136,8 @@ namespace FensaRo.Garrison.Network
         /// <param name="ar"></param>
         private void ReadCallBack(IAsyncResult ar)
         {
+            try
+            {
             int num = networkStream.EndRead(ar);
             if (num == 0)
             {
@@ -164,6 +166,21 @@ namespace FensaRo.Garrison.Network
             }
             s.Write(buf, 0, num);
             networkStream.BeginRead(buf, 0, BUF_SIZE, new AsyncCallback(ReadCallBack), networkStream);
+            }
+            catch (Exception ex)
+            {
+                try { s.Close(); } catch (Exception) { }
+                try { fs.Close(); } catch (Exception) { }
+                try { networkStream.Close(); } catch (Exception) { }
+                // The part written so far would pass for a whole download at the next load.
+                try { File.Delete(Path.Combine(Folder, ResName)); } catch (Exception) { }
+
+                DownloadStatus st = new DownloadStatus();
+                st.status = -2;
+                st.error = new DownloadException("Http Download Task Exceptioin", ex);
+                FireFinishEvent(st);
+                finished = true;
+            }
         }
     }
 }
