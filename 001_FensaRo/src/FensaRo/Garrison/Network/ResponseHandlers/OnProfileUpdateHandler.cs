@@ -13,7 +13,7 @@ using UnityEngine.Events;
 
 namespace FensaRo.Garrison.Network.ResponseHandlers {
     /// <summary>
-    /// Applies profile changes for the local player only; each field present updates both the
+    /// Applies profile changes for the named player; each field present updates both the
     /// friends and guild data and their views.
     /// </summary>
     class OnProfileUpdateHandler {
@@ -31,10 +31,9 @@ namespace FensaRo.Garrison.Network.ResponseHandlers {
                     Debug.LogError("server error, invalid player id");
                     return;
                 }
-                // Replies about any other player are ignored, so every update below uses the local
-                // player's own ID.
-                if (myID != NetworkManager.Instance.Client.MasterID)
-                    return;
+                // Replies may name any player; only the Facebook account switch below is limited
+                // to the local player's own ID.
+                bool isLocalPlayer = myID == NetworkManager.Instance.Client.MasterID;
 
                 if (evt.Response.Exist(1)) {
                     GarrisonSingleton<FriendsManager>.Instance.UpdateFriendNickname(myID, evt.Response.Nickname);
@@ -65,7 +64,7 @@ namespace FensaRo.Garrison.Network.ResponseHandlers {
                 }
                 // A successful Facebook link switches the SDK to that account before the profile
                 // view redraws its Facebook state.
-                if (evt.Response.Exist(12)) {
+                if (isLocalPlayer && evt.Response.Exist(12)) {
                     Debug.Log("Facebook ID is " + evt.Response.Facebook);
                     UnitySingleton<SDKManager>.Instance.SwitchToFacebookAccount(evt.Response.Facebook);
                     WorldManager.Instance._UI._ProfileView.UpdateFacebookUI();
