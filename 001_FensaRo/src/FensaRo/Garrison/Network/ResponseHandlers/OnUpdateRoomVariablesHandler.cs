@@ -85,6 +85,8 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
         private static bool OnRoomVarUpdate(RoomVariable item, out bool persistData)
         {
             persistData = true;
+            if (item.Value == null)
+                return true;
             if (item.IsByteKey())
             {
                 switch ((byte)item.Key)
