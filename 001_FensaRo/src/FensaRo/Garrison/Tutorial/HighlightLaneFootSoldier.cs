@@ -24,6 +24,7 @@ namespace FensaRo.Garrison.Tutorial
             var heroZTransform = CombatManager.Instance.LocalTeam.GetHeroByType(Utils.MySqlSerialization.ItemIDRef.AEGIS).transform;
             // A z above 0 selects FootSoldierPos[0] (up lane); z of 0 or below selects
             // FootSoldierPos[1], so the array needs at least two entries.
+            _TargetWorldUnits.Clear();
             if (heroZTransform.transform.position.z > 0)// up lane
                 _TargetWorldUnits.Add(FootSoldierPos[0]);
             else
