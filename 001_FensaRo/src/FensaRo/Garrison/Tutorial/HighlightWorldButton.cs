@@ -92,7 +92,7 @@ namespace FensaRo.Garrison.Tutorial
                     var _ButtonParent = GameObject.Find(HighlightCanvasElementName);
                     if (_ButtonParent)
                     {
-                        ButtonParentGO = _ButtonParent.transform.GetChild(ButtonChildIndex).gameObject;
+                        ButtonParentGO = _ButtonParent;
                     }
                     else
                     {
