@@ -213,9 +213,9 @@ namespace FensaRo.Garrison.World
                     int tempRarity = InventoryManager.Instance.GetRuneRarityByRuneWordRarity(targetRuneWord.runeIDs[i], targetBestRarity, ownedRunes);
                     RuneBGs[i].sprite = RuneImageAssets.GetRuneBodyImgFromRarity(tempRarity);
 
-                    int index = ownedRunes.FindIndex(o => o.rune.RuneID == targetRuneWord.runeIDs[i] && o.rune.Rarity == tempRarity);
+                    int index = ownedRunes.IndexOf(validRune);
 
-                    // Removes one copy of the matched rarity from this local list, which is a copy
+                    // Removes the claimed copy from this local list, which is a copy
                     // of the inventory, so the rarity lookup for later slots no longer counts it.
                     // The inventory itself is not changed.
                     ownedRunes.RemoveAt(index);
