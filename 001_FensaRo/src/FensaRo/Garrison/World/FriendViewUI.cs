@@ -755,6 +755,7 @@ namespace FensaRo.Garrison.World
                 Destroy(listItem.gameObject);
 
             _AllPlayerSearchResults.Clear();
+            _AllRecommendedFriendResults.Clear();
 
 
             foreach (PlayerInfo fr in results)
@@ -779,6 +780,7 @@ namespace FensaRo.Garrison.World
                 Destroy(listItem.gameObject);
 
             _AllRecommendedFriendResults.Clear();
+            _AllPlayerSearchResults.Clear();
 
             foreach (PlayerInfo fr in recommendList)
             {
