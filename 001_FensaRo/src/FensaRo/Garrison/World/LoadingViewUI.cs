@@ -258,6 +258,7 @@ namespace FensaRo.Garrison.World
             }
             else
             {
+                m_loadingElapsedSeconds += Time.deltaTime;
                 if (m_loadingElapsedSeconds >= m_loadingTimeoutSeconds)
                 {
                     UIMessageView.Show(
