@@ -346,7 +346,7 @@ namespace FensaRo.Garrison.World
 
 		public void MarkMailAsRead(InGameMail mailItemToRead)
 		{
-			if (_CurrentActiveMailItem.InGameMailData.MailID == mailItemToRead.MailID)
+			if (_CurrentActiveMailItem != null && _CurrentActiveMailItem.InGameMailData.MailID == mailItemToRead.MailID)
 			{
 				_CurrentActiveMailItem.MarkMailAsRead();
 			}
@@ -355,7 +355,10 @@ namespace FensaRo.Garrison.World
 				// If the item that was read is not the active one, it is looked up by MailID among
 				// the listed items.
 				var dude = myMailItems.Find(x => x.InGameMailData.MailID == mailItemToRead.MailID);
-				dude.MarkMailAsRead();
+				if (dude != null)
+				{
+					dude.MarkMailAsRead();
+				}
 			}
 			UpdateNotificationUI();
 		}
@@ -376,7 +379,10 @@ namespace FensaRo.Garrison.World
 			// item is selected, or the window is cleared when none is left.
 			var dude = myMailItems.Find(x => x.InGameMailData.MailID == mailItemToDelete.MailID);
 			myMailItems.Remove(dude);
-			Destroy(dude.gameObject);
+			if (dude != null)
+			{
+				Destroy(dude.gameObject);
+			}
 			_CurrentActiveMailItem = null;
 			DeleteResponse();
 
