@@ -42,7 +42,7 @@ namespace FensaRo.Garrison.World
         protected float m_matchMakingWaitSeconds = 0.2f;
         protected float m_matchMakingElapsedTime = 0f;
         /// <summary>
-        /// Elapsed time counts from the first Update; InitMatchMakingView resets neither it nor
+        /// Elapsed time counts from the first Update; InitMatchMakingView resets both it and
         /// IsTimeout.
         /// </summary>
         protected float m_matchMakingTimeOutSeconds = 120f;
@@ -66,6 +66,8 @@ namespace FensaRo.Garrison.World
 
         public void InitMatchMakingView()
         {
+            m_matchMakingElapsedTime = 0f;
+            IsTimeout = false;
             // Cancelling is offered for every combat type except SKIRMISH.
             CancelButton.gameObject.SetActive(!(UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH));
             LightningImage.SetActive(false);
