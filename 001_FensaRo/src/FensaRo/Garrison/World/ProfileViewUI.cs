@@ -83,7 +83,7 @@ namespace FensaRo.Garrison.World
         string _LastChangedName;
         string _LastChangedPhone;
         string _LastChangedEmail;
-        int _LastChangedAvatar;
+        int _LastChangedAvatar = -1;
         #endregion
 
         private RankFrame m_rankFrame;
@@ -236,19 +236,25 @@ namespace FensaRo.Garrison.World
         }
 
         /// <summary>
-        /// Puts back the values captured just before the last name and avatar edits (and phone and
-        /// email, if they were changed), in this view and in the guild entries for this player.
+        /// Puts back the values captured just before the last name, avatar, phone and email edits
+        /// (only those that were changed), in this view and in the guild entries for this player.
         /// </summary>
         public void RestoreProfileViewStats()
         {
-            m_email.text = _LastChangedEmail;
-            m_name.text = _LastChangedName;
-            m_phone.text = _LastChangedPhone;
-            UpdateAvatar(_LastChangedAvatar);
-            GarrisonSingleton<GuildManager>.Instance.UpdateMemberNickname(NetworkManager.Instance.Client.MasterID, _LastChangedName);
-            WorldManager.Instance._UI._GuildView.UpdateMemberNickname(NetworkManager.Instance.Client.MasterID, _LastChangedName);
-            GarrisonSingleton<GuildManager>.Instance.UpdateMemberAvatar(NetworkManager.Instance.Client.MasterID, _LastChangedAvatar);
-            WorldManager.Instance._UI._GuildView.UpdateMemberAvatar(NetworkManager.Instance.Client.MasterID, _LastChangedAvatar);
+            if (_LastChangedEmail != null) m_email.text = _LastChangedEmail;
+            if (_LastChangedName != null) m_name.text = _LastChangedName;
+            if (_LastChangedPhone != null) m_phone.text = _LastChangedPhone;
+            if (_LastChangedAvatar >= 0) UpdateAvatar(_LastChangedAvatar);
+            if (_LastChangedName != null)
+            {
+                GarrisonSingleton<GuildManager>.Instance.UpdateMemberNickname(NetworkManager.Instance.Client.MasterID, _LastChangedName);
+                WorldManager.Instance._UI._GuildView.UpdateMemberNickname(NetworkManager.Instance.Client.MasterID, _LastChangedName);
+            }
+            if (_LastChangedAvatar >= 0)
+            {
+                GarrisonSingleton<GuildManager>.Instance.UpdateMemberAvatar(NetworkManager.Instance.Client.MasterID, _LastChangedAvatar);
+                WorldManager.Instance._UI._GuildView.UpdateMemberAvatar(NetworkManager.Instance.Client.MasterID, _LastChangedAvatar);
+            }
         }
 
         private bool validatePhone(string text)
