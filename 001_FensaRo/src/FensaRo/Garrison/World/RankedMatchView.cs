@@ -87,13 +87,21 @@ namespace FensaRo.Garrison.World
                 CurrentSiegePointText.text = ProfileManager.Instance.Info.data.rmtoken.ToString();
             }
 
-            NextSiegeRankNameText.text = LOC.TXT(currentSiegeNextRank.info.element.name);
-            NextSiegeRankPointText.text = currentSiegeNextRank.info.element.pvpweekly_rmtoken.ToString();
+            if (currentSiegeNextRank != null)
+            {
+                NextSiegeRankNameText.text = LOC.TXT(currentSiegeNextRank.info.element.name);
+                NextSiegeRankPointText.text = currentSiegeNextRank.info.element.pvpweekly_rmtoken.ToString();
+            }
+            else
+            {
+                NextSiegeRankNameText.text = string.Empty;
+                NextSiegeRankPointText.text = string.Empty;
+            }
 
-            LootTableInfo nextRankCargo = LootTableManager.Instance.GetLootTableFromID(currentSiegeNextRank.info.element.b1);
-            // DayOfWeek counts Sunday as 0. This gives 8 on Sunday, 7 on Monday and 2 on Saturday.
-            SiegeRankResetDayText.text = (7 - ((int)DateTime.Today.DayOfWeek) + 1).ToString();
-            List<LootSetInfo> rewardsInCargo = LootTableManager.Instance.GetAllLootSetFromLootTable(nextRankCargo);
+            LootTableInfo nextRankCargo = currentSiegeNextRank != null ? LootTableManager.Instance.GetLootTableFromID(currentSiegeNextRank.info.element.b1) : null;
+            // DayOfWeek counts Sunday as 0. This gives 1 on Sunday, 7 on Monday and 2 on Saturday.
+            SiegeRankResetDayText.text = (7 - (((int)DateTime.Today.DayOfWeek + 6) % 7)).ToString();
+            List<LootSetInfo> rewardsInCargo = nextRankCargo != null ? LootTableManager.Instance.GetAllLootSetFromLootTable(nextRankCargo) : new List<LootSetInfo>();
             // Destroy is deferred to the end of the frame, so the old cards can be removed while
             // this loop iterates the children.
             foreach (Transform child in NextSiegeRankRewardParent)
