@@ -597,8 +597,8 @@ namespace FensaRo.Garrison.World
         }
 
         /// <summary>
-        /// Detaches all identified cards, sorts the list, then reattaches them in list order, which
-        /// appends them after any other children.
+        /// Detaches all identified cards, sorts the list, then reattaches them in list order, keeping
+        /// the empty filler cards after them.
         /// </summary>
         public void SortRuneCard(bool manualSort = true)
         {
@@ -609,11 +609,11 @@ namespace FensaRo.Garrison.World
 
             if (manualSort)
             {
-                // A manual press advances to the next method and wraps to the default after value
-                // 5.
-                _CurrentSortMethod = ((int)_CurrentSortMethod >= 5) ? default(SortMethod) : (SortMethod)((int)_CurrentSortMethod + 1);
+                // A manual press advances to the next method and wraps to the default after the
+                // last one.
+                _CurrentSortMethod = (_CurrentSortMethod >= SortMethod.LEVEL_LOWFIRST) ? default(SortMethod) : (SortMethod)((int)_CurrentSortMethod + 1);
             }
-            else
+
             {
                 if (_CurrentSortMethod == SortMethod.LEVEL_HIGHFIRST || _CurrentSortMethod == SortMethod.LEVEL_LOWFIRST)
                 {
@@ -672,6 +672,11 @@ namespace FensaRo.Garrison.World
             foreach (RuneItemCard card in identifiedItemCards)
             {
                 card.transform.SetParent(IdentifiedInventoryParent, false);
+            }
+
+            foreach (GameObject emptyCard in emptyItemCards)
+            {
+                emptyCard.transform.SetAsLastSibling();
             }
 
 
