@@ -68,6 +68,10 @@ namespace FensaRo.Garrison.World
 			{
 				m_itemLevel.text = m_troopItem.level.ToString();
 				m_lockIcon.gameObject.SetActive(false);
+				foreach(Image img in ImagesToGrayOnLock)
+				{
+					img.material = null;
+				}
 			}
 			else
 			{
