@@ -143,7 +143,7 @@ namespace FensaRo.Garrison.World
 					}
 					else
 					{
-						dictionary.Add(attrTypeByID2, -1f * item3.Value);
+						dictionary.Add(attrTypeByID2, -1f * attrFloatValue);
 					}
 				}
 				List<RuneAttribute> list = new List<RuneAttribute>();
