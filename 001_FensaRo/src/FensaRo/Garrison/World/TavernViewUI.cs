@@ -653,6 +653,8 @@ namespace FensaRo.Garrison.World
                         : equippedRuneSet + "," + LOC.TXT(info.runeWord.wordname);
                 }
             }
+
+            this.m_runeWordEquipped.text = equippedRuneSet;
         }
 
         public void UnlockTroopResponse(string heroName)
