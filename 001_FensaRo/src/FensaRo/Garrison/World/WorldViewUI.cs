@@ -243,7 +243,9 @@ namespace FensaRo.Garrison.World {
 				}
 				_WorldLabels.Add(building.m_BuildingType, labelScript);
 			}
-			UpdateLabelPositions();
+			foreach (BuildingBehaviour building in _allBuildings) {
+				UpdateLabelPosition(building);
+			}
 			_IsLabelInited = true;
 		}
 
