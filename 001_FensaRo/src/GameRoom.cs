@@ -272,12 +272,12 @@ public class GameRoom
                 // ROBOT team fills the second slot.
                 if(GameFlow.Instance._CombatSettings.MatchType == MySqlSerialization.MatchType.WEEKLY_BOSS_MATCH)
                 {
-                    result = CurrentRoomPlayers.Count == 1;
-                    if(result)
+                    if(CurrentRoomPlayers.Count == 1)
                     {
                         CurrentRoomPlayers.Add(new RoomPlayerInfo());
                         CurrentRoomPlayers[1].MasterID = 0;
                         CurrentRoomPlayers[1].TeamID = (byte)MySqlSerialization.PlayerTeam.ROBOT;
+                        result = true;
                         // the boss side's defence towers take their skills from its tower entry
                         CurrentRoomPlayers[1].Troops = new List<RoomTroopData> { new RoomTroopData { ItemID = (int)MySqlSerialization.ItemIDRef.DEFENSETOWER, Level = 1, RunesEquipped = "", RunewordsEquipped = "", Skills = MySqlSerialization.SkillIDRef.SkillPrimaryKey[MySqlSerialization.ItemIDRef.DEFENSETOWER].Standard.ToString(), FragsEquipped = "", Formation = "" } };
                     }
