@@ -55,12 +55,13 @@ public class LongPressButton : UIBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	public void OnPointerUp(PointerEventData eventData)
 	{
+		bool wasPointerDown = isPointerDown;
 		isPointerDown = false;
 		if (isLongPressTriggered)
 		{
 			OnLongPressEnd.Invoke();
 		}
-		else
+		else if (wasPointerDown)
 		{
 			OnShortPress.Invoke();
 		}
