@@ -49,8 +49,12 @@ namespace FensaRo.Garrison.LanvoFen {
 				/// that the cache is reused even if key 0 changes.
 				/// </summary>
 				public List<StoreEvent> GetEvents() {
-					if ( events == null )
-						events = new List<object>( GetValue< object[] >( 0 ) );
+					if ( events == null ) {
+						object[] received = GetValue< object[] >( 0 );
+						if ( received == null )
+							return new List<StoreEvent>();
+						events = new List<object>( received );
+					}
 
 					List<StoreEvent> rValue = new List<StoreEvent>();
 					foreach ( var element in events )
