@@ -807,7 +807,7 @@ namespace FensaRo.Garrison.Utils
 						if (f != null) {
 							f.Duration += se.Duration;
 						} else {
-							res.Add (se);
+							res.Add (new StoreEvent () { DayID = se.DayID, TimeSlot = se.TimeSlot, Duration = se.Duration, StoreID = se.StoreID, Limit = se.Limit });
 						}
 					}
 				}
