@@ -1008,6 +1008,7 @@ namespace FensaRo.Garrison.World
 					empty = ((!string.IsNullOrEmpty(empty)) ? (empty + "," + LOC.TXT(runeWordInfoByID.runeWord.wordname)) : (empty + LOC.TXT(runeWordInfoByID.runeWord.wordname)));
 				}
 			}
+			WorldManager.Instance._UI._TavernView.m_runeWordEquipped.text = empty;
 		}
 
 		public TroopItem GetTroopItem()
