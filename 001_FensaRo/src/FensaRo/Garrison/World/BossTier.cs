@@ -40,8 +40,8 @@ namespace FensaRo.Garrison.World
             bool isLocked = (_tierLevel > currentTier);
             bool isCurrent = (_tierLevel == currentTier);
 
-            // The checkmark marks the current tier, not completed ones.
-            CheckmarkIcon.gameObject.SetActive(isCurrent);
+            // The checkmark marks completed tiers.
+            CheckmarkIcon.gameObject.SetActive(isCompleted);
 
             // Tiers below the current one use the completed chest sprite.
             ChestIcon.sprite = ChestAssets.GetChestSpriteFromSize(BossViewUI.GetChestSizeFromTier(tierLevel), isCompleted);
@@ -57,11 +57,15 @@ namespace FensaRo.Garrison.World
                 TierLevel.color = markColor;
                 TierLevel.fontStyle = FontStyle.Bold;
             }
-            // The count is written only for the current tier; other cards keep their existing
-            // text.
+            // The current tier shows its progress; completed tiers show a full count and locked
+            // tiers an empty one.
             if (isCurrent)
             {
                 CompletedBosses.text = string.Format("{0}/{1}", BossViewUI.FindCompletedLevelsFromCurrentLevel(currentBossLevel), 10);
+            }
+            else
+            {
+                CompletedBosses.text = string.Format("{0}/{1}", isCompleted ? 10 : 0, 10);
             }
         }
 
