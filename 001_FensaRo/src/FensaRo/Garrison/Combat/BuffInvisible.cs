@@ -80,23 +80,21 @@ namespace FensaRo.Garrison.Combat
             // spawned.
             if (invisibleEffect != null)
                 invisibleEffect.Finish();
-            {
-                Vector3 localPos = owner.GetComponent<CapsuleCollider>().center;
-                localPos.y = colliderY;
+            Vector3 localPos = owner.GetComponent<CapsuleCollider>().center;
+            localPos.y = colliderY;
 
-                TroopAnimationManager anim = (owner as TroopUnit).TroopAnimationManager;
-                (owner as TroopUnit).TroopAI.ForcedEnemySeekingOff = false;
-                (owner as TroopUnit).TroopUI.gameObject.SetActive(true);
-                anim.animator.gameObject.SetActive(true);
-                // A dead troop keeps its death animation.
-                if (anim.lastAnimState != AnimState.Die)
-                    anim.ResumeLastAnim();
-                (owner as TroopUnit).TroopAI.walkAnim = AnimState.Walk;
-                (owner as TroopUnit).NavMeshAgent.avoidancePriority = 50;
-                if (invisibleEffect != null)
-                    SpawnBuff.Destroy(invisibleEffect.gameObject);
-                owner.Invisible = false;
-            }
+            TroopAnimationManager anim = (owner as TroopUnit).TroopAnimationManager;
+            (owner as TroopUnit).TroopAI.ForcedEnemySeekingOff = false;
+            (owner as TroopUnit).TroopUI.gameObject.SetActive(true);
+            anim.animator.gameObject.SetActive(true);
+            // A dead troop keeps its death animation.
+            if (anim.lastAnimState != AnimState.Die)
+                anim.ResumeLastAnim();
+            (owner as TroopUnit).TroopAI.walkAnim = AnimState.Walk;
+            (owner as TroopUnit).NavMeshAgent.avoidancePriority = 50;
+            if (invisibleEffect != null)
+                SpawnBuff.Destroy(invisibleEffect.gameObject);
+            owner.Invisible = false;
 
             // Unloads on every finish, whether or not an effect was spawned.
             UnitySingleton<AssetsMgr>.Instance.UnloadAsset(VEName, false);

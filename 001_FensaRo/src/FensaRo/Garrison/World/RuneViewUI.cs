@@ -614,59 +614,57 @@ namespace FensaRo.Garrison.World
                 _CurrentSortMethod = (_CurrentSortMethod >= SortMethod.LEVEL_LOWFIRST) ? default(SortMethod) : (SortMethod)((int)_CurrentSortMethod + 1);
             }
 
+            if (_CurrentSortMethod == SortMethod.LEVEL_HIGHFIRST || _CurrentSortMethod == SortMethod.LEVEL_LOWFIRST)
             {
-                if (_CurrentSortMethod == SortMethod.LEVEL_HIGHFIRST || _CurrentSortMethod == SortMethod.LEVEL_LOWFIRST)
+                // factor flips only the level order; ties break by RuneID, then Rarity, both
+                // ascending in either direction.
+                int factor = (_CurrentSortMethod == SortMethod.LEVEL_LOWFIRST) ? 1 : -1;
+                identifiedItemCards.Sort(delegate (RuneItemCard x, RuneItemCard y)
                 {
-                    // factor flips only the level order; ties break by RuneID, then Rarity, both
-                    // ascending in either direction.
-                    int factor = (_CurrentSortMethod == SortMethod.LEVEL_LOWFIRST) ? 1 : -1;
-                    identifiedItemCards.Sort(delegate (RuneItemCard x, RuneItemCard y)
+                    if (x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level) == 0)
+                    {
+                        if (x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID) == 0)
+                        {
+                            return x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity);
+                        }
+                        return x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID);
+                    }
+                    return factor * x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level);
+                });
+            }
+            else if (_CurrentSortMethod == SortMethod.RARITY_HIGHFIRST || _CurrentSortMethod == SortMethod.RARITY_LOWFIRST)
+            {
+                int factor = (_CurrentSortMethod == SortMethod.RARITY_LOWFIRST) ? 1 : -1;
+                identifiedItemCards.Sort(delegate (RuneItemCard x, RuneItemCard y)
+                {
+                    if (x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity) == 0)
+                    {
+                        if (x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID) == 0)
+                        {
+                            return x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level);
+                        }
+                        return x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID);
+                    }
+                    return factor * x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity);
+                });
+            }
+            else if (_CurrentSortMethod == SortMethod.RARITY_HIGH_THEN_LEVEL_HIGHFIRST)
+            {
+                // All three keys are descending: rarity, then level, then RuneID.
+                int factor = -1;
+                identifiedItemCards.Sort(delegate (RuneItemCard x, RuneItemCard y)
+                {
+                    if (x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity) == 0)
                     {
                         if (x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level) == 0)
                         {
-                            if (x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID) == 0)
-                            {
-                                return x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity);
-                            }
-                            return x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID);
+                            return factor * x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID);
                         }
                         return factor * x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level);
-                    });
-                }
-                else if (_CurrentSortMethod == SortMethod.RARITY_HIGHFIRST || _CurrentSortMethod == SortMethod.RARITY_LOWFIRST)
-                {
-                    int factor = (_CurrentSortMethod == SortMethod.RARITY_LOWFIRST) ? 1 : -1;
-                    identifiedItemCards.Sort(delegate (RuneItemCard x, RuneItemCard y)
-                    {
-                        if (x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity) == 0)
-                        {
-                            if (x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID) == 0)
-                            {
-                                return x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level);
-                            }
-                            return x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID);
-                        }
-                        return factor * x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity);
-                    });
-                }
-                else if (_CurrentSortMethod == SortMethod.RARITY_HIGH_THEN_LEVEL_HIGHFIRST)
-                {
-                    // All three keys are descending: rarity, then level, then RuneID.
-                    int factor = -1;
-                    identifiedItemCards.Sort(delegate (RuneItemCard x, RuneItemCard y)
-                    {
-                        if (x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity) == 0)
-                        {
-                            if (x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level) == 0)
-                            {
-                                return factor * x.MyRuneItem.rune.RuneID.CompareTo(y.MyRuneItem.rune.RuneID);
-                            }
-                            return factor * x.MyRuneItem.rune.Level.CompareTo(y.MyRuneItem.rune.Level);
 
-                        }
-                        return factor * x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity);
-                    });
-                }
+                    }
+                    return factor * x.MyRuneItem.rune.Rarity.CompareTo(y.MyRuneItem.rune.Rarity);
+                });
             }
 
             foreach (RuneItemCard card in identifiedItemCards)
