@@ -87,7 +87,7 @@ namespace Garrison.Tests
         }
 
         [Fact]
-        public void RawRunesAreIdentifiedAndCombined() // #31, #32
+        public void RawRunesAreIdentifiedAndCombined()
         {
             Assert.Contains("OnWealthUpdate: Gold: 4800,", s.Output);
             Assert.Contains("RuneQuantity: \"x4\"", s.Screen(0));
@@ -96,7 +96,7 @@ namespace Garrison.Tests
         }
 
         [Fact]
-        public void RuneIsUpgradedEquippedAndRemoved() // #33, #29
+        public void RuneIsUpgradedEquippedAndRemoved()
         {
             Assert.Contains("OnWealthUpdate: Gold: 4200,", s.Output);
             Assert.Contains("Equip0\n          SingleTavernRune(Clone)", s.Screen(2));
@@ -105,14 +105,14 @@ namespace Garrison.Tests
         }
 
         [Fact]
-        public void RunesAndRawRunesAreSold() // #34
+        public void RunesAndRawRunesAreSold()
         {
             Assert.Contains("OnWealthUpdate: Gold: 4140,", s.Output);
             Assert.Contains("OnWealthUpdate: Gold: 4180,", s.Output);
         }
 
         [Fact]
-        public void SkillIsUnlockedAndKept() // #28
+        public void SkillIsUnlockedAndKept()
         {
             Assert.Contains("OnWealthUpdate: Gold: 3680, Diamond: 200, Soulstone: 190", s.Output);
             Assert.Contains("Purchase complete: Skill Unlock", s.Screen(4));
@@ -120,7 +120,7 @@ namespace Garrison.Tests
         }
 
         [Fact]
-        public void ReadyChestOpensOnceAndLockboxIsBought() // #40
+        public void ReadyChestOpensOnceAndLockboxIsBought()
         {
             Assert.Contains("OnWealthUpdate: Gold: 3730,", s.Output);
             Assert.Contains("Count: \"Limit 0/3\"", s.Screen(5));

@@ -11,7 +11,7 @@ using Xunit;
 namespace Garrison.Tests
 {
     /// <summary>
-    /// One Player session of a player past the tutorials (jobs #54 and #10): a live PvP match from
+    /// One Player session of a player past the tutorials: a live PvP match from
     /// the Battle building, the link cut in the fight (the client logs in again and rejoins the
     /// room), surrender from the pause menu to the match end with its reward, then the account
     /// logged in elsewhere (the server kicks this client).
@@ -228,7 +228,7 @@ namespace Garrison.Tests
     }
 
     /// <summary>
-    /// Job #10 in the world: a silent link is found by the heartbeat and logged in again, and the
+    /// In the world: a silent link is found by the heartbeat and logged in again, and the
     /// pings start again after that reconnect, so a second silent link is found the same way.
     /// </summary>
     [Collection("Server")]

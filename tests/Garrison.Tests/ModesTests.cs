@@ -10,10 +10,10 @@ namespace Garrison.Tests
 {
     /// <summary>
     /// One session of a player past the tutorials who has cleared boss level 1 and not claimed its
-    /// reward: the claim at the world's entry (#58), the boss screen with a reroll and a boss fight
-    /// (#59), a quick match's opponent refreshed (#57), restarted and surrendered (#70), a PvP
-    /// matchmaking cancelled (#53), a campaign level fought to its end (#60), and the level again,
-    /// restarted and won with the debug button (#70, #73).
+    /// reward: the claim at the world's entry, the boss screen with a reroll and a boss fight,
+    /// a quick match's opponent refreshed, restarted and surrendered, a PvP
+    /// matchmaking cancelled, a campaign level fought to its end, and the level again,
+    /// restarted and won with the debug button.
     /// </summary>
     public class ModesSession : IDisposable
     {

@@ -41,14 +41,14 @@ namespace Garrison.Tests
                 "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[11]/WorldLabel.OnLabelPress\nwait 1\nscreen\n" +
                 "PreCombatViewUI.RandomFill\nPreCombatViewUI.OnStartClicked\nwait 8\nscreen\n" +
                 "FormationMenu.OnClickStartCombat\nwait 5\nscreen\n" +
-                // #66: hold the skill button (range), the click's UseTroopSkill, the stun and its end.
+                // Hold the skill button (range), the click's UseTroopSkill, the stun and its end.
                 "wait 6\ntap " + SkillButton + "\nscreen\nCombatViewUI.UseTroopSkill 0\nwait 0.3\nscreen\nwait 2.5\nscreen\n" +
                 RobotCooldowns +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 Aegis + "/TroopAI.OnPlayerCommandMove -32,0,-20\nwait 3\n" +
                 Aegis + "/Transform.TransformPoint 0,0,0\n" +
                 "CombatViewUI.PauseGame\nwait 1\nscreen\nPauseMenu.OnResumeClicked\n" + RobotCooldowns +
-                // #71: a screen every 5 s, so each kill notice (shown 5.7 s) is seen; then #72: the match
+                // A screen every 5 s, so each kill notice (shown 5.7 s) is seen; then the match
                 // end with its loot, the stats, back to it and on to the world.
                 string.Concat(System.Linq.Enumerable.Repeat("wait 5\nscreen\n", 20)) +
                 "MatchEndMenu.OnStatsClicked\nwait 1\nscreen\nStatsViewUI.BackToMatchEnd\nwait 1\n" +
@@ -131,7 +131,7 @@ namespace Garrison.Tests
             Assert.Contains("]MARKSMAN", fight);
         }
 
-        // #63/#64: the behaviour tree walks the heroes down the lane; a move command sends one to the point.
+        // The behaviour tree walks the heroes down the lane; a move command sends one to the point.
         [Fact]
         public void HeroesWalkTheLaneAndFollowAMoveCommand()
         {
@@ -142,7 +142,7 @@ namespace Garrison.Tests
             Assert.True(UnityEngine.Vector3.Distance(p[1], target) < UnityEngine.Vector3.Distance(p[0], target) - 5f, "it heads to the commanded point: " + p[0] + " -> " + p[1]);
         }
 
-        // #65/#67: automatic attacks through the sensors, on heroes and on the resource points.
+        // Automatic attacks through the sensors, on heroes and on the resource points.
         [Fact]
         public void HeroesAttackEnemiesAndResourcePointsOnTheirOwn()
         {
@@ -152,7 +152,7 @@ namespace Garrison.Tests
             Assert.DoesNotContain("Unable to find resource point", s.Output);
         }
 
-        // #66: the button shows the range, casts with a cooldown on it; the stun shows on the enemy hit and ends
+        // The button shows the range, casts with a cooldown on it; the stun shows on the enemy hit and ends
         // after its 1.5 s; the robot heroes cast their skills themselves (the tree's cast rule).
         [Fact]
         public void AHeroSkillCastsWithCooldownStunsItsTargetAndRobotsAutoCast()
@@ -168,7 +168,7 @@ namespace Garrison.Tests
             Assert.Contains(cooldowns, m => QuickMatchSession.Float(m.Groups[1].Value) > 0f);
         }
 
-        // #70: the pause menu with its toggles, and resume back to the fight.
+        // The pause menu with its toggles, and resume back to the fight.
         [Fact]
         public void PauseShowsTheMenuAndResumeReturnsToTheFight()
         {
@@ -178,7 +178,7 @@ namespace Garrison.Tests
             Assert.Contains("Combat switch: PAUSE_MENU -> GAMING", s.Output);
         }
 
-        // #71: the clock runs down from the map's combat time (3 minutes).
+        // The clock runs down from the map's combat time (3 minutes).
         [Fact]
         public void TheClockRunsDown()
         {
@@ -186,7 +186,7 @@ namespace Garrison.Tests
             Assert.Matches("TimerText: \"02:[0-4][0-9]\"", s.Screen(8));
         }
 
-        // #72: a side whose heroes all fell ends the match; the end screen shows the result the code computed.
+        // A side whose heroes all fell ends the match; the end screen shows the result the code computed.
         [Fact]
         public void AllHeroesOfASideDeadEndsTheMatchWithItsResult()
         {
@@ -199,14 +199,14 @@ namespace Garrison.Tests
                 Assert.Contains("game_over game_type=quickmatch result=lose", s.Output);
         }
 
-        // #71: a hero's fall shows a kill notice (attacker versus defender) over the fight.
+        // A hero's fall shows a kill notice (attacker versus defender) over the fight.
         [Fact]
         public void AHerosFallShowsAKillNotice()
         {
             Assert.Matches(@"KillNotice\(Clone\)\n\s+AttackerImageFrame\n\s+AttackerRawImage\n\s+VersusImage\n\s+DefenderImageFrame", s.Output);
         }
 
-        // #72: the server's reward (event 2) brings the quick-match lockbox's loot: gold and XP at the
+        // The server's reward (event 2) brings the quick-match lockbox's loot: gold and XP at the
         // table's win (50, 20) or lose (25, 10) minimum, shown on the end screen and kept in the wealth.
         [Fact]
         public void MatchEndShowsTheLootOfTheResult()
@@ -219,7 +219,7 @@ namespace Garrison.Tests
             Assert.Contains("OnWealthUpdate: Gold: " + (won ? 5050 : 5025), s.Output);
         }
 
-        // #72: STATS lists each of the player's three heroes with kills, deaths, damage and heal, and
+        // STATS lists each of the player's three heroes with kills, deaths, damage and heal, and
         // the opponent's beside them.
         [Fact]
         public void StatsListEachHerosKillsDeathsDamageAndHeal()
@@ -238,7 +238,7 @@ namespace Garrison.Tests
             Assert.Matches("Opponent\\n\\s+Stats\\n\\s+SingleTroopStat\\(Clone\\)\\n\\s+Kills: \"\\d+\"", stats);
         }
 
-        // #72: back from the stats, Continue leaves the match for the world, which shows the new gold (with the
+        // Back from the stats, Continue leaves the match for the world, which shows the new gold (with the
         // level-2 reward's 500).
         [Fact]
         public void ContinueReturnsToTheWorldWithTheNewGold()

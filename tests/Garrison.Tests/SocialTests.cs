@@ -105,14 +105,14 @@ namespace Garrison.Tests
             http.GetStringAsync(Api + "/admin/announce?text=" + Uri.EscapeDataString("Maintenance at noon")).Wait();
             Shot("announce", "wait 2");
 
-            // #44 mail, #45 events and the share task
+            // Mail, events and the share task
             Shot("mailbox", "WorldManager.PushNext MAILBOX\nwait 2");
             Shot("collected", "MailItemBehaviour.OnSelected\nMailboxViewUI.CollectMailRequest\nwait 2");
             Shot("deleted", "MailboxViewUI.CollectAllMailRewards\nwait 2\nMailboxViewUI.DeleteMailRequest\nwait 1\ntap UIMessageView/WarningWindow/Button0\nwait 2");
             Shot("events", "WorldManager.PushNext MAIN\nwait 1\nWorldManager.PushNext EVENTS\nwait 2");
             Shot("shared", "MailboxViewUI.OnClickShare\nwait 2\nWorldManager.PushNext MAIN\nwait 1\nWorldManager.PushNext MAILBOX\nwait 2");
 
-            // #46 list, suggestions, search; #47 add (Bob accepts), ignore, accept all
+            // List, suggestions, search; add (Bob accepts), ignore, accept all
             Shot("friends", "WorldManager.PushNext MAIN\nwait 1\nWorldManager.PushNext FRIEND\nwait 2\nFriendViewUI.ShowCorrespondingFriendPanel 2");
             Shot("search", "FriendViewUI.SearchForFriends bo\nwait 2");
             Run("FriendItem.AddFriend\nwait 2", "Server: Friend added!");
@@ -120,7 +120,7 @@ namespace Garrison.Tests
             Shot("requests", "wait 2\nFriendViewUI.ShowCorrespondingFriendPanel 1");
             Shot("answered", "FriendItem.IgnoreFriendRequest\nwait 2\nFriendViewUI.AcceptAllFriendRequest\nwait 2\nFriendViewUI.ShowCorrespondingFriendPanel 0");
 
-            // #48 chat with a friend: a message there and back, then an unread one
+            // Chat with a friend: a message there and back, then an unread one
             Run("FriendItem.Chat\nwait 1\ntype UICamera/FriendView(Clone)/Chat/FriendChat/MessageInput hello bob\nFriendChatView.OnSendClicked\nwait 2", null);
             bob.Do(Chat(Me, "hello back", NMOperation.ChatAction.MessageType.Private), 117);
             Shot("chat", "wait 2");
@@ -131,7 +131,7 @@ namespace Garrison.Tests
             // the chat panel, still titled Bob, after Bob is removed: a line typed there is no world chat
             Run("FriendViewUI.ShowCorrespondingFriendPanel 3\nwait 1\ntype UICamera/FriendView(Clone)/Chat/FriendChat/MessageInput still there\nFriendChatView.OnSendClicked", "failed ChatAction");
 
-            // #49 guild: suggestions, join, guild chat, leave, create
+            // Guild: suggestions, join, guild chat, leave, create
             Shot("guilds", "WorldManager.PushNext MAIN\nwait 1\nWorldManager.PushNext GUILD\nwait 2");
             Run("GuildItem.JoinGuild\nwait 2", null);
             eve.Do(Chat(0, "welcome", NMOperation.ChatAction.MessageType.Guild), 117);
@@ -143,7 +143,7 @@ namespace Garrison.Tests
             Shot("left", "GuildViewUI.OnLeaveGuildClicked\nwait 1\ntap UIMessageView/GeneralWindow/Button0\nwait 2");
             Shot("created", "tap UIMessageView/GeneralWindow/Button0\nGuildViewUI.OnCreateGuildClicked\ntype UICamera/GuildView(Clone)/CreateGuildNameInput Lions\nGuildViewUI.OnConfirmCreateGuildClicked\nwait 2");
 
-            // #51 a friend request arriving while playing
+            // A friend request arriving while playing
             Run("WorldManager.PushNext MAIN\nwait 1\nWorldViewUI.OnChatClicked\ntype WorldRoot/WorldUI/WorldView(Clone)/ChatView/MessageInput hello world\nChatView.OnSendClicked\nwait 1", null);
             bob.Do(Chat(0, "hi everyone", NMOperation.ChatAction.MessageType.Lobby), 117);
             Shot("worldchat", "wait 2");
@@ -151,11 +151,11 @@ namespace Garrison.Tests
             Shot("notified", "wait 2");
             Shot("tapped", "tap WorldRoot/WorldUI/NotificationView/NotiButton\nwait 2");
 
-            // #51 local reminders while the game is in the background
+            // Local reminders while the game is in the background
             Shot("paused", "pause\nwait 1");
             Run("resume\nwait 1", null);
 
-            // #6 bind the Facebook account from the profile, then unbind it (restart)
+            // Bind the Facebook account from the profile, then unbind it (restart)
             Shot("bound", "tap UIMessageView/GeneralWindow/Button0\nWorldManager.PushNext PROFILE\nwait 2\nProfileViewUI.ConnectFacebook\nwait 2");
             Run("ProfileViewUI.ConnectFacebook\nwait 1\ntap UIMessageView/WarningWindow/Button0\nwait 6", "Facebook ID is __cancel__");
             Run("wait 12\nquit", "\u0000");

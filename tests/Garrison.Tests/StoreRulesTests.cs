@@ -19,10 +19,10 @@ using Object = UnityEngine.Object;
 namespace Garrison.Tests
 {
     /// <summary>
-    /// #37 paid path, in process: the project's UnityIAPHelper buys a store pack from the app-store
+    /// Paid path, in process: the project's UnityIAPHelper buys a store pack from the app-store
     /// stand-in, its IAPAction goes through NetworkManager's GarrisonConnector to the server hosted
     /// here, and the answer reaches OnIAPActionHandler, which confirms the pending purchase; and
-    /// the reward rule the quest claims rest on (#41, #42).
+    /// the reward rule the quest claims rest on.
     /// </summary>
     [Collection("Server")]
     public class StoreRulesTests : IDisposable

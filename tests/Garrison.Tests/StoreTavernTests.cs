@@ -151,14 +151,14 @@ quit
         }
 
         [Fact]
-        public void DailyRewardIsClaimedAndPaid() // #39, #43
+        public void DailyRewardIsClaimedAndPaid()
         {
             Assert.Contains("Garrison switch: LOADING -> DAILYREWARD", s.Output);
             Assert.Contains(W(5100, 200), s.Output);
         }
 
         [Fact]
-        public void EnergyPriceRisesPerPurchase() // #22
+        public void EnergyPriceRisesPerPurchase()
         {
             Assert.Contains("Body: \"Spend 20 Diamond for 20 Energy?\"", s.Screen(2));
             Assert.Contains("CurrentEnergyText: \"50/30\"", s.Screen(2));
@@ -166,7 +166,7 @@ quit
         }
 
         [Fact]
-        public void CouponIsRedeemedOnce() // #38
+        public void CouponIsRedeemedOnce()
         {
             Assert.Contains("Code WELCOME redeemed!", s.Screen(0));
             Assert.Contains(W(5100, 220), s.Output);
@@ -174,33 +174,33 @@ quit
         }
 
         [Fact]
-        public void StoreTabsShowDealsAndPacks() // #35
+        public void StoreTabsShowDealsAndPacks()
         {
             Assert.Contains("itemName: \"Vault of gold\"", s.Screen(3));
             Assert.Contains("costQuantity: \"120\"", s.Screen(3));
         }
 
         [Fact]
-        public void RealMoneyPurchaseEndsUnpaid() // #37
+        public void RealMoneyPurchaseEndsUnpaid()
         {
             Assert.Contains("purchase of diamonds_60 failed: PaymentDeclined", s.Output);
         }
 
         [Fact]
-        public void SoftCurrencyPurchaseAndNotEnough() // #36
+        public void SoftCurrencyPurchaseAndNotEnough()
         {
             Assert.Contains(W(19100, 90), s.Output);
             Assert.Contains("Body: \"Not enough Diamond.\"", s.Screen(4));
         }
 
         [Fact]
-        public void DealGivesItsLootTable() // #36: the Gold bundle (2000 gold) for 15 diamonds less 20%
+        public void DealGivesItsLootTable() // The Gold bundle (2000 gold) for 15 diamonds less 20%
         {
             Assert.Contains(W(21100, 78), s.Output);
         }
 
         [Fact]
-        public void RuneForgeShowsTheTavernAndHeroesFilterAndPage() // #24, #25, #31 (stage)
+        public void RuneForgeShowsTheTavernAndHeroesFilterAndPage()
         {
             Assert.Contains("BannerText: \"Rune Forge\"", s.Screen(5));
             Assert.Contains("m_itemName: \"Darkwitch\"", s.Screen(5));
@@ -209,7 +209,7 @@ quit
         }
 
         [Fact]
-        public void HeroIsUpgradedAndUnlocked() // #26, #27
+        public void HeroIsUpgradedAndUnlocked()
         {
             Assert.Contains("m_level: \"Lv.2\"", s.Screen(8));
             Assert.Contains("Body: \"Purchase complete: Storm\"", s.Screen(9));
@@ -217,7 +217,7 @@ quit
         }
 
         [Fact]
-        public void DailyQuestAndAchievementAreClaimed() // #41, #42, #43
+        public void DailyQuestAndAchievementAreClaimed()
         {
             Assert.Contains("QuestProgressText: \"1 / 1\"\n            ClaimRewardGroup", s.Screen(10));
             Assert.Contains("QuantityText: \"200\"", s.Screen(10));
