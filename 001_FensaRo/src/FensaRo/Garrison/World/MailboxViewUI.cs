@@ -354,10 +354,10 @@ namespace FensaRo.Garrison.World
 			{
 				// If the item that was read is not the active one, it is looked up by MailID among
 				// the listed items.
-				var dude = myMailItems.Find(x => x.InGameMailData.MailID == mailItemToRead.MailID);
-				if (dude != null)
+				var mailItem = myMailItems.Find(x => x.InGameMailData.MailID == mailItemToRead.MailID);
+				if (mailItem != null)
 				{
-					dude.MarkMailAsRead();
+					mailItem.MarkMailAsRead();
 				}
 			}
 			UpdateNotificationUI();
@@ -377,11 +377,11 @@ namespace FensaRo.Garrison.World
 		{
 			// The item is removed from the list before ShowFirstElement runs, so the next first
 			// item is selected, or the window is cleared when none is left.
-			var dude = myMailItems.Find(x => x.InGameMailData.MailID == mailItemToDelete.MailID);
-			myMailItems.Remove(dude);
-			if (dude != null)
+			var mailItem = myMailItems.Find(x => x.InGameMailData.MailID == mailItemToDelete.MailID);
+			myMailItems.Remove(mailItem);
+			if (mailItem != null)
 			{
-				Destroy(dude.gameObject);
+				Destroy(mailItem.gameObject);
 			}
 			_CurrentActiveMailItem = null;
 			DeleteResponse();
