@@ -61,11 +61,11 @@ namespace FensaRo.Garrison.World
             // tiers an empty one.
             if (isCurrent)
             {
-                CompletedBosses.text = string.Format("{0}/{1}", BossViewUI.FindCompletedLevelsFromCurrentLevel(currentBossLevel), 10);
+                CompletedBosses.text = string.Format("{0}/{1}", BossViewUI.FindCompletedLevelsFromCurrentLevel(currentBossLevel), BossViewUI.TOTAL_LEVELS_PER_TIER);
             }
             else
             {
-                CompletedBosses.text = string.Format("{0}/{1}", isCompleted ? 10 : 0, 10);
+                CompletedBosses.text = string.Format("{0}/{1}", isCompleted ? BossViewUI.TOTAL_LEVELS_PER_TIER : 0, BossViewUI.TOTAL_LEVELS_PER_TIER);
             }
         }
 
