@@ -14,15 +14,15 @@ namespace UnityEngine
             get { Directory.CreateDirectory(persistent); return persistent; }
             set => persistent = Path.GetFullPath(value);
         }
-        /// <summary>Defaults to the repository's 001_FensaRo/StreamingAssets, found above the working or program folder.</summary>
+        /// <summary>Defaults to the repository's StreamingAssets, found above the working or program folder.</summary>
         public static string streamingAssetsPath { get; set; } = FindStreamingAssets();
 
         static string FindStreamingAssets()
         {
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
                 for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
-                    if (Directory.Exists(Path.Combine(d.FullName, "001_FensaRo")))
-                        return Path.Combine(d.FullName, "001_FensaRo", "StreamingAssets");
+                    if (Directory.Exists(Path.Combine(d.FullName, "StreamingAssets")))
+                        return Path.Combine(d.FullName, "StreamingAssets");
             return Path.GetFullPath("StreamingAssets");
         }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;

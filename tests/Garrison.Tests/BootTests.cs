@@ -15,7 +15,7 @@ namespace Garrison.Tests
     public class BootTests : IDisposable
     {
         internal static readonly string Repo = FindRepo();
-        internal static readonly string Assets = Path.Combine(Repo, "001_FensaRo", "StreamingAssets");
+        internal static readonly string Assets = Path.Combine(Repo, "StreamingAssets");
 
         readonly GameServer server = new GameServer(Assets);
         readonly string persistent = Path.Combine(Path.GetTempPath(), "garrison-boot-" + Guid.NewGuid().ToString("N"));
