@@ -256,9 +256,9 @@ namespace FensaRo.Garrison.Combat.UI
         }
 
         /// <summary>
-        /// True only while a recent hit's countdown is still running and the avatar is plain white,
-        /// meaning no tint round is in progress. The 2-second window is counted down here, so it
-        /// only ticks while this is polled.
+        /// True only while a recent hit's countdown is still running and no tint round is in
+        /// progress (none is playing and the avatar is plain white). The 2-second window is counted
+        /// down here, so it only ticks while this is polled.
         /// </summary>
         private bool TakeDamageFXCondition()
         {
