@@ -585,10 +585,7 @@ namespace FensaRo.Garrison.Manager
                     return false;
                 }
 
-                troopItem.skills = Common.GarrisonSingleton<SkillManager>.Instance.GetDefaultSkillsByItemID(troopItem.ItemId);
-                troopItem.runeWords = new List<Data.Runes.RuneWord>();
-                m_items.Add(troopItem);
-                m_disabledTroopItems.Remove(troopItem);
+                UnlockTroop(itemId);
             }
 
             return (true);
