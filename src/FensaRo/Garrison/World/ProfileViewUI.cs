@@ -242,18 +242,14 @@ namespace FensaRo.Garrison.World
         public void RestoreProfileViewStats()
         {
             if (_LastChangedEmail != null) m_email.text = _LastChangedEmail;
-            if (_LastChangedName != null) m_name.text = _LastChangedName;
             if (_LastChangedPhone != null) m_phone.text = _LastChangedPhone;
+            // UpdateAvatar also puts the avatar back in the guild entries.
             if (_LastChangedAvatar >= 0) UpdateAvatar(_LastChangedAvatar);
             if (_LastChangedName != null)
             {
+                m_name.text = _LastChangedName;
                 GarrisonSingleton<GuildManager>.Instance.UpdateMemberNickname(NetworkManager.Instance.Client.MasterID, _LastChangedName);
                 WorldManager.Instance._UI._GuildView.UpdateMemberNickname(NetworkManager.Instance.Client.MasterID, _LastChangedName);
-            }
-            if (_LastChangedAvatar >= 0)
-            {
-                GarrisonSingleton<GuildManager>.Instance.UpdateMemberAvatar(NetworkManager.Instance.Client.MasterID, _LastChangedAvatar);
-                WorldManager.Instance._UI._GuildView.UpdateMemberAvatar(NetworkManager.Instance.Client.MasterID, _LastChangedAvatar);
             }
         }
 
