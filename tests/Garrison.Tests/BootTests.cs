@@ -67,6 +67,34 @@ namespace Garrison.Tests
         }
 
         /// <summary>
+        /// Plays a second at a time until the output holds the text (at most the given seconds),
+        /// then quits: for a state whose time rests on the machine's speed.
+        /// </summary>
+        internal static string PlayUntil(GameServer server, string persistent, string text, int seconds)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            start.ArgumentList.Add(typeof(Player.Program).Assembly.Location);
+            start.ArgumentList.Add(persistent);
+            start.ArgumentList.Add(Assets);
+            start.Environment["GARRISON_SERVER_HTTP"] = "http://127.0.0.1:" + server.HttpPort;
+            var output = new System.Text.StringBuilder();
+            using (Process p = Process.Start(start))
+            {
+                p.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+                p.BeginOutputReadLine();
+                for (int i = 0; i < seconds && !output.ToString().Contains(text); i++)
+                {
+                    p.StandardInput.WriteLine("wait 1");
+                    System.Threading.Thread.Sleep(1000);
+                }
+                p.StandardInput.WriteLine("quit");
+                Assert.True(p.WaitForExit(120000));
+                p.WaitForExit();
+                lock (output) return output.ToString();
+            }
+        }
+
+        /// <summary>
         /// A Player folder with the saved login of account mid, which the server's data file holds
         /// with the starting player's profile and troops, its tutorials done (2047), plus fields.
         /// </summary>
@@ -180,7 +208,7 @@ namespace Garrison.Tests
             save.SetValue("FacebookID", "fb-42");
             SaveLoad.Save(save);
 
-            string output = Play(server, persistent, "wait 15\nquit\n");
+            string output = PlayUntil(server, persistent, "LOADING -> INTRO", 60);
 
             Assert.Contains("Login succeeded for user: 1000077", output);
             Assert.Contains("LOADING -> INTRO", output);
