@@ -10,10 +10,10 @@ namespace Garrison.Tests
 {
     /// <summary>
     /// One session of a player past the tutorials who has cleared boss level 1 and not claimed its
-    /// reward: the claim at the world's entry, the boss screen with a reroll and a boss fight,
-    /// a quick match's opponent refreshed, restarted and surrendered, a PvP
-    /// matchmaking cancelled, a campaign level fought to its end, and the level again,
-    /// restarted and won with the debug button.
+    /// reward: the claim at the world's entry, a campaign level quit from its formation, the boss
+    /// screen with a reroll and a boss fight, a quick match's opponent refreshed, restarted and
+    /// surrendered, a PvP matchmaking cancelled, a campaign level fought to its end, and the level
+    /// again, restarted and won with the debug button.
     /// </summary>
     public class ModesSession : IDisposable
     {
@@ -25,6 +25,17 @@ namespace Garrison.Tests
                 "wait 1\n" +
                 "screen\n" +
                 "RewardCollectedViewUI.OnOKButtonPressed\nUICamera/RewardCollectedView(Clone)/Backdrop/OuterClickUIClose.CloseRewardCollectedPage\nwait 1\n" +
+                "wait 1\n" +
+                "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[13]/WorldLabel.OnLabelPress\n" +
+                "wait 1\n" +
+                "CampaignViewUI.OnLevelBtnClicked 1\n" +
+                "wait 1\n" +
+                "PreCombatViewUI.RandomFill\n" +
+                "PreCombatViewUI.OnStartClicked\n" +
+                "wait 8\n" +
+                "FormationMenu.OnClickQuitCombat\n" +
+                "wait 8\n" +
+                "WorldManager.PushNext MAIN\n" +
                 "wait 1\n" +
                 "WorldRoot/WorldUI/WorldView(Clone)/WorldLabels/WorldLabel(Clone)[12]/WorldLabel.OnLabelPress\n" +
                 "wait 1\n" +
@@ -228,6 +239,13 @@ namespace Garrison.Tests
             Assert.Contains("RightPlayerNameText: \"Computer\"", s.Screen(12));
             Assert.Contains("game_over game_type=pve result=win", s.Screen(12));
             Assert.Contains("CampaignRoot", s.Screen(13));
+        }
+
+        [Fact]
+        public void QuittingACampaignLevelsFormationReturnsToTheWorld()
+        {
+            Assert.DoesNotContain("FormationMenu.OnClickQuitCombat()", s.Output);
+            Assert.Contains("game flow: COMBAT -> LOADING", s.Screen(1));
         }
 
         static string Line(string screen, string name)

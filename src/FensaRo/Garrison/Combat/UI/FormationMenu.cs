@@ -212,7 +212,10 @@ namespace FensaRo.Garrison.Combat.UI
 
     public void OnClickQuitCombat()
     {
-      QuickMatch.QuickMatchManager.Instance.OnClickQuitCombat();
+      if (UnitySingleton<GameFlow>.Instance._CombatSettings.Type == CombatType.QUICKMATCH)
+        QuickMatch.QuickMatchManager.Instance.OnClickQuitCombat();
+      else
+        Campaign.CampaignManager.Instance.OnClickQuitCombat();
     }
 
     public void LoadPlayerInfo()
