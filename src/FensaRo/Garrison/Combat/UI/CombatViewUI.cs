@@ -1240,9 +1240,9 @@ namespace FensaRo.Garrison.Combat.UI
                 if (itemType == ItemType.Troops)
                 {
                     TroopItem item = CombatManager.Instance.LocalTeam.GetTroopByItemID(troop.ItemID);
-                    TroopUnit troopcard = CombatManager.Instance.LocalTeam.GetHeroByType(item.TroopType);
                     if (item != null)
                     {
+                        TroopUnit troopcard = CombatManager.Instance.LocalTeam.GetHeroByType(item.TroopType);
                         GameObject cardObj = GameObject.Instantiate(CombatCardPrefab);
                         SingleCombatCard combatCard = cardObj.GetComponent<SingleCombatCard>();
                         // A prefab without SingleCombatCard stops loading for the remaining troops
