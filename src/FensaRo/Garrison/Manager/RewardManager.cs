@@ -398,7 +398,7 @@ namespace FensaRo.Garrison.Manager
         {
             // Each achievement's b1 item is looked up, and entries whose item is a trophy are left
             // out.
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.OneTimeReward && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1).itemType != MySqlSerialization.ItemType.Trophy);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.OneTimeReward && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1)?.itemType != MySqlSerialization.ItemType.Trophy);
         }
 
         /// <summary>
@@ -434,7 +434,7 @@ namespace FensaRo.Garrison.Manager
         /// <returns>Returns list of Pending Achievements</returns>
         public List<RewardData> GetPendingAchievements()
         {
-            return m_rewards.FindAll(x => x.info.rewardType == RewardType.OneTimeReward && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1).itemType != MySqlSerialization.ItemType.Trophy && x.status == RewardStatus.PENDING);
+            return m_rewards.FindAll(x => x.info.rewardType == RewardType.OneTimeReward && GarrisonSingleton<ItemManager>.Instance.GetItemById(x.info.element.b1)?.itemType != MySqlSerialization.ItemType.Trophy && x.status == RewardStatus.PENDING);
         }
 
         /// <summary>
