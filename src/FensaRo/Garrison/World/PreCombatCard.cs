@@ -59,10 +59,8 @@ namespace FensaRo.Garrison.World
                     TroopIcon.texture = UnknownSprite;
                     Debug.Log(troopInfo.TroopType.ToString() + " is not here!");
                 }
-            
-            }
                 frame.sprite = frameSprites[troopInfo.troopInfo.element.role];
-            
+            }
 
             // Locked cards hide the frame, gray the icon and show the mask. Unlock reverses all
             // three.
