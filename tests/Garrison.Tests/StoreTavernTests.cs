@@ -214,6 +214,9 @@ quit
             Assert.Contains("m_level: \"Lv.2\"", s.Screen(8));
             Assert.Contains("Body: \"Purchase complete: Storm\"", s.Screen(9));
             Assert.Contains("CurrentSoulstoneText: \"80\"", s.Screen(9));
+            // The 3D show stands Storm (faction 2) on the second faction's pedestal alone.
+            Assert.Contains("    ShowScene2\n      pedestal\n    showParent\n      3DShow_STORM(Clone)", s.Screen(9));
+            Assert.DoesNotContain("ShowScene1", s.Screen(9));
         }
 
         [Fact]

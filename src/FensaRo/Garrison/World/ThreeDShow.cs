@@ -56,6 +56,7 @@ namespace FensaRo.Garrison.World
 
             var assetName = "3DShow_" + troopType.ToString();
             _CurrentTroopType = troopType;
+            SwitchScene(faction);
 
             // SetupHero skips animator setup for these same three types, so keep the two lists in
             // step.
@@ -76,11 +77,13 @@ namespace FensaRo.Garrison.World
             }
             else
             {
-                // Loading is asynchronous. The result is cached and then shown.
+                // Loading is asynchronous. The result is cached, and shown if this type is still the
+                // one asked for and no earlier load of it has been shown.
                 UnitySingleton<AssetsMgr>.Instance.LoadAsset<GameObject>(assetName, (obj, result) =>
                 {
-                    prefabs.Add(assetName, obj as GameObject);
-                    SetupHero(obj as GameObject, troopType);
+                    prefabs[assetName] = obj as GameObject;
+                    if (_CurrentTroopType == troopType && _TroopInstance == null)
+                        SetupHero(obj as GameObject, troopType);
                 }, this);
             }
         }
