@@ -81,12 +81,10 @@ public class OnCollectCombatInfo
 
 				operation.Request.AddCombatUnit(kvPair.Value.NetworkID, unitData);
 			}
-			// This check sits inside the loop, so OnOpponentRejoinRoom runs once per unit in
-			// clientUnitDic, and never when the dictionary is empty.
-			if (evt.IsTakeOver)
-			{
-				CombatManager.Instance.OnOpponentRejoinRoom();
-			}
+		}
+		if (evt.IsTakeOver)
+		{
+			CombatManager.Instance.OnOpponentRejoinRoom();
 		}
 		// The request is sent even when it holds no units.
 		UnitySingleton<NetworkManager>.Instance.QueryServerEvent(operation, false);
