@@ -106,13 +106,12 @@ namespace FensaRo.Garrison.Network.ResponseHandlers
 							{
 								if ( itemID == ItemIDRef.CASTLE.GetHashCode() )
 								{
-									// This is return, not continue, so a castle or resource update
-									// also stops processing of every later entry in the list.
-									return;
+									// Castle and resource updates are skipped; later entries go on.
+									continue;
 								}
 								else if ( itemID == ItemIDRef.RESOURCEPOINT.GetHashCode() )
 								{
-									return;
+									continue;
 								}
 								else
 								{
