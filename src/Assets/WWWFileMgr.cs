@@ -123,14 +123,13 @@ namespace Assets
             
 
             List<WWWLoadListener> callList=funcMap[name];
+            // Removed before any listener runs, so a request made from a listener starts a new
+            // load.
+            funcMap.Remove(name);
             foreach (WWWLoadListener one in callList)
             {
                 one.Invoke(name,bts, st.status);
             }
-
-            // Removed only after every listener has run. A request made after this starts a new
-            // load.
-            funcMap.Remove(name);
         }
 
         private void OnFetchFinish(string name, ResLoadStatus st)
@@ -140,12 +139,12 @@ namespace Assets
                 return;
             }
 
-            foreach (WWWFetchListener one in fetchMap[name])
+            List<WWWFetchListener> fetchList = fetchMap[name];
+            fetchMap.Remove(name);
+            foreach (WWWFetchListener one in fetchList)
             {
                 one.Invoke(name, st.res_path, st.status);
             }
-
-            fetchMap.Remove(name);
         }
     }
 }
