@@ -76,9 +76,9 @@ namespace FensaRo.Garrison.Data.Runes {
                 }
                 return map;
             }
-			// Setting a map with fewer than two entries leaves the stored slots unchanged.
+			// Setting an empty map leaves the stored slots unchanged.
 			set {
-				if (value.Count < 2) {
+				if (value.Count < 1) {
 					return;
 				}
 				List<byte> slots = new List<byte>();
@@ -169,9 +169,9 @@ namespace FensaRo.Garrison.Data.Runes {
 		/// slot,runeID,runeUniqueID per slot, then attrID,points,value per attribute.
 		/// </summary>
 		public string RuneWordToString () {
-			// Returns an empty string when there are no attributes, so a rune word without
-			// attributes does not round-trip.
-			if (runeAttributes == null || runeAttributes.Count == 0 || Slots.Length != RuneIDs.Length) {
+			// Returns an empty string when there are no attributes or no slots, so such a rune
+			// word does not round-trip.
+			if (runeAttributes == null || runeAttributes.Count == 0 || Slots == null || Slots.Length != RuneIDs.Length) {
 				return "";
 			}
             string str = string.Format ("{0},{1},{2},{3},{4}", UniqueID, RuneWordID, Rarity, Level, Slots.Length);
