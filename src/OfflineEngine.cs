@@ -505,18 +505,23 @@ public class OfflineEngine
 
 	private void UpdateResource()
 	{
+		// Every player gets the default income of defgainrate whenever the timer drops below
+		// zero, and the timer is then reset to one second.
+		_DefaultResGenTimer -= Time.deltaTime;
+		bool defaultIncome = _DefaultResGenTimer < 0;
+		if (defaultIncome)
+		{
+			_DefaultResGenTimer = 1.0f;
+		}
+
 		foreach (RoomPlayerInfo player in GameRoom.Instance.CurrentRoomPlayers)
 		{
 			List<ResourcePoint> rps = resourcePoints.FindAll(r => r.MasterId == player.MasterID);
 			int genAmount = 0;
 
-			// Default income of defgainrate is added whenever the timer drops below zero, and the
-			// timer is then reset to one second.
-			_DefaultResGenTimer -= Time.deltaTime;
-			if (_DefaultResGenTimer < 0)
+			if (defaultIncome)
 			{
 				genAmount += GarrisonSingleton<GameSettingsManager>.Instance.Settings.defgainrate;
-				_DefaultResGenTimer = 1.0f;
 			}
 
 			foreach (ResourcePoint rp in rps)
