@@ -1,3 +1,4 @@
+using System.Globalization;
 using FensaRo.Garrison.Data.Skills;
 using NMUtils;
 
@@ -33,19 +34,19 @@ namespace FensaRo.Garrison.Battle.Heroes
             // Order matters: longer names are replaced before their prefixes, so "rune_healingpct"
             // goes before "rune_healing" before "healing", and "deffactor" before "def". Reversing
             // this would corrupt the longer names.
-            formula = formula.Replace("buff_healingpct", buff_healingpct.ToString("F2"));
-            formula = formula.Replace("rune_healingpct", rune_healingpct.ToString("F2"));
-            formula = formula.Replace("rune_healing", rune_healing.ToString("F2"));
-            formula = formula.Replace("healing", healing.ToString("F2"));
-            formula = formula.Replace("buff_atkpct", buff_atkpct.ToString("F2"));
-            formula = formula.Replace("buff_critdmgpct", buff_critdmgpct.ToString("F2"));
-            // Values are written with two decimals, e.g. 0.125 becomes "0.13", which rounds the
-            // inputs before the formula is evaluated.
-            formula = formula.Replace("buff_defpct", buff_defpct.ToString("F2"));
-            formula = formula.Replace("rune_defpct", rune_defpct.ToString("F2"));
-            formula = formula.Replace("rune_def", rune_def.ToString("F2"));
-            formula = formula.Replace("deffactor", deffactor.ToString("F2"));
-            formula = formula.Replace("def", def.ToString("F2"));
+            formula = formula.Replace("buff_healingpct", buff_healingpct.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("rune_healingpct", rune_healingpct.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("rune_healing", rune_healing.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("healing", healing.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("buff_atkpct", buff_atkpct.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("buff_critdmgpct", buff_critdmgpct.ToString("F2", CultureInfo.InvariantCulture));
+            // Values are written with two decimals and a point as decimal mark, e.g. 0.125 becomes
+            // "0.13", which rounds the inputs before the formula is evaluated.
+            formula = formula.Replace("buff_defpct", buff_defpct.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("rune_defpct", rune_defpct.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("rune_def", rune_def.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("deffactor", deffactor.ToString("F2", CultureInfo.InvariantCulture));
+            formula = formula.Replace("def", def.ToString("F2", CultureInfo.InvariantCulture));
 
 			DefenseMultiplier = (float)NMUtils.NMFormula.BuildFromString(formula);
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using FensaRo.Utils;
 
 namespace FensaRo.Garrison.Data.Runes {
@@ -131,7 +132,7 @@ namespace FensaRo.Garrison.Data.Runes {
 			}
 			string str = string.Format ("{0},{1},{2},{3},{4}", UniqueID, RuneID, Rarity, Level, EquipedTroop);
 			foreach (RuneAttribute attr in runeAttributes) {
-				str = string.Format ("{0},{1},{2},{3}", str, attr.AttrID, attr.Points, attr.Value);
+				str = string.Format (CultureInfo.InvariantCulture, "{0},{1},{2},{3}", str, attr.AttrID, attr.Points, attr.Value);
 			}
 			return str;
 		}
@@ -159,7 +160,7 @@ namespace FensaRo.Garrison.Data.Runes {
 					runeAttributes.Add (new RuneAttribute () {
 						AttrID = int.Parse (rdata [t]),
 						Points = int.Parse (rdata [t + 1]),
-						Value = float.Parse (rdata [t + 2])
+						Value = float.Parse (rdata [t + 2], CultureInfo.InvariantCulture)
 					});
 				}
 				

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using FensaRo.Utils;
 
 namespace FensaRo.Garrison.Data.Runes {
@@ -179,7 +180,7 @@ namespace FensaRo.Garrison.Data.Runes {
 				str = string.Format ("{0},{1},{2},{3}", str, Slots [t], RuneIDs [t], RuneUnicIDs[t]);
 			}
             foreach (RuneAttribute attr in runeAttributes) {
-                str = string.Format ("{0},{1},{2},{3}", str, attr.AttrID, attr.Points, attr.Value);
+                str = string.Format (CultureInfo.InvariantCulture, "{0},{1},{2},{3}", str, attr.AttrID, attr.Points, attr.Value);
             }
 			return str;
 		}
@@ -223,7 +224,7 @@ namespace FensaRo.Garrison.Data.Runes {
                     {
                         AttrID = int.Parse(rdata[t]),
                         Points = int.Parse(rdata[t + 1]),
-                        Value = float.Parse(rdata[t + 2])
+                        Value = float.Parse(rdata[t + 2], CultureInfo.InvariantCulture)
                     });
                 }
 

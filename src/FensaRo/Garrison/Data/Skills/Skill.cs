@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using FensaRo.Utils;
 
 namespace FensaRo.Garrison.Data.Skills
@@ -140,55 +141,55 @@ namespace FensaRo.Garrison.Data.Skills
         internal void Rebuild()
         {
             string s = DamageFormula;
-            // Values are written with two decimals and the current culture's separator; a culture
-            // writing a comma as decimal mark changes the text the parser gets.
-            s = s.Replace("buff_healingpct", buff_healingpct.ToString("F2"));
-            s = s.Replace("rune_healingpct", runeHealingPct.ToString("F2"));
-            s = s.Replace("rune_healing", runeHealing.ToString("F2"));
-            s = s.Replace("healing", pplHealing.ToString("F2"));
+            // Values are written with two decimals and a point as decimal mark, as the parser reads
+            // them.
+            s = s.Replace("buff_healingpct", buff_healingpct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_healingpct", runeHealingPct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_healing", runeHealing.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("healing", pplHealing.ToString("F2", CultureInfo.InvariantCulture));
 
-            s = s.Replace("buff_atkpct", buff_atkpct.ToString("F2"));
-            s = s.Replace("buff_critdmgpct", buff_critdmgpct.ToString("F2"));
-            s = s.Replace("buff_defpct", buff_defpct.ToString("F2"));
+            s = s.Replace("buff_atkpct", buff_atkpct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("buff_critdmgpct", buff_critdmgpct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("buff_defpct", buff_defpct.ToString("F2", CultureInfo.InvariantCulture));
 
 
-            s = s.Replace("rune_classesextra", runeClassesExtra.ToString("F2"));
-            s = s.Replace("rune_classespct", runeClassesPct.ToString("F2"));
-            s = s.Replace("rune_atkpct", runeAttackPct.ToString("F2"));
-            s = s.Replace("rune_atk", runeAttack.ToString("F2"));
-            s = s.Replace("rune_critdmgpct", runeCritDmgPct.ToString("F2"));
-            s = s.Replace("rune_critdmg", runeCritDmgExtra.ToString("F2"));
+            s = s.Replace("rune_classesextra", runeClassesExtra.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_classespct", runeClassesPct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_atkpct", runeAttackPct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_atk", runeAttack.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_critdmgpct", runeCritDmgPct.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("rune_critdmg", runeCritDmgExtra.ToString("F2", CultureInfo.InvariantCulture));
 
             // "e_damage_coefficient" holds "damage_coefficient", so it must come first.
-            s = s.Replace("e_damage_coefficient", pplEDamageCoefficient.ToString("F2"));
-            s = s.Replace("damage_coefficient", pplDamageCoefficient.ToString("F2"));
-            s = s.Replace("critdmgpct", pplCritDmgPct.ToString("F2"));
+            s = s.Replace("e_damage_coefficient", pplEDamageCoefficient.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("damage_coefficient", pplDamageCoefficient.ToString("F2", CultureInfo.InvariantCulture));
+            s = s.Replace("critdmgpct", pplCritDmgPct.ToString("F2", CultureInfo.InvariantCulture));
             // "atk" runs last because it sits inside every other atk name; run earlier it would
             // break them.
-            s = s.Replace("atk", pplAttack.ToString("F2"));
+            s = s.Replace("atk", pplAttack.ToString("F2", CultureInfo.InvariantCulture));
 
             string c = CritFormula;
-            c = c.Replace("buff_healingpct", buff_healingpct.ToString("F2"));
-            c = c.Replace("rune_healingpct", runeHealingPct.ToString("F2"));
-            c = c.Replace("rune_healing", runeHealing.ToString("F2"));
-            c = c.Replace("healing", pplHealing.ToString("F2"));
+            c = c.Replace("buff_healingpct", buff_healingpct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_healingpct", runeHealingPct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_healing", runeHealing.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("healing", pplHealing.ToString("F2", CultureInfo.InvariantCulture));
 
-            c = c.Replace("buff_atkpct", buff_atkpct.ToString("F2"));
-            c = c.Replace("buff_critdmgpct", buff_critdmgpct.ToString("F2"));
-            c = c.Replace("buff_defpct", buff_defpct.ToString("F2"));
+            c = c.Replace("buff_atkpct", buff_atkpct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("buff_critdmgpct", buff_critdmgpct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("buff_defpct", buff_defpct.ToString("F2", CultureInfo.InvariantCulture));
 
 
-            c = c.Replace("rune_classesextra", runeClassesExtra.ToString("F2"));
-            c = c.Replace("rune_classespct", runeClassesPct.ToString("F2"));
-            c = c.Replace("rune_atkpct", runeAttackPct.ToString("F2"));
-            c = c.Replace("rune_atk", runeAttack.ToString("F2"));
-            c = c.Replace("rune_critdmgpct", runeCritDmgPct.ToString("F2"));
-            c = c.Replace("rune_critdmg", runeCritDmgExtra.ToString("F2"));
+            c = c.Replace("rune_classesextra", runeClassesExtra.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_classespct", runeClassesPct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_atkpct", runeAttackPct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_atk", runeAttack.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_critdmgpct", runeCritDmgPct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("rune_critdmg", runeCritDmgExtra.ToString("F2", CultureInfo.InvariantCulture));
 
-            c = c.Replace("e_damage_coefficient", pplEDamageCoefficient.ToString("F2"));
-            c = c.Replace("damage_coefficient", pplDamageCoefficient.ToString("F2"));
-            c = c.Replace("critdmgpct", pplCritDmgPct.ToString("F2"));
-            c = c.Replace("atk", pplAttack.ToString("F2"));
+            c = c.Replace("e_damage_coefficient", pplEDamageCoefficient.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("damage_coefficient", pplDamageCoefficient.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("critdmgpct", pplCritDmgPct.ToString("F2", CultureInfo.InvariantCulture));
+            c = c.Replace("atk", pplAttack.ToString("F2", CultureInfo.InvariantCulture));
 
             // A placeholder left unreplaced in either formula reaches the parser as text.
             skillDamage = (float)NMUtils.NMFormula.BuildFromString(s);
